@@ -169,8 +169,8 @@ public class BossRaidManager : MonoBehaviour
 					// Damage is cumulative from the HP at raid start and is checked after each
 					// team's turn. The cap can only stop the raid once a team has finished acting,
 					// so the final damage may exceed it.
-					float fDamage = (bossBeforeHp - dummyBoss.Stat.HP);
-					if (!IsMyBossRaid && fDamage >= fMaxDamage)
+					float fHitDamage = (bossBeforeHp - dummyBoss.Stat.HP);
+					if (!IsMyBossRaid && fHitDamage >= fMaxDamage)
 					{
 						isBossRunAway = true;
 						ProcessBossRunAway();

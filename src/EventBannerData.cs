@@ -24,6 +24,7 @@ public class EventBannerData
     public enum LinkType
     {
         Web,
+        Link = Web,
         InApp,
         NotLink,
         BuyNow

@@ -1152,7 +1152,7 @@ public class MCamera : MonoBehaviour
 	/// <summary>
 	/// Slot close-ups change framing only; target, follow and orbit state stay as they were.
 	/// </summary>
-	public void SlotZeroMove(float speed)
+	public void SlotZeroMove(float speed = 1f)
 	{
 		MoveSpeed = speed;
 		x = CameraSlotZero.x;
@@ -1161,7 +1161,7 @@ public class MCamera : MonoBehaviour
 		targetOffset = CameraSlotZeroOffSet;
 	}
 
-	public void SlotOneMove(float speed)
+	public void SlotOneMove(float speed = 1f)
 	{
 		MoveSpeed = speed;
 		x = CameraSlotOne.x;
@@ -1170,7 +1170,7 @@ public class MCamera : MonoBehaviour
 		targetOffset = CameraSlotOneOffSet;
 	}
 
-	public void SlotTwoMove(float speed)
+	public void SlotTwoMove(float speed = 1f)
 	{
 		MoveSpeed = speed;
 		x = CameraSlotTwo.x;
@@ -1179,7 +1179,7 @@ public class MCamera : MonoBehaviour
 		targetOffset = CameraSlotTwoOffSet;
 	}
 
-	public void SlotThreeMove(float speed)
+	public void SlotThreeMove(float speed = 1f)
 	{
 		MoveSpeed = speed;
 		x = CameraSlotThree.x;

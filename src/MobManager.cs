@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EUtil;
-using State;
+using BuffState = State.BuffState;
 
 public class MobManager : MonoBehaviour
 {

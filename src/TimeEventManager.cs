@@ -584,7 +584,7 @@ public class TimeEventManager : MonoBehaviour
     /// </summary>
     private void EventTypePop(DailyEventCategory teType, DailyTimeStateType tsType, bool isStart)
     {
-        if (teType == DailyEventCategory.GuildBattle && CFunc.eGameMode == EGameMode.None)
+        if (teType == DailyEventCategory.GuildBattle && CFunc.eGameMode == EUtil.GameMode.None)
         {
             if (tsType == DailyTimeStateType.EndWaitPlayTime && isStart == false)
             {

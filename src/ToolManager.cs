@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using SocketIO;
-using mitjiJson;
 
 
 using UnityEngine.UI;

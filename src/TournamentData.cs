@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using PlayerSetting;
 
 /// <summary>
 /// Tournament table loaded from the XML text in szData. Each row becomes a TournamentInfo, and each

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using PlayerSetting;
 
 /// <summary>
 /// Compose-cost table keyed by the Index column and looked up by Rating.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using PlayerSetting;
 
 /// <summary>
 /// Evolution chains plus per-rating, per-property evolution costs, built from two XML texts.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using PlayerSetting;
 
 /// <summary>
 /// Level-up tables: per-rating cost and experience settings, and per-level experience thresholds

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using PlayerSetting;
 
 /// <summary>
 /// Piece crafting table, looked up by monster, by piece, or by zero-based row position.

@@ -6,6 +6,8 @@ using EUtil;
 
 public class TutorialData
 {
+    public enum TutorialType { None, Dialog, Function, DungeonGuide }
+
     private static TutorialData i;
     public static TutorialData I
     {

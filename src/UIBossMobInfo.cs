@@ -24,7 +24,7 @@ public class UIBossMobInfo : MonoBehaviour
         }
     }
 
-    public static void SetActive(bool bActive, Body b)
+    public static void SetActive(bool bActive, Body b = null)
     {
         UIBossMobInfo p = null;
         if (bActive)

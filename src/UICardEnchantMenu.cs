@@ -75,7 +75,7 @@ public class UICardEnchantMenu : MonoBehaviour
 		InitString ();
 
 		// Shows the training tutorial until that tutorial is marked cleared.
-		if(Managers.I.Tutorial.GetTutorialClear( EUtil.TutorialIndex.Traning ) == false)
+		if(Managers.I.Tutorial.GetTutorialClear( (int)EUtil.TutorialIndex.Traning ) == false)
 		{
 			UITutorialPopup.SetActive(true, EUtil.TutorialIndex.Traning, LangData.Get("Text_87"));
 		}

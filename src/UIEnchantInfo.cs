@@ -1,6 +1,4 @@
 using UnityEngine;
-using ProtocolData;
-using ClientDataType;
 
 public class UIEnchantInfo : MonoBehaviour
 {

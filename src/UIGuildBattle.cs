@@ -23,6 +23,7 @@ public class UIGuildBattle :MonoBehaviour
 	public enum BattleUIState
 	{
 		Default = 0,
+		Main = Default,
 		MoreInfo = 1,
 		Reconnect = 2,
 		PlayerInfo = 3,

@@ -228,7 +228,7 @@ public class UIMailNoticePopup : MonoBehaviour {
 	}
 	
 	// Destroy If its active
-	public static void SetActive(bool bActive, EUtil.MailPostType mPType, MailManager.NoticePost noticemail) { 
+	public static void SetActive(bool bActive, EUtil.MailPostType mPType, MailManager.NoticePost noticemail = null) { 
 		UIMailNoticePopup goPopup = null;
 		if(bActive){
 			goPopup = Inst;

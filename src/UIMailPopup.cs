@@ -240,7 +240,7 @@ public class UIMailPopup : MonoBehaviour {
 	}
 	
 	// Destroy If its active
-	public static void SetActive(bool bActive, bool isAll, EUtil.MailPostType mPType, MailManager.MailGift gift, int allFriendShipCount = 0) { 
+	public static void SetActive(bool bActive, bool isAll = false, EUtil.MailPostType mPType = default, MailManager.MailGift gift = null, int allFriendShipCount = 0) { 
 		UIMailPopup goPopup = null;
 		if(bActive){
 			goPopup = Inst;

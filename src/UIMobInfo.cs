@@ -179,7 +179,7 @@ public class UIMobInfo : MonoBehaviour {
         }
     }
 
-    public static void Visible(Body b, float f, bool checkTime = true)
+    public static void Visible(Body b, float f = 0f, bool checkTime = true)
     {
         UIMobInfo pInst = Instance;
         if (!pInst)

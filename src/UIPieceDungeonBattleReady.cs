@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using EUtil;
-using LobbyInfoClient;
 
 /// <summary>
 /// Ready screen for one piece dungeon. Only one instance is live at a time through s_inst, and it

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DrawingText;
 using System;
 
 /// <summary>
@@ -202,7 +201,7 @@ public class UIPopupBossRaidUserList : MonoBehaviour
     /// MobTotalHP is set after Inst instantiates the prefab; Start runs later, before the next
     /// frame, so SetList sees the new value.
     /// </summary>
-    public static void SetActive(bool bActive,int MobTotalHP)
+    public static void SetActive(bool bActive,int MobTotalHP = 0)
     {
         UIPopupBossRaidUserList ui = null;
         if (bActive == true)

@@ -387,7 +387,7 @@ public class UIQuickBattlePopup : MonoBehaviour {
 
 			// This runs for both the request and the no-ticket case, but not when action points
 			// are short.
-			Analytic.AnalyticsManager.AM_QUICKBattle();
+			AnalyticsManager.AM_QUICKBattle();
 		}
 		else if (UIButton.current.name.Equals("no"))
 		{

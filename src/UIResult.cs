@@ -445,7 +445,7 @@ public class UIResult : MonoBehaviour
 	void SetRanking(bool isWin)
 	{
 		Transform tTrophy = tRanking.FindChild("1");
-		TournamentData.LeagueInfo? LI = TournamentData.I.GetLeague(SingletonMono<Managers>.I.Map.CurrentTourment.Value.TournamentName);
+		TournamentData.LeagueInfo LI = TournamentData.I.GetLeague(SingletonMono<Managers>.I.Map.CurrentTourment.Value.TournamentName);
 
 		int nRanking = SingletonMono<Managers>.I.UserInfo.LeagueRanking;
 		if (isWin)
@@ -455,7 +455,7 @@ public class UIResult : MonoBehaviour
 			// The rank moves only when the player is in this tournament's league and their current
 			// ranking is greater than the index of the tournament just fought. Otherwise it is
 			// kept.
-			if (SingletonMono<Managers>.I.UserInfo.LeagueNum == LI.Value.LeagueIndex)
+			if (SingletonMono<Managers>.I.UserInfo.LeagueNum == LI.LeagueIndex)
 			{
 				if (SingletonMono<Managers>.I.UserInfo.LeagueRanking > SingletonMono<Managers>.I.Map.CurrentTourment.Value.Index)
 				{
@@ -482,14 +482,14 @@ public class UIResult : MonoBehaviour
 		else
 		{
 			SingletonMono<Managers>.I.Web.SendTournamentClear(0, SingletonMono<Managers>.I.Map.CurrentLeagueNum, SingletonMono<Managers>.I.Map.CurrentTourment.Value.Index);
-			if (SingletonMono<Managers>.I.UserInfo.LeagueNum == LI.Value.LeagueIndex)
+			if (SingletonMono<Managers>.I.UserInfo.LeagueNum == LI.LeagueIndex)
 			{
 				if (SingletonMono<Managers>.I.UserInfo.LeagueRanking > SingletonMono<Managers>.I.Map.CurrentTourment.Value.Index)
 				{
 					// A loss drops the rank by one place, capped at the league's tournament count.
 					nRanking++;
-					if (nRanking >= TournamentData.I.GetTournamentCount(LI.Value.TournamentName))
-						nRanking = TournamentData.I.GetTournamentCount(LI.Value.TournamentName);
+					if (nRanking >= TournamentData.I.GetTournamentCount(LI.TournamentName))
+						nRanking = TournamentData.I.GetTournamentCount(LI.TournamentName);
 
 					rState = RankState.Down;
 				}
@@ -743,7 +743,7 @@ public class UIResult : MonoBehaviour
 	/// Passing true creates the screen if needed and stores the battle results for Start to read.
 	/// Passing false hides and destroys the current instance, if there is one.
 	/// </summary>
-	public static void SetActive(bool bActive, bool isVictory, int ClearGold = 0, int ClearExp = 0, int ClearLevel = 0, bool isLevelUp = false, bool isEventGold = false, bool isEventExp = false, List<UserManager.RewardItem> rewardItem = null)
+	public static void SetActive(bool bActive, bool isVictory = false, int ClearGold = 0, int ClearExp = 0, int ClearLevel = 0, bool isLevelUp = false, bool isEventGold = false, bool isEventExp = false, List<UserManager.RewardItem> rewardItem = null)
 	{
 		UIResult inst = null;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using protocol;
 
 /// <summary>
 /// Popup that shows one item with its picture, contents and price, and closes on either button.
@@ -47,7 +46,7 @@ public class UIShopBuyPopup : MonoBehaviour {
 		}
 		return s_inst.gameObject.activeSelf;
 	}
-	public static void SetActive(bool bActive, int itemIndex)
+	public static void SetActive(bool bActive, int itemIndex = 0)
 	{
 		UIShopBuyPopup inst = null;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using protocol;
 
 /// <summary>
 /// Screen shell that only handles creating and destroying its prefab. It has no behaviour of its

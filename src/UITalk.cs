@@ -41,7 +41,7 @@ public class UITalk : MonoBehaviour
 		return s_inst.gameObject.activeSelf;
 	}
 	
-	public static void SetActive( bool bActive, int questIndex, bool isReturn = false )
+	public static void SetActive( bool bActive, int questIndex = 0, bool isReturn = false )
 	{
 		//사용할 의도에 맞는 코드로만 조작해서 사용하도록 하삼..
 		UITalk uTalk = null;

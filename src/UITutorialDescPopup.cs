@@ -128,7 +128,7 @@ public class UITutorialDescPopup : MonoBehaviour {
         Destroy(this.gameObject);
     }
     
-    public static void SetActive(bool bActive, int Num, GameObject target = null) {
+    public static void SetActive(bool bActive, int Num = 0, GameObject target = null) {
         UITutorialDescPopup inst = null;
         if(bActive) {
             inst = Inst;

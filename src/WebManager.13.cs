@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Parabox.Stl;
 using UnityEngine;
-using Assets.Script;
-using ObjectPool;
 using UnityEngine.Profiling;
 using Soomla.Store;
 using UnityEngine.UI;
@@ -12,7 +9,6 @@ using UnityEngine.UI;
 #pragma warning disable 162
 #pragma warning disable 219
 #pragma warning disable 414
-using DG.Tweening;
 #pragma warning restore 162
 #pragma warning restore 219
 #pragma warning restore 414

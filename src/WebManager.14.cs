@@ -1,6 +1,5 @@
 using UnityEngine;
 using SocketIO;
-using LitJson;
 using System.Collections.Generic;
 using System;
 using EUtil;

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Text.RegularExpressions;
-using ExitGames.Client.Photon;
 
 using SocketIO;
-using SocketPaket;
 
 public partial class WebManager : MonoBehaviour
 {

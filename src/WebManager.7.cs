@@ -3,7 +3,6 @@ using SocketIO;
 using UnityEngine;
 using UnityEngine.UI;
 using Facebook.Unity;
-using Tapjoy;
 
 public partial class WebManager : MonoBehaviour
 {

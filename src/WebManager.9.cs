@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
-using LitJson;
 using SocketIO;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using SocketIO;
-using SBH_Define;
 
 public partial class WebManager : MonoBehaviour {
 	private SocketIO.SocketIOComponent socket;

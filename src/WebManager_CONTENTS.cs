@@ -1,6 +1,5 @@
 using UnityEngine;
 using SocketIO;
-using HyperCard;
 using System;
 #pragma warning disable 618
 public partial class WebManager : MonoBehaviour

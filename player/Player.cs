@@ -1,0 +1,125 @@
+// The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
+// managers, loads the first scene, runs frames, and takes typed commands (one a line):
+//   click <path> | type <path> <text> | wait <seconds> | screen | quit
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Text;
+using System.Threading;
+using GameServer;
+using UnityEngine;
+
+public static class Player
+{
+	public const string FirstScene = "LobbyLoading";
+
+	// Points the client at the servers of the settings, the way the build's settings would.
+	public static void ApplySettings(GameSettings s)
+	{
+		string port = s.Port.ToString();
+		NetUtil.patchServerIP = NetUtil.gameServerIP = NetUtil.dataServerIP = NetUtil.bundleServerIP = NetUtil.bannerServerIP = s.Host;
+		NetUtil.patchServerPort = NetUtil.gameServerPort = NetUtil.dataServerPort = NetUtil.bundleServerPort = NetUtil.bannerServerPort = port;
+		NetUtil.s_patchURL = "http://" + s.Host + ":" + port + "/" + NetUtil.patchServerDirectory + "/" + NetUtil.buildVersionNum + "/";
+		NetUtil.encKey = s.DataKey;
+		SocketIO.SocketIOComponent.DefaultUrl = s.SocketUrl;
+		Engine.PersistentDataPath = s.PersistentDataPath;
+	}
+
+	public static void Boot(GameSettings s)
+	{
+		Engine.Reset();
+		ApplySettings(s);
+		Managers m = Managers.I;
+		Application.LoadLevel(FirstScene);
+		Engine.Frame();
+	}
+
+	public static GameObject Find(string path)
+	{
+		string[] parts = path.Split(new char[] { '/' }, 2);
+		foreach (GameObject root in Engine.Roots)
+		{
+			if (root.name != parts[0] || !root.activeInHierarchy) continue;
+			if (parts.Length == 1) return root.gameObject;
+			Transform t = root.transform.Find(parts[1]);
+			if (t != null) return t.gameObject;
+		}
+		return null;
+	}
+
+	// Runs one command; false when the player should stop.
+	public static bool Execute(string line, TextWriter o)
+	{
+		string[] w = line.Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (w.Length == 0 || w[0].StartsWith("#")) return true;
+		GameObject go = w.Length > 1 && (w[0] == "click" || w[0] == "type") ? Find(w[1]) : null;
+		switch (w[0])
+		{
+			case "click":
+				if (go == null) { o.WriteLine("no object " + w[1]); break; }
+				UICamera.Notify(go, "OnPress", true);
+				UICamera.Notify(go, "OnPress", false);
+				UICamera.Notify(go, "OnClick", null);
+				Engine.Frame();
+				break;
+			case "type":
+				UIInput input = go == null ? null : go.GetComponent<UIInput>();
+				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
+				input.value = w.Length > 2 ? w[2] : string.Empty;
+				Engine.Frame();
+				break;
+			case "wait":
+				Engine.Run(w.Length > 1 ? float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);
+				break;
+			case "screen":
+				foreach (GameObject root in Engine.Roots)
+					Print(root.transform, root.name, o);
+				break;
+			case "quit":
+				return false;
+			default:
+				o.WriteLine("unknown command " + w[0]);
+				break;
+		}
+		return !Engine.QuitRequested;
+	}
+
+	static void Print(Transform t, string path, TextWriter o)
+	{
+		if (!t.gameObject.activeSelf) return;
+		StringBuilder sb = new StringBuilder(path);
+		UILabel label = t.GetComponent<UILabel>();
+		UISprite sprite = t.GetComponent<UISprite>();
+		UITexture tex = t.GetComponent<UITexture>();
+		if (label != null) sb.Append("  label \"").Append(label.text).Append('"');
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append("  sprite ").Append(sprite.spriteName);
+		if (tex != null && tex.mainTexture != null) sb.Append("  texture ").Append(tex.mainTexture.name);
+		o.WriteLine(sb.ToString());
+		foreach (Transform c in t)
+			Print(c, path + "/" + c.name, o);
+	}
+
+	static int Main(string[] args)
+	{
+		Boot(GameSettings.Load(args.Length > 0 ? args[0] : "data/settings.txt"));
+		if (Console.IsInputRedirected)
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null && Execute(line, Console.Out)) { }
+		}
+		else
+		{
+			BlockingCollection<string> lines = new BlockingCollection<string>();
+			new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.Add("quit"); }) { IsBackground = true }.Start();
+			while (true)
+			{
+				string line;
+				if (lines.TryTake(out line)) { if (!Execute(line, Console.Out)) break; }
+				else { Engine.Frame(); Thread.Sleep((int)(Engine.Step * 1000)); }
+			}
+		}
+		Engine.SendToAll("OnApplicationQuit", null);
+		Engine.Frame();
+		return 0;
+	}
+}

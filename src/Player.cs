@@ -1,0 +1,113 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// The master (player character) model: in battle the player's own master and the rival, on
+/// menu screens a display model. It plays the master's clips and fires the master skills.
+/// </summary>
+public class Player : MonoBehaviour
+{
+    EUtil.PlayerType _playerType = EUtil.PlayerType.Player;
+    MasterData.MasterInfo _masterInfo;
+    EUtil.EMobState _eState = EUtil.EMobState.Stand;
+    bool _isPlaySkill = false;
+
+    /// <summary>
+    /// Master index this model shows (UIGuildBattle reuses a model only for the same master).
+    /// </summary>
+    public int Index = -1;
+
+    public MasterData.MasterInfo MasterInfo { get { return _masterInfo; } }
+    public EUtil.EMobState EState { get { return _eState; } }
+    public bool IsPlaySkill { get { return _isPlaySkill; } }
+
+    /// <summary>
+    /// A battle master registers itself with the mob manager; the player's own master stands on
+    /// the hero road, the rival is placed by its caller.
+    /// </summary>
+    public void Init(EUtil.PlayerType type, MasterData.MasterInfo info)
+    {
+        _playerType = type;
+        _masterInfo = info;
+        Index = info.MasterIndex;
+
+        if (_playerType == EUtil.PlayerType.Player)
+        {
+            SingletonMono<Managers>.I.Mob.MyPlayer = this;
+            CFunc.PNodeAttach(gameObject);
+            transform.localPosition = Vector3.zero;
+        }
+        else
+        {
+            SingletonMono<Managers>.I.Mob.Rival = this;
+        }
+        SetAni("Stand");
+    }
+
+    /// <summary>
+    /// Display model of a menu screen (no battle role).
+    /// </summary>
+    public void UIInit(string resources, int humanType, string texture, string weapon = "")
+    {
+        SetAni("Stand");
+    }
+
+    public void UIInit(string resources, EquipData.HumanType humanType, string texture, string weapon)
+    {
+        UIInit(resources, (int)humanType, texture, weapon);
+    }
+
+    public void SetAni(string szAni)
+    {
+        if (szAni.Contains("Win"))
+            _eState = EUtil.EMobState.Win;
+        else if (szAni.StartsWith("Skill"))
+            _eState = EUtil.EMobState.Skill;
+        else
+            _eState = EUtil.EMobState.Stand;
+
+        GetComponent<Animator>().Play(szAni);
+    }
+
+    public void SetRivalAni(string szAni)
+    {
+        SetAni(szAni);
+    }
+
+    public void SetVisible(bool visible)
+    {
+        foreach (Renderer r in gameObject.GetComponentsInChildren<Renderer>())
+        {
+            r.enabled = visible;
+        }
+    }
+
+    /// <summary>
+    /// Fires the master's first (Skill00) or second (Skill01) active skill: a buff skill buffs
+    /// the heroes, any other damages every enemy; then the battle goes on.
+    /// </summary>
+    public void StartSkill(EUtil.SkillModeType mode)
+    {
+        _isPlaySkill = true;
+        int skillIndex = mode == EUtil.SkillModeType.Skill01 ? _masterInfo.ActiveSkillIndex2 : _masterInfo.ActiveSkillIndex1;
+        SetAni(mode == EUtil.SkillModeType.Skill01 ? "Skill01" : "Skill00");
+        SingletonMono<Managers>.I.Sound.EffectSoundPlay(CM_SOUND.SFX_Master_Start);
+        StartCoroutine(FireSkill(SkillData.I.GetSkill(skillIndex)));
+    }
+
+    IEnumerator FireSkill(SkillData.SkillInfo? skill)
+    {
+        yield return new WaitForSeconds(1.0f);
+
+        if (skill.HasValue)
+        {
+            if (skill.Value.attackType != EUtil.AttackType.BuffAttack)
+                SingletonMono<Managers>.I.Mob.SetDamageMasterSkill(skill.Value.ConstantValue, true);
+            SingletonMono<Managers>.I.Mob.SetMasterBuffHit(skill.Value);
+        }
+
+        SingletonMono<Managers>.I.Battle.FireMasterSkillType = EUtil.SkillModeType.None;
+        SetAni("Stand");
+        _isPlaySkill = false;
+    }
+}
