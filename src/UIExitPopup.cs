@@ -60,8 +60,8 @@ public class UIExitPopup : MonoBehaviour {
         SingletonMono<Managers>.I.Sound.EffectSoundPlay(CM_SOUND.SFX_Popup);
         transform.FindChild("Title").GetComponent<UILabel>().text = LangData.Get("Text_38");
         transform.FindChild("Desc").GetComponent<UILabel>().text = LangData.Get("Text_Exit");
-        transform.FindChild("YesBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_Yes");
-        transform.FindChild("NoBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_No");
+        transform.FindChild("YesBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_48");
+        transform.FindChild("NoBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_1130");
     }
 
     public void OnBtnClick() {

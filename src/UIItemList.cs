@@ -75,12 +75,29 @@ public class UIItemList : MonoBehaviour {
         transform.FindChild("Title").GetComponent<UILabel>().text = LangData.Get("Text_93");
         UIDynamicScrollView view = transform.FindChild("ItemPanel").GetComponent<UIDynamicScrollView>();
         view.ParentPanel = transform;
+        if (view.cellHeight <= 0f)
+            view.cellHeight = 100f;     // row height of the list item
+
+        // The first free slot of the hero is selected to start with.
+        for (int i = SlotCount - 1; i >= 0; i--)
+        {
+            if (GetEquip(Hero, i) == -1)
+                nSelectPos = i;
+        }
         Refresh();
     }
 
     UserManager.HeroInfo Hero
     {
         get { return CFunc.GetUICM().SelectInfo; }
+    }
+
+    int SlotCount
+    {
+        get {
+            MobData.MobInfo? mob = MobData.I.GetMobInfo(Hero.MobIndex);
+            return mob.HasValue ? mob.Value.EquipItemCount : 0;
+        }
     }
 
     int GetEquip(UserManager.HeroInfo hero, int pos)
@@ -101,8 +118,7 @@ public class UIItemList : MonoBehaviour {
     void Refresh()
     {
         UserManager.HeroInfo hero = Hero;
-        MobData.MobInfo? mob = MobData.I.GetMobInfo(hero.MobIndex);
-        int slotCount = mob.HasValue ? mob.Value.EquipItemCount : 0;
+        int slotCount = SlotCount;
         for (int i = 0; i < 3; i++)
         {
             Transform slot = transform.FindChild("Equip" + i);

@@ -15,7 +15,137 @@ namespace GameServer
 		{
 			// WebManager.RecvCheckServerStatus: a = 200 running (400 maintenance, 404 down).
 			["checkserverstatus"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
+			// WebManager.RecvVersionChecker: a = 200 this build may play (404 asks for an update).
+			["versionchecker"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
+			["versioncheckerex"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
+			["userlogin"] = UserLogin,
+			// WebManager.RecvMobDifficulty / RecvMobHPMultiplier: the multipliers, 1 = unchanged.
+			["mobdifficulty"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1, ["b"] = 1, ["c"] = 1 },
+			["mobhpmultiplier"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1 },
+			["nickname"] = NickName,
+			["userinfo"] = UserInfo,
+			// WebManager.RecvMinigameReward: arg [AccountID, coins tapped while loading]; a = the new gold total.
+			["minigamereward"] = (r, a) => { a.Gold += r.Int(1); return new JsonObject { ["e"] = 0, ["a"] = a.Gold }; },
+			["herolist"] = HeroList,
+			["townstate"] = TownState,
+			// WebManager.RecvLimitProductList: the shop's limited products; none are limited here.
+			["limitproductlist"] = (r, a) => new JsonObject { ["e"] = 0, ["Product_LimitList"] = new JsonArray() },
 		};
+
+		/// <summary>Heroes a new master starts with (MobData rows of data/), all in team 0 of deck 0.</summary>
+		public static readonly int[] StartingHeroes = { 101, 102, 103, 104 };
+
+		/// <summary>arg [userID, password, version, SDKType, country, deviceID, platform]. A guest sends no
+		/// userID: its device ID names the account. The first login of a name makes the account.</summary>
+		static JsonObject UserLogin(Request r, Account a)
+		{
+			string id = r.Str(0);
+			a = r.State.Login(string.IsNullOrEmpty(id) ? r.Str(5) : id);
+			r.Session.Account = a;
+			// RevUserLogin: IsNickName 0 sends a new player to the opening story; IsOpenServer 1 = open.
+			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject
+			{
+				["AccountID"] = a.AccountID, ["IsNickName"] = a.NickName.Length > 0 ? 1 : 0, ["BlockState"] = 0,
+				["IsOpenServer"] = 1, ["ServerDate"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"),
+			}) };
+		}
+
+		/// <summary>arg [AccountID, nation, master, nickname, language]. A nickname another account holds
+		/// gets 106503 (RevStartSetting's "taken" message); the first profile also brings the starting heroes.</summary>
+		static JsonObject NickName(Request r, Account a)
+		{
+			string nick = r.Str(3);
+			foreach (Account other in r.State.Accounts.Values)
+			{
+				if (other != a && other.NickName == nick) { return new JsonObject { ["e"] = 106503 }; }
+			}
+			a.Nation = r.Int(1);
+			a.MasterIndex = r.Int(2);
+			a.NickName = nick;
+			if (a.Heroes.Count == 0)
+			{
+				foreach (int mob in StartingHeroes)
+				{
+					Hero h = new Hero { MobAccountID = r.State.NextMobAccountID++, MobIndex = mob };
+					a.Heroes.Add(h);
+					a.Deck.Add(h.MobAccountID);
+				}
+			}
+			return new JsonObject { ["e"] = 0, ["Info"] = new JsonObject { ["NickName"] = a.NickName } };
+		}
+
+		/// <summary>arg [AccountID, deviceID, language]: the profile RevUserInfo reads.</summary>
+		static JsonObject UserInfo(Request r, Account a)
+		{
+			JsonObject tutorial = new JsonObject();
+			for (int i = 1; i <= 13; i++) { tutorial["Index_" + i] = a.Tutorials.Contains(i) ? 1 : 0; }
+			return new JsonObject
+			{
+				["e"] = 0,
+				["userinfo"] = new JsonObject
+				{
+					["UserID"] = a.UserID, ["NickName"] = a.NickName, ["FConnect"] = a.Created, ["LConnect"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"),
+					["UserLevel"] = a.UserLevel, ["Gold"] = a.Gold, ["Exp"] = a.Exp, ["Jalsanix"] = a.Jalsanix, ["LastField"] = string.Empty,
+					["AccountID"] = a.AccountID, ["QuestNum"] = a.QuestNum, ["Difficult"] = 0, ["LeagueIndex"] = 0, ["LeagueRank"] = 0,
+					["Nation"] = a.Nation, ["IsGuild"] = a.GuildIndex < 0 ? 0 : 1, ["GuildIndex"] = a.GuildIndex, ["ManufactureStone"] = 0,
+					["AllDungeonClearCount"] = 0, ["IsAllDungeonClear"] = 0, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
+					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = -1, ["ClearDungeonIndex"] = -1,
+					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
+					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
+					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = 0, ["MaxMasterSkillPoint"] = 0, ["FirstMasterIndex"] = a.MasterIndex,
+					["HeroInvenCount"] = a.HeroInvenCount,
+				},
+				["PvPInfo"] = new JsonObject { ["Ranking"] = 0, ["IsPvPJoin"] = 0 },
+				["AchievementInfo"] = new JsonArray(),
+				["ChannelInfo"] = new JsonObject { ["Language"] = r.Int(2), ["ChannelNumber"] = 1 },
+				["userleagueinfo"] = new JsonArray(),
+				["dungeoninfo"] = new JsonArray(),
+				["masterinfo"] = a.MasterIndex < 0 ? new JsonArray() : new JsonArray(new JsonObject { ["MasterIndex"] = a.MasterIndex }),
+				["HeroBook"] = new JsonArray(),
+				["HeroPiece"] = new JsonArray(),
+				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
+				["ItemList"] = new JsonArray(),
+				["Tutorial"] = new JsonArray(tutorial),
+				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = 0, ["JoinCount"] = 0, ["VideoCount"] = 0 },
+				["PieceDungeonInfo"] = new JsonArray(),
+				// IsGetGift 1: no daily gift waits (none is kept here).
+				["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = 1, ["IsGetGift"] = 1 },
+			};
+		}
+
+		/// <summary>arg [AccountID]: d = the heroes, dd = the filled deck teams (team 0 of deck 0 here).</summary>
+		static JsonObject HeroList(Request r, Account a)
+		{
+			JsonArray heroes = new JsonArray();
+			foreach (Hero h in a.Heroes)
+			{
+				heroes.Add(new JsonObject
+				{
+					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
+					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = 0, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
+					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
+				});
+			}
+			JsonArray decks = new JsonArray();
+			if (a.Deck.Count > 0)
+			{
+				JsonObject team = new JsonObject { ["DeckIdx"] = 0, ["TeamIdx"] = 0, ["LeaderSlot"] = 0 };
+				for (int i = 0; i < 4; i++) { team["Slot" + i] = i < a.Deck.Count ? a.Deck[i] : -1; }
+				decks.Add(team);
+			}
+			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = decks };
+		}
+
+		/// <summary>arg [AccountID]: the village's state; no raid boss (BossIndex -1) and no timed event.</summary>
+		static JsonObject TownState(Request r, Account a)
+		{
+			return new JsonObject
+			{
+				["e"] = 0,
+				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
+				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Count > 0 ? 1 : 0, ["IsRequestFriend"] = 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
+			};
+		}
 	}
 
 	/// <summary>One decoded "fromclient" packet: pN and its arg array, and the connection it came on.</summary>
@@ -49,7 +179,7 @@ namespace GameServer
 		public int NextMobAccountID = 1;
 		public int NextPostIndex = 1;
 
-		/// <summary>The account of userID, made at its first userlogin.</summary>
+		/// <summary>The account of userID (a guest's device ID), made at its first userlogin.</summary>
 		public Account Login(string userID)
 		{
 			foreach (Account a in Accounts.Values) { if (a.UserID == userID) { return a; } }
@@ -67,6 +197,17 @@ namespace GameServer
 		public int Nation;
 		public int UserLevel = 1;
 		public int Exp;
+		/// <summary>The master chosen on the profile screen (-1: none yet).</summary>
+		public int MasterIndex = -1;
+		public int QuestNum = 1;
+		/// <summary>Team cost and action points of level 1 (User_LevelUpEXPData), hero slots.</summary>
+		public int TeamCost = 10;
+		public int ActionPoint = 30;
+		public int MaxActionPoint = 30;
+		public int HeroInvenCount = 50;
+		/// <summary>Numbers of the cleared tutorials (1-based, as TutorialManager.EndTutorial).</summary>
+		public List<int> Tutorials = new List<int>();
+		public string Created = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
 		public int Gold;
 		public int Jalsanix;
 		public List<Hero> Heroes = new List<Hero>();
@@ -81,6 +222,7 @@ namespace GameServer
 	{
 		public int MobAccountID;
 		public int MobIndex;
+		public const int MaxLevel = 20;
 		public int MobLevel = 1;
 		public int MobExp;
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Resources (blank placeholder prefabs and assets) and PlayerPrefs (kept in a file).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -29,6 +30,8 @@ namespace UnityEngine
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject g = Engine.Placeholder(name, true);
+				if (!string.IsNullOrEmpty(Engine.ResourcesPath) && File.Exists(Path.Combine(Engine.ResourcesPath, path + ".prefab")))
+					ApplyPrefab(g, Path.Combine(Engine.ResourcesPath, path + ".prefab"));
 				o = type == typeof(GameObject) ? g : g.GetComponent(type);
 			}
 			else if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
@@ -41,6 +44,21 @@ namespace UnityEngine
 			else return null;
 			s_cache[key] = o;
 			return o;
+		}
+		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
+		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>".
+		static void ApplyPrefab(GameObject g, string file)
+		{
+			foreach (string line in File.ReadAllLines(file))
+			{
+				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length != 3 || w[0].StartsWith("#")) continue;
+				string[] field = w[1].Split('.'), method = w[2].Split('.');
+				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
+				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
+				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
+			}
 		}
 		static string ResourceFile(string path)
 		{

@@ -9,7 +9,7 @@ using System.Threading;
 using GameServer;
 using UnityEngine;
 
-public static class Player
+public static class PlayerStart
 {
 	public const string FirstScene = "LobbyLoading";
 
@@ -88,12 +88,13 @@ public static class Player
 	{
 		if (!t.gameObject.activeSelf) return;
 		StringBuilder sb = new StringBuilder(path);
-		UILabel label = t.GetComponent<UILabel>();
-		UISprite sprite = t.GetComponent<UISprite>();
-		UITexture tex = t.GetComponent<UITexture>();
-		if (label != null) sb.Append("  label \"").Append(label.text).Append('"');
-		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName)) sb.Append("  sprite ").Append(sprite.spriteName);
-		if (tex != null && tex.mainTexture != null) sb.Append("  texture ").Append(tex.mainTexture.name);
+		// GetComponents: a placeholder would make the widget it is asked for with GetComponent.
+		foreach (UIWidget w in t.gameObject.GetComponents<UIWidget>())
+		{
+			if (w is UILabel) sb.Append("  label \"").Append(((UILabel)w).text).Append('"');
+			if (w is UISprite && !string.IsNullOrEmpty(((UISprite)w).spriteName)) sb.Append("  sprite ").Append(((UISprite)w).spriteName);
+			if (w is UITexture && ((UITexture)w).mainTexture != null) sb.Append("  texture ").Append(((UITexture)w).mainTexture.name);
+		}
 		o.WriteLine(sb.ToString());
 		foreach (Transform c in t)
 			Print(c, path + "/" + c.name, o);
@@ -120,6 +121,7 @@ public static class Player
 		}
 		Engine.SendToAll("OnApplicationQuit", null);
 		Engine.Frame();
+		Environment.Exit(0);
 		return 0;
 	}
 }
