@@ -3,6 +3,7 @@
 //   click <path> | type <path> <text> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -12,6 +13,13 @@ using UnityEngine;
 public static class PlayerStart
 {
 	public const string FirstScene = "LobbyLoading";
+
+	// The objects each scene holds that the code finds and does not make itself (the main camera comes with
+	// every scene): blank placeholders carrying the class of their name where there is one.
+	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
+	{
+		{ "LobbyLoading", new[] { "UITitleLoading" } },
+	};
 
 	// Points the client at the servers of the settings, the way the build's settings would.
 	public static void ApplySettings(GameSettings s)
@@ -23,11 +31,21 @@ public static class PlayerStart
 		NetUtil.encKey = s.DataKey;
 		SocketIO.SocketIOComponent.DefaultUrl = s.SocketUrl;
 		Engine.PersistentDataPath = s.PersistentDataPath;
+		Engine.ResourcesPath = Path.Combine(s.DataFolder, "Resources");
+	}
+
+	static void PlaceSceneObjects(string scene)
+	{
+		string[] names;
+		if (SceneObjects.TryGetValue(scene, out names))
+			foreach (string name in names) Engine.Placeholder(name);
 	}
 
 	public static void Boot(GameSettings s)
 	{
 		Engine.Reset();
+		Engine.SceneLoaded -= PlaceSceneObjects;
+		Engine.SceneLoaded += PlaceSceneObjects;
 		ApplySettings(s);
 		Managers m = Managers.I;
 		Application.LoadLevel(FirstScene);

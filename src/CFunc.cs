@@ -546,13 +546,11 @@ public static class CFunc
     }
 
     /// <summary>
-    /// Duel refill time as "mm:ss".
+    /// Time left of the duel season (UIPvpBattle), which runs for days.
     /// </summary>
     public static string SecToFullTime3(int sec)
     {
-        if (sec < 0)
-            sec = 0;
-        return string.Format("{0:00}:{1:00}", sec / 60, sec % 60);
+        return SecToFullTime4(sec);
     }
 
     /// <summary>

@@ -370,9 +370,9 @@ public class ReadDataManager : MonoBehaviour
 	
 	IEnumerator RoadResource( EUtil.DataType eType, string sz)
 	{	// EUtil.DataType.Patch -> EUtil.DataType.PatchAC 순으로 순차적으로 다운로드 하기 위함
-		// Waits until this type is marked loaded, except Patch, which starts at once so patches
+		// Waits until loading has reached this type, except Patch, which starts at once so patches
 		// download in order.
-		while( _loadedDataDic[ eType ] == false && eType != EUtil.DataType.Patch )
+		while( currentLoadType != eType && eType != EUtil.DataType.Patch )
 		{			
 			yield return null;
 		}

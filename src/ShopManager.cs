@@ -55,12 +55,6 @@ public class ShopManager : MonoBehaviour
 		StoreEvents.OnUnexpectedStoreError -= OnUnexpectedStoreError;
 		StoreEvents.OnUnexpectedStoreError += OnUnexpectedStoreError;
 
-		if (SoomlaStore.Initialized)
-		{
-			_isLoaded = true;
-			return;
-		}
-
 		UICashAssets assets = new UICashAssets();
 		assets.Init();
 		SoomlaStore.Initialize(assets);

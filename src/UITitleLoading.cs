@@ -132,6 +132,22 @@ public class UITitleLoading : MonoBehaviour
         {
             DownloadBanner();
         }
+
+        StartCoroutine(StartLoading());
+    }
+
+    // The loading flow: the server addresses, the server status (which goes on to the data tables), then
+    // the language texts once the tables are in.
+    IEnumerator StartLoading()
+    {
+        yield return StartCoroutine(gameObject.AddComponent<QualavioManager>().CheckQualavio());
+        while (!CFunc.isConnecting)
+            yield return null;
+        SingletonMono<Managers>.I.Web.CheckServerStatus();
+        while (!SingletonMono<Managers>.I.ReadData.LoadedStep1)
+            yield return null;
+        SingletonMono<Managers>.I.Initialize2nd();
+        LangData.Init(CFunc.GetOption().gameOption.Language);
     }
 
     void DownloadBanner()

@@ -129,7 +129,7 @@ namespace GameServer
 			JsonArray decks = new JsonArray();
 			if (a.Deck.Count > 0)
 			{
-				JsonObject team = new JsonObject { ["DeckIdx"] = 0, ["TeamIdx"] = 0, ["LeaderSlot"] = 0 };
+				JsonObject team = new JsonObject { ["DeckIdx"] = 0, ["TeamIdx"] = 0, ["LeaderSlot"] = a.Deck[0] };
 				for (int i = 0; i < 4; i++) { team["Slot" + i] = i < a.Deck.Count ? a.Deck[i] : -1; }
 				decks.Add(team);
 			}

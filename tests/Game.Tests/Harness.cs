@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using GameServer;
 using UnityEngine;
@@ -14,15 +15,9 @@ public sealed class ServerFixture : IAsyncLifetime
 	public GameServerHost Host;
 	public GameSettings Settings;
 
-	public static string Root
-	{
-		get
-		{
-			string d = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(d, "data", "settings.txt"))) d = Path.GetDirectoryName(d);
-			return d;
-		}
-	}
+	// The repository: two folders above this source file.
+	public static string Root { get { return SourceDir() + "/../.."; } }
+	static string SourceDir([CallerFilePath] string file = "") { return Path.GetDirectoryName(file); }
 
 	public async Task InitializeAsync()
 	{
@@ -36,11 +31,23 @@ public sealed class ServerFixture : IAsyncLifetime
 	public async Task DisposeAsync()
 	{
 		await Host.DisposeAsync();
-		Directory.Delete(Settings.PersistentDataPath, true);
+		Fresh();
+	}
+
+	// A device that never ran the game: no cached tables, no PlayerPrefs.
+	public void Fresh()
+	{
+		if (Directory.Exists(Settings.PersistentDataPath)) Directory.Delete(Settings.PersistentDataPath, true);
 	}
 
 	// Starts the game as the player does, and runs frames until done() or maxSeconds of game time.
-	public void Boot() { PlayerStart.Boot(Settings); }
+	// Like a new launch of the app, the tables that build themselves on first use (and that tests fill by
+	// hand) start over.
+	public void Boot()
+	{
+		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete();
+		PlayerStart.Boot(Settings);
+	}
 	public static bool Until(Func<bool> done, float maxSeconds = 30f) { return Engine.RunUntil(done, maxSeconds); }
 	public static void Click(string path) { Assert.True(PlayerStart.Execute("click " + path, Console.Out)); }
 }
