@@ -8,7 +8,7 @@ using Xunit;
 // Issue 3: the rules of CFunc as the screens and reply handlers use them.
 public class CoreRulesTests : IClassFixture<ServerFixture>
 {
-	public CoreRulesTests(ServerFixture f) { f.Boot(); }
+	public CoreRulesTests(ServerFixture f) { f.BootToLogin(); }
 
 	// An active label anywhere in the scene that shows text.
 	public static bool Shows(string text)

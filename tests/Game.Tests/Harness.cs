@@ -48,6 +48,12 @@ public sealed class ServerFixture : IAsyncLifetime
 		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete();
 		PlayerStart.Boot(Settings);
 	}
+	// Started and settled at the login screen, the loading flow done: where the rule tests begin.
+	public void BootToLogin()
+	{
+		Boot();
+		Assert.True(Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
+	}
 	public static bool Until(Func<bool> done, float maxSeconds = 30f) { return Engine.RunUntil(done, maxSeconds); }
 	public static void Click(string path) { Assert.True(PlayerStart.Execute("click " + path, Console.Out)); }
 }

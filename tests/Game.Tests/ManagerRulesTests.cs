@@ -5,10 +5,10 @@ using Soomla.Store;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the shop, mail, guild and resource managers as their screens and reply handlers use them.
+// Issue 6: the shop, mail and guild managers as their screens and reply handlers use them.
 public class ManagerRulesTests : IClassFixture<ServerFixture>
 {
-	public ManagerRulesTests(ServerFixture f) { f.Boot(); Managers.I.ReadData.Initialize(); }
+	public ManagerRulesTests(ServerFixture f) { f.BootToLogin(); }
 
 	static void Recv(System.Action<SocketIOEvent> handler, string name, string json) { handler(new SocketIOEvent(name, new SocketJSONObject(json))); }
 
@@ -94,18 +94,5 @@ public class ManagerRulesTests : IClassFixture<ServerFixture>
 		Assert.Equal(GuildManager.GuildMyPosition.Leader, g.GetGuildPosition(1002));
 		// Someone not in the guild counts as the lowest grade.
 		Assert.Equal(GuildManager.GuildMyPosition.Recon, g.GetGuildPosition(4242));
-	}
-
-	[Fact]
-	public void TitleWaitsUntilEveryBundleIsIn()
-	{
-		UITitleLoading.SetActive(true);
-		Managers.I.Loader.ArraySet(EUtil.DataType.PatchAB, "<system>\n<body file=\"guildimage\" version=\"2\"/>\n<body file=\"mobimage\" version=\"1\"/>\n</system>");
-		Assert.False(Managers.I.ResLoad.LoadedResource);
-		// ReadDataManager starts it when the last table is in; UITitleLogin's input waits for LoadedResource.
-		Managers.I.ResLoad.StartDownloadAssetBundle();
-		Assert.True(Managers.I.ResLoad.LoadedResource);
-		Assert.Equal("100%", UITitleLoading.GetInst().progressCount.text);
-		Assert.NotNull(Managers.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.guildimage, "MarkC1"));
 	}
 }

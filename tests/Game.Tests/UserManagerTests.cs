@@ -8,8 +8,7 @@ using Xunit;
 // Issue 4: UserManager's team, deck and daily rules, filled by WebManager's reply handlers.
 public class UserManagerTests : IClassFixture<ServerFixture>
 {
-	// The tables load once the server status reply has readied ReadData (WebManager.RecvCheckServerStatus).
-	public UserManagerTests(ServerFixture f) { f.Boot(); Managers.I.ReadData.Initialize(); }
+	public UserManagerTests(ServerFixture f) { f.BootToLogin(); }
 
 	// MobData rows (index, rating, cost, hit points) through the loader, as the title loading passes the table.
 	internal static void LoadMobs(params int[][] mobs)

@@ -25,12 +25,31 @@ public class SocketJSONObject
 	/// OBJECT on AddField, or an ARRAY on Add).</summary>
 	public SocketJSONObject(string json) : this(Type.NULL)
 	{
-		if (string.IsNullOrWhiteSpace(json)) { return; }
-		int pos = 0;
-		SocketJSONObject parsed;
-		try { parsed = Parse(json, ref pos); }
-		catch (System.Exception) { return; }
+		object value;
+		if (string.IsNullOrWhiteSpace(json) || !JsonText.TryParse(json, out value)) { return; }
+		SocketJSONObject parsed = From(value);
 		type = parsed.type; list = parsed.list; keys = parsed.keys; text = parsed.text;
+	}
+
+	// A tree of the shared JSON reader's values (JsonText) as SocketJSONObjects.
+	static SocketJSONObject From(object v)
+	{
+		if (v == null) { return new SocketJSONObject(Type.NULL); }
+		if (v is string) { return Str((string)v); }
+		if (v is bool) { return Bool((bool)v); }
+		if (v is IDictionary<string, object>)
+		{
+			SocketJSONObject o = new SocketJSONObject(Type.OBJECT);
+			foreach (KeyValuePair<string, object> e in (IDictionary<string, object>)v) { o.AddField(e.Key, From(e.Value)); }
+			return o;
+		}
+		if (v is List<object>)
+		{
+			SocketJSONObject a = new SocketJSONObject(Type.ARRAY);
+			foreach (object e in (List<object>)v) { a.Add(From(e)); }
+			return a;
+		}
+		return Num(JsonText.Write(v));
 	}
 
 	static SocketJSONObject Str(string s) { SocketJSONObject o = new SocketJSONObject(Type.STRING); o.text = s ?? string.Empty; return o; }
@@ -120,96 +139,5 @@ public class SocketJSONObject
 		}
 	}
 
-	static void Quote(StringBuilder sb, string s)
-	{
-		sb.Append('"');
-		foreach (char c in s)
-		{
-			switch (c)
-			{
-				case '"': sb.Append("\\\""); break;
-				case '\\': sb.Append("\\\\"); break;
-				case '\n': sb.Append("\\n"); break;
-				case '\r': sb.Append("\\r"); break;
-				case '\t': sb.Append("\\t"); break;
-				case '\b': sb.Append("\\b"); break;
-				case '\f': sb.Append("\\f"); break;
-				default:
-					if (c < ' ') { sb.Append("\\u").Append(((int)c).ToString("x4")); }
-					else { sb.Append(c); }
-					break;
-			}
-		}
-		sb.Append('"');
-	}
-
-	static void SkipSpace(string s, ref int p) { while (p < s.Length && char.IsWhiteSpace(s[p])) { p++; } }
-
-	static SocketJSONObject Parse(string s, ref int p)
-	{
-		SkipSpace(s, ref p);
-		char c = s[p];
-		if (c == '{')
-		{
-			SocketJSONObject o = new SocketJSONObject(Type.OBJECT);
-			p++;
-			SkipSpace(s, ref p);
-			if (s[p] == '}') { p++; return o; }
-			while (true)
-			{
-				SkipSpace(s, ref p);
-				string key = ParseString(s, ref p);
-				SkipSpace(s, ref p);
-				p++; // ':'
-				o.AddField(key, Parse(s, ref p));
-				SkipSpace(s, ref p);
-				if (s[p++] == '}') { return o; }
-			}
-		}
-		if (c == '[')
-		{
-			SocketJSONObject a = new SocketJSONObject(Type.ARRAY);
-			p++;
-			SkipSpace(s, ref p);
-			if (s[p] == ']') { p++; return a; }
-			while (true)
-			{
-				a.Add(Parse(s, ref p));
-				SkipSpace(s, ref p);
-				if (s[p++] == ']') { return a; }
-			}
-		}
-		if (c == '"') { return Str(ParseString(s, ref p)); }
-		if (string.CompareOrdinal(s, p, "true", 0, 4) == 0) { p += 4; return Bool(true); }
-		if (string.CompareOrdinal(s, p, "false", 0, 5) == 0) { p += 5; return Bool(false); }
-		if (string.CompareOrdinal(s, p, "null", 0, 4) == 0) { p += 4; return new SocketJSONObject(Type.NULL); }
-		int start = p;
-		while (p < s.Length && "+-0123456789.eE".IndexOf(s[p]) >= 0) { p++; }
-		if (p == start) { throw new System.FormatException("bad JSON at " + p); }
-		return Num(s.Substring(start, p - start));
-	}
-
-	static string ParseString(string s, ref int p)
-	{
-		StringBuilder sb = new StringBuilder();
-		p++; // opening quote
-		while (s[p] != '"')
-		{
-			char c = s[p++];
-			if (c != '\\') { sb.Append(c); continue; }
-			char e = s[p++];
-			switch (e)
-			{
-				case 'n': sb.Append('\n'); break;
-				case 'r': sb.Append('\r'); break;
-				case 't': sb.Append('\t'); break;
-				case 'b': sb.Append('\b'); break;
-				case 'f': sb.Append('\f'); break;
-				case 'u': sb.Append((char)int.Parse(s.Substring(p, 4), NumberStyles.HexNumber)); p += 4; break;
-				default: sb.Append(e); break;
-			}
-		}
-		p++; // closing quote
-		return sb.ToString();
-	}
+	static void Quote(StringBuilder sb, string s) { sb.Append(JsonText.Write(s)); }
 }
