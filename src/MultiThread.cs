@@ -23,11 +23,6 @@ public abstract class MultiThread
         m_Thread.Start();
     }
 
-    public virtual void Abort()
-    {
-        m_Thread.Interrupt();
-    }
-
     protected virtual void ThreadFunction() { }
 
     protected virtual void OnFinished() { }

@@ -158,14 +158,5 @@ namespace GameServer
 				return Convert.ToBase64String(aes.EncryptEcb(Encoding.UTF8.GetBytes(text), PaddingMode.PKCS7));
 			}
 		}
-
-		public static string Decrypt(string base64, string key)
-		{
-			using (Aes aes = Aes.Create())
-			{
-				aes.Key = Encoding.UTF8.GetBytes(key);
-				return Encoding.UTF8.GetString(aes.DecryptEcb(Convert.FromBase64String(base64), PaddingMode.PKCS7));
-			}
-		}
 	}
 }

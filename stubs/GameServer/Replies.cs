@@ -177,7 +177,6 @@ namespace GameServer
 		public readonly Dictionary<int, Account> Accounts = new Dictionary<int, Account>();
 		public int NextAccountID = 1001;
 		public int NextMobAccountID = 1;
-		public int NextPostIndex = 1;
 
 		/// <summary>The account of userID (a guest's device ID), made at its first userlogin.</summary>
 		public Account Login(string userID)

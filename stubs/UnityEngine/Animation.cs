@@ -6,14 +6,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 30f;
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public class AnimationState
@@ -24,10 +20,8 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public float normalizedTime { get; set; }
-		public float weight { get; set; }
 		public bool enabled { get; set; }
 		public float length { get { return clip.length; } }
-		public WrapMode wrapMode { get; set; }
 	}
 
 	public sealed class AnimationEvent
@@ -35,8 +29,6 @@ namespace UnityEngine
 		public string stringParameter { get; set; } = "";
 		public float floatParameter { get; set; }
 		public int intParameter { get; set; }
-		public Object objectReferenceParameter { get; set; }
-		public string functionName { get; set; } = "";
 		public float time { get; set; }
 	}
 
@@ -49,66 +41,41 @@ namespace UnityEngine
 		int m_playFrame = -1;
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
-		public AnimationState this[string name] { get { return State(name, true); } }
-		AnimationState State(string name, bool make)
+		public AnimationState this[string name] { get { return State(name); } }
+		AnimationState State(string name)
 		{
 			foreach (AnimationState s in m_states) if (s.name == name) return s;
-			if (!make) return null;
 			AnimationClip c = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
 			AnimationState n = new AnimationState(c, name);
 			m_states.Add(n);
 			return n;
 		}
-		public void AddClip(AnimationClip c, string newName)
-		{
-			if (c == null) return;
-			m_states.RemoveAll(s => s.name == newName);
-			m_states.Add(new AnimationState(c, newName));
-		}
-		public AnimationClip GetClip(string name) { AnimationState s = State(name, false); return s != null ? s.clip : null; }
-		public int GetClipCount() { return m_states.Count; }
 		public bool Play() { return clip != null ? Play(clip.name) : Start(null); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation) { return Start(State(animation, true)); }
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
+		public bool Play(string animation) { return Start(State(animation)); }
 		bool Start(AnimationState s)
 		{
 			m_playing = s;
 			m_playFrame = Engine.FrameCount;
 			float len = s != null ? s.clip.length : 0f;
 			float speed = s != null && s.speed > 0 ? s.speed : 1f;
-			bool loop = s != null && (s.wrapMode == WrapMode.Loop || s.clip.wrapMode == WrapMode.Loop || wrapMode == WrapMode.Loop);
-			m_endTime = loop ? double.MaxValue : Engine.s_time + len / speed;
+			m_endTime = Engine.s_time + len / speed;
 			if (s != null) { s.enabled = true; s.time = 0; }
 			return true;
 		}
 		public void Stop() { m_playFrame = -1; m_endTime = 0; m_playing = null; }
 		public void Stop(string name) { if (m_playing != null && m_playing.name == name) Stop(); }
 		public bool isPlaying { get { return m_playFrame == Engine.FrameCount || Engine.s_time < m_endTime; } }
-		public bool IsPlaying(string name) { return isPlaying && m_playing != null && m_playing.name == name; }
-		public void Sample() { }
 		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
 	}
-
-	public class RuntimeAnimatorController : Object { }
 
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
 		public float speed { get; set; } = 1f;
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public string currentState { get; private set; }
 		public void SetBool(string name, bool value) { m_params[name] = value; }
-		public bool GetBool(string name) { return m_params.TryGetValue(name, out object v) && v is bool b && b; }
-		public void SetInteger(string name, int value) { m_params[name] = value; }
-		public int GetInteger(string name) { return m_params.TryGetValue(name, out object v) && v is int i ? i : 0; }
 		public void SetFloat(string name, float value) { m_params[name] = value; }
 		public float GetFloat(string name) { return m_params.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-		public void SetTrigger(string name) { m_params[name] = true; }
 		public void Play(string stateName) { currentState = stateName; }
 		public void Play(string stateName, int layer) { currentState = stateName; }
 		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
@@ -117,9 +84,7 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
 		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
 	}
 
 	public class AudioSource : Behaviour
@@ -130,8 +95,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying
 		{
 			get
@@ -147,7 +110,6 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { m_playing = false; }
 		public void Pause() { m_playing = false; }
-		public void UnPause() { m_playing = true; }
 	}
 
 	public class AudioListener : Behaviour
@@ -163,7 +125,6 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public float duration { get; set; } = 5f;
 		public bool isPlaying { get { return m_playing; } }
-		public bool isStopped { get { return !m_playing; } }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
 		{

@@ -6,15 +6,7 @@ namespace UnityEngine
 {
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-	public enum SystemLanguage
-	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-		Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-		Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-		Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = Hugarian
-	}
-
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum SystemLanguage { English = 10 }
 
 	public static class Application
 	{
@@ -29,9 +21,7 @@ namespace UnityEngine
 		}
 		public static string loadedLevelName { get { return Engine.s_levelName; } }
 		public static string persistentDataPath { get { return Engine.PersistentDataPath; } }
-		public static string temporaryCachePath { get { return Engine.PersistentDataPath; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool runInBackground { get; set; }
@@ -57,7 +47,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Emit(LogType.Error, Text(message), ""); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogException(Exception e) { Engine.LogException(e); }
 		static string Text(object m) { return m == null ? "Null" : m.ToString(); }
 
@@ -80,14 +69,10 @@ namespace UnityEngine
 	{
 		public static float deltaTime { get { return Engine.Step * Engine.s_timeScale; } }
 		public static float unscaledDeltaTime { get { return Engine.Step; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float time { get { return (float)Engine.s_time; } }
-		public static float unscaledTime { get { return (float)Engine.s_unscaled; } }
 		public static float realtimeSinceStartup { get { return (float)Engine.s_unscaled; } }
-		public static float timeSinceLevelLoad { get { return (float)(Engine.s_time - Engine.s_levelStart); } }
 		public static float timeScale { get { return Engine.s_timeScale; } set { Engine.s_timeScale = Math.Max(0f, value); } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount { get { return Engine.FrameCount; } }
 	}
 
 	public static class SleepTimeout
@@ -100,7 +85,6 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get { return 160f; } }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool lockCursor { get; set; }
 	}
@@ -121,7 +105,6 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return Engine.LoadScene(sceneName); }
 	}
 }
 

@@ -25,7 +25,7 @@ namespace UnityEngine
 		static readonly List<AsyncOperation> s_sceneOps = new List<AsyncOperation>();
 		static string s_pendingScene;
 		static string s_persistent;
-		internal static double s_time, s_unscaled, s_levelStart;
+		internal static double s_time, s_unscaled;
 		internal static float s_timeScale = 1f;
 		internal static string s_levelName = "";
 
@@ -66,7 +66,7 @@ namespace UnityEngine
 			lock (s_posted) s_posted.Clear();
 			lock (s_tracked) s_tracked.Clear();
 			s_pendingScene = null; s_levelName = "";
-			s_time = s_unscaled = s_levelStart = 0; s_timeScale = 1f; FrameCount = 0;
+			s_time = s_unscaled = 0; s_timeScale = 1f; FrameCount = 0;
 			QuitRequested = false; ExceptionCount = 0; LastException = null;
 			Random.InitState(0);
 			PlayerPrefs.s_loadedFrom = null;
@@ -460,7 +460,6 @@ namespace UnityEngine
 			s_pendingScene = null;
 			foreach (GameObject r in s_roots.ToArray()) if (!r.m_keep && !r.m_destroyed) DestroyObject(r);
 			s_levelName = name;
-			s_levelStart = s_time;
 			GameObject cam = new GameObject("Main Camera");
 			cam.m_lenient = true;
 			cam.tag = "MainCamera";

@@ -34,7 +34,6 @@ namespace UnityEngine
 		public GUIStyle label { get; set; } = new GUIStyle();
 		public GUIStyle button { get; set; } = new GUIStyle();
 		public GUIStyle box { get; set; } = new GUIStyle();
-		public GUIStyle textArea { get; set; } = new GUIStyle();
 		public Font font { get; set; }
 	}
 
@@ -51,11 +50,9 @@ namespace UnityEngine
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static void Label(Rect position, Texture image) { }
 		public static void Label(Rect position, Texture image, GUIStyle style) { }
-		public static void DrawTexture(Rect position, Texture image) { }
 		public static void Box(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }
 		public static string TextArea(Rect position, string text) { return text; }
-		public static string TextField(Rect position, string text) { return text; }
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
 		public static void EndScrollView() { }
 	}

@@ -34,7 +34,6 @@ namespace UnityEngine
 		public Transform transform { get { return m_tr; } }
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
 		public bool CompareTag(string t) { return m_tag == t; }
 		public bool activeSelf { get { return m_active; } }
@@ -124,19 +123,12 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) { Engine.SendMessage(this, methodName, null, false); }
 		public void SendMessage(string methodName, object value) { Engine.SendMessage(this, methodName, value, true); }
-		public void SendMessage(string methodName, SendMessageOptions options) { Engine.SendMessage(this, methodName, null, false); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.SendMessage(this, methodName, value, true); }
 		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, false); }
 		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, true); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { BroadcastMessage(methodName, value, true); }
 		void BroadcastMessage(string methodName, object value, bool hasArg)
 		{
 			foreach (GameObject g in Engine.Subtree(this))
 				if (g.activeInHierarchy) Engine.SendMessage(g, methodName, value, hasArg);
-		}
-		public void SendMessageUpwards(string methodName, object value = null)
-		{
-			for (Transform t = m_tr; t != null; t = t.m_parent) Engine.SendMessage(t.m_go, methodName, value, value != null);
 		}
 
 		public static GameObject Find(string name)
@@ -160,22 +152,6 @@ namespace UnityEngine
 				foreach (GameObject g in Engine.Subtree(r))
 					if (g.name == name && g.activeInHierarchy) return g;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject r in Engine.RootList)
-				foreach (GameObject g in Engine.Subtree(r))
-					if (g.m_tag == tag && g.activeInHierarchy) return g;
-			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> l = new List<GameObject>();
-			foreach (GameObject r in Engine.RootList)
-				foreach (GameObject g in Engine.Subtree(r))
-					if (g.m_tag == tag && g.activeInHierarchy) l.Add(g);
-			return l.ToArray();
 		}
 	}
 }

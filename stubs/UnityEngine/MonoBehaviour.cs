@@ -30,10 +30,8 @@ namespace UnityEngine
 		public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value); }
 		public void BroadcastMessage(string methodName) { m_go.BroadcastMessage(methodName); }
 		public void BroadcastMessage(string methodName, object value) { m_go.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_go.BroadcastMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -57,7 +55,6 @@ namespace UnityEngine
 		internal bool m_awoken, m_inAwake, m_onEnabled, m_started;
 		internal List<Coroutine> m_cos;
 
-		public bool useGUILayout { get; set; }
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
@@ -106,7 +103,6 @@ namespace UnityEngine
 		internal bool m_done;
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 	}
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 		string m_name = "";
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return m_id; }
 		public override string ToString() { return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")"; }
 
 		internal static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
@@ -63,7 +62,4 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

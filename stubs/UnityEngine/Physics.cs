@@ -6,19 +6,11 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		static readonly HashSet<int> s_ignored = new HashSet<int>();
 		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
-		{
-			int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-			if (ignore) s_ignored.Add(key); else s_ignored.Remove(key);
-		}
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_ignored.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2)); }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
 	}
 
 	public struct Ray
@@ -26,7 +18,6 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 		public Vector3 origin { get; set; }
 		public Vector3 direction { get; set; }
-		public Vector3 GetPoint(float distance) { return origin + direction * distance; }
 	}
 
 	public struct RaycastHit
@@ -56,19 +47,11 @@ namespace UnityEngine
 				return s_names.Count - 1;
 			}
 		}
-		public static string LayerToName(int layer) { lock (s_names) return layer >= 0 && layer < s_names.Count ? s_names[layer] : ""; }
-		public static int GetMask(params string[] layerNames)
-		{
-			int m = 0;
-			foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-			return m;
-		}
 	}
 
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 	}
 	public class BoxCollider : Collider
 	{
@@ -91,19 +74,13 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		public bool freezeRotation { get; set; }
-		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public float mass { get; set; } = 1f;
 		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
 	}
 
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 }

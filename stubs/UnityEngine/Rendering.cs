@@ -27,15 +27,10 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = Color.black;
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public float aspect { get { return Screen.width * rect.width / Math.Max(1f, Screen.height * rect.height); } }
-		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
-		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
 
 		float HalfHeight(float z) { return orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2) * z; }
 		public Vector3 WorldToViewportPoint(Vector3 p)
@@ -62,12 +57,6 @@ namespace UnityEngine
 		{
 			return new Vector3((s.x / Screen.width - rect.x) / rect.width, (s.y / Screen.height - rect.y) / rect.height, s.z);
 		}
-		public Ray ScreenPointToRay(Vector3 s)
-		{
-			Vector3 v = ScreenToViewportPoint(s);
-			Vector3 a = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane)), b = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1));
-			return new Ray(a, b - a);
-		}
 	}
 
 	public class Renderer : Component
@@ -76,8 +65,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isVisible { get { return enabled && m_go != null && m_go.activeInHierarchy; } }
 		public int lightmapIndex { get; set; } = -1;
-		public Vector4 lightmapScaleOffset { get; set; }
-		public int sortingOrder { get; set; }
 		public Material sharedMaterial { get { return m_material; } set { m_material = value; } }
 		public Material material
 		{
@@ -85,7 +72,6 @@ namespace UnityEngine
 			set { m_material = value; }
 		}
 		public Material[] materials { get { return new[] { material }; } set { m_material = value != null && value.Length > 0 ? value[0] : null; } }
-		public Material[] sharedMaterials { get { return m_material == null ? new Material[0] : new[] { m_material }; } set { materials = value; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer
@@ -100,17 +86,9 @@ namespace UnityEngine
 	}
 	public class LineRenderer : Renderer
 	{
-		Vector3[] m_points = new Vector3[2];
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
-		public int positionCount { get { return m_points.Length; } set { Array.Resize(ref m_points, Math.Max(0, value)); } }
-		public void SetVertexCount(int count) { positionCount = count; }
-		public void SetPosition(int index, Vector3 position)
-		{
-			if (index >= m_points.Length) positionCount = index + 1;
-			m_points[index] = position;
-		}
-		public Vector3 GetPosition(int index) { return m_points[index]; }
+		public void SetPosition(int index, Vector3 position) { }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 	}
 
@@ -143,30 +121,19 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
-		public int renderQueue { get; set; } = 2000;
 		public void SetFloat(string prop, float value) { m_props[prop] = value; }
 		public float GetFloat(string prop) { return m_props.TryGetValue(prop, out object v) && v is float f ? f : 0f; }
-		public void SetColor(string prop, Color value) { if (prop == "_Color") color = value; else m_props[prop] = value; }
-		public Color GetColor(string prop) { return prop == "_Color" ? color : m_props.TryGetValue(prop, out object v) && v is Color c ? c : Color.clear; }
-		public void SetTexture(string prop, Texture value) { if (prop == "_MainTex") mainTexture = value; else m_props[prop] = value; }
-		public bool HasProperty(string prop) { return true; }
 	}
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+	public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, DXT1 = 10 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 	public class Texture2D : Texture
 	{
-		Color[] m_pixels;
-		byte[] m_data;
 		Texture2D() : this(2, 2) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
@@ -174,23 +141,18 @@ namespace UnityEngine
 			this.width = width;
 			this.height = height;
 			this.format = format;
-			m_pixels = new Color[Math.Max(0, width * height)];
 		}
 		public TextureFormat format { get; private set; }
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
-		public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? m_pixels[y * width + x] : Color.clear; }
+		public void SetPixel(int x, int y, Color c) { }
 		public void Apply() { }
 		// Keeps the image bytes; a PNG header gives the size.
 		public bool LoadImage(byte[] data)
 		{
-			m_data = data;
 			if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return data != null && data.Length > 0;
 			width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
 			height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-			m_pixels = new Color[Math.Max(0, Math.Min(width * height, 1 << 22))];
 			return true;
 		}
-		public byte[] EncodeToPNG() { return m_data ?? new byte[0]; }
 	}
 
 	public class TextAsset : Object
@@ -208,15 +170,11 @@ namespace UnityEngine
 	{
 		public static Material skybox { get; set; } = new Material { name = "Skybox" };
 		public static bool fog { get; set; }
-		public static Color fogColor { get; set; } = Color.gray;
-		public static Color ambientLight { get; set; } = Color.gray;
 	}
 
 	public sealed class LightmapData
 	{
 		public Texture2D lightmapDir { get; set; }
-		public Texture2D lightmapFar { get; set; }
-		public Texture2D lightmapColor { get { return lightmapFar; } set { lightmapFar = value; } }
 	}
 	public static class LightmapSettings
 	{

@@ -73,7 +73,6 @@ namespace UnityEngine
 		public static Object[] LoadAll(string path) { return new Object[0]; }
 		public static Object[] LoadAll(string path, Type type) { return (Object[])Array.CreateInstance(type, 0); }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
-		public static void UnloadAsset(Object asset) { }
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			List<Object> l = new List<Object>(Engine.SceneObjects(type, true));
@@ -142,7 +141,6 @@ namespace UnityEngine
 		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key) ?? defaultValue; }
-		public static bool HasKey(string key) { return Get(key) != null; }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()

@@ -26,10 +26,8 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done && m_bytes != null ? m_bytes : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text
 		{
 			get

@@ -93,10 +93,5 @@ namespace Facebook.MiniJSON
 			object v;
 			return JsonText.TryParse(json, out v) ? v : null;
 		}
-
-		public static string Serialize(object obj)
-		{
-			return JsonText.Write(obj);
-		}
 	}
 }

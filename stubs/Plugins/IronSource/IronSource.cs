@@ -40,9 +40,6 @@ public class IronSourceError
 
 public class IronSourcePlacement
 {
-	public string PlacementName { get; private set; }
-	public string RewardName { get; private set; }
-	public int RewardAmount { get; private set; }
 }
 
 public static class IronSourceEvents

@@ -1,6 +1,6 @@
 // Stand-in for the Soomla Store plug-in (namespaces Soomla, Soomla.Store): the catalog classes UICashAssets
 // builds, MarketItem as the shop screens read it, and a billing stand-in that answers UNPAID.
-// API (also in /work/tools/soomla-api.txt):
+// API:
 //   SoomlaStore.Initialize(IStoreAssets)   keeps the catalog; StoreEvents.OnSoomlaStoreInitialized next frame.
 //   StoreInfo.GetItemByItemId(itemId), StoreInfo.GetMarketItem(productId), StoreInfo.CurrencyPacks.
 //   StoreInventory.BuyItem(itemId[, payload])   next frame: unknown item or store not initialized ->

@@ -1,6 +1,5 @@
 // Stand-in for the Tapjoy plug-in (namespace TapjoyUnity): event tracking writes what it is given to the log;
 // offerwall placements answer "no ad available" (RequestContent raises TJPlacement.OnRequestFailure next frame).
-// API for TapjoyManager: /work/tools/tapjoy-api.txt.
 using System;
 using UnityEngine;
 
@@ -28,11 +27,8 @@ namespace TapjoyUnity
 
 	public class TJPlacement
 	{
-		public static event Action<TJPlacement> OnRequestSuccess;
 		public static event Action<TJPlacement, string> OnRequestFailure;
 		public static event Action<TJPlacement> OnContentReady;
-		public static event Action<TJPlacement> OnContentShow;
-		public static event Action<TJPlacement> OnContentDismiss;
 
 		readonly string name;
 
@@ -47,8 +43,6 @@ namespace TapjoyUnity
 		}
 
 		public string GetName() { return name; }
-		public bool IsContentAvailable() { return false; }
-		public bool IsContentReady() { return false; }
 
 		public void RequestContent()
 		{
