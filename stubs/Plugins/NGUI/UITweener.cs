@@ -59,46 +59,40 @@ public abstract class UITweener : MonoBehaviour
 	}
 }
 
-public class TweenPosition : UITweener
+// The tweens whose from/to are of the same kind as the value they move.
+public abstract class UITweener<V> : UITweener
 {
-	Vector3 mFrom, mTo;
+	V mFrom, mTo;
 
-	public Vector3 from { get { return mFrom; } set { mFrom = value; mSet = true; } }
-	public Vector3 to { get { return mTo; } set { mTo = value; mSet = true; } }
-	public Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
+	public V from { get { return mFrom; } set { mFrom = value; mSet = true; } }
+	public V to { get { return mTo; } set { mTo = value; mSet = true; } }
+	public abstract V value { get; set; }
 
 	protected override void Capture() { mFrom = mTo = value; }
 	protected override void Sample(bool atEnd) { value = atEnd ? mTo : mFrom; }
 
-	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
+	protected static T Begin<T>(GameObject go, float duration, V end) where T : UITweener<V>
 	{
-		TweenPosition t = Begin<TweenPosition>(go, duration);
+		T t = Begin<T>(go, duration);
 		t.from = t.value;
-		t.to = pos;
+		t.to = end;
 		t.PlayForward();
 		return t;
 	}
 }
 
-public class TweenScale : UITweener
+public class TweenPosition : UITweener<Vector3>
 {
-	Vector3 mFrom = Vector3.one, mTo = Vector3.one;
+	public override Vector3 value { get { return transform.localPosition; } set { transform.localPosition = value; } }
 
-	public Vector3 from { get { return mFrom; } set { mFrom = value; mSet = true; } }
-	public Vector3 to { get { return mTo; } set { mTo = value; mSet = true; } }
-	public Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
+	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin<TweenPosition>(go, duration, pos); }
+}
 
-	protected override void Capture() { mFrom = mTo = value; }
-	protected override void Sample(bool atEnd) { value = atEnd ? mTo : mFrom; }
+public class TweenScale : UITweener<Vector3>
+{
+	public override Vector3 value { get { return transform.localScale; } set { transform.localScale = value; } }
 
-	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-	{
-		TweenScale t = Begin<TweenScale>(go, duration);
-		t.from = t.value;
-		t.to = scale;
-		t.PlayForward();
-		return t;
-	}
+	public static TweenScale Begin(GameObject go, float duration, Vector3 scale) { return Begin<TweenScale>(go, duration, scale); }
 }
 
 public class TweenRotation : UITweener
@@ -122,58 +116,32 @@ public class TweenRotation : UITweener
 	}
 }
 
-public class TweenAlpha : UITweener
+public class TweenAlpha : UITweener<float>
 {
-	float mFrom = 1f, mTo = 1f, mAlpha = 1f;
-
-	public float from { get { return mFrom; } set { mFrom = value; mSet = true; } }
-	public float to { get { return mTo; } set { mTo = value; mSet = true; } }
+	float mAlpha = 1f;
 
 	// The alpha of the object's widget or panel; without one the tween keeps the value itself.
-	public float value
+	public override float value
 	{
 		get { UIRect r = UITweenTarget.Find<UIRect>(gameObject); return r != null ? r.alpha : mAlpha; }
 		set { mAlpha = value; UIRect r = UITweenTarget.Find<UIRect>(gameObject); if (r != null) r.alpha = value; }
 	}
 
-	protected override void Capture() { mFrom = mTo = value; }
-	protected override void Sample(bool atEnd) { value = atEnd ? mTo : mFrom; }
-
 	// The delay is not kept: the tween arrives at once anyway.
-	public static TweenAlpha Begin(GameObject go, float duration, float alpha, float delay = 0f)
-	{
-		TweenAlpha t = Begin<TweenAlpha>(go, duration);
-		t.from = t.value;
-		t.to = alpha;
-		t.PlayForward();
-		return t;
-	}
+	public static TweenAlpha Begin(GameObject go, float duration, float alpha, float delay = 0f) { return Begin<TweenAlpha>(go, duration, alpha); }
 }
 
-public class TweenColor : UITweener
+public class TweenColor : UITweener<Color>
 {
-	Color mFrom = Color.white, mTo = Color.white, mColor = Color.white;
+	Color mColor = Color.white;
 
-	public Color from { get { return mFrom; } set { mFrom = value; mSet = true; } }
-	public Color to { get { return mTo; } set { mTo = value; mSet = true; } }
-
-	public Color value
+	public override Color value
 	{
 		get { UIWidget w = UITweenTarget.Find<UIWidget>(gameObject); return w != null ? w.color : mColor; }
 		set { mColor = value; UIWidget w = UITweenTarget.Find<UIWidget>(gameObject); if (w != null) w.color = value; }
 	}
 
-	protected override void Capture() { mFrom = mTo = value; }
-	protected override void Sample(bool atEnd) { value = atEnd ? mTo : mFrom; }
-
-	public static TweenColor Begin(GameObject go, float duration, Color color)
-	{
-		TweenColor t = Begin<TweenColor>(go, duration);
-		t.from = t.value;
-		t.to = color;
-		t.PlayForward();
-		return t;
-	}
+	public static TweenColor Begin(GameObject go, float duration, Color color) { return Begin<TweenColor>(go, duration, color); }
 }
 
 static class UITweenTarget
