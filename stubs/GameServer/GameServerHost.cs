@@ -51,6 +51,7 @@ namespace GameServer
 			await app.StartAsync();
 			host.App = app;
 			host.Settings = settings.WithPort(new Uri(app.Urls.First()).Port);
+			host.State.Settings = host.Settings;
 			Write("GameServer listening on " + host.Settings.HttpRoot + " (data: " + settings.DataFolder + ")");
 			return host;
 		}

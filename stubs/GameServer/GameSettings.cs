@@ -14,6 +14,10 @@ namespace GameServer
 		public string DataKey = string.Empty;
 		/// <summary>The player's Application.persistentDataPath (cached tables, PlayerPrefs).</summary>
 		public string PersistentDataPath = string.Empty;
+		/// <summary>The level and money a new account begins with (startLevel, startGold, startJalsanix).</summary>
+		public int StartLevel = 1;
+		public int StartGold;
+		public int StartJalsanix;
 		/// <summary>The folder holding the settings file: what the GameServer hands out.</summary>
 		public string DataFolder = string.Empty;
 
@@ -32,6 +36,9 @@ namespace GameServer
 					case "host": s.Host = value; break;
 					case "port": s.Port = int.Parse(value); break;
 					case "dataKey": s.DataKey = value; break;
+					case "startLevel": s.StartLevel = int.Parse(value); break;
+					case "startGold": s.StartGold = int.Parse(value); break;
+					case "startJalsanix": s.StartJalsanix = int.Parse(value); break;
 					case "persistentDataPath": s.PersistentDataPath = Path.GetFullPath(value, s.DataFolder); break;
 				}
 			}

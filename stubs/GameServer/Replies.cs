@@ -9,8 +9,27 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-	public static class Replies
+	public static partial class Replies
 	{
+		// Each area's replies stand in a file of their own beside this one (Replies.<Area>.cs), which adds them
+		// to Table in its Add<Area>.
+		static Replies()
+		{
+			AddLogin(); AddVillage(); AddHeroes(); AddDecks(); AddDungeons(); AddQuests(); AddPvp(); AddGuilds(); AddRaid(); AddShop(); AddSocial(); AddPushes();
+		}
+		static partial void AddLogin();
+		static partial void AddVillage();
+		static partial void AddHeroes();
+		static partial void AddDecks();
+		static partial void AddDungeons();
+		static partial void AddQuests();
+		static partial void AddPvp();
+		static partial void AddGuilds();
+		static partial void AddRaid();
+		static partial void AddShop();
+		static partial void AddSocial();
+		static partial void AddPushes();
+
 		public static readonly Dictionary<string, Func<Request, Account, JsonObject>> Table = new Dictionary<string, Func<Request, Account, JsonObject>>
 		{
 			// WebManager.RecvCheckServerStatus: a = 200 running (400 maintenance, 404 down).
@@ -171,24 +190,28 @@ namespace GameServer
 	}
 
 	/// <summary>What the game server keeps, in memory only; replies are built under a lock on it.</summary>
-	public sealed class GameState
+	public sealed partial class GameState
 	{
 		public readonly List<SocketSession> Sessions = new List<SocketSession>();
 		public readonly Dictionary<int, Account> Accounts = new Dictionary<int, Account>();
 		public int NextAccountID = 1001;
 		public int NextMobAccountID = 1;
+		/// <summary>The GameServer's settings (the progress a new account begins with).</summary>
+		public GameSettings Settings = new GameSettings();
 
-		/// <summary>The account of userID (a guest's device ID), made at its first userlogin.</summary>
+		/// <summary>The account of userID (a guest's device ID), made at its first userlogin with the settings'
+		/// level and money; from level 2 on its tutorials count as cleared.</summary>
 		public Account Login(string userID)
 		{
 			foreach (Account a in Accounts.Values) { if (a.UserID == userID) { return a; } }
-			Account made = new Account { AccountID = NextAccountID++, UserID = userID };
+			Account made = new Account { AccountID = NextAccountID++, UserID = userID, UserLevel = Settings.StartLevel, Gold = Settings.StartGold, Jalsanix = Settings.StartJalsanix };
+			if (made.UserLevel >= 2) { for (int i = 1; i <= 13; i++) { made.Tutorials.Add(i); } }
 			Accounts[made.AccountID] = made;
 			return made;
 		}
 	}
 
-	public sealed class Account
+	public sealed partial class Account
 	{
 		public int AccountID;
 		public string UserID = string.Empty;
@@ -217,7 +240,7 @@ namespace GameServer
 		public int GuildIndex = -1;
 	}
 
-	public sealed class Hero
+	public sealed partial class Hero
 	{
 		public int MobAccountID;
 		public int MobIndex;
@@ -226,7 +249,7 @@ namespace GameServer
 		public int MobExp;
 	}
 
-	public sealed class Mail
+	public sealed partial class Mail
 	{
 		public int PostIndex;
 		public int Type;

@@ -54,6 +54,31 @@ public sealed class ServerFixture : IAsyncLifetime
 		Boot();
 		Assert.True(Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
 	}
+	public const string Setting = "UI/UIChild/UIStartSetting/";
+	// A new player (a device that never ran the game) at the profile screen, its nation and master chosen.
+	public void ToProfileScreen()
+	{
+		Fresh();
+		BootToLogin();
+		Click("UI/UIChild/UITitleLogin/GuestBtn");
+		Assert.True(Until(() => UIOpening.GetActive()));
+		Click("UI/UIChild/UIOpening/SkipBtn");
+		Assert.True(Until(() => UIStartSetting.GetActive()));
+		Click(Setting + "Nation/Nation1");
+		Click(Setting + "Bottom/NextBtn");
+		Click(Setting + "Master/Master0");
+		Click(Setting + "Bottom/NextBtn");
+	}
+	// A new player named nick in the Village, its account begun with the GameServer's progress settings.
+	public void NewPlayerInVillage(string nick, int level = 1, int gold = 0, int jalsanix = 0)
+	{
+		Settings.StartLevel = level; Settings.StartGold = gold; Settings.StartJalsanix = jalsanix;
+		ToProfileScreen();
+		Type(Setting + "NickName/Input", nick);
+		Click(Setting + "Bottom/NextBtn");
+		Assert.True(Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null), "" + Engine.LastException);
+	}
 	public static bool Until(Func<bool> done, float maxSeconds = 30f) { return Engine.RunUntil(done, maxSeconds); }
 	public static void Click(string path) { Assert.True(PlayerStart.Execute("click " + path, Console.Out)); }
+	public static void Type(string path, string text) { Assert.True(PlayerStart.Execute("type " + path + " " + text, Console.Out)); }
 }

@@ -4,26 +4,11 @@ using Xunit;
 // The start job, driven as the player drives it: loading, login, intro, profile, Village.
 public class StartTests : IClassFixture<ServerFixture>
 {
-	const string Setting = "UI/UIChild/UIStartSetting/";
+	const string Setting = ServerFixture.Setting;
 	readonly ServerFixture f;
 	public StartTests(ServerFixture f) { this.f = f; }
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
-
-	void ToProfileScreen()
-	{
-		f.Fresh();
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
-		ServerFixture.Click("UI/UIChild/UITitleLogin/GuestBtn");
-		Assert.True(ServerFixture.Until(() => UIOpening.GetActive()));
-		ServerFixture.Click("UI/UIChild/UIOpening/SkipBtn");
-		Assert.True(ServerFixture.Until(() => UIStartSetting.GetActive()));
-		ServerFixture.Click(Setting + "Nation/Nation1");
-		ServerFixture.Click(Setting + "Bottom/NextBtn");
-		ServerFixture.Click(Setting + "Master/Master0");
-		ServerFixture.Click(Setting + "Bottom/NextBtn");
-	}
 
 	// The Village with its menu on screen and the player's name in the top bar.
 	static bool InVillage()
@@ -35,7 +20,7 @@ public class StartTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void NewPlayerReachesTheVillageAndThenLogsStraightIn()
 	{
-		ToProfileScreen();
+		f.ToProfileScreen();
 		PlayerStart.Execute("type " + Setting + "NickName/Input Hero1", System.Console.Out);
 		ServerFixture.Click(Setting + "Bottom/NextBtn");
 		Assert.True(ServerFixture.Until(InVillage), "" + Engine.LastException);
@@ -51,7 +36,7 @@ public class StartTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void NicknameChecksShowTheirMessage()
 	{
-		ToProfileScreen();
+		f.ToProfileScreen();
 		UIButton next = PlayerStart.Find(Setting + "Bottom/NextBtn").GetComponent<UIButton>();
 		PlayerStart.Execute("type " + Setting + "NickName/Input admin", System.Console.Out);
 		Assert.Equal(LangData.Get("Text_1226"), Label(Setting + "NickName/Error"));
