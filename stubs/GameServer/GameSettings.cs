@@ -18,6 +18,8 @@ namespace GameServer
 		public int StartLevel = 1;
 		public int StartGold;
 		public int StartJalsanix;
+		/// <summary>The lowest client build (NetUtil.buildVersionNum) that may play (minVersion); older ones are asked to update.</summary>
+		public int MinVersion;
 		/// <summary>The folder holding the settings file: what the GameServer hands out.</summary>
 		public string DataFolder = string.Empty;
 
@@ -39,6 +41,7 @@ namespace GameServer
 					case "startLevel": s.StartLevel = int.Parse(value); break;
 					case "startGold": s.StartGold = int.Parse(value); break;
 					case "startJalsanix": s.StartJalsanix = int.Parse(value); break;
+					case "minVersion": s.MinVersion = int.Parse(value); break;
 					case "persistentDataPath": s.PersistentDataPath = Path.GetFullPath(value, s.DataFolder); break;
 				}
 			}

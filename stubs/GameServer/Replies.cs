@@ -34,9 +34,6 @@ namespace GameServer
 		{
 			// WebManager.RecvCheckServerStatus: a = 200 running (400 maintenance, 404 down).
 			["checkserverstatus"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
-			// WebManager.RecvVersionChecker: a = 200 this build may play (404 asks for an update).
-			["versionchecker"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
-			["versioncheckerex"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
 			["userlogin"] = UserLogin,
 			// WebManager.RecvMobDifficulty / RecvMobHPMultiplier: the multipliers, 1 = unchanged.
 			["mobdifficulty"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1, ["b"] = 1, ["c"] = 1 },
@@ -59,7 +56,9 @@ namespace GameServer
 		static JsonObject UserLogin(Request r, Account a)
 		{
 			string id = r.Str(0);
+			if (r.State.WrongPassword(r)) { return new JsonObject { ["e"] = WrongPasswordError }; }
 			a = r.State.Login(string.IsNullOrEmpty(id) ? r.Str(5) : id);
+			if (a.Password == null) { a.Password = r.Str(1); }
 			r.Session.Account = a;
 			// RevUserLogin: IsNickName 0 sends a new player to the opening story; IsOpenServer 1 = open.
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject
