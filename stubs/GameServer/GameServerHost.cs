@@ -67,6 +67,8 @@ namespace GameServer
 			string path = args.Length > 0 ? args[0] : "data/settings.txt";
 			GameSettings settings = GameSettings.Load(path);
 			GameServerHost host = await StartAsync(settings, settings.Port);
+			// The operator's lines (Replies.Command: "push <event> <nickname> <json>").
+			_ = Task.Run(() => { string line; while ((line = Console.ReadLine()) != null) { Write(Replies.Command(host.State, line)); } });
 			await host.App.WaitForShutdownAsync();
 		}
 

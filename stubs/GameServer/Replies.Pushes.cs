@@ -1,0 +1,64 @@
+// Stand-in for the game's servers: the pushes the client listens for with no request of its own. What only
+// an operator starts (notice, kick, custom popup, GM gift, ...) is a line typed into the GameServer's standard
+// input, "push <event> <nickname, or * for everyone logged in> <json>"; the account's part of the push is filled
+// in (and paid) here.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static partial class Replies
+	{
+		/// <summary>Per event: fills in the data of a push to one account and applies it to the account.</summary>
+		static readonly Dictionary<string, Action<Account, JsonObject>> PushFills = new Dictionary<string, Action<Account, JsonObject>>
+		{
+			// ToolManager.senditem: a = 0 gold, 1 jalsanix, 2 action points; b = the amount; c = the nickname.
+			["senditem"] = (a, d) =>
+			{
+				d["c"] = a.NickName;
+				int amount = (int)d["b"];
+				switch ((int)d["a"])
+				{
+					case 0: a.Gold += amount; break;
+					case 1: a.Jalsanix += amount; break;
+					case 2: a.ActionPoint += amount; break;
+				}
+			},
+			// WebManager.RecvKick: the account kicked and the reason (Text_KickOut<Reason>).
+			["kick"] = (a, d) => { d["AccountID"] = a.AccountID; if (!d.ContainsKey("Reason")) { d["Reason"] = 0; } },
+		};
+
+		/// <summary>A line typed into the GameServer: "push <event> <nickname> <json>".</summary>
+		public static string Command(GameState state, string line)
+		{
+			string[] w = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length < 3 || w[0] != "push") { return "usage: push <event> <nickname|*> <json>"; }
+			JsonObject data;
+			try { data = w.Length > 3 ? JsonNode.Parse(w[3]).AsObject() : new JsonObject(); }
+			catch (Exception ex) when (ex is System.Text.Json.JsonException || ex is InvalidOperationException) { return "not a JSON object: " + w[3]; }
+			return "push " + w[1] + " sent to " + Push(state, w[1], w[2], data) + " connection(s)";
+		}
+
+		/// <summary>Sends ev with data ("e" = 0 unless given) to the connections logged in as nick (* = all);
+		/// returns how many.</summary>
+		public static int Push(GameState state, string ev, string nick, JsonObject data)
+		{
+			int sent = 0;
+			lock (state)
+			{
+				foreach (SocketSession s in state.Sessions)
+				{
+					if (s.Account == null || nick != "*" && s.Account.NickName != nick) { continue; }
+					JsonObject d = (JsonObject)data.DeepClone();
+					if (!d.ContainsKey("e")) { d["e"] = 0; }
+					Action<Account, JsonObject> fill;
+					if (PushFills.TryGetValue(ev, out fill)) { fill(s.Account, d); }
+					_ = s.EmitAsync(ev, d);
+					sent++;
+				}
+			}
+			return sent;
+		}
+	}
+}
