@@ -1,6 +1,6 @@
 // The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
 // managers, loads the first scene, runs frames, and takes typed commands (one a line):
-//   click <path> | type <path> <text> | wait <seconds> | screen | quit
+//   click <path> | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -85,6 +85,12 @@ public static class PlayerStart
 				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
 				input.value = w.Length > 2 ? w[2] : string.Empty;
 				Engine.Frame();
+				break;
+			case "key":
+				// A key held down for one frame, e.g. "key Escape" (the back button).
+				Input.KeyDown = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
+				Engine.Frame();
+				Input.KeyDown = null;
 				break;
 			case "wait":
 				Engine.Run(w.Length > 1 ? float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);

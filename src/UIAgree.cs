@@ -168,6 +168,7 @@ public class UIAgree : MonoBehaviour
             {
                 // Saves options only when the agreement was actually required, so simply viewing
                 // the terms does not record consent.
+                CFunc.GetOption().etcData.ConfirmAgreeVersion = 1;
                 CFunc.GetOption().SaveEtc();
             }
             UIAgree.SetActive(false, false);

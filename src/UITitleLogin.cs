@@ -85,6 +85,10 @@ public class UITitleLogin : MonoBehaviour
             RenderSettings.skybox.SetFloat("_Blend", 0.0f);
         }
 
+        // The terms are agreed to once, on the first start before the first login.
+        if (CFunc.GetOption().etcData.ConfirmAgreeVersion == 0)
+            UIAgree.SetActive(true, true);
+
         StartCoroutine(ShowLoginEffect());
     }
 

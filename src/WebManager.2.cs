@@ -188,6 +188,7 @@ public partial class WebManager : MonoBehaviour
 		//--Login
 		socket.On("facebooklogin", RecvFacebooklogin);
 		socket.On("sendcoupon", RecvCouponN);
+		socket.On("coupon", RecvCoupon);
 		socket.On("kick", RecvKick);
 
 		socket.On("lockhero", RecvLockHero);

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the replies of the way in and out (version check, login with ID and
-// password, account link, coupon, saving at exit).
+// password, coupon, saving at exit).
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -14,6 +14,11 @@ namespace GameServer
 			// WebManager.RecvVersionChecker: arg [osType, buildVersionNum]; a = 200 this build may play, 404 a
 			// build below the settings' minVersion is asked to update.
 			Table["versionchecker"] = Table["versioncheckerex"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = r.Int(1) < r.State.Settings.MinVersion ? 404 : 200 };
+			// WebManager.RecvCoupon: arg [AccountID, code, eventType]; no coupon is known here, so every code gets
+			// ERR01 (no such coupon).
+			Table["coupon"] = (r, a) => new JsonObject { ["e"] = 0, ["CoupomResult"] = "ERR01" };
+			// WebManager.RevExitUserInfoSave: arg [LeaderSlot, UserID]; the leader slot is kept, then the client quits.
+			Table["exituserinfo"] = (r, a) => { a.LeaderSlot = r.Int(0); return new JsonObject { ["e"] = 0 }; };
 		}
 	}
 
@@ -33,5 +38,7 @@ namespace GameServer
 	{
 		/// <summary>The password of an ID account (SDKType None), set at its first login.</summary>
 		public string Password;
+		/// <summary>The leader slot the client saved when it quit (exituserinfo).</summary>
+		public int LeaderSlot;
 	}
 }

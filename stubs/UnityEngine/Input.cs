@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode. No touches, keys or mouse unless a caller sets them.
+// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode. No touches, keys or mouse unless a caller sets them (the player presses a key for a frame).
 using System;
 using System.Collections.Generic;
 
@@ -25,6 +25,8 @@ namespace UnityEngine
 		public static float GetAxis(string axisName) { return 0f; }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		/// <summary>The key the player presses for one frame (its "key" command), or null.</summary>
+		public static KeyCode? KeyDown { get; set; }
+		public static bool GetKeyDown(KeyCode key) { return KeyDown == key; }
 	}
 }

@@ -48,7 +48,8 @@ namespace UnityEngine
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
 		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>" (a method of a
 		// component on a child: "<child path>:<Component>.<method>");
-		// "<child path> <Component on the root>.<field>" names the object of that field (before the field is filled).
+		// "<child path> <Component on the root>.<field>" names the object of that field (before the field is filled);
+		// "<child path> <Component>" puts that component on the child, in the order of the lines (a toggle before its button).
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
@@ -57,6 +58,7 @@ namespace UnityEngine
 				if (w.Length < 2 || w.Length > 3 || w[0].StartsWith("#")) continue;
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
 				string[] field = w[1].Split('.');
+				if (w.Length == 2 && field.Length == 1) { child.GetComponent(Engine.FindBehaviourType(field[0])); continue; }
 				if (w.Length == 2)
 				{
 					Component owner = g.GetComponent(Engine.FindBehaviourType(field[0]));

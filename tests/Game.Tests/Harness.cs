@@ -60,6 +60,11 @@ public sealed class ServerFixture : IAsyncLifetime
 	{
 		Fresh();
 		BootToLogin();
+		// The terms, agreed to on the first start.
+		Assert.True(Until(() => UIAgree.GetActive() && !PlayerStart.Find("UI/UIChild/UIAgree/OkBtn").GetComponent<UIButton>().isEnabled));
+		Click("UI/UIChild/UIAgree/InfoAgree/CheckBoxInfo");
+		Click("UI/UIChild/UIAgree/PersonAgree/CheckBoxPerson");
+		Click("UI/UIChild/UIAgree/OkBtn");
 		Click("UI/UIChild/UITitleLogin/GuestBtn");
 		Assert.True(Until(() => UIOpening.GetActive()));
 		Click("UI/UIChild/UIOpening/SkipBtn");

@@ -65,4 +65,60 @@ public class LoginTests : IClassFixture<ServerFixture>
 		}
 		finally { f.Settings.MinVersion = 0; }
 	}
+
+	[Fact]
+	public void TermsAreAgreedOnceBeforeTheFirstLogin()
+	{
+		const string Agree = "UI/UIChild/UIAgree/";
+		f.Fresh();
+		f.BootToLogin();
+		Assert.True(ServerFixture.Until(() => UIAgree.GetActive() && Label(Agree + "OkBtn/Label") == "OK"));
+		ServerFixture.Click(Agree + "InfoAgree/CheckBoxInfo");
+		ServerFixture.Click(Agree + "OkBtn");
+		Assert.True(UIAgree.GetActive());
+		ServerFixture.Click(Agree + "PersonAgree/CheckBoxPerson");
+		ServerFixture.Click(Agree + "OkBtn");
+		Assert.False(UIAgree.GetActive());
+		f.BootToLogin();
+		Assert.False(ServerFixture.Until(() => UIAgree.GetActive(), 2f));
+	}
+
+	const string Option = "UI/UIChild/UIOption/";
+	[Fact]
+	public void OptionsRedeemNoUnknownCouponShowTheTermsAndStayGuest()
+	{
+		const string Coupon = "UI/UIChild/UIInputPopup/";
+		f.NewPlayerInVillage("Couponer", 2);
+		ServerFixture.Click("UI/TopInfos/Option");
+		Assert.True(UIOption.GetActive());
+		ServerFixture.Click(Option + "AccountBtn");
+		Assert.False(UILoading.GetActive());
+		Assert.Equal("Guest", Label(Option + "LoginType"));
+		ServerFixture.Click(Option + "CouponBtn");
+		Assert.True(ServerFixture.Until(() => UIInputPopup.GetActive()));
+		ServerFixture.Click(Coupon + "decide");
+		Assert.False(ServerFixture.Until(() => UIPopup.GetActive(), 2f));
+		ServerFixture.Type(Coupon + "Input", "FREEGOLD");
+		ServerFixture.Click(Coupon + "decide");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("This coupon code does not exist.", Label("UI/UIChild/UIPopup/Label2"));
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		ServerFixture.Click(Coupon + "closebtn");
+		ServerFixture.Click(Option + "AgreeBtn");
+		Assert.True(ServerFixture.Until(() => UIAgree.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIAgree/OkBtn");
+		Assert.False(UIAgree.GetActive());
+		ServerFixture.Click(Option + "CloseBtn");
+		Assert.False(UIOption.GetActive());
+	}
+
+	[Fact]
+	public void BackKeyAsksBeforeQuitting()
+	{
+		f.NewPlayerInVillage("Leaver", 2);
+		PlayerStart.Execute("key Escape", System.Console.Out);
+		Assert.True(ServerFixture.Until(() => UIExitPopup.GetActive() && Label("UI/UIChild/UIExitPopup/Desc") == "Do you want to quit the game?"));
+		ServerFixture.Click("UI/UIChild/UIExitPopup/NoBtn");
+		Assert.False(UIExitPopup.GetActive());
+	}
 }
