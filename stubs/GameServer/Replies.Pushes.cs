@@ -1,7 +1,7 @@
-// Stand-in for the game's servers: the pushes the client listens for with no request of its own. What only
-// an operator starts (notice, kick, custom popup, GM gift, ...) is a line typed into the GameServer's standard
-// input, "push <event> <nickname, or * for everyone logged in> <json>"; the account's part of the push is filled
-// in (and paid) here.
+// Stand-in for the game's servers: rewarded videos and partner-app offers, and the pushes the client listens
+// for with no request of its own. What only an operator starts (notice, kick, custom popup, GM gift, ...) is a
+// line typed into the GameServer's standard input, "push <event> <nickname, or * for everyone logged in> <json>";
+// the account's part of the push is filled in (and paid) here.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -28,6 +28,35 @@ namespace GameServer
 			// WebManager.RecvKick: the account kicked and the reason (Text_KickOut<Reason>).
 			["kick"] = (a, d) => { d["AccountID"] = a.AccountID; if (!d.ContainsKey("Reason")) { d["Reason"] = 0; } },
 		};
+
+		/// <summary>The gold a watched rewarded video pays (sendadreward).</summary>
+		public const int VideoRewardGold = 100;
+		/// <summary>The jalsanix an installed partner app pays once (UICrossShock's install button: 20 gems).</summary>
+		public const int CrossShockJalsanix = 20;
+		/// <summary>rewardcrossshock with no clicked partner app left unpaid (Text_Error row).</summary>
+		public const int NoCrossShockRewardError = 8002;
+
+		static partial void AddPushes()
+		{
+			// ToolManager.sendadreward: arg [AccountID, AdsZoneType] after a watched video; a = 200 paid, b = the
+			// nickname, c = 1 gold, d = the amount.
+			Table["sendadreward"] = (r, a) =>
+			{
+				a.Gold += VideoRewardGold;
+				return new JsonObject { ["e"] = 0, ["a"] = 200, ["b"] = a.NickName, ["c"] = 1, ["d"] = VideoRewardGold };
+			};
+			// WebManager.SendClickCrossShock: arg [AccountID, appKey]; kept for the reward, no reply (none is handled).
+			Table["clickcrossshock"] = (r, a) => { a.CrossShockApps.Add(r.Str(1)); return null; };
+			// WebManager.RecvRewardCrossShock: arg [AccountID, count]; each clicked app is paid once.
+			Table["rewardcrossshock"] = (r, a) =>
+			{
+				int unpaid = a.CrossShockApps.Count - a.CrossShockPaid.Count;
+				if (unpaid == 0) { return new JsonObject { ["e"] = NoCrossShockRewardError }; }
+				a.CrossShockPaid.UnionWith(a.CrossShockApps);
+				a.Jalsanix += unpaid * CrossShockJalsanix;
+				return new JsonObject { ["e"] = 0, ["GetJalsanix"] = unpaid * CrossShockJalsanix, ["CurrentJalsanix"] = a.Jalsanix };
+			};
+		}
 
 		/// <summary>A line typed into the GameServer: "push <event> <nickname> <json>".</summary>
 		public static string Command(GameState state, string line)
@@ -60,5 +89,12 @@ namespace GameServer
 			}
 			return sent;
 		}
+	}
+
+	public sealed partial class Account
+	{
+		/// <summary>Partner apps clicked (clickcrossshock) and those already paid (rewardcrossshock).</summary>
+		public HashSet<string> CrossShockApps = new HashSet<string>();
+		public HashSet<string> CrossShockPaid = new HashSet<string>();
 	}
 }

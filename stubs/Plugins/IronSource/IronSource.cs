@@ -1,5 +1,7 @@
-// Stand-in for the IronSource ads plug-in (global namespace): "no ad available". A rewarded video is never
-// available; showing one raises onRewardedVideoAdShowFailedEvent.
+// Stand-in for the IronSource ads plug-in (global namespace): "no ad available". A rewarded video is not
+// available and showing one raises onRewardedVideoAdShowFailedEvent, unless a test sets
+// IronSourceStandIn.NextVideoRewarded (cleared after one use): then it is available and watched to the end
+// (onRewardedVideoAdRewardedEvent).
 using System;
 using UnityEngine;
 
@@ -14,11 +16,18 @@ public class IronSource
 	public void validateIntegration() { }
 	public void setAdaptersDebug(bool enabled) { }
 	public void loadInterstitial() { Debug.Log("IronSource stand-in: loadInterstitial -> no ad available"); }
-	public bool isRewardedVideoAvailable() { return false; }
+	public bool isRewardedVideoAvailable() { return IronSourceStandIn.NextVideoRewarded; }
 	public void onApplicationPause(bool isPaused) { }
 
 	public void showRewardedVideo(string placementName)
 	{
+		if (IronSourceStandIn.NextVideoRewarded)
+		{
+			IronSourceStandIn.NextVideoRewarded = false;
+			Debug.Log("IronSource stand-in: showRewardedVideo " + placementName + " -> watched, rewarded");
+			IronSourceEvents.Rewarded(new IronSourcePlacement());
+			return;
+		}
 		Debug.Log("IronSource stand-in: showRewardedVideo " + placementName + " -> no ad available");
 		IronSourceEvents.ShowFailed(new IronSourceError(509, "no ad available"));
 	}
@@ -52,8 +61,21 @@ public static class IronSourceEvents
 	public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
 	public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 
+	internal static void Rewarded(IronSourcePlacement placement)
+	{
+		// Handlers of destroyed objects (an earlier start in the same process) are passed over.
+		if (onRewardedVideoAdRewardedEvent == null) return;
+		foreach (Action<IronSourcePlacement> h in onRewardedVideoAdRewardedEvent.GetInvocationList())
+			if (!(h.Target is UnityEngine.Object o) || o != null) h(placement);
+	}
+
 	internal static void ShowFailed(IronSourceError error)
 	{
 		if (onRewardedVideoAdShowFailedEvent != null) onRewardedVideoAdShowFailedEvent(error);
 	}
+}
+
+public static class IronSourceStandIn
+{
+	public static bool NextVideoRewarded;
 }
