@@ -11,10 +11,10 @@ namespace GameServer
 	public static partial class Replies
 	{
 		/// <summary>Per event: fills in the data of a push to one account and applies it to the account.</summary>
-		static readonly Dictionary<string, Action<Account, JsonObject>> PushFills = new Dictionary<string, Action<Account, JsonObject>>
+		static readonly Dictionary<string, Action<GameState, Account, JsonObject>> PushFills = new Dictionary<string, Action<GameState, Account, JsonObject>>
 		{
 			// ToolManager.senditem: a = 0 gold, 1 jalsanix, 2 action points; b = the amount; c = the nickname.
-			["senditem"] = (a, d) =>
+			["senditem"] = (s, a, d) =>
 			{
 				d["c"] = a.NickName;
 				int amount = (int)d["b"];
@@ -26,7 +26,17 @@ namespace GameServer
 				}
 			},
 			// WebManager.RecvKick: the account kicked and the reason (Text_KickOut<Reason>).
-			["kick"] = (a, d) => { d["AccountID"] = a.AccountID; if (!d.ContainsKey("Reason")) { d["Reason"] = 0; } },
+			["kick"] = (s, a, d) => { d["AccountID"] = a.AccountID; if (!d.ContainsKey("Reason")) { d["Reason"] = 0; } },
+			// WebManager.RevAddMob: {"MobIndex": n} gives the account a new hero of that MobData row (AddHero).
+			["addmob"] = (s, a, d) =>
+			{
+				Hero h = new Hero { MobAccountID = s.NextMobAccountID++, MobIndex = (int)d["MobIndex"] };
+				a.Heroes.Add(h);
+				d["AddHero"] = new JsonArray(new JsonObject
+				{
+					["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
+				});
+			},
 		};
 
 		/// <summary>The gold a watched rewarded video pays (sendadreward).</summary>
@@ -81,8 +91,8 @@ namespace GameServer
 					if (s.Account == null || nick != "*" && s.Account.NickName != nick) { continue; }
 					JsonObject d = (JsonObject)data.DeepClone();
 					if (!d.ContainsKey("e")) { d["e"] = 0; }
-					Action<Account, JsonObject> fill;
-					if (PushFills.TryGetValue(ev, out fill)) { fill(s.Account, d); }
+					Action<GameState, Account, JsonObject> fill;
+					if (PushFills.TryGetValue(ev, out fill)) { fill(state, s.Account, d); }
 					_ = s.EmitAsync(ev, d);
 					sent++;
 				}

@@ -26,7 +26,7 @@ public class PushTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void GmGiftIsPaidIntoTheAccount()
+	public void GmGiftsArePaidIntoTheAccount()
 	{
 		f.NewPlayerInVillage("Gifted", 1, 100);
 		Push("push senditem Gifted {\"a\":0,\"b\":500}");
@@ -36,6 +36,9 @@ public class PushTests : IClassFixture<ServerFixture>
 		Assert.Equal(600, f.Host.State.Accounts[Managers.I.UserInfo.AccountID].Gold);
 		ServerFixture.Click("UI/UIChild/UIRewardPopup/OkBtn");
 		Assert.False(UIRewardPopup.GetActive());
+		Push("push addmob Gifted {\"MobIndex\":102}");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Heros.Count == 5));
+		Assert.Equal(5, f.Host.State.Accounts[Managers.I.UserInfo.AccountID].Heroes.Count);
 	}
 
 	[Fact]
