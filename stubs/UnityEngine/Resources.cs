@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -45,20 +46,51 @@ namespace UnityEngine
 			s_cache[key] = o;
 			return o;
 		}
-		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
-		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>".
+		// A prefab file holds what the prefab's serialized fields hold, one entry a line:
+		// "<child path, or . for the root> <Component>.<list field> [<child path>:]<Component>.<method> [<child path>]":
+		// an event list entry, the method's component on the root (or on the child before ':'), the last word the
+		// object the method is given;
+		// "<child path> <Component on the root>.<field>": the field holds that child, its Transform or its component
+		// of the field's type (an array or list field gets it appended);
+		// "<child path> <Component>": a component the prefab carries that nothing asks for by name (colliders);
+		// "<child path>": a child the code reaches by position (GetChild), not by name.
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length != 3 || w[0].StartsWith("#")) continue;
-				string[] field = w[1].Split('.'), method = w[2].Split('.');
-				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				if (w.Length == 0 || w.Length > 4 || w[0].StartsWith("#")) continue;
+				GameObject child = Child(g, w[0]);
+				if (w.Length == 1) continue;
+				if (w.Length == 2 && w[1].IndexOf('.') < 0) { child.AddComponent(Engine.FindBehaviourType(w[1]) ?? typeof(Resources).Assembly.GetType("UnityEngine." + w[1])); continue; }
+				string[] field = w[1].Split('.');
+				if (w.Length == 2) { SetField(g, child, field); continue; }
+				int colon = w[2].IndexOf(':');
+				GameObject target = colon < 0 ? g : Child(g, w[2].Substring(0, colon));
+				string[] method = w[2].Substring(colon + 1).Split('.');
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
-				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
+				object d = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], target.GetComponent(Engine.FindBehaviourType(method[0])), method[1]);
+				if (w.Length == 4) d.GetType().GetField("mArgs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(d, new object[] { Child(g, w[3]) });
+				list.Add(d);
 			}
+		}
+		static GameObject Child(GameObject g, string path) { return path == "." ? g : g.transform.Find(path).gameObject; }
+		static void SetField(GameObject g, GameObject child, string[] field)
+		{
+			Component c = g.GetComponent(Engine.FindBehaviourType(field[0]));
+			FieldInfo f = c.GetType().GetField(field[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			object v = t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : (object)child.GetComponent(t);
+			if (f.FieldType.IsArray)
+			{
+				Array old = (Array)f.GetValue(c), n = Array.CreateInstance(t, old == null ? 1 : old.Length + 1);
+				if (old != null) old.CopyTo(n, 0);
+				n.SetValue(v, n.Length - 1);
+				v = n;
+			}
+			else if (t != f.FieldType) { IList l = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType); l.Add(v); v = l; }
+			f.SetValue(c, v);
 		}
 		static string ResourceFile(string path)
 		{
