@@ -161,6 +161,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["e"] = 0,
+				["TimeBonus"] = TimeBonusJson(a, new JsonObject()),
 				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
 				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Count > 0 ? 1 : 0, ["IsRequestFriend"] = 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};

@@ -48,7 +48,8 @@ namespace UnityEngine
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
 		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>" (a method of a
 		// component on a child: "<child path>:<Component>.<method>");
-		// "<child path> <Component on the root>.<field>" names the object of that field (before the field is filled).
+		// "<child path> <Component on the root>.<field>" names the object of that field (before the field is filled),
+		// or of the next element of an array field.
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
@@ -61,7 +62,16 @@ namespace UnityEngine
 				{
 					Component owner = g.GetComponent(Engine.FindBehaviourType(field[0]));
 					System.Reflection.FieldInfo f = owner.GetType().GetField(field[1]);
-					f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)child : f.FieldType == typeof(Transform) ? child.transform : child.GetComponent(f.FieldType));
+					Type et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+					object v = et == typeof(GameObject) ? (object)child : et == typeof(Transform) ? child.transform : child.GetComponent(et);
+					if (f.FieldType.IsArray)
+					{
+						Array old = (Array)f.GetValue(owner) ?? Array.CreateInstance(et, 0), arr = Array.CreateInstance(et, old.Length + 1);
+						old.CopyTo(arr, 0);
+						arr.SetValue(v, old.Length);
+						v = arr;
+					}
+					f.SetValue(owner, v);
 					continue;
 				}
 				int colon = w[2].IndexOf(':');

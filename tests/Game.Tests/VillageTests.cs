@@ -40,4 +40,49 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Engine.SendToAll("OnApplicationPause", false);
 		Assert.True(ServerFixture.Until(() => Shown(Btns + "MailBtn/New")));
 	}
+
+	const string Bonus = "UI/UIChild/UITimeBonus/";
+	GameServer.Account Account { get { return f.Host.State.Accounts[Managers.I.UserInfo.AccountID]; } }
+
+	[Fact]
+	public void TimeBonusPaysEachBonusOnceItsTimeHasPassed()
+	{
+		f.NewPlayerInVillage("Bonus1", 4, 0, 100);
+		ServerFixture.Click("UI/Village/top/BonusBtn");
+		Assert.True(ServerFixture.Until(() => UITimeBonus.GetActive() && Label(Bonus + "Time").StartsWith("00:04:5")));
+		ServerFixture.Click(Bonus + "Bonus/Bonus0");
+		Assert.Equal(0, Managers.I.UserInfo.Gold);
+
+		lock (f.Host.State) { Account.TimeBonusOpens = System.DateTime.Now; }
+		ServerFixture.Click("UI/Village/top/BonusBtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find(Bonus + "Bonus/Bonus0").GetComponent<UIButton>().isEnabled));
+		ServerFixture.Click(Bonus + "Bonus/Bonus0");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Gold == 100));
+		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIRewardPopup/Grid/Reward0/Result").EndsWith(" x 100")));
+		Assert.Equal(1, Managers.I.UserInfo.timeBonus.targetIndex);
+		Assert.Equal(100, Account.Gold);
+
+		ServerFixture.Click(Bonus + "ImmediatelyBuyBtn");
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Jalsanix == 10));
+		Assert.Equal(20, Managers.I.UserInfo.GetBookHeroPiece(101).Count);
+		Assert.False(Shown(Bonus + "ImmediatelyBuyBtn"));
+	}
+
+	[Fact]
+	public void TimeBonusRefusesAnEarlyOrUnpaidClaim()
+	{
+		f.NewPlayerInVillage("Bonus2", 4, 0, 50);
+		ServerFixture.Click("UI/Village/top/BonusBtn");
+		Assert.True(ServerFixture.Until(() => UITimeBonus.GetActive()));
+		Managers.I.Web.SendRewardTimeBonus(0);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("This bonus is not ready yet.", Label("UI/UIChild/UIPopup/Label2"));
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		Managers.I.Web.SendRewardTimeBonusLast();
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("Not enough gems.", Label("UI/UIChild/UIPopup/Label2"));
+		Assert.Equal(50, Account.Jalsanix);
+		Assert.Empty(Account.HeroPieces);
+	}
 }
