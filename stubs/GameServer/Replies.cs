@@ -5,6 +5,7 @@
 // A builder returning null sends nothing. It does not rebuild the game's rules.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -119,7 +120,7 @@ namespace GameServer
 				["ChannelInfo"] = new JsonObject { ["Language"] = r.Int(2), ["ChannelNumber"] = 1 },
 				["userleagueinfo"] = new JsonArray(),
 				["dungeoninfo"] = new JsonArray(),
-				["masterinfo"] = a.MasterIndex < 0 ? new JsonArray() : new JsonArray(new JsonObject { ["MasterIndex"] = a.MasterIndex }),
+				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
 				["HeroBook"] = new JsonArray(),
 				["HeroPiece"] = new JsonArray(),
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
@@ -141,7 +142,7 @@ namespace GameServer
 				heroes.Add(new JsonObject
 				{
 					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
-					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = 0, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
+					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = h.IsLock, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
 					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 				});
 			}

@@ -81,6 +81,8 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			FrameCount++;
+			// What the player's clicks destroyed between frames goes first, at the end of the frame the click belongs to.
+			RunDestroys();
 			List<Action> posted;
 			lock (s_posted) { posted = new List<Action>(s_posted); s_posted.Clear(); }
 			foreach (Action a in posted) Guard(a);

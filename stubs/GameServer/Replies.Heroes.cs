@@ -1,0 +1,153 @@
+// Stand-in for the game's servers: the answers of the heroes' area (cards, masters, stickers, manufacture).
+// Rule numbers come from the same data/ tables the client reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Xml.Linq;
+
+namespace GameServer
+{
+	public static partial class Replies
+	{
+		// Error codes of this area (their English lines are in data/Text_Error_EN.csv).
+		const int NotEnoughMoney = 2001, HeroLocked = 2002, NoSuchHero = 2003, InvenFull = 2004, NotEnoughMaterial = 2005;
+
+		static partial void AddHeroes()
+		{
+			Table["selectmaster"] = SelectMaster;
+			Table["buymaster"] = BuyMaster;
+			Table["lockhero"] = LockHero;
+			Table["sellhero"] = SellHero;
+			Table["selltotalheros"] = SellTotalHeros;
+			Table["addheroinven"] = AddHeroInven;
+		}
+
+		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
+		static IEnumerable<XElement> Rows(Request r, string table, string key = null, string value = null)
+		{
+			return XDocument.Load(Path.Combine(r.State.Settings.DataFolder, table + ".xml")).Root.Elements("body")
+				.Where(b => key == null || (string)b.Attribute(key) == value);
+		}
+		static int Num(XElement row, string attr) { return row == null ? 0 : int.Parse((string)row.Attribute(attr)); }
+		static XElement Mob(Request r, int mobIndex) { return Rows(r, "MobData", "Index", mobIndex.ToString()).FirstOrDefault(); }
+
+		/// <summary>arg [AccountID, MasterIndex]: an owned master becomes the selected one.</summary>
+		static JsonObject SelectMaster(Request r, Account a)
+		{
+			if (!a.OwnedMasters().Contains(r.Int(1))) { return new JsonObject { ["e"] = NoSuchHero }; }
+			a.MasterIndex = r.Int(1);
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["AccountID"] = a.AccountID, ["SelectMasterIndex"] = a.MasterIndex }) };
+		}
+
+		/// <summary>arg [AccountID, MasterIndex]: Master_MasterData's BuyPrice in its MoneyType is spent; the master is
+		/// owned and selected.</summary>
+		static JsonObject BuyMaster(Request r, Account a)
+		{
+			XElement row = Rows(r, "Master_MasterData", "MasterIndex", r.Str(1)).FirstOrDefault();
+			int type = Num(row, "MoneyType"), price = Num(row, "BuyPrice");
+			if (row == null || a.OwnedMasters().Contains(r.Int(1))) { return new JsonObject { ["e"] = NoSuchHero }; }
+			// MoneyType as EUtil.MoneyType: 0 gold, 1 jalsanix.
+			if (type == 1 ? a.Jalsanix < price : a.Gold < price) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			if (type == 1) { a.Jalsanix -= price; } else { a.Gold -= price; }
+			a.Masters.Add(r.Int(1));
+			a.MasterIndex = r.Int(1);
+			return new JsonObject { ["e"] = 0, ["MoneyType"] = type, ["CurrentValue"] = type == 1 ? a.Jalsanix : a.Gold, ["SelectMaster"] = a.MasterIndex };
+		}
+
+		/// <summary>arg [AccountID, MobAccountID, IsLock].</summary>
+		static JsonObject LockHero(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			if (h == null) { return new JsonObject { ["e"] = NoSuchHero }; }
+			h.IsLock = r.Int(2);
+			return new JsonObject { ["e"] = 0, ["MobAccountID"] = h.MobAccountID, ["IsLock"] = h.IsLock };
+		}
+
+		/// <summary>arg [AccountID, MobAccountID]: the hero leaves the account and the deck, its MobData Price arrives in gold.
+		/// A locked hero stays.</summary>
+		static JsonObject SellHero(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			if (h == null) { return new JsonObject { ["e"] = NoSuchHero }; }
+			if (h.IsLock != 0) { return new JsonObject { ["e"] = HeroLocked }; }
+			a.Gold += Num(Mob(r, h.MobIndex), "Price");
+			a.RemoveHero(h);
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject
+			{
+				["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["DelEquipItem0"] = -1, ["DelEquipItem1"] = -1, ["DelEquipItem2"] = -1,
+			}) };
+		}
+
+		/// <summary>arg [AccountID, rating1, rating2, rating3, rating4, only below level 20] (1 = checked): every unlocked hero
+		/// of a checked rating outside the deck is sold at its MobData Price.</summary>
+		static JsonObject SellTotalHeros(Request r, Account a)
+		{
+			int[] count = new int[5];
+			int gold = 0;
+			JsonArray deleted = new JsonArray();
+			foreach (Hero h in a.Heroes.ToArray())
+			{
+				XElement mob = Mob(r, h.MobIndex);
+				int rating = Num(mob, "Rating");
+				if (rating < 1 || rating > 4 || r.Int(rating) != 1 || h.IsLock != 0 || a.Deck.Contains(h.MobAccountID) || (r.Int(5) == 1 && h.MobLevel >= 20)) { continue; }
+				count[rating]++;
+				gold += Num(mob, "Price");
+				a.RemoveHero(h);
+				deleted.Add(new JsonObject { ["DelMobAccountID"] = h.MobAccountID });
+			}
+			a.Gold += gold;
+			return new JsonObject { ["e"] = 0, ["DelHero"] = deleted, ["DelItem"] = new JsonArray(), ["SellInfo"] = new JsonArray(new JsonObject
+			{
+				["DelCount_Rate1"] = count[1], ["DelCount_Rate2"] = count[2], ["DelCount_Rate3"] = count[3], ["DelCount_Rate4"] = count[4],
+				["SellGold"] = gold, ["TotalGold"] = a.Gold,
+			}) };
+		}
+
+		/// <summary>arg [AccountID]: ten more hero slots for EtcData's InventoryBuyPrice in jalsanix, up to LimitInventoryCount
+		/// (the client's defaults, 100 and 150, where data/EtcData.xml has no row).</summary>
+		static JsonObject AddHeroInven(Request r, Account a)
+		{
+			int price = EtcValue(r, "InventoryBuyPrice", 100), limit = EtcValue(r, "LimitInventoryCount", 150);
+			if (a.HeroInvenCount >= limit) { return new JsonObject { ["e"] = InvenFull }; }
+			if (a.Jalsanix < price) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Jalsanix -= price;
+			a.HeroInvenCount += 10;
+			return new JsonObject { ["e"] = 0, ["CurrentJalsanix"] = a.Jalsanix, ["HeroInvenCount"] = a.HeroInvenCount };
+		}
+		static int EtcValue(Request r, string name, int otherwise)
+		{
+			XElement row = Rows(r, "EtcData", "Index", name).FirstOrDefault();
+			return row == null ? otherwise : Num(row, "Value");
+		}
+	}
+
+	public sealed partial class Account
+	{
+		/// <summary>Masters bought with buymaster.</summary>
+		public List<int> Masters = new List<int>();
+
+		/// <summary>The master chosen on the profile screen and the bought ones.</summary>
+		public List<int> OwnedMasters()
+		{
+			if (Masters.Count == 0 && MasterIndex >= 0) { Masters.Add(MasterIndex); }
+			return Masters;
+		}
+
+		public Hero Hero(int mobAccountID) { return Heroes.Find(h => h.MobAccountID == mobAccountID); }
+
+		/// <summary>The hero leaves the account and its deck slot.</summary>
+		public void RemoveHero(Hero h)
+		{
+			Heroes.Remove(h);
+			int slot = Deck.IndexOf(h.MobAccountID);
+			if (slot >= 0) { Deck[slot] = -1; }
+		}
+	}
+
+	public sealed partial class Hero
+	{
+		public int IsLock;
+	}
+}
