@@ -83,12 +83,14 @@ namespace GameServer
 			a.NickName = nick;
 			if (a.Heroes.Count == 0)
 			{
+				Team team = a.Decks[0][0];
 				foreach (int mob in StartingHeroes)
 				{
 					Hero h = new Hero { MobAccountID = r.State.NextMobAccountID++, MobIndex = mob };
 					a.Heroes.Add(h);
-					a.Deck.Add(h.MobAccountID);
+					team.Slots[a.Heroes.Count - 1] = h.MobAccountID;
 				}
+				team.Leader = team.Slots[0];
 			}
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonObject { ["NickName"] = a.NickName } };
 		}
@@ -132,7 +134,7 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>arg [AccountID]: d = the heroes, dd = the filled deck teams (team 0 of deck 0 here).</summary>
+		/// <summary>arg [AccountID]: d = the heroes, dd = the teams that hold heroes (Replies.Decks.cs).</summary>
 		static JsonObject HeroList(Request r, Account a)
 		{
 			JsonArray heroes = new JsonArray();
@@ -145,14 +147,7 @@ namespace GameServer
 					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 				});
 			}
-			JsonArray decks = new JsonArray();
-			if (a.Deck.Count > 0)
-			{
-				JsonObject team = new JsonObject { ["DeckIdx"] = 0, ["TeamIdx"] = 0, ["LeaderSlot"] = a.Deck[0] };
-				for (int i = 0; i < 4; i++) { team["Slot" + i] = i < a.Deck.Count ? a.Deck[i] : -1; }
-				decks.Add(team);
-			}
-			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = decks };
+			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = DeckList(a) };
 		}
 
 		/// <summary>arg [AccountID]: the village's state; no raid boss (BossIndex -1) and no timed event.</summary>
@@ -233,8 +228,6 @@ namespace GameServer
 		public int Gold;
 		public int Jalsanix;
 		public List<Hero> Heroes = new List<Hero>();
-		/// <summary>MobAccountIDs of the heroes in the deck slots (-1: empty).</summary>
-		public List<int> Deck = new List<int>();
 		public List<Mail> Mails = new List<Mail>();
 		public List<int> Friends = new List<int>();
 		public int GuildIndex = -1;

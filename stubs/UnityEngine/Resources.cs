@@ -46,15 +46,29 @@ namespace UnityEngine
 			return o;
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
-		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>".
+		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
+		// and the objects of the root's array fields, one element a line in order: "<child path> <Component>.<array field>".
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length != 3 || w[0].StartsWith("#")) continue;
-				string[] field = w[1].Split('.'), method = w[2].Split('.');
+				if (w.Length < 2 || w.Length > 3 || w[0].StartsWith("#")) continue;
+				string[] field = w[1].Split('.');
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				if (w.Length == 2)
+				{
+					Component owner = g.GetComponent(Engine.FindBehaviourType(field[0]));
+					System.Reflection.FieldInfo f = owner.GetType().GetField(field[1]);
+					Type et = f.FieldType.GetElementType();
+					Array old = (Array)f.GetValue(owner) ?? Array.CreateInstance(et, 0);
+					Array arr = Array.CreateInstance(et, old.Length + 1);
+					old.CopyTo(arr, 0);
+					arr.SetValue(et == typeof(GameObject) ? child : (object)child.GetComponent(et), old.Length);
+					f.SetValue(owner, arr);
+					continue;
+				}
+				string[] method = w[2].Split('.');
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
 				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
