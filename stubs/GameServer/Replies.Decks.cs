@@ -1,5 +1,6 @@
 // Stand-in for the game's servers: the answers about decks and teams (slotchange, teamslotchange,
 // deckslotchange, leaderslot, changepvpdeck) and the decks each account keeps (herolist's dd).
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json.Nodes;
@@ -21,6 +22,12 @@ namespace GameServer
 			Table["leaderslot"] = (r, a) => { a.Decks[r.Int(2) / 3][r.Int(2) % 3].Leader = r.Int(1); return new JsonObject { ["e"] = 0 }; };
 			// WebManager.SendChangePvpDeck: arg [AccountID, deck]; the reply only closes the popup.
 			Table["changepvpdeck"] = (r, a) => { a.PvpDeck = r.Int(1); return new JsonObject { ["e"] = 0 }; };
+			// Sent before userlogin, they have no account to change: no reply.
+			foreach (string pN in new[] { "slotchange", "teamslotchange", "deckslotchange", "leaderslot", "changepvpdeck" })
+			{
+				Func<Request, Account, JsonObject> build = Table[pN];
+				Table[pN] = (r, a) => a == null ? null : build(r, a);
+			}
 		}
 
 		/// <summary>herolist's dd: every team of every deck that holds a hero.</summary>
@@ -125,7 +132,7 @@ namespace GameServer
 	{
 		public int Leader = -1;
 		public readonly int[] Slots = { -1, -1, -1, -1 };
-		public int HeroCount() { return System.Array.FindAll(Slots, s => s != -1).Length; }
+		public int HeroCount() { return Array.FindAll(Slots, s => s != -1).Length; }
 		public bool IsEmpty() { return HeroCount() == 0; }
 	}
 

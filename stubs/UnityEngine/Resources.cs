@@ -47,15 +47,17 @@ namespace UnityEngine
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
 		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
-		// and the objects of the root's array fields, one element a line in order: "<child path> <Component>.<array field>".
+		// the objects of the root's array fields, one element a line in order: "<child path> <Component>.<array field>";
+		// and a child that the code reaches by position (GetChild), not by name: "<child path>".
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length < 2 || w.Length > 3 || w[0].StartsWith("#")) continue;
-				string[] field = w[1].Split('.');
+				if (w.Length == 0 || w.Length > 3 || w[0].StartsWith("#")) continue;
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				if (w.Length == 1) continue;
+				string[] field = w[1].Split('.');
 				if (w.Length == 2)
 				{
 					Component owner = g.GetComponent(Engine.FindBehaviourType(field[0]));
