@@ -15,10 +15,17 @@ public static class PlayerStart
 	public const string FirstScene = "LobbyLoading";
 
 	// The objects each scene holds that the code finds and does not make itself (the main camera comes with
-	// every scene): blank placeholders carrying the class of their name where there is one.
+	// every scene): blank placeholders carrying the class of their name where there is one. A path places a
+	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Collider" gives it that collider.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
 		{ "LobbyLoading", new[] { "UITitleLoading" } },
+		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
+		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
+		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
+		{ "BattleZone", new[] { "ZoneSetting@0,-10,0",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
 	};
 
 	// Points the client at the servers of the settings, the way the build's settings would.
@@ -37,8 +44,23 @@ public static class PlayerStart
 	static void PlaceSceneObjects(string scene)
 	{
 		string[] names;
-		if (SceneObjects.TryGetValue(scene, out names))
-			foreach (string name in names) Engine.Placeholder(name);
+		if (!SceneObjects.TryGetValue(scene, out names)) return;
+		foreach (string entry in names)
+		{
+			string[] w = entry.Split('+');
+			string[] t = w[0].Split(':');
+			string[] p = t[0].Split('@');
+			string[] path = p[0].Split(new char[] { '/' }, 2);
+			GameObject root = GameObject.Find(path[0]) ?? Engine.Placeholder(path[0]);
+			GameObject go = path.Length > 1 ? root.transform.Find(path[1]).gameObject : root;
+			if (p.Length > 1)
+			{
+				string[] v = p[1].Split(',');
+				go.transform.localPosition = new Vector3(float.Parse(v[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(v[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(v[2], System.Globalization.CultureInfo.InvariantCulture));
+			}
+			if (t.Length > 1) go.tag = t[1];
+			if (w.Length > 1) go.AddComponent(typeof(Collider).Assembly.GetType("UnityEngine." + w[1]));
+		}
 	}
 
 	public static void Boot(GameSettings s)

@@ -97,6 +97,7 @@ namespace UnityEngine
 			if (s_timeScale > 0)
 			{
 				Each(bs, "FixedUpdate");
+				Physics.Contacts(bs);
 				RunCoroutines(Phase.Fixed);
 			}
 			Each(bs, "Update");
@@ -234,7 +235,7 @@ namespace UnityEngine
 		}
 
 		static readonly Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
-		static MethodInfo[] Methods(Type t, string name)
+		internal static MethodInfo[] Methods(Type t, string name)
 		{
 			if (s_methods.TryGetValue((t, name), out MethodInfo[] ms)) return ms;
 			List<MethodInfo> l = new List<MethodInfo>();

@@ -1,4 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): physics — Physics, Ray, RaycastHit, LayerMask, colliders, Rigidbody, Gizmos. State only; nothing collides.
+// Stand-in for the Unity engine (UnityEngine): physics — Physics, Ray, RaycastHit, LayerMask, colliders, Rigidbody, Gizmos. State only, but for trigger contacts:
+// a behaviour with OnTriggerEnter gets it once when its object's collider comes to overlap another active collider
+// (spheres of the colliders' radii, or half the box's largest side, around their objects' world positions).
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +10,34 @@ namespace UnityEngine
 	{
 		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
+		static readonly HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+		internal static void Contacts(MonoBehaviour[] bs)
+		{
+			List<Collider> all = null;
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			foreach (MonoBehaviour b in bs)
+			{
+				if (b.m_destroyed || !b.isActiveAndEnabled || Engine.Methods(b.GetType(), "OnTriggerEnter").Length == 0) continue;
+				Collider mine = b.m_go.Find(typeof(Collider)) as Collider;
+				if (mine == null || !mine.enabled) continue;
+				if (all == null) { all = new List<Collider>(); foreach (Object o in Engine.SceneObjects(typeof(Collider), false)) all.Add((Collider)o); }
+				foreach (Collider c in all)
+				{
+					if (c == mine || !c.enabled || !c.gameObject.activeInHierarchy || Vector3.Distance(mine.transform.position, c.transform.position) > Radius(mine) + Radius(c)) continue;
+					now.Add((mine, c));
+					if (!s_touching.Contains((mine, c))) Engine.CallByName(b, "OnTriggerEnter", c, true, false);
+				}
+			}
+			s_touching.Clear();
+			s_touching.UnionWith(now);
+		}
+		static float Radius(Collider c)
+		{
+			if (c is SphereCollider s) return s.radius;
+			if (c is CapsuleCollider k) return k.radius;
+			if (c is BoxCollider x) return Math.Max(x.size.x, Math.Max(x.size.y, x.size.z)) / 2;
+			return 0.5f;
+		}
 		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = default(RaycastHit); return false; }

@@ -46,19 +46,40 @@ namespace UnityEngine
 			return o;
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
-		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>".
+		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
+		// the objects of serialized fields whose objects are not named after the field:
+		// "<child path> <Component on the root>.<field>" (an array or list field gets the child appended);
+		// and the components a prefab carries that nothing asks for by name (colliders): "<child path> <Component>".
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length != 3 || w[0].StartsWith("#")) continue;
-				string[] field = w[1].Split('.'), method = w[2].Split('.');
+				if (w.Length < 2 || w[0].StartsWith("#")) continue;
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				if (w.Length == 2 && w[1].IndexOf('.') < 0) { child.AddComponent(Engine.FindBehaviourType(w[1]) ?? typeof(Resources).Assembly.GetType("UnityEngine." + w[1])); continue; }
+				if (w.Length == 2) { SetField(g, child, w[1].Split('.')); continue; }
+				string[] field = w[1].Split('.'), method = w[2].Split('.');
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
 				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
 			}
+		}
+		static void SetField(GameObject g, GameObject child, string[] field)
+		{
+			Component c = g.GetComponent(Engine.FindBehaviourType(field[0]));
+			System.Reflection.FieldInfo f = c.GetType().GetField(field[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+			object v = t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : (object)child.GetComponent(t);
+			if (f.FieldType.IsArray)
+			{
+				Array old = (Array)f.GetValue(c), n = Array.CreateInstance(t, old == null ? 1 : old.Length + 1);
+				if (old != null) old.CopyTo(n, 0);
+				n.SetValue(v, n.Length - 1);
+				v = n;
+			}
+			else if (t != f.FieldType) { IList l = (IList)f.GetValue(c) ?? (IList)Activator.CreateInstance(f.FieldType); l.Add(v); v = l; }
+			f.SetValue(c, v);
 		}
 		static string ResourceFile(string path)
 		{
