@@ -18,6 +18,9 @@ namespace GameServer
 		public int StartLevel = 1;
 		public int StartGold;
 		public int StartJalsanix;
+		/// <summary>The guild war's phase open all of today (guildWarState: TimeEventManager.DailyTimeStateType, 0 play,
+		/// 3 reward; -1 none).</summary>
+		public int GuildWarState = -1;
 		/// <summary>The folder holding the settings file: what the GameServer hands out.</summary>
 		public string DataFolder = string.Empty;
 
@@ -39,6 +42,7 @@ namespace GameServer
 					case "startLevel": s.StartLevel = int.Parse(value); break;
 					case "startGold": s.StartGold = int.Parse(value); break;
 					case "startJalsanix": s.StartJalsanix = int.Parse(value); break;
+					case "guildWarState": s.GuildWarState = int.Parse(value); break;
 					case "persistentDataPath": s.PersistentDataPath = Path.GetFullPath(value, s.DataFolder); break;
 				}
 			}

@@ -46,18 +46,29 @@ namespace UnityEngine
 			return o;
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
-		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>".
+		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method> [<child path>]",
+		// the last word the object the method is given; or "<child path> <Component on the root>.<field>": the
+		// serialized field holds that child (or its component of the field's type).
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length != 3 || w[0].StartsWith("#")) continue;
-				string[] field = w[1].Split('.'), method = w[2].Split('.');
+				if (w.Length < 2 || w.Length > 4 || w[0].StartsWith("#")) continue;
+				string[] field = w[1].Split('.');
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				if (w.Length == 2)
+				{
+					System.Reflection.FieldInfo f = g.GetComponent(Engine.FindBehaviourType(field[0])).GetType().GetField(field[1], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+					f.SetValue(g.GetComponent(Engine.FindBehaviourType(field[0])), f.FieldType == typeof(GameObject) ? child : (object)child.GetComponent(f.FieldType));
+					continue;
+				}
+				string[] method = w[2].Split('.');
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
-				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
+				object d = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]);
+				if (w.Length == 4) d.GetType().GetField("mArgs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(d, new object[] { w[3] == "." ? g : g.transform.Find(w[3]).gameObject });
+				list.Add(d);
 			}
 		}
 		static string ResourceFile(string path)

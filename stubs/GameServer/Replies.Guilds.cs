@@ -1,0 +1,318 @@
+// Stand-in for the game's servers: the guild replies (home, lists, search, join and leave, grades, applicants,
+// settings, league ranking) and the guild war's lobby, record and reward, over the guilds the GameServer holds.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Xml.Linq;
+
+namespace GameServer
+{
+	public static partial class Replies
+	{
+		// Error codes of the guild replies (their English lines are in data/Text_Error_EN.csv).
+		const int NoSuchGuild = 5001, GuildNameTaken = 5002, GuildGoldShort = 5003, GuildFull = 5004, GuildNotAllowed = 5005, AlreadyInGuild = 5006;
+
+		static partial void AddGuilds()
+		{
+			Table["guildstate"] = GuildStateReply;
+			Table["getguildinfo"] = GetGuildInfo;
+			Table["getguildlist"] = (r, a) => GuildList(r.State.Guilds.Values.Where(g => g.Members.Count < Guild.MaxUser), "type", r.Int(1));
+			Table["searchguild"] = (r, a) => GuildList(r.State.Guilds.Values.Where(g => g.Name.Contains(r.Str(1), StringComparison.OrdinalIgnoreCase)), "type", r.Int(7));
+			Table["joinguild"] = JoinGuild;
+			Table["checkoverlapguild"] = (r, a) => Ok("d", new JsonObject { ["result"] = r.State.Guilds.Values.Any(g => g.Name == r.Str(1)) ? 1 : 0 });
+			Table["createguild"] = CreateGuild;
+			Table["leaveguild"] = LeaveGuild;
+			Table["appointguildgrade"] = AppointGrade;
+			Table["waitjoinlist"] = WaitJoinList;
+			Table["confirmguilduser"] = ConfirmGuildUser;
+			Table["changeguildinfo"] = ChangeGuildInfo;
+			Table["requestmaster"] = RequestMaster;
+			Table["leaguerank"] = LeagueRank;
+		}
+
+		static JsonObject Ok(string key, JsonObject row) { return new JsonObject { ["e"] = 0, [key] = new JsonArray(row) }; }
+		static JsonObject Error(int code) { return new JsonObject { ["e"] = code }; }
+
+		/// <summary>A number of data/EtcData.xml (the rows the client reads too), 0 when missing.</summary>
+		static int Etc(GameState s, string key)
+		{
+			XElement row = XDocument.Load(Path.Combine(s.Settings.DataFolder, "EtcData.xml")).Root.Elements("body").FirstOrDefault(b => (string)b.Attribute("Index") == key);
+			return row == null ? 0 : int.Parse((string)row.Attribute("Value"));
+		}
+
+		/// <summary>arg [AccountID]: d = the membership and the season's rounds (RevGuildstate).</summary>
+		static JsonObject GuildStateReply(Request r, Account a)
+		{
+			_ = r.Session.EmitAsync("eventinfo", EventInfo(r.State));
+			bool member = a.GuildIndex > 0 && r.State.Guilds.ContainsKey(a.GuildIndex);
+			return Ok("d", new JsonObject
+			{
+				["IsGuild"] = member ? 1 : 0, ["GuildIndex"] = member ? a.GuildIndex : 0,
+				["SeasonIndex"] = r.State.War.Season, ["TotalRound"] = GuildWar.TotalRound, ["CurrentRound"] = r.State.War.Round,
+			});
+		}
+
+		/// <summary>The guild war's season (dateinfo: this week) and, when the settings open one, its phase for all of
+		/// today (timeinfo), as RecvEventInfo reads them; the client pushes no request for it, so it goes out with guildstate.</summary>
+		static JsonObject EventInfo(GameState s)
+		{
+			JsonArray time = new JsonArray();
+			if (s.Settings.GuildWarState >= 0) { time.Add(new JsonObject { ["EventType"] = 0, ["Type"] = s.Settings.GuildWarState, ["StartTime"] = "0:0:0", ["EndTime"] = "23:59:59" }); }
+			return new JsonObject
+			{
+				["e"] = 0,
+				["dateinfo"] = new JsonArray(new JsonObject
+				{
+					["Index"] = s.War.Season, ["EventType"] = 0, ["Weekly"] = -1,
+					["StartDate"] = DateTime.Today.AddDays(-1).ToString("yyyy-M-d"), ["EndDate"] = DateTime.Today.AddDays(7).ToString("yyyy-M-d"),
+				}),
+				["timeinfo"] = time,
+			};
+		}
+
+		/// <summary>A guild row as RevGetguildinfo, RevGuildList and RecvRankGuild read it.</summary>
+		static JsonObject GuildRow(GameState s, Guild g)
+		{
+			return new JsonObject
+			{
+				["Index"] = g.Index, ["Name"] = g.Name, ["MarkA"] = g.MarkA, ["MarkB"] = g.MarkB, ["Nation"] = g.Nation, ["Level"] = 1,
+				["CurrentUser"] = g.Members.Count, ["MaxUser"] = Guild.MaxUser, ["JoinConditionType"] = g.JoinType, ["JoinCondition"] = g.JoinCondition,
+				["BeforeSeasonLeague"] = 0, ["BeforeSeasonRank"] = 0, ["BeforeSeasonScore"] = 0, ["NationWarScore"] = 0, ["Note"] = g.Note,
+				["CreateTime"] = g.Created, ["MasterAccountID"] = g.Master, ["League"] = g.League, ["CurrentRank"] = s.Rank(g), ["BeforeRank"] = 0,
+				["WarWinCount"] = g.WarWin, ["WarLoseCount"] = g.WarLose, ["WarWinScore"] = g.WarScore, ["GuildPower"] = g.Members.Count * 100,
+			};
+		}
+
+		/// <summary>A member row (RevGetguildinfo "ddd", RevGuildList "dd", RevConfirmguilduser "dd").</summary>
+		static JsonObject MemberRow(GameState s, Guild g, int id)
+		{
+			Account m = s.Accounts[id];
+			return new JsonObject
+			{
+				["AccountID"] = id, ["GuildIndex"] = g.Index, ["Nation"] = m.Nation, ["Grade"] = g.Grades[id], ["Level"] = m.UserLevel,
+				["TotalWin"] = 0, ["TotalLose"] = 0, ["Contribution"] = 0, ["NickName"] = m.NickName, ["JoinTime"] = g.Joined[id],
+				["IsNew"] = 0, ["Tier"] = 1, ["PrivateScore"] = 0,
+			};
+		}
+
+		static JsonArray MemberRows(GameState s, Guild g) { return new JsonArray(g.Members.Select(id => (JsonNode)MemberRow(s, g, id)).ToArray()); }
+
+		/// <summary>arg [AccountID, guildIndex, type]: the guild (dd) and its members (ddd); type is echoed.</summary>
+		static JsonObject GetGuildInfo(Request r, Account a)
+		{
+			Guild g;
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
+			JsonObject reply = Ok("d", new JsonObject { ["guildindex"] = g.Index, ["result"] = 1 });
+			reply["type"] = r.Int(2);
+			reply["dd"] = new JsonArray(GuildRow(r.State, g));
+			reply["ddd"] = MemberRows(r.State, g);
+			return reply;
+		}
+
+		/// <summary>Guilds with their members as RevGuildList / RevSearchguild read them (d, dd), the type echoed.</summary>
+		static JsonObject GuildList(IEnumerable<Guild> guilds, string typeKey, int type)
+		{
+			JsonArray d = new JsonArray(), dd = new JsonArray();
+			foreach (Guild g in guilds)
+			{
+				d.Add(GuildRow(g.State, g));
+				foreach (JsonNode m in MemberRows(g.State, g)) { dd.Add(m.DeepClone()); }
+			}
+			return new JsonObject { ["e"] = 0, [typeKey] = type, ["d"] = d, ["dd"] = dd };
+		}
+
+		/// <summary>arg [AccountID, guildIndex]: a free guild takes the player in; one that accepts keeps the request
+		/// for its leaders (waitjoinlist); a closed or full one refuses.</summary>
+		static JsonObject JoinGuild(Request r, Account a)
+		{
+			Guild g;
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
+			if (a.GuildIndex > 0) { return Error(AlreadyInGuild); }
+			if (g.Members.Count >= Guild.MaxUser) { return Error(GuildFull); }
+			if (g.JoinType == Guild.Free) { g.Add(a, 0); }
+			else if (g.JoinType == Guild.Accept) { g.Applicants[a.AccountID] = Now(); }
+			else { return Error(GuildNotAllowed); }
+			return Ok("d", new JsonObject { ["result"] = 1, ["guildindex"] = g.Index, ["joinconditiontype"] = g.JoinType });
+		}
+
+		static string Now() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }
+
+		/// <summary>arg [AccountID, name, markA, markB, nation, joinType, joinPoint, notice]: a new guild led by the
+		/// player, paid with EtcData's RequireGoldGuildCreation.</summary>
+		static JsonObject CreateGuild(Request r, Account a)
+		{
+			int cost = Etc(r.State, "RequireGoldGuildCreation");
+			if (r.State.Guilds.Values.Any(x => x.Name == r.Str(1))) { return Error(GuildNameTaken); }
+			if (a.GuildIndex > 0) { return Error(AlreadyInGuild); }
+			if (a.Gold < cost) { return Error(GuildGoldShort); }
+			a.Gold -= cost;
+			Guild g = new Guild
+			{
+				State = r.State, Index = r.State.NextGuildIndex++, Name = r.Str(1), MarkA = r.Int(2), MarkB = r.Int(3), Nation = a.Nation,
+				JoinType = r.Int(5), JoinCondition = r.Int(6), Note = r.Str(7), Master = a.AccountID,
+			};
+			r.State.Guilds[g.Index] = g;
+			g.Add(a, Guild.Leader);
+			JsonObject reply = Ok("d", new JsonObject { ["result"] = 1, ["guildindex"] = g.Index });
+			reply["dd"] = new JsonArray(GuildRow(r.State, g));
+			reply["ddd"] = MemberRows(r.State, g);
+			return reply;
+		}
+
+		/// <summary>arg [AccountID, guildIndex, type]: type 0 the player leaves (a leader only when alone, else he hands
+		/// over first), type 1 a leader or joint leader kicks the member AccountID; type is echoed.</summary>
+		static JsonObject LeaveGuild(Request r, Account a)
+		{
+			Guild g;
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(r.Int(0))) { return Error(NoSuchGuild); }
+			int target = r.Int(0), type = r.Int(2);
+			if (type == 1 ? !g.Grades.ContainsKey(a.AccountID) || g.Grades[a.AccountID] <= g.Grades[target] : target != a.AccountID) { return Error(GuildNotAllowed); }
+			if (type == 0 && g.Master == target && g.Members.Count > 1) { return Error(GuildNotAllowed); }
+			g.Remove(r.State.Accounts[target]);
+			if (g.Members.Count == 0) { r.State.Guilds.Remove(g.Index); }
+			return new JsonObject { ["e"] = 0, ["type"] = type };
+		}
+
+		/// <summary>arg [AccountID, targetID, guildIndex, grade, type]: a higher grade sets a lower member's grade; Leader
+		/// hands the guild over (the old leader becomes joint leader). d = both new grades, type echoed.</summary>
+		static JsonObject AppointGrade(Request r, Account a)
+		{
+			Guild g;
+			int target = r.Int(1), grade = r.Int(3);
+			if (!r.State.Guilds.TryGetValue(r.Int(2), out g) || !g.Members.Contains(target)) { return Error(NoSuchGuild); }
+			int mine = g.Grades.GetValueOrDefault(a.AccountID, -1);
+			if (target == a.AccountID || mine <= g.Grades[target] || grade < 0 || grade > mine) { return Error(GuildNotAllowed); }
+			g.Grades[target] = grade;
+			if (grade == Guild.Leader) { g.Grades[a.AccountID] = Guild.Leader - 1; g.Master = target; }
+			JsonObject reply = Ok("d", new JsonObject
+			{
+				["guildindex"] = g.Index, ["accountid"] = a.AccountID, ["grade"] = g.Grades[a.AccountID], ["tagetaccountid"] = target, ["targetgrade"] = grade,
+			});
+			reply["type"] = r.Int(4);
+			return reply;
+		}
+
+		/// <summary>arg [AccountID, guildIndex]: the join requests (dd), for a leader or joint leader.</summary>
+		static JsonObject WaitJoinList(Request r, Account a)
+		{
+			Guild g;
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
+			if (g.Grades.GetValueOrDefault(a.AccountID, -1) < Guild.Leader - 1) { return Error(GuildNotAllowed); }
+			JsonArray dd = new JsonArray();
+			foreach (KeyValuePair<int, string> ap in g.Applicants)
+			{
+				Account m = r.State.Accounts[ap.Key];
+				dd.Add(new JsonObject { ["GuildIndex"] = g.Index, ["AccountID"] = m.AccountID, ["NickName"] = m.NickName, ["Level"] = m.UserLevel, ["PrivateScore"] = 0, ["RequestTime"] = ap.Value });
+			}
+			return new JsonObject { ["e"] = 0, ["dd"] = dd };
+		}
+
+		/// <summary>arg [AccountID, targetID, isAccept, guildIndex]: the request is taken off the list; accepted, the
+		/// applicant becomes a member (dd) unless the guild is full or he joined another meanwhile.</summary>
+		static JsonObject ConfirmGuildUser(Request r, Account a)
+		{
+			Guild g;
+			int target = r.Int(1), accept = r.Int(2);
+			if (!r.State.Guilds.TryGetValue(r.Int(3), out g) || !g.Applicants.ContainsKey(target)) { return Error(NoSuchGuild); }
+			if (g.Grades.GetValueOrDefault(a.AccountID, -1) < Guild.Leader - 1) { return Error(GuildNotAllowed); }
+			Account m = r.State.Accounts[target];
+			if (accept == 1 && g.Members.Count >= Guild.MaxUser) { return Error(GuildFull); }
+			g.Applicants.Remove(target);
+			if (accept == 1 && m.GuildIndex > 0) { return Error(AlreadyInGuild); }
+			JsonObject reply = Ok("d", new JsonObject { ["isjoin"] = accept });
+			if (accept == 1)
+			{
+				g.Add(m, 0);
+				reply["dd"] = new JsonArray(MemberRow(r.State, g, target));
+			}
+			return reply;
+		}
+
+		/// <summary>arg [AccountID, guildIndex, markA, markB, joinType, joinPoint, note]: the leader's new settings.</summary>
+		static JsonObject ChangeGuildInfo(Request r, Account a)
+		{
+			Guild g;
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
+			if (g.Master != a.AccountID) { return Error(GuildNotAllowed); }
+			g.MarkA = r.Int(2); g.MarkB = r.Int(3); g.JoinType = r.Int(4); g.JoinCondition = r.Int(5); g.Note = r.Str(6);
+			return new JsonObject { ["e"] = 0 };
+		}
+
+		/// <summary>arg [AccountID, guildIndex]: a member asks for the leadership; the request is kept for the leader.</summary>
+		static JsonObject RequestMaster(Request r, Account a)
+		{
+			Guild g;
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return Error(NoSuchGuild); }
+			if (g.Master == a.AccountID) { return Error(GuildNotAllowed); }
+			g.MasterRequests.Add(a.AccountID);
+			return new JsonObject { ["e"] = 0 };
+		}
+
+		/// <summary>arg [AccountID, league, startRank]: the guilds of that league from startRank on, best first.</summary>
+		static JsonObject LeagueRank(Request r, Account a)
+		{
+			JsonArray d = new JsonArray();
+			foreach (Guild g in r.State.Ranked().Where(g => g.League == r.Int(1)).Skip(Math.Max(0, r.Int(2) - 1)).Take(20)) { d.Add(GuildRow(r.State, g)); }
+			return new JsonObject { ["e"] = 0, ["d"] = d };
+		}
+	}
+
+	/// <summary>A guild the GameServer holds: its settings, members with their grades (GuildManager.GuildMyPosition:
+	/// 0 Recon .. 3 Leader), join requests and war record.</summary>
+	public sealed partial class Guild
+	{
+		public const int MaxUser = 30, Leader = 3;
+		/// <summary>Join rules (GuildManager.JoinType).</summary>
+		public const int Accept = 0, Free = 1;
+		public GameState State;
+		public int Index;
+		public string Name = string.Empty;
+		public int MarkA, MarkB, Nation, JoinType, JoinCondition, Master;
+		public string Note = string.Empty;
+		public string Created = DateTime.Now.ToString("yyyy-MM-dd");
+		/// <summary>The league (GuildManager.LeagueType; new guilds play in league 1) and the war record.</summary>
+		public int League = 1, WarWin, WarLose, WarScore;
+		public readonly List<int> Members = new List<int>();
+		public readonly Dictionary<int, int> Grades = new Dictionary<int, int>();
+		public readonly Dictionary<int, string> Joined = new Dictionary<int, string>();
+		/// <summary>Join requests: AccountID and the time asked.</summary>
+		public readonly Dictionary<int, string> Applicants = new Dictionary<int, string>();
+		public readonly List<int> MasterRequests = new List<int>();
+
+		public void Add(Account a, int grade)
+		{
+			Members.Add(a.AccountID);
+			Grades[a.AccountID] = grade;
+			Joined[a.AccountID] = DateTime.Now.ToString("yyyy-MM-dd");
+			a.GuildIndex = Index;
+			foreach (Guild g in State.Guilds.Values) { g.Applicants.Remove(a.AccountID); }
+		}
+
+		public void Remove(Account a)
+		{
+			Members.Remove(a.AccountID);
+			Grades.Remove(a.AccountID);
+			a.GuildIndex = -1;
+		}
+	}
+
+	/// <summary>The guild war's season as the GameServer keeps it.</summary>
+	public sealed partial class GuildWar
+	{
+		public const int TotalRound = 10;
+		public int Season = 1, Round;
+	}
+
+	public sealed partial class GameState
+	{
+		public readonly GuildWar War = new GuildWar();
+		public readonly Dictionary<int, Guild> Guilds = new Dictionary<int, Guild>();
+		public int NextGuildIndex = 1;
+
+		/// <summary>Guilds by war score, then by size: the league ranking.</summary>
+		public List<Guild> Ranked() { return Guilds.Values.OrderByDescending(g => g.WarScore).ThenByDescending(g => g.Members.Count).ThenBy(g => g.Index).ToList(); }
+		public int Rank(Guild g) { return Ranked().Where(x => x.League == g.League).ToList().IndexOf(g) + 1; }
+	}
+}
