@@ -146,6 +146,13 @@ namespace GameServer
 		/// <summary>The deck the account fights PvP with (changepvpdeck).</summary>
 		public int PvpDeck;
 
+		/// <summary>Whether the hero stands in a team of any deck.</summary>
+		public bool InTeam(int mobAccountID)
+		{
+			foreach (Team[] deck in Decks) { foreach (Team t in deck) { if (Array.IndexOf(t.Slots, mobAccountID) >= 0) { return true; } } }
+			return false;
+		}
+
 		public int DeckHeroCount(int deck)
 		{
 			int n = 0;

@@ -91,7 +91,7 @@ namespace GameServer
 			{
 				XElement mob = Mob(r, h.MobIndex);
 				int rating = Num(mob, "Rating");
-				if (rating < 1 || rating > 4 || r.Int(rating) != 1 || h.IsLock != 0 || a.Deck.Contains(h.MobAccountID) || (r.Int(5) == 1 && h.MobLevel >= 20)) { continue; }
+				if (rating < 1 || rating > 4 || r.Int(rating) != 1 || h.IsLock != 0 || a.InTeam(h.MobAccountID) || (r.Int(5) == 1 && h.MobLevel >= 20)) { continue; }
 				count[rating]++;
 				gold += Num(mob, "Price");
 				a.RemoveHero(h);
@@ -137,12 +137,11 @@ namespace GameServer
 
 		public Hero Hero(int mobAccountID) { return Heroes.Find(h => h.MobAccountID == mobAccountID); }
 
-		/// <summary>The hero leaves the account and its deck slot.</summary>
+		/// <summary>The hero leaves the account and its team slots.</summary>
 		public void RemoveHero(Hero h)
 		{
 			Heroes.Remove(h);
-			int slot = Deck.IndexOf(h.MobAccountID);
-			if (slot >= 0) { Deck[slot] = -1; }
+			foreach (Team[] deck in Decks) { foreach (Team t in deck) { int slot = Array.IndexOf(t.Slots, h.MobAccountID); if (slot >= 0) { t.Slots[slot] = -1; } } }
 		}
 	}
 

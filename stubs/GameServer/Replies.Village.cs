@@ -20,7 +20,7 @@ namespace GameServer
 		/// <summary>Seconds each of the four time bonuses waits after the one before (UITimeBonus.WaitTime).</summary>
 		public static readonly int[] TimeBonusWait = { 5 * 60, 30 * 60, 60 * 60, 120 * 60 };
 		/// <summary>Error codes of the Village's requests (Text_Error_EN.csv).</summary>
-		public const int ErrNotYet = 1001, ErrNoJalsanix = 1002;
+		public const int ErrNotYet = 1001;
 
 		/// <summary>The time bonus as timebonusinfo and townstate's TimeBonus carry it: State = the next bonus
 		/// (4: all taken), RemainTimeSec until it opens, GetRewardTimeBonus = the bonuses taken.</summary>
