@@ -125,7 +125,8 @@ namespace EUtil
 	public enum ConstraintType { Gift = 1, Gift_Everyday = 2, Everyday = 10, OneTimeOnly = 30, CountLimit = 40, TimeLimit = 70 }
 	// The daily package lock: bought and ResetRemainTime >= 0 (UIShop's type 70).
 	public enum ShopConstraintType { DayOnlyone = 70 }
-	public enum ShopItemType { CharNickChange = 1 }
+	// = the ProductType UIShop.SetItemClick checks for the nickname change.
+	public enum ShopItemType { CharNickChange = 1101 }
 	public enum RandomBoxEffectType { Shop, MailBox }
 	public enum RewardType
 	{

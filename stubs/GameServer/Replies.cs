@@ -47,8 +47,6 @@ namespace GameServer
 			["minigamereward"] = (r, a) => { a.Gold += r.Int(1); return new JsonObject { ["e"] = 0, ["a"] = a.Gold }; },
 			["herolist"] = HeroList,
 			["townstate"] = TownState,
-			// WebManager.RecvLimitProductList: the shop's limited products; none are limited here.
-			["limitproductlist"] = (r, a) => new JsonObject { ["e"] = 0, ["Product_LimitList"] = new JsonArray() },
 		};
 
 		/// <summary>Heroes a new master starts with (MobData rows of data/), all in team 0 of deck 0.</summary>
@@ -110,7 +108,7 @@ namespace GameServer
 					["AllDungeonClearCount"] = 0, ["IsAllDungeonClear"] = 0, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
 					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = -1, ["ClearDungeonIndex"] = -1,
 					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
-					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
+					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = a.RaidCoin, ["DuelCoin"] = a.DuelCoin, ["DuelScore"] = 0,
 					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = 0, ["MaxMasterSkillPoint"] = 0, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,
 				},

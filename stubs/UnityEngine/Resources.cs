@@ -46,15 +46,24 @@ namespace UnityEngine
 			return o;
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
-		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>".
+		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
+		// "<child path> <Component on the root>.<field>" names the object of that field (before the field is filled).
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length != 3 || w[0].StartsWith("#")) continue;
-				string[] field = w[1].Split('.'), method = w[2].Split('.');
+				if (w.Length < 2 || w.Length > 3 || w[0].StartsWith("#")) continue;
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
+				string[] field = w[1].Split('.');
+				if (w.Length == 2)
+				{
+					Component owner = g.GetComponent(Engine.FindBehaviourType(field[0]));
+					System.Reflection.FieldInfo f = owner.GetType().GetField(field[1]);
+					f.SetValue(owner, f.FieldType == typeof(GameObject) ? (object)child : f.FieldType == typeof(Transform) ? child.transform : child.GetComponent(f.FieldType));
+					continue;
+				}
+				string[] method = w[2].Split('.');
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
 				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));

@@ -6,7 +6,7 @@
 //   StoreInventory.BuyItem(itemId[, payload])   next frame: unknown item or store not initialized ->
 //     OnUnexpectedStoreError(1); StoreStandIn.NextPurchaseSucceeds (cleared after one use) ->
 //     OnMarketPurchase(item, payload, extra{"originalJson","signature"}); otherwise OnMarketPurchaseCancelled(item).
-//   Only tests set StoreStandIn.NextPurchaseSucceeds. A MarketItem shows its catalog price as
+//   Only tests set StoreStandIn.NextPurchaseSucceeds. A MarketItem shows its catalog price (two decimals) as
 //   MarketPriceAndCurrency; MarketTitle and MarketCurrencyCode stay empty (no market answers here).
 using System;
 using System.Collections.Generic;
@@ -103,7 +103,7 @@ namespace Soomla.Store
 		{
 			ProductId = productId;
 			Price = price;
-			MarketPriceAndCurrency = price.ToString(CultureInfo.InvariantCulture);
+			MarketPriceAndCurrency = price.ToString("0.00", CultureInfo.InvariantCulture);
 			MarketTitle = string.Empty;
 			MarketCurrencyCode = string.Empty;
 		}

@@ -1,0 +1,96 @@
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The shop jobs, driven as the player drives them from the Village's Shop button.
+public class ShopTests : IClassFixture<ServerFixture>
+{
+	const string Shop = "UI/UIChild/UIShop/";
+	const string Grid = Shop + "tTop/ScrollView/Grid/";
+	const string Special = "UI/UIChild/UIShopSpecial/";
+	readonly ServerFixture f;
+	public ShopTests(ServerFixture f) { this.f = f; }
+
+	// A row the shop has made (Find would make a missing child of a placeholder).
+	static bool Row(string index)
+	{
+		GameObject grid = UIShop.GetActive() ? PlayerStart.Find(Grid.TrimEnd('/')) : null;
+		return grid != null && grid.transform.Cast<Transform>().Any(c => c.name == index);
+	}
+	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	Account Acc(string nick) { lock (f.Host.State) { return f.Host.State.Accounts.Values.First(a => a.NickName == nick); } }
+
+	void OpenShop(string nick, int gold, int jalsanix)
+	{
+		f.NewPlayerInVillage(nick, 4, gold, jalsanix);
+		ServerFixture.Click("UI/Village/btns/StoreBtn");
+		Assert.True(ServerFixture.Until(() => Row("6002")), "" + Engine.LastException);
+	}
+
+	// Buys the product of the row on the open tab through its detail popup.
+	static void Buy(string index)
+	{
+		ServerFixture.Click(Grid + index + "/Right/BuyBtn");
+		Assert.True(UIShopSpecial.GetActive());
+		ServerFixture.Click(Special + "buy_btn");
+	}
+
+	static bool PopupSays(string key) { return UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == LangData.Get(key); }
+
+	[Fact]
+	public void TabsListTheirProductsAndAGiftTakenShowsItsPrice()
+	{
+		OpenShop("Shopper1", 0, 0);
+		Assert.Equal("Gold Package", Label(Grid + "6001/Right/Name"));
+		Assert.Equal(LangData.Get("Text_846"), Label(Grid + "6002/Right/BuyBtn/Price"));
+		ServerFixture.Click(Shop + "Tab5");
+		Assert.True(ServerFixture.Until(() => Row("6036")));
+		Assert.Equal("0.99", Label(Grid + "6031/Right/BuyBtn/Price"));
+		ServerFixture.Click(Shop + "Tab2");
+		Assert.True(ServerFixture.Until(() => Row("6002")));
+
+		// The daily gift is free: taken, it costs its price until tomorrow, also in a shop opened again.
+		Buy("6002");
+		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
+		Assert.Equal(40, Managers.I.UserInfo.CurrentActionPoint);
+		Assert.Equal("500", Label(Grid + "6002/Right/BuyBtn/Price"));
+		UIShop.SetActive(false, EUtil.ShopTab.None);
+		ServerFixture.Click("UI/Village/btns/StoreBtn");
+		Assert.True(ServerFixture.Until(() => Row("6002")));
+		Assert.Equal("500", Label(Grid + "6002/Right/BuyBtn/Price"));
+	}
+
+	[Fact]
+	public void BuyingWithGemsPaysAndGives()
+	{
+		OpenShop("Shopper2", 1000, 150);
+		Buy("6001");
+		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
+		Assert.Equal(6000, Managers.I.UserInfo.Gold);
+		Assert.Equal(50, Managers.I.UserInfo.Jalsanix);
+		Assert.Equal("50", Label("UI/TopInfos/JalsanixCount/Label"));
+		Assert.Equal(6000, Acc("Shopper2").Gold);
+
+		// A random box: the heroes drawn from MobData join the account, and the cards are shown.
+		ServerFixture.Click(Shop + "Tab3");
+		Assert.True(ServerFixture.Until(() => Row("6011")));
+		Buy("6011");
+		Assert.True(ServerFixture.Until(() => UIItemEffect.GetActive()), "" + Engine.LastException);
+		Assert.Equal(9, Managers.I.UserInfo.Heros.Count);
+		Assert.Equal(9, Acc("Shopper2").Heroes.Count);
+		Assert.Equal(0, Managers.I.UserInfo.Jalsanix);
+	}
+
+	[Fact]
+	public void TooFewGemsSaysSoAndBuysNothing()
+	{
+		OpenShop("Shopper3", 0, 10);
+		Buy("6001");
+		Assert.True(PopupSays("Text_474"));
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		ServerFixture.Until(() => false, 1f);
+		Assert.False(UIShopSpecial.GetActive());
+		Assert.Equal(10, Acc("Shopper3").Jalsanix);
+	}
+}
