@@ -93,4 +93,31 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.False(UIShopSpecial.GetActive());
 		Assert.Equal(10, Acc("Shopper3").Jalsanix);
 	}
+
+	[Fact]
+	public void BoughtNicknameChangeRenamesUnlessTheNameIsTaken()
+	{
+		lock (f.Host.State) { f.Host.State.Login("someone-else").NickName = "TakenName"; }
+		OpenShop("Shopper4", 0, 300);
+		ServerFixture.Click(Shop + "Tab6");
+		Assert.True(ServerFixture.Until(() => Row("6041")));
+		Buy("6041");
+		Assert.True(UINickPopup.GetActive());
+		const string Nick = "UI/UIChild/UINickPopup/";
+		ServerFixture.Type(Nick + "Input", "admin");
+		ServerFixture.Click(Nick + "yes");
+		Assert.Equal(LangData.Get("Text_1226"), Label(Nick + "Error"));
+
+		ServerFixture.Type(Nick + "Input", "TakenName");
+		ServerFixture.Click(Nick + "yes");
+		Assert.True(ServerFixture.Until(() => PopupSays("Text_1243")));
+		Assert.Equal(300, Acc("Shopper4").Jalsanix);
+
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		ServerFixture.Type(Nick + "Input", "Renamed4");
+		ServerFixture.Click(Nick + "yes");
+		Assert.True(ServerFixture.Until(() => !UINickPopup.GetActive()));
+		Assert.Equal("Lv.4 Renamed4", Label("UI/TopInfos/Left/Profile/Name"));
+		Assert.Equal(200, Acc("Renamed4").Jalsanix);
+	}
 }
