@@ -120,4 +120,24 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.Equal("Lv.4 Renamed4", Label("UI/TopInfos/Left/Profile/Name"));
 		Assert.Equal(200, Acc("Renamed4").Jalsanix);
 	}
+
+	[Fact]
+	public void RealMoneyPurchaseGivesOnlyWhatTheStorePaid()
+	{
+		OpenShop("Shopper5", 0, 0);
+		ServerFixture.Click(Shop + "Tab5");
+		Assert.True(ServerFixture.Until(() => Row("6031")));
+		// The store answers unpaid: the loading screen goes and nothing is given.
+		Buy("6031");
+		Assert.True(ServerFixture.Until(() => !UILoading.GetActive()));
+		ServerFixture.Until(() => false, 1f);
+		Assert.Equal(0, Acc("Shopper5").Jalsanix);
+		Assert.False(UIPopup.GetActive());
+
+		Soomla.Store.StoreStandIn.NextPurchaseSucceeds = true;
+		Buy("6031");
+		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
+		Assert.Equal(100, Managers.I.UserInfo.Jalsanix);
+		Assert.Equal(100, Acc("Shopper5").Jalsanix);
+	}
 }
