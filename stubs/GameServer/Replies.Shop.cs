@@ -19,6 +19,8 @@ namespace GameServer
 		public const int ErrNotEnoughMoney = 106010;
 		/// <summary>A store receipt that is not for the product asked for, or used before.</summary>
 		public const int ErrBadReceipt = 106011;
+		/// <summary>A product of ConstraintType 10/30/40 bought ConstraintValues times.</summary>
+		public const int ErrSoldOut = 106012;
 
 		static partial void AddShop()
 		{
@@ -53,6 +55,10 @@ namespace GameServer
 			if ((ct == 1 || ct == 2) && FreeRemainTime(p, a) <= 0) { cost = 0; }
 			int money = (int)price.Attribute("MoneyType");
 			if (money == 2 || a.Money(money) < cost) { return new JsonObject { ["e"] = ErrNotEnoughMoney }; }
+			if ((ct == 10 || ct == 30 || ct == 40) && a.Bought.TryGetValue(r.Int(1), out Account.Purchase b) && b.Count >= (int)p.Attribute("ConstraintValues"))
+			{
+				return new JsonObject { ["e"] = ErrSoldOut };
+			}
 			a.AddMoney(money, -cost);
 			return Give(r, a, p, money, cost);
 		}

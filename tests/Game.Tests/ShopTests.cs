@@ -140,4 +140,21 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.Equal(100, Managers.I.UserInfo.Jalsanix);
 		Assert.Equal(100, Acc("Shopper5").Jalsanix);
 	}
+
+	[Fact]
+	public void SpecialPackageFromTheVillageSellsOnce()
+	{
+		f.NewPlayerInVillage("Shopper6", 4, 0, 250);
+		const string Btn = "UI/Village/Bottom/Left/SpecialItems/Special_ItemBtn1";
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find(Btn) != null && Label(Btn + "/Label") == "Special Package"));
+		ServerFixture.Click(Btn);
+		Assert.Equal("25,000 Gold", Label(Special + "itemcontentTable/UIShopSpecialItem(Clone)/label2"));
+		ServerFixture.Click(Special + "buy_btn");
+		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
+		Assert.Equal(25000, Managers.I.UserInfo.Gold);
+		Assert.Equal(50, Acc("Shopper6").Jalsanix);
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		ServerFixture.Click(Btn);
+		Assert.False(PlayerStart.Find(Special + "buy_btn").GetComponent<UIButton>().isEnabled);
+	}
 }
