@@ -58,11 +58,11 @@ namespace GameServer
 			a.ClearLevels.TryGetValue(key, out before);
 			a.ClearLevels[key] = Math.Max(before, level);
 			bool openNext = false;
-			int stages = Rows(r, "DungeonData").FindAll(s => s["ChapterIndex"] == chapter.ToString()).Count;
+			int stages = RowMaps(r, "DungeonData").FindAll(s => s["ChapterIndex"] == chapter.ToString()).Count;
 			if (chapter == a.ClearChapter && dungeon >= a.ClearDungeon)
 			{
 				a.ClearDungeon = dungeon;
-				if (dungeon == stages - 1 && Rows(r, "ChapterData").Exists(c => c["ChapterIndex"] == (chapter + 1).ToString()))
+				if (dungeon == stages - 1 && RowMaps(r, "ChapterData").Exists(c => c["ChapterIndex"] == (chapter + 1).ToString()))
 				{
 					a.ClearChapter = chapter + 1;
 					a.ClearDungeon = 0;
@@ -95,8 +95,8 @@ namespace GameServer
 			bool up = false;
 			while (true)
 			{
-				Dictionary<string, string> now = Rows(r, "User_LevelUpEXPData").Find(l => l["UserLevel"] == a.UserLevel.ToString());
-				Dictionary<string, string> next = Rows(r, "User_LevelUpEXPData").Find(l => l["UserLevel"] == (a.UserLevel + 1).ToString());
+				Dictionary<string, string> now = RowMaps(r, "User_LevelUpEXPData").Find(l => l["UserLevel"] == a.UserLevel.ToString());
+				Dictionary<string, string> next = RowMaps(r, "User_LevelUpEXPData").Find(l => l["UserLevel"] == (a.UserLevel + 1).ToString());
 				if (now == null || next == null || a.Exp < int.Parse(now["RequireEXP"])) { break; }
 				a.Exp -= int.Parse(now["RequireEXP"]);
 				a.UserLevel++;
@@ -128,19 +128,19 @@ namespace GameServer
 
 		static Dictionary<string, string> Stage(Request r, int chapter, int dungeon)
 		{
-			return Rows(r, "DungeonData").Find(s => s["ChapterIndex"] == chapter.ToString() && s["DungeonIndex"] == dungeon.ToString());
+			return RowMaps(r, "DungeonData").Find(s => s["ChapterIndex"] == chapter.ToString() && s["DungeonIndex"] == dungeon.ToString());
 		}
 
 		/// <summary>An EtcData value by its name (0 when the table has no row of it).</summary>
 		static int Etc(Request r, string name)
 		{
-			Dictionary<string, string> row = Rows(r, "EtcData").Find(e => e["Index"] == name);
+			Dictionary<string, string> row = RowMaps(r, "EtcData").Find(e => e["Index"] == name);
 			return row == null ? 0 : (int)double.Parse(row["Value"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		static readonly Dictionary<string, List<Dictionary<string, string>>> s_tables = new Dictionary<string, List<Dictionary<string, string>>>();
 		/// <summary>The rows of a data/ table (one &lt;body&gt; a row) as name/value pairs, read once.</summary>
-		static List<Dictionary<string, string>> Rows(Request r, string table)
+		static List<Dictionary<string, string>> RowMaps(Request r, string table)
 		{
 			string file = Path.Combine(r.State.Settings.DataFolder, table + ".xml");
 			List<Dictionary<string, string>> rows;

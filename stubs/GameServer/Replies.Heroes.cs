@@ -24,13 +24,6 @@ namespace GameServer
 			Table["addheroinven"] = AddHeroInven;
 		}
 
-		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
-		static IEnumerable<XElement> Rows(Request r, string table, string key = null, string value = null)
-		{
-			return XDocument.Load(Path.Combine(r.State.Settings.DataFolder, table + ".xml")).Root.Elements("body")
-				.Where(b => key == null || (string)b.Attribute(key) == value);
-		}
-		static int Num(XElement row, string attr) { return row == null ? 0 : int.Parse((string)row.Attribute(attr)); }
 		static XElement Mob(Request r, int mobIndex) { return Rows(r, "MobData", "Index", mobIndex.ToString()).FirstOrDefault(); }
 
 		/// <summary>arg [AccountID, MasterIndex]: an owned master becomes the selected one.</summary>
