@@ -110,13 +110,13 @@ namespace GameServer
 					["AllDungeonClearCount"] = 0, ["IsAllDungeonClear"] = 0, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
 					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = -1, ["ClearDungeonIndex"] = -1,
 					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
-					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
+					["FriendShipPoint"] = a.FriendshipPoint, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
 					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = 0, ["MaxMasterSkillPoint"] = 0, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,
 				},
 				["PvPInfo"] = new JsonObject { ["Ranking"] = 0, ["IsPvPJoin"] = 0 },
 				["AchievementInfo"] = new JsonArray(),
-				["ChannelInfo"] = new JsonObject { ["Language"] = r.Int(2), ["ChannelNumber"] = 1 },
+				["ChannelInfo"] = new JsonObject { ["Language"] = a.ChatLanguage = r.Int(2), ["ChannelNumber"] = a.ChatChannel },
 				["userleagueinfo"] = new JsonArray(),
 				["dungeoninfo"] = new JsonArray(),
 				["masterinfo"] = a.MasterIndex < 0 ? new JsonArray() : new JsonArray(new JsonObject { ["MasterIndex"] = a.MasterIndex }),
@@ -162,7 +162,7 @@ namespace GameServer
 			{
 				["e"] = 0,
 				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
-				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Count > 0 ? 1 : 0, ["IsRequestFriend"] = 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
+				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Exists(m => !m.Got) ? 1 : 0, ["IsRequestFriend"] = a.FriendRequests.Count > 0 ? 1 : 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};
 		}
 	}
@@ -207,6 +207,7 @@ namespace GameServer
 			Account made = new Account { AccountID = NextAccountID++, UserID = userID, UserLevel = Settings.StartLevel, Gold = Settings.StartGold, Jalsanix = Settings.StartJalsanix };
 			if (made.UserLevel >= 2) { for (int i = 1; i <= 13; i++) { made.Tutorials.Add(i); } }
 			Accounts[made.AccountID] = made;
+			PostWelcome(made);
 			return made;
 		}
 	}

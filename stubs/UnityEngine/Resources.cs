@@ -52,6 +52,7 @@ namespace UnityEngine
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length == 2 && !w[0].StartsWith("#")) { SetField(g, w[0], w[1].Split('.')); continue; }
 				if (w.Length != 3 || w[0].StartsWith("#")) continue;
 				string[] field = w[1].Split('.'), method = w[2].Split('.');
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
@@ -59,6 +60,24 @@ namespace UnityEngine
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
 				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
 			}
+		}
+		// "<child path> <Component on the root>.<field>": the field holds that child (an array field gets it appended).
+		static void SetField(GameObject g, string path, string[] field)
+		{
+			GameObject child = g.transform.Find(path).gameObject;
+			Component c = g.GetComponent(Engine.FindBehaviourType(field[0]));
+			System.Reflection.FieldInfo f = c.GetType().GetField(field[1]);
+			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+			object v = t == typeof(GameObject) ? child : (object)child.GetComponent(t);
+			if (f.FieldType.IsArray)
+			{
+				Array old = (Array)f.GetValue(c) ?? Array.CreateInstance(t, 0);
+				Array a = Array.CreateInstance(t, old.Length + 1);
+				old.CopyTo(a, 0);
+				a.SetValue(v, old.Length);
+				v = a;
+			}
+			f.SetValue(c, v);
 		}
 		static string ResourceFile(string path)
 		{
