@@ -28,7 +28,6 @@ namespace GameServer
 			Table["getpostgift"] = GetPostGift;
 			Table["getpostgiftall"] = GetPostGiftAll;
 			Table["friendlist"] = FriendList;
-			Table["refreshfriendlist"] = RefreshFriendList;
 			Table["findfriend"] = FindFriend;
 			Table["requestaddfriend"] = RequestAddFriend;
 			Table["acceptfriend"] = AcceptFriend;
@@ -127,14 +126,6 @@ namespace GameServer
 				["RequestList"] = FriendInfos(r.State, a, a.FriendRequests),
 				["RecommendList"] = FriendInfos(r.State, a, Recommended(r.State, a)),
 			};
-		}
-
-		/// <summary>arg [AccountID, EUtil.FrinedType]: one of the three lists again.</summary>
-		static JsonObject RefreshFriendList(Request r, Account a)
-		{
-			int type = r.Int(1);
-			List<int> ids = type == 0 ? a.Friends : type == 1 ? a.FriendRequests : Recommended(r.State, a);
-			return new JsonObject { ["e"] = 0, ["RequestType"] = type, ["ListInfo"] = FriendInfos(r.State, a, ids) };
 		}
 
 		/// <summary>arg [AccountID, nickname, EUtil.FindUserType]: the player of that nickname.</summary>

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -7,6 +12,7 @@ using Xunit;
 public class SocialTests : IClassFixture<ServerFixture>
 {
 	const string Box = "UI/UIChild/UIMailBox/";
+	const string Friends = "UI/UIChild/UIFriendList/";
 	readonly ServerFixture f;
 	public SocialTests(ServerFixture f) { this.f = f; }
 
@@ -14,6 +20,135 @@ public class SocialTests : IClassFixture<ServerFixture>
 	// Until the screen is up and started (its Start runs on the frame after it opens).
 	static void Shown(System.Func<bool> active) { Assert.True(ServerFixture.Until(active), "" + Engine.LastException); Engine.Frame(); }
 	Account Me { get { return f.Host.State.Accounts[Managers.I.UserInfo.AccountID]; } }
+
+	// A player at level 4 (friends open there) in the Village, and another player.
+	OtherPlayer Two(string nick, string other)
+	{
+		f.NewPlayerInVillage(nick, 4);
+		return new OtherPlayer(f, other);
+	}
+	void OpenFriends()
+	{
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Friendbtn");
+		Shown(UIFriendList.GetActive);
+	}
+	static bool Yes() { Shown(UIPopup.GetActive); ServerFixture.Click("UI/UIChild/UIPopup/yes"); return true; }
+
+	[Fact]
+	public void PlayerFoundByNicknameGetsTheFriendRequest()
+	{
+		using (OtherPlayer buddy = Two("Seeker", "Buddy"))
+		{
+			OpenFriends();
+			ServerFixture.Type(Friends + "recommendFriend/Bottom/FindInput", "Nobody");
+			ServerFixture.Click(Friends + "recommendFriend/Bottom/FindBtn");
+			Shown(UIPopup.GetActive);
+			Assert.Equal("No player has that nickname.", Label("UI/UIChild/UIPopup/Label2"));
+			ServerFixture.Click("UI/UIChild/UIPopup/decide");
+			ServerFixture.Type(Friends + "recommendFriend/Bottom/FindInput", "Buddy");
+			ServerFixture.Click(Friends + "recommendFriend/Bottom/FindBtn");
+			Shown(UIFriendFind.GetActive);
+			Assert.Equal("Lv.4 Buddy", Label("UI/UIChild/UIFriendFind/Name"));
+			ServerFixture.Click("UI/UIChild/UIFriendFind/RequestBtn");
+			Assert.True(ServerFixture.Until(() => f.Host.State.Accounts[buddy.AccountID].FriendRequests.Count == 1));
+			Assert.Equal("Seeker", (string)buddy.Send("friendlist", buddy.AccountID)["RequestList"][0]["NickName"]);
+		}
+	}
+
+	[Fact]
+	public void RequestIsAcceptedOrRejectedAndFriendsAreRemoved()
+	{
+		using (OtherPlayer buddy = Two("Host", "Guest"))
+		using (OtherPlayer pest = new OtherPlayer(f, "Pest"))
+		{
+			buddy.Send("requestaddfriend", buddy.AccountID, Managers.I.UserInfo.AccountID);
+			pest.Send("requestaddfriend", pest.AccountID, Managers.I.UserInfo.AccountID);
+			OpenFriends();
+			string requests = Friends + "recommendFriend/RequestScrollView/Grid/";
+			Assert.Equal("Lv.4 Guest", Label(requests + "0/Name"));
+			ServerFixture.Click(requests + "1/AcceptBtns/RejectBtn");
+			Yes();
+			Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.RequestFriends.Count == 1));
+			ServerFixture.Click(requests + "0/AcceptBtns/AceptBtn");
+			Yes();
+			Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GameFriends.Count == 1));
+			Assert.Equal("Host", (string)buddy.Send("friendlist", buddy.AccountID)["FriendList"][0]["NickName"]);
+			Assert.Empty(pest.Send("friendlist", pest.AccountID)["FriendList"].AsArray());
+
+			ServerFixture.Click(Friends + "GameTab");
+			Assert.Equal("Lv.4 Guest", Label(Friends + "gameFriend/ScrollView/Grid/0/Name"));
+			ServerFixture.Click(Friends + "gameFriend/ScrollView/Grid/0/RequestBtns/DelBtn");
+			Yes();
+			Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GameFriends.Count == 0));
+			Assert.Empty(buddy.Send("friendlist", buddy.AccountID)["FriendList"].AsArray());
+		}
+	}
+
+	// Makes the player and these others friends.
+	void Befriend(params OtherPlayer[] others)
+	{
+		lock (f.Host.State)
+			foreach (OtherPlayer o in others)
+			{
+				Me.Friends.Add(o.AccountID);
+				f.Host.State.Accounts[o.AccountID].Friends.Add(Me.AccountID);
+			}
+	}
+
+	[Fact]
+	public void GiftGoesToTheFriendsMailboxOnceADay()
+	{
+		using (OtherPlayer one = Two("Giver", "One"))
+		using (OtherPlayer two = new OtherPlayer(f, "Two"))
+		{
+			Befriend(one, two);
+			OpenFriends();
+			ServerFixture.Click(Friends + "GameTab");
+			string row = Friends + "gameFriend/ScrollView/Grid/0/RequestBtns/GiftBtn";
+			int first = (int)Managers.I.UserInfo.GameFriends[0].AccountID;
+			ServerFixture.Click(row);
+			Assert.True(ServerFixture.Until(() => !PlayerStart.Find(row).GetComponent<UIButton>().isEnabled));
+			OtherPlayer gifted = first == one.AccountID ? one : two, other = gifted == one ? two : one;
+			JsonNode mail = gifted.Send("postlist", gifted.AccountID, 0, 0, 0, 0)["FriendShipPostList"][0];
+			Assert.Equal("Giver", (string)mail["Title"]);
+			Assert.Equal(Replies.GiftPoints, (int)mail["GiftValue1"]);
+			Assert.Empty(other.Send("postlist", other.AccountID, 0, 0, 0, 0)["FriendShipPostList"].AsArray());
+
+			ServerFixture.Click(Friends + "gameFriend/Bottom/AllGiftBtn");
+			Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GameFriends.All(g => g.GiftRemainSecond > 0)));
+			Assert.Single(other.Send("postlist", other.AccountID, 0, 0, 0, 0)["FriendShipPostList"].AsArray());
+			Assert.Single(gifted.Send("postlist", gifted.AccountID, 0, 0, 0, 0)["FriendShipPostList"].AsArray());
+			// Once a day: the server refuses a second gift, and one to a stranger.
+			Assert.Equal(0, (int)one.Send("giftfriend", one.AccountID, Me.AccountID)["e"]);
+			Assert.Equal(Replies.GiftNotReady, (int)one.Send("giftfriend", one.AccountID, Me.AccountID)["e"]);
+			Assert.Equal(Replies.NotAFriend, (int)one.Send("giftfriend", one.AccountID, two.AccountID)["e"]);
+		}
+	}
+
+	[Fact]
+	public void FriendsGiftsAreTakenOneAndThenAll()
+	{
+		using (OtherPlayer one = Two("Taker", "Uno"))
+		using (OtherPlayer two = new OtherPlayer(f, "Dos"))
+		using (OtherPlayer three = new OtherPlayer(f, "Tres"))
+		{
+			Befriend(one, two, three);
+			foreach (OtherPlayer o in new[] { one, two, three }) o.Send("giftfriend", o.AccountID, Me.AccountID);
+			ServerFixture.Click("UI/Village/btns/MailBtn");
+			Shown(UIMailBox.GetActive);
+			int index = Me.Mails.First(m => m.PostType == 0).PostIndex;
+			Assert.Equal("Uno", Label(Box + "pPanel/" + index + "/title"));
+			ServerFixture.Click(Box + "pPanel/" + index + "/cbtn");
+			Shown(UIMailPopup.GetActive);
+			Assert.Equal(Replies.GiftPoints, Managers.I.UserInfo.FriendShipPoint);
+			ServerFixture.Click("UI/UIChild/UIMailPopup/decide");
+			ServerFixture.Click(Box + "Bottom/decide");
+			Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.FriendShipPoint == 3 * Replies.GiftPoints));
+			Assert.Empty(Me.Mails.Where(m => m.PostType == 0));
+			Assert.Equal("No mail found.", Label(Box + "Top/Label"));
+			Assert.False(PlayerStart.Find(Box + "Bottom/decide").activeSelf);
+		}
+	}
 
 	[Fact]
 	public void MailboxShowsTheWelcomeLetterAndItsGoldIsTaken()
@@ -34,4 +169,44 @@ public class SocialTests : IClassFixture<ServerFixture>
 		Assert.True(Me.Mails[0].Got);
 		Assert.True(errors == Engine.ExceptionCount, "" + Engine.LastException);
 	}
+}
+
+// The other player: a second connection that speaks the client's packets ("fromclient" with c = Base64 of
+// {pN, arg}) and keeps what the server sends it.
+sealed class OtherPlayer : IDisposable
+{
+	readonly SocketIOClient.SocketIO io;
+	readonly List<KeyValuePair<string, JsonNode>> got = new List<KeyValuePair<string, JsonNode>>();
+	public readonly int AccountID;
+
+	// Logs in as a guest of its own device and takes nick, as a new player does.
+	public OtherPlayer(ServerFixture f, string nick)
+	{
+		io = new SocketIOClient.SocketIO(new Uri(f.Settings.HttpRoot), new SocketIOClient.SocketIOOptions { Transport = SocketIOClient.Common.TransportProtocol.WebSocket, AutoUpgrade = false, Reconnection = false });
+		io.OnAny((name, ctx) => { lock (got) got.Add(new KeyValuePair<string, JsonNode>(name, JsonNode.Parse(ctx.RawText)[1])); return System.Threading.Tasks.Task.CompletedTask; });
+		io.ConnectAsync().Wait();
+		AccountID = (int)Send("userlogin", "", "", "", 0, "", nick + "-device", 0)["Info"][0]["AccountID"];
+		Send("nickname", AccountID, 1, 1, nick, 0);
+	}
+
+	// Sends a request and returns the server's reply to it.
+	public JsonNode Send(string pN, params object[] arg)
+	{
+		int seen;
+		lock (got) seen = got.Count;
+		JsonArray a = new JsonArray(arg.Select(x => JsonValue.Create(x)).ToArray<JsonNode>());
+		string c = Convert.ToBase64String(Encoding.UTF8.GetBytes(new JsonObject { ["pN"] = pN, ["arg"] = a }.ToJsonString()));
+		io.EmitAsync("fromclient", new object[] { new Dictionary<string, string> { ["c"] = c } }).Wait();
+		JsonNode reply = null;
+		Assert.True(SpinWait.SpinUntil(() => (reply = Last(pN, seen)) != null, 10000), "no reply to " + pN);
+		return reply;
+	}
+
+	// The last event ev that came after the first `after` events, or null.
+	public JsonNode Last(string ev, int after = 0)
+	{
+		lock (got) return got.Skip(after).LastOrDefault(p => p.Key == ev).Value;
+	}
+
+	public void Dispose() { io.DisconnectAsync().Wait(); io.Dispose(); }
 }
