@@ -151,6 +151,40 @@ public class SocialTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void ChannelChatReachesEveryoneInTheChannel()
+	{
+		f.NewPlayerInVillage("Talker", 2);
+		using (OtherPlayer other = new OtherPlayer(f, "Listener"))
+		{
+			const string Chat = "UI/UIChild/UIChat/", Last = "UI/Village/topChat/LastChatbg/Label";
+			ServerFixture.Click("UI/Village/topChat/ChatBtn");
+			Shown(UIChat.GetActive);
+			Assert.Equal("Channel 1", Label(Chat + "title"));
+			ServerFixture.Type(Chat + "texInput", "Hello [there]");
+			ServerFixture.Click(Chat + "InputBtn");
+			Assert.True(ServerFixture.Until(() => Label(Last) == "[Chat] Talker: Hello there"));
+			Assert.Equal("Hello [there]", (string)other.Last("channelchatting")["ChannelInfo"]["Msg"]);
+			other.Send("channelchatting", other.AccountID, "Listener", "Hi");
+			Assert.True(ServerFixture.Until(() => Label(Last) == "[Chat] Listener: Hi"));
+
+			ServerFixture.Click(Chat + "ChangeBtn");
+			Shown(UIChatChannel.GetActive);
+			UIButton yes = PlayerStart.Find("UI/UIChild/UIChatChannel/YesBtn").GetComponent<UIButton>();
+			ServerFixture.Type("UI/UIChild/UIChatChannel/texInput", "1000");
+			Assert.False(yes.isEnabled);
+			ServerFixture.Type("UI/UIChild/UIChatChannel/texInput", "7");
+			ServerFixture.Click("UI/UIChild/UIChatChannel/Lang/English");
+			ServerFixture.Click("UI/UIChild/UIChatChannel/YesBtn");
+			Assert.True(ServerFixture.Until(() => Label(Chat + "title") == "Channel 7"));
+			Assert.Equal("[Notice] Moved to channel 7.", Label(Last));
+			other.Send("channelchatting", other.AccountID, "Listener", "Anyone?");
+			Engine.Run(1f);
+			ServerFixture.Click(Chat + "CloseBtn");
+			Assert.Equal("[Notice] Moved to channel 7.", Label(Last));
+		}
+	}
+
+	[Fact]
 	public void MailboxShowsTheWelcomeLetterAndItsGoldIsTaken()
 	{
 		f.NewPlayerInVillage("Mailer", 4, 100);
@@ -187,6 +221,7 @@ sealed class OtherPlayer : IDisposable
 		io.ConnectAsync().Wait();
 		AccountID = (int)Send("userlogin", "", "", "", 0, "", nick + "-device", 0)["Info"][0]["AccountID"];
 		Send("nickname", AccountID, 1, 1, nick, 0);
+		Send("userinfo", AccountID, nick + "-device", (int)EUtil.Language.English);
 	}
 
 	// Sends a request and returns the server's reply to it.
