@@ -120,13 +120,13 @@ namespace GameServer
 					["AllDungeonClearCount"] = a.AllDungeonClearCount, ["IsAllDungeonClear"] = a.IsAllDungeonClear, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
 					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = a.ClearChapter, ["ClearDungeonIndex"] = a.ClearDungeon,
 					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
-					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = a.ClearTicket, ["RaidCoin"] = a.RaidCoin, ["DuelCoin"] = a.DuelCoin, ["DuelScore"] = 0,
+					["FriendShipPoint"] = a.FriendshipPoint, ["ReputationPoint"] = 0, ["ClearTicket"] = a.ClearTicket, ["RaidCoin"] = a.RaidCoin, ["DuelCoin"] = a.DuelCoin, ["DuelScore"] = 0,
 					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["MaxMasterSkillPoint"] = a.MaxMasterSkillPoint, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,
 				},
 				["PvPInfo"] = new JsonObject { ["Ranking"] = 0, ["IsPvPJoin"] = 0 },
 				["AchievementInfo"] = new JsonArray(),
-				["ChannelInfo"] = new JsonObject { ["Language"] = r.Int(2), ["ChannelNumber"] = 1 },
+				["ChannelInfo"] = new JsonObject { ["Language"] = a.ChatLanguage = r.Int(2), ["ChannelNumber"] = a.ChatChannel },
 				["userleagueinfo"] = new JsonArray(),
 				["dungeoninfo"] = DungeonInfo(a),
 				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
@@ -166,7 +166,7 @@ namespace GameServer
 				["e"] = 0,
 				["TimeBonus"] = TimeBonusJson(a, new JsonObject()),
 				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
-				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Count > 0 ? 1 : 0, ["IsRequestFriend"] = 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
+				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Exists(m => !m.Got) ? 1 : 0, ["IsRequestFriend"] = a.FriendRequests.Count > 0 ? 1 : 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};
 		}
 	}
@@ -211,6 +211,7 @@ namespace GameServer
 			Account made = new Account { AccountID = NextAccountID++, UserID = userID, UserLevel = Settings.StartLevel, Gold = Settings.StartGold, Jalsanix = Settings.StartJalsanix };
 			if (made.UserLevel >= 2) { for (int i = 1; i <= 13; i++) { made.Tutorials.Add(i); } }
 			Accounts[made.AccountID] = made;
+			PostWelcome(made);
 			return made;
 		}
 	}
