@@ -19,7 +19,8 @@ public static class PlayerStart
 	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Collider" gives it that collider.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
-		{ "LobbyLoading", new[] { "UITitleLoading" } },
+		// MiniGame: the character tapped for coins while loading.
+		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
 		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
 		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
@@ -100,7 +101,9 @@ public static class PlayerStart
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
+				Input.MouseDown = true;
 				Engine.Frame();
+				Input.MouseDown = false;
 				break;
 			case "type":
 				UIInput input = go == null ? null : go.GetComponent<UIInput>();

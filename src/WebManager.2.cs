@@ -585,8 +585,8 @@ public partial class WebManager : MonoBehaviour
 
         if (result == 200)
         {
-            Managers.I.ReadData.LoadXMLData( EUtil.DataType.ServerStatus, "ManagementServerStatus" );
-            CFunc.Loading( false );
+            // Asks whether the tap game is open; RecvPlayMiniGame then loads the server status.
+            PlayMiniGame();
         }
         else if (result == 404)
         {

@@ -43,8 +43,6 @@ namespace GameServer
 			["mobhpmultiplier"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1 },
 			["nickname"] = NickName,
 			["userinfo"] = UserInfo,
-			// WebManager.RecvMinigameReward: arg [AccountID, coins tapped while loading]; a = the new gold total.
-			["minigamereward"] = (r, a) => { a.Gold += r.Int(1); return new JsonObject { ["e"] = 0, ["a"] = a.Gold }; },
 			["herolist"] = HeroList,
 			["townstate"] = TownState,
 		};

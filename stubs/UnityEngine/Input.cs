@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode. No touches, keys or mouse unless a caller sets them (the player presses a key for a frame).
+// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode. No touches, keys or mouse unless a caller sets them (the player presses a key or the mouse button for a frame).
 using System;
 using System.Collections.Generic;
 
@@ -24,7 +24,9 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static float GetAxis(string axisName) { return 0f; }
 		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
+		/// <summary>The left button pressed for one frame (the player's click), or not.</summary>
+		public static bool MouseDown { get; set; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && MouseDown; }
 		/// <summary>The key the player presses for one frame (its "key" command), or null.</summary>
 		public static KeyCode? KeyDown { get; set; }
 		public static bool GetKeyDown(KeyCode key) { return KeyDown == key; }

@@ -45,6 +45,7 @@ public sealed class ServerFixture : IAsyncLifetime
 	// hand) start over.
 	public void Boot()
 	{
+		CFunc.coinRewardAtPatch = 0;
 		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete();
 		PlayerStart.Boot(Settings);
 	}

@@ -121,4 +121,25 @@ public class LoginTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIExitPopup/NoBtn");
 		Assert.False(UIExitPopup.GetActive());
 	}
+
+	void Return(int taps)
+	{
+		f.Boot();
+		for (int i = 0; i < taps; i++) ServerFixture.Click("UITitleLoading");
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find(Login + "touch").activeSelf));
+		ServerFixture.Click(Login + "touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+	}
+
+	[Fact]
+	public void CoinsTappedWhileLoadingArePaidOnce()
+	{
+		f.NewPlayerInVillage("Tapper", 2, 10);
+		Return(3);
+		Assert.True(ServerFixture.Until(() => Label("UI/TopInfos/GoldCount/Label") == "13"));
+		Return(1);
+		Assert.True(ServerFixture.Until(() => Label("UI/TopInfos/GoldCount/Label") == "14"));
+		Assert.Equal(14, f.Host.State.Accounts[Managers.I.UserInfo.AccountID].Gold);
+	}
 }
