@@ -15,6 +15,8 @@ namespace GameServer
 			Table["timebonusinfo"] = TimeBonusInfo;
 			Table["rewardtimebonus"] = RewardTimeBonus;
 			Table["rewardtimebonus_last"] = RewardTimeBonusLast;
+			// WebManager.RecvMyInfo: arg [AccountID]; the likes the account has been given.
+			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
 		}
 
 		/// <summary>Seconds each of the four time bonuses waits after the one before (UITimeBonus.WaitTime).</summary>
@@ -128,6 +130,7 @@ namespace GameServer
 		public bool TimeBonusLast;
 		public int TimeBonusMob = Replies.StartingHeroes[0];
 		public List<JsonObject> TimeBonusTaken = new List<JsonObject>();
+		public int LikeCount;
 		/// <summary>Hero pieces by MobIndex.</summary>
 		public Dictionary<int, int> HeroPieces = new Dictionary<int, int>();
 	}

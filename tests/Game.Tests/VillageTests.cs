@@ -85,4 +85,41 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal(50, Account.Jalsanix);
 		Assert.Empty(Account.HeroPieces);
 	}
+
+	[Fact]
+	public void OptionsAreKeptForTheNextStart()
+	{
+		const string Opt = "UI/UIChild/UIOption/";
+		f.NewPlayerInVillage("Opt1", 2);
+		ServerFixture.Click("UI/TopInfos/Option");
+		Assert.True(ServerFixture.Until(() => UIOption.GetActive() && Shown(Opt + "BgmSoundBtn/On")));
+		ServerFixture.Click(Opt + "BgmSoundBtn");
+		ServerFixture.Click(Opt + "VibBtn");
+		Assert.False(Shown(Opt + "BgmSoundBtn/On"));
+		Assert.True(Shown(Opt + "VibBtn/On"));
+		Assert.False(Managers.I.Sound.IsMusic);
+		ServerFixture.Click(Opt + "CloseBtn");
+
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/TopInfos/Option") != null));
+		ServerFixture.Click("UI/TopInfos/Option");
+		Assert.True(ServerFixture.Until(() => UIOption.GetActive() && !Shown(Opt + "BgmSoundBtn/On")));
+		Assert.True(Shown(Opt + "VibBtn/On"));
+		Assert.False(Managers.I.Sound.IsMusic);
+	}
+
+	[Fact]
+	public void MyProfileShowsTheAccountsLikesAndTeam()
+	{
+		const string Info = "UI/UIChild/UIUserInfo/";
+		f.NewPlayerInVillage("Prof1", 2);
+		lock (f.Host.State) { Account.LikeCount = 7; }
+		ServerFixture.Click("UI/TopInfos/Left/MyInfo");
+		Assert.True(ServerFixture.Until(() => UIUserInfo.GetActive() && Label(Info + "Top/Infos/Like") == "7"), "" + Engine.LastException);
+		Assert.Equal("Lv.2 Prof1", Label(Info + "Top/TopName/name"));
+		Assert.True(Shown(Info + "Center/Btn3"));
+		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
+	}
 }
