@@ -17,6 +17,8 @@ namespace GameServer
 			Table["rewardtimebonus_last"] = RewardTimeBonusLast;
 			// WebManager.RecvMyInfo: arg [AccountID]; the likes the account has been given.
 			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
+			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
+			Table["cleartutorial"] = (r, a) => { if (!a.Tutorials.Contains(r.Int(1))) { a.Tutorials.Add(r.Int(1)); } return new JsonObject { ["e"] = 0 }; };
 		}
 
 		/// <summary>Seconds each of the four time bonuses waits after the one before (UITimeBonus.WaitTime).</summary>

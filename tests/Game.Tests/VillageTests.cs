@@ -122,4 +122,46 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(Shown(Info + "Center/Btn3"));
 		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
 	}
+
+	// A level-2 player whose tutorials the GameServer has not recorded, back in the Village, at the adventure screen.
+	void ToUnclearedExploration(string nick)
+	{
+		f.NewPlayerInVillage(nick, 2);
+		lock (f.Host.State) { Account.Tutorials.Clear(); }
+		ReturnAndOpenAdventure();
+	}
+	void ReturnAndOpenAdventure()
+	{
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive()));
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void SkippedTutorialIsRecordedAndNotShownAgain()
+	{
+		ToUnclearedExploration("Tut1");
+		Assert.True(UITutorialPopup.GetActive());
+		ServerFixture.Click("UI/UIChild/UITutorialPopup/no");
+		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(2)));
+
+		ReturnAndOpenAdventure();
+		Assert.False(UITutorialPopup.GetActive());
+	}
+
+	[Fact]
+	public void AcceptedTutorialTalksAndPointsItsSteps()
+	{
+		ToUnclearedExploration("Tut2");
+		ServerFixture.Click("UI/UIChild/UITutorialPopup/yes");
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		Assert.Equal("Let us go on an adventure! Pick the first chapter.", Label("UI/UIChild/UITutorialTalk/BottomTalk/Label"));
+		ServerFixture.Click("UI/UIChild/UITutorialTalk/NextBtn");
+		Assert.True(ServerFixture.Until(() => UITutorialTarget.GetActive()));
+		Assert.Equal(21, Managers.I.Tutorial.CurrentTIndex);
+	}
 }
