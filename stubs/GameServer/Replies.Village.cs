@@ -18,6 +18,18 @@ namespace GameServer
 			// WebManager.RecvMyInfo: arg [AccountID]; the likes the account has been given.
 			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
 			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
+			Table["rewardachievement"] = RewardAchievement;
+			// userinfo also carries the missions' progress (and counts the day's login mission).
+			Func<Request, Account, JsonObject> userInfo = Table["userinfo"];
+			Table["userinfo"] = (r, a) =>
+			{
+				a.Mission(LoginMission).Count = 1;
+				JsonObject o = userInfo(r, a);
+				JsonArray list = new JsonArray();
+				foreach (KeyValuePair<int, Account.MissionState> m in a.Missions) { list.Add(MissionJson(m.Key, m.Value)); }
+				o["AchievementInfo"] = list;
+				return o;
+			};
 			Table["cleartutorial"] = (r, a) => { if (!a.Tutorials.Contains(r.Int(1))) { a.Tutorials.Add(r.Int(1)); } return new JsonObject { ["e"] = 0 }; };
 		}
 
@@ -101,12 +113,69 @@ namespace GameServer
 			return o;
 		}
 
+		/// <summary>The AchievementData mission that counts the day's login.</summary>
+		public const int LoginMission = 1001;
+		public const int ErrNotDone = 1003, ErrTaken = 1004;
+
+		static JsonObject MissionJson(int index, Account.MissionState m)
+		{
+			return new JsonObject { ["AchievementIndex"] = index, ["Count"] = m.Count, ["IsReward"] = m.Rewarded ? 1 : 0 };
+		}
+
+		/// <summary>arg [AccountID, AchievementIndex]: a done mission's Reward_DataClient prizes, paid once (else ErrNotDone,
+		/// ErrTaken); its category's all-clear mission counts it (pushed as changeachievement).</summary>
+		static JsonObject RewardAchievement(Request r, Account a)
+		{
+			int index = r.Int(1);
+			XElement row = r.State.VillageRow("AchievementData", index);
+			if (row == null) { return new JsonObject { ["e"] = ErrNotDone }; }
+			Account.MissionState m = a.Mission(index);
+			if (m.Rewarded) { return new JsonObject { ["e"] = ErrTaken }; }
+			if (m.Count < (int)row.Attribute("MaxCount")) { return new JsonObject { ["e"] = ErrNotDone }; }
+			m.Rewarded = true;
+			JsonArray rewards = new JsonArray(), changes = new JsonArray();
+			XElement prizes = r.State.VillageRow("Reward_DataClient", (int)row.Attribute("RewardIndex"));
+			for (int i = 0; prizes != null && i < 4; i++)
+			{
+				int type = (int)prizes.Attribute("Prize" + i + "_Type"), value = (int)prizes.Attribute("Prize" + i + "_Values");
+				if (type != RewardGold && type != RewardJalsanix) { continue; }
+				if (type == RewardGold) { a.Gold += value; } else { a.Jalsanix += value; }
+				rewards.Add(new JsonObject { ["Type"] = type, ["SubIndex"] = 0, ["Value"] = value, ["ReceiveType"] = 0 });
+				changes.Add(type == RewardGold ? new JsonObject { ["Type"] = type, ["Gold"] = a.Gold } : new JsonObject { ["Type"] = type, ["Jalsanix"] = a.Jalsanix });
+			}
+			if ((int)row.Attribute("Type") != AllClear)
+			{
+				foreach (XElement other in r.State.VillageRows("AchievementData"))
+				{
+					if ((int)other.Attribute("Type") != AllClear || (int)other.Attribute("Category") != (int)row.Attribute("Category")) { continue; }
+					int all = (int)other.Attribute("Index");
+					Account.MissionState clear = a.Mission(all);
+					clear.Count = Math.Min(clear.Count + 1, (int)other.Attribute("MaxCount"));
+					_ = r.Session.EmitAsync("changeachievement", new JsonObject { ["e"] = 0, ["ChangeAchievement"] = new JsonArray(MissionJson(all, clear)) });
+				}
+			}
+			return new JsonObject { ["e"] = 0, ["AchievementIndex"] = index, ["RewardList"] = rewards, ["ChangeList"] = changes };
+		}
+
+		/// <summary>EUtil.AchieveType.ALL_CLEAR.</summary>
+		const int AllClear = 1;
 		/// <summary>EUtil.RewardType values the replies use.</summary>
-		const int RewardGold = 1, RewardCardPiece = 13;
+		const int RewardGold = 1, RewardJalsanix = 2, RewardCardPiece = 13;
 	}
 
 	public sealed partial class GameState
 	{
+		/// <summary>The rows of a data/ table (the one the client reads).</summary>
+		public IEnumerable<XElement> VillageRows(string table)
+		{
+			return XDocument.Load(Path.Combine(Settings.DataFolder, table + ".xml")).Root.Elements("body");
+		}
+		public XElement VillageRow(string table, int index)
+		{
+			foreach (XElement row in VillageRows(table)) { if ((int)row.Attribute("Index") == index) { return row; } }
+			return null;
+		}
+
 		readonly Dictionary<string, int> villageEtc = new Dictionary<string, int>();
 
 		/// <summary>A number of data/EtcData.xml (the table the client reads), by its Index.</summary>
@@ -114,7 +183,7 @@ namespace GameServer
 		{
 			if (villageEtc.Count == 0)
 			{
-				foreach (XElement row in XDocument.Load(Path.Combine(Settings.DataFolder, "EtcData.xml")).Root.Elements("body"))
+				foreach (XElement row in VillageRows("EtcData"))
 				{
 					if (int.TryParse((string)row.Attribute("Value"), out int v)) { villageEtc[(string)row.Attribute("Index")] = v; }
 				}
@@ -133,6 +202,14 @@ namespace GameServer
 		public int TimeBonusMob = Replies.StartingHeroes[0];
 		public List<JsonObject> TimeBonusTaken = new List<JsonObject>();
 		public int LikeCount;
+		/// <summary>Missions (AchievementData) by Index: progress and whether their reward was taken.</summary>
+		public sealed class MissionState { public int Count; public bool Rewarded; }
+		public SortedDictionary<int, MissionState> Missions = new SortedDictionary<int, MissionState>();
+		public MissionState Mission(int index)
+		{
+			if (!Missions.TryGetValue(index, out MissionState m)) { Missions[index] = m = new MissionState(); }
+			return m;
+		}
 		/// <summary>Hero pieces by MobIndex.</summary>
 		public Dictionary<int, int> HeroPieces = new Dictionary<int, int>();
 	}

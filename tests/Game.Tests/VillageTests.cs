@@ -164,4 +164,41 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UITutorialTarget.GetActive()));
 		Assert.Equal(21, Managers.I.Tutorial.CurrentTIndex);
 	}
+
+	const string Missions = "UI/UIChild/UIAssignment/Top/";
+
+	[Fact]
+	public void MissionAndAllClearBonusArePaidOnce()
+	{
+		f.NewPlayerInVillage("Mis1", 4);
+		Assert.True(ServerFixture.Until(() => Shown(Menu + "Menu/Achievebtn/New")));
+		ServerFixture.Click(Menu + "Menu/Achievebtn");
+		Assert.True(ServerFixture.Until(() => UIAssignment.GetActive()));
+		ServerFixture.Click(Missions + "TabDaily");
+		Assert.Equal("Log in 1 time today.", Label(Missions + "ScrollView/Grid/1001/Desc"));
+		Assert.False(PlayerStart.Find(Missions + "AllClear/RewardClearAllBtn").GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click(Missions + "ScrollView/Grid/1001/RewradBtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Gold == 500 && PlayerStart.Find(Missions + "AllClear/RewardClearAllBtn").GetComponent<UIButton>().isEnabled));
+		Assert.True(Shown(Missions + "ScrollView/Grid/1001/Cover"));
+		ServerFixture.Click(Missions + "AllClear/RewardClearAllBtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Jalsanix == 10));
+		Assert.Equal(500, Account.Gold);
+		Assert.Equal(10, Account.Jalsanix);
+	}
+
+	[Fact]
+	public void MissionRewardNeedsTheMissionDoneAndIsNotPaidTwice()
+	{
+		f.NewPlayerInVillage("Mis2", 4);
+		Managers.I.Web.SendRewardAchievement(1002);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("This mission is not done yet.", Label("UI/UIChild/UIPopup/Label2"));
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		Managers.I.Web.SendRewardAchievement(1001);
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Gold == 500));
+		Managers.I.Web.SendRewardAchievement(1001);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("This reward was already taken.", Label("UI/UIChild/UIPopup/Label2"));
+		Assert.Equal(500, Account.Gold);
+	}
 }
