@@ -24,7 +24,9 @@ namespace GameServer
 			Table["userinfo"] = (r, a) =>
 			{
 				a.Mission(LoginMission).Count = 1;
+				bool gift = Attend(r.State, a);
 				JsonObject o = userInfo(r, a);
+				o["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = a.Attendance - 1, ["IsGetGift"] = gift ? 0 : 1 };
 				JsonArray list = new JsonArray();
 				foreach (KeyValuePair<int, Account.MissionState> m in a.Missions) { list.Add(MissionJson(m.Key, m.Value)); }
 				o["AchievementInfo"] = list;
@@ -111,6 +113,19 @@ namespace GameServer
 			o["RewardList"] = new JsonArray(reward.DeepClone());
 			o["ChangeList"] = new JsonArray(change);
 			return o;
+		}
+
+		/// <summary>The first login of a day after the account's first pays the next of the 28 attendance gifts
+		/// (Event_OrdinaryAttendanceReward, Index 0-27), at once.</summary>
+		static bool Attend(GameState s, Account a)
+		{
+			if (a.AttendedOn >= DateTime.Today) { return false; }
+			a.AttendedOn = DateTime.Today;
+			XElement row = s.VillageRow("Event_OrdinaryAttendanceReward", a.Attendance % 28);
+			a.Attendance++;
+			int type = (int)row.Attribute("Prize_Type"), value = (int)row.Attribute("Prize_Values");
+			if (type == RewardGold) { a.Gold += value; } else if (type == RewardJalsanix) { a.Jalsanix += value; }
+			return true;
 		}
 
 		/// <summary>The AchievementData mission that counts the day's login.</summary>
@@ -202,6 +217,9 @@ namespace GameServer
 		public int TimeBonusMob = Replies.StartingHeroes[0];
 		public List<JsonObject> TimeBonusTaken = new List<JsonObject>();
 		public int LikeCount;
+		/// <summary>Attendance gifts taken, and the day of the last (the day the account began, before the first).</summary>
+		public int Attendance;
+		public DateTime AttendedOn = DateTime.Today;
 		/// <summary>Missions (AchievementData) by Index: progress and whether their reward was taken.</summary>
 		public sealed class MissionState { public int Count; public bool Rewarded; }
 		public SortedDictionary<int, MissionState> Missions = new SortedDictionary<int, MissionState>();

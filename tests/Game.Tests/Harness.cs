@@ -45,7 +45,7 @@ public sealed class ServerFixture : IAsyncLifetime
 	// hand) start over.
 	public void Boot()
 	{
-		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete(); TutorialData.Delete(); AchievementData.Delete();
+		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete(); TutorialData.Delete(); AchievementData.Delete(); EventBannerData.BannerInfos.Clear();
 		PlayerStart.Boot(Settings);
 	}
 	// Started and settled at the login screen, the loading flow done: where the rule tests begin.

@@ -24,9 +24,9 @@ public class VillageTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("High1", 40);
 		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
 		ServerFixture.Click(Menu + "Menu/Achievebtn");
-		Assert.True(ServerFixture.Until(() => UIAssignment.GetActive()), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => UIAssignment.GetActive()));
 		ServerFixture.Click("UI/TopInfos/Left/Home");
-		Assert.True(ServerFixture.Until(() => !UIAssignment.GetActive()), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => !UIAssignment.GetActive()));
 		ServerFixture.Click(Btns + "TraningBtn");
 		Assert.True(ServerFixture.Until(() => UIDeckSetting.GetActive()));
 	}
@@ -117,7 +117,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Prof1", 2);
 		lock (f.Host.State) { Account.LikeCount = 7; }
 		ServerFixture.Click("UI/TopInfos/Left/MyInfo");
-		Assert.True(ServerFixture.Until(() => UIUserInfo.GetActive() && Label(Info + "Top/Infos/Like") == "7"), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => UIUserInfo.GetActive() && Label(Info + "Top/Infos/Like") == "7"));
 		Assert.Equal("Lv.2 Prof1", Label(Info + "Top/TopName/name"));
 		Assert.True(Shown(Info + "Center/Btn3"));
 		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
@@ -200,5 +200,47 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("This reward was already taken.", Label("UI/UIChild/UIPopup/Label2"));
 		Assert.Equal(500, Account.Gold);
+	}
+
+	const string Banner = "UI/UIChild/UIBanner/main/", Events = "UI/UIChild/UIEventPopup/";
+	static bool BannerShown() { return UIBanner.GetActive() && PlayerStart.Find(Banner + "Texture").GetComponent<UITexture>().mainTexture != null; }
+
+	[Fact]
+	public void EventBannerShowsOnArrivalAndLinksToTheShop()
+	{
+		f.NewPlayerInVillage("Ban1", 4);
+		Assert.True(ServerFixture.Until(() => BannerShown()));
+		Assert.Equal("event_1001_EN", PlayerStart.Find(Banner + "Texture").GetComponent<UITexture>().mainTexture.name);
+		ServerFixture.Click(Banner + "CloseBtn");
+		Assert.False(UIBanner.GetActive());
+		ServerFixture.Click("UI/Village/top/Event");
+		Assert.True(ServerFixture.Until(() => BannerShown()));
+		ServerFixture.Click(Banner + "Texture");
+		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
+		Assert.Equal(EUtil.ShopTab.Charge, CFunc.GetUICM().SelectShopTab);
+	}
+
+	[Fact]
+	public void EventNoticesAndTheDailyAttendanceGift()
+	{
+		f.NewPlayerInVillage("Day1", 4);
+		ServerFixture.Click(Menu + "HideBtn");
+		ServerFixture.Click(Menu + "Menu/EventBtn");
+		Assert.True(ServerFixture.Until(() => UIEventPopup.GetActive() && Label(Events + "tNotice/title") == "Welcome event"));
+		ServerFixture.Click(Events + "DailyTab");
+		Assert.True(Shown(Events + "tDaily/Week0/Reward0"));
+		Assert.False(Shown(Events + "tDaily/Week0/Reward0/Check"));
+		ServerFixture.Click(Events + "CloseBtn");
+
+		lock (f.Host.State) { Account.AttendedOn = System.DateTime.Today.AddDays(-1); }
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => BannerShown()));
+		Assert.Equal(100, Managers.I.UserInfo.Gold);
+		ServerFixture.Click(Banner + "CloseBtn");
+		Assert.True(ServerFixture.Until(() => UIEventPopup.GetActive() && Shown(Events + "tDaily/Week0/Reward0/Check")));
+		Assert.Equal("100", Label(Events + "tDaily/Week0/Reward0/Value"));
+		Assert.Equal(100, Account.Gold);
 	}
 }
