@@ -17,6 +17,7 @@ public class UIScrollView2 : MonoBehaviour {
 
     public void Init(int count, Action<UIListItem, int> onItem, GameObject prefab)
     {
+        RemoveAll();
         for (int i = 0; i < count; i++)
         {
             GameObject go = (GameObject)Instantiate(prefab);

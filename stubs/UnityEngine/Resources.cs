@@ -48,13 +48,15 @@ namespace UnityEngine
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
 		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
 		// and the objects of the root's array fields, one element a line in order: "<child path> <Component>.<array field>"
-		// (the same line names the object of a field that is no array).
+		// (the same line names the object of a field that is no array); "<child path>" alone: an object the prefab holds
+		// that the code reaches by position (GetChild).
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length < 2 || w.Length > 3 || w[0].StartsWith("#")) continue;
+				if (w.Length == 0 || w.Length > 3 || w[0].StartsWith("#")) continue;
+				if (w.Length == 1) { g.transform.Find(w[0]); continue; }
 				string[] field = w[1].Split('.');
 				GameObject child = w[0] == "." ? g : g.transform.Find(w[0]).gameObject;
 				if (w.Length == 2)

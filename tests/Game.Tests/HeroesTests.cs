@@ -21,6 +21,66 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.True(Until(() => UIMasterInfo.GetActive()), "" + Engine.LastException);
 	}
 
+	const string List = "UI/UIChild/UICardList/", Card = "UI/UIChild/UICardInfos/";
+
+	// The card list of team 1 (the training menu, level 3).
+	void ToCardList()
+	{
+		ServerFixture.Click("UI/Village/btns/TraningBtn");
+		ServerFixture.Click("UI/UIChild/UIDeckSetting/Team1/Team1Btn");
+		Assert.True(Until(() => UICardList.GetActive()), "" + Engine.LastException);
+	}
+	// The MobAccountIDs the card list shows, in order (the cards are named by them).
+	static int[] Cards()
+	{
+		Transform panel = PlayerStart.Find(List + "CardPanel").transform;
+		return Enumerable.Range(0, panel.childCount).Select(panel.GetChild).Where(r => r.gameObject.activeSelf)
+			.SelectMany(r => Enumerable.Range(0, 9).Select(i => int.Parse(r.Find("Slot" + i).GetChild(0).name))).Where(n => n > 0).ToArray();
+	}
+	static string CardPath(int id)
+	{
+		string row = List + "CardPanel/UIScrollView2ItemIndex:0/";
+		int slot = Enumerable.Range(0, 9).First(i => PlayerStart.Find(row + "Slot" + i).transform.GetChild(0).name == id.ToString());
+		return row + "Slot" + slot + "/" + id;
+	}
+
+	[Fact]
+	public void CardsAreListedByElementInspectedLockedSoldAndGivenRoom()
+	{
+		f.NewPlayerInVillage("Cards", 4, 0, 150);
+		int[] ids = Account().Heroes.Select(h => h.MobAccountID).ToArray();
+		ToCardList();
+		Assert.True(Until(() => Cards().SequenceEqual(ids)), string.Join(",", Cards()));
+		ServerFixture.Click(List + "fireB");
+		Assert.True(Until(() => Cards().SequenceEqual(new[] { ids[1] })));
+
+		ServerFixture.Click(CardPath(ids[1]));
+		Assert.True(Until(() => UICardInfos.GetActive()));
+		Assert.Equal("Fire Imp", Label(Card + "CardInfo/Name"));
+		ServerFixture.Click(Card + "Stat/MoreInfoBtn");
+		Assert.Equal("Fire Imp", Label("UI/UIChild/UICardMoreInfoPopup/DetailTop/topname"));
+
+		ServerFixture.Click(Card + "LockBtn");
+		Assert.True(Until(() => Account().Hero(ids[1]).IsLock == 1 && !PlayerStart.Find(Card + "SellBtn").GetComponent<UIButton>().isEnabled));
+		ServerFixture.Click(Card + "SellBtn");
+		Assert.False(UIPopup.GetActive());
+		Engine.Run(1f);
+		ServerFixture.Click(Card + "LockBtn");
+		Assert.True(Until(() => Account().Hero(ids[1]).IsLock == 0));
+		ServerFixture.Click(Card + "SellBtn");
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 100 && UICardList.GetActive()));
+		Assert.Null(Account().Hero(ids[1]));
+		Assert.Equal(3, Managers.I.UserInfo.Heros.Count);
+
+		ServerFixture.Click(List + "CardNum");
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => Label(List + "CardNum/Label") == "3 / 60"));
+		Assert.Equal(50, Account().Jalsanix);
+		ServerFixture.Click(List + "CardNum");
+		Assert.Equal(LangData.Get("Text_474"), Label(Popup + "Label2"));
+	}
+
 	[Fact]
 	public void MasterIsBoughtItsSkillsShownAndTheFirstChosenAgain()
 	{
