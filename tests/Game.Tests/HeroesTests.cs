@@ -81,6 +81,33 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(LangData.Get("Text_474"), Label(Popup + "Label2"));
 	}
 
+	// Heroes (MobData indexes, level) the account gains outside the deck, then the player logs in again to see them.
+	void GainHeroes(int level, params int[] mobs)
+	{
+		foreach (int mob in mobs) { Account().Heroes.Add(new Hero { MobAccountID = f.Host.State.NextMobAccountID++, MobIndex = mob, MobLevel = level }); }
+		f.Boot();
+		Assert.True(Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+	}
+
+	[Fact]
+	public void HeroesOfACheckedRatingAreSoldAll()
+	{
+		f.NewPlayerInVillage("SellAll", 3);
+		GainHeroes(1, 101, 101);
+		ToCardList();
+		ServerFixture.Click(List + "AllSellBtn");
+		Assert.True(Until(() => Label("UI/UIChild/UISellPopup/t0/cnt") == "2"));
+		ServerFixture.Click("UI/UIChild/UISellPopup/t0/Toggle");
+		ServerFixture.Click("UI/UIChild/UISellPopup/yes");
+		ServerFixture.Click("UI/UIChild/UISellCheckPopup/yes");
+		Assert.True(Until(() => UISellCheckPopup.GetActive() && Label("UI/UIChild/UISellCheckPopup/Rate0/Value") == "2"));
+		Assert.Equal(200, Managers.I.UserInfo.Gold);
+		Assert.Equal(4, Account().Heroes.Count);
+		Assert.Equal(4, Managers.I.UserInfo.Heros.Count);
+	}
+
 	[Fact]
 	public void MasterIsBoughtItsSkillsShownAndTheFirstChosenAgain()
 	{
