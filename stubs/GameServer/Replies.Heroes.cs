@@ -22,6 +22,7 @@ namespace GameServer
 			Table["sellhero"] = SellHero;
 			Table["selltotalheros"] = SellTotalHeros;
 			Table["addheroinven"] = AddHeroInven;
+			Table["manufacturehero"] = ManufactureHero;
 		}
 
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
@@ -116,6 +117,26 @@ namespace GameServer
 			a.HeroInvenCount += 10;
 			return new JsonObject { ["e"] = 0, ["CurrentJalsanix"] = a.Jalsanix, ["HeroInvenCount"] = a.HeroInvenCount };
 		}
+		/// <summary>arg [AccountID, MobIndex]: Training_ProductionData's RequirValues pieces and RequirGold gold are spent, the
+		/// hero joins the account.</summary>
+		static JsonObject ManufactureHero(Request r, Account a)
+		{
+			XElement row = Rows(r, "Training_ProductionData", "MobIndex", r.Str(1)).FirstOrDefault();
+			int mob = r.Int(1), have;
+			a.Pieces.TryGetValue(mob, out have);
+			if (row == null || have < Num(row, "RequirValues")) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
+			if (a.Gold < Num(row, "RequirGold")) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Gold -= Num(row, "RequirGold");
+			a.Pieces[mob] = have - Num(row, "RequirValues");
+			Hero h = a.AddHero(r.State, mob);
+			return new JsonObject
+			{
+				["e"] = 0,
+				["Info"] = new JsonObject { ["CurrentGold"] = a.Gold, ["ProductionHeroIndex"] = mob, ["CurrentPieceCount"] = a.Pieces[mob] },
+				["AddHero"] = new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = mob, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1 },
+				["NewInfo"] = new JsonObject { ["IsNew"] = 0 },
+			};
+		}
 		static int EtcValue(Request r, string name, int otherwise)
 		{
 			XElement row = Rows(r, "EtcData", "Index", name).FirstOrDefault();
@@ -125,6 +146,21 @@ namespace GameServer
 
 	public sealed partial class Account
 	{
+		/// <summary>Hero pieces by MobIndex (userinfo's HeroPiece).</summary>
+		public Dictionary<int, int> Pieces = new Dictionary<int, int>();
+		/// <summary>MobIndexes of the heroes the account has owned (userinfo's HeroBook), with those it holds.</summary>
+		public SortedSet<int> Book = new SortedSet<int>();
+		public SortedSet<int> BookMobs() { Book.UnionWith(Heroes.Select(h => h.MobIndex)); return Book; }
+
+		/// <summary>A new hero of level 1 joins the account (and its book).</summary>
+		public Hero AddHero(GameState state, int mobIndex)
+		{
+			Hero h = new Hero { MobAccountID = state.NextMobAccountID++, MobIndex = mobIndex };
+			Heroes.Add(h);
+			Book.Add(mobIndex);
+			return h;
+		}
+
 		/// <summary>Masters bought with buymaster.</summary>
 		public List<int> Masters = new List<int>();
 

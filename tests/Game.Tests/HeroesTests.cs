@@ -84,7 +84,11 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	// Heroes (MobData indexes, level) the account gains outside the deck, then the player logs in again to see them.
 	void GainHeroes(int level, params int[] mobs)
 	{
-		foreach (int mob in mobs) { Account().Heroes.Add(new Hero { MobAccountID = f.Host.State.NextMobAccountID++, MobIndex = mob, MobLevel = level }); }
+		foreach (int mob in mobs) { Account().AddHero(f.Host.State, mob).MobLevel = level; }
+		LogInAgain();
+	}
+	void LogInAgain()
+	{
 		f.Boot();
 		Assert.True(Until(() => UITitleLogin.GetActive()));
 		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
@@ -106,6 +110,46 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(200, Managers.I.UserInfo.Gold);
 		Assert.Equal(4, Account().Heroes.Count);
 		Assert.Equal(4, Managers.I.UserInfo.Heros.Count);
+	}
+
+	const string Craft = "UI/UIChild/UIManufactureList/";
+
+	// The craftable heroes (the collection menu, level 8), the first one chosen.
+	void ToCraftable()
+	{
+		ServerFixture.Click("UI/Village/btns/InvenBtn");
+		Assert.True(Until(() => UIManufactureList.GetActive()), "" + Engine.LastException);
+		ServerFixture.Click(Craft + "CardPanel/UIScrollView2ItemIndex:0/Slot0/0");
+	}
+
+	[Fact]
+	public void HeroIsCraftedFromItsPieces()
+	{
+		f.NewPlayerInVillage("Crafter", 8, 1500);
+		Account().Pieces[2001] = 12;
+		LogInAgain();
+		ToCraftable();
+		Assert.Equal("12/10", Label(Craft + "CardPanel/UIScrollView2ItemIndex:0/Slot0/0/main/Info1/Label"));
+		ServerFixture.Click(Craft + "tBottom/StartBtn");
+		Assert.True(Until(() => UIManufacture.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIManufacture/popup/yes");
+		Assert.True(Until(() => Managers.I.UserInfo.Heros.Count == 5));
+		Assert.Equal(new[] { 500, 2 }, new[] { Managers.I.UserInfo.Gold, Managers.I.UserInfo.GetBookHeroPieceCnt(2001) });
+		Assert.Equal(2001, Account().Heroes[4].MobIndex);
+		Assert.True(Until(() => Label("UI/UIChild/UIManufacture/afterpopup/Label") == "Lv.1 Flame Wolf"));
+	}
+
+	[Fact]
+	public void CraftingBeyondTheGoldOffersTheShop()
+	{
+		f.NewPlayerInVillage("Crafter2", 8, 500);
+		Account().Pieces[2001] = 10;
+		LogInAgain();
+		ToCraftable();
+		ServerFixture.Click(Craft + "tBottom/StartBtn");
+		ServerFixture.Click("UI/UIChild/UIManufacture/popup/yes");
+		Assert.Equal(LangData.Get("Text_1173"), Label(Popup + "Label2"));
+		Assert.Equal(4, Account().Heroes.Count);
 	}
 
 	[Fact]
