@@ -47,7 +47,8 @@ namespace UnityEngine
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
 		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
-		// the objects of the root's array fields, one element a line in order: "<child path> <Component>.<array field>";
+		// the object of a field of the root's component, or of an array field one element a line in order:
+		// "<child path> <Component>.<field>";
 		// and a child that the code reaches by position (GetChild), not by name: "<child path>".
 		static void ApplyPrefab(GameObject g, string file)
 		{
@@ -62,12 +63,17 @@ namespace UnityEngine
 				{
 					Component owner = g.GetComponent(Engine.FindBehaviourType(field[0]));
 					System.Reflection.FieldInfo f = owner.GetType().GetField(field[1]);
-					Type et = f.FieldType.GetElementType();
-					Array old = (Array)f.GetValue(owner) ?? Array.CreateInstance(et, 0);
-					Array arr = Array.CreateInstance(et, old.Length + 1);
-					old.CopyTo(arr, 0);
-					arr.SetValue(et == typeof(GameObject) ? child : (object)child.GetComponent(et), old.Length);
-					f.SetValue(owner, arr);
+					Type et = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+					object value = et == typeof(GameObject) ? child : (object)child.GetComponent(et);
+					if (f.FieldType.IsArray)
+					{
+						Array old = (Array)f.GetValue(owner) ?? Array.CreateInstance(et, 0);
+						Array arr = Array.CreateInstance(et, old.Length + 1);
+						old.CopyTo(arr, 0);
+						arr.SetValue(value, old.Length);
+						value = arr;
+					}
+					f.SetValue(owner, value);
 					continue;
 				}
 				string[] method = w[2].Split('.');

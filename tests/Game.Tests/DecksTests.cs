@@ -30,6 +30,15 @@ public class DecksTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIDeckSetting.GetActive()), "" + Engine.LastException);
 	}
 
+	// The same player starting the game again, back in the Village.
+	void Return()
+	{
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+	}
+
 	[Fact]
 	public void PickedBattleDeckIsKeptForTheNextStart()
 	{
@@ -38,10 +47,7 @@ public class DecksTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Deck + "Deck2Btn");
 		Assert.Equal(new[] { false, true }, new[] { Button(Deck + "Deck2Btn").isEnabled, Button(Deck + "Deck1Btn").isEnabled });
 
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		Return();
 		ServerFixture.Click("UI/Village/btns/TraningBtn");
 		Assert.True(ServerFixture.Until(() => UIDeckSetting.GetActive()));
 		Assert.Equal(1, CFunc.GetOption().BattleDeck);
@@ -68,13 +74,67 @@ public class DecksTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { start[0], -1, start[2], start[3] }, Account("Deck2").Decks[0][0].Slots);
 		Assert.Equal(start[1], Account("Deck2").Decks[0][1].Leader);
 
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village"));
+		Return();
 		UserManager.teamInfo team = Managers.I.UserInfo.GetTeamInfo(0, 1);
 		Assert.Equal(new[] { start[1], start[1] }, new[] { team.mobAccountIndex0, team.leaderIndex });
 		Assert.Equal(-1, Managers.I.UserInfo.GetTeamInfo(0, 0).mobAccountIndex1);
 		Assert.True(Engine.ExceptionCount == 0, Engine.LastException + "");
+	}
+
+	[Fact]
+	public void SwappedTeamsChangePlaces()
+	{
+		ToDecks("Deck4");
+		int[] start = Account("Deck4").Decks[0][0].Slots.ToArray();
+		ServerFixture.Click(Deck + "BottomButton/DeckChangeBtn");
+		ServerFixture.Click(Deck + "changeDeck/Change1TeamBtn");
+		Assert.True(PlayerStart.Find(Deck + "Team2/UICardItem0").activeSelf);
+		Assert.False(PlayerStart.Find(Deck + "Team1/UICardItem0").activeSelf);
+		Assert.True(ServerFixture.Until(() => Account("Deck4").Decks[0][1].Slots.SequenceEqual(start)));
+		Assert.True(Account("Deck4").Decks[0][0].IsEmpty());
+	}
+
+	[Fact]
+	public void AutoDeckFillsTheFirstTeamOfAnEmptyDeck()
+	{
+		ToDecks("Deck5");
+		int[] start = Account("Deck5").Decks[0][0].Slots.ToArray();
+		ServerFixture.Click(Deck + "Deck2Btn");
+		Assert.Equal("0 / 10", PlayerStart.Find(Deck + "Team1/Cost/Cost").GetComponent<UILabel>().text);
+		ServerFixture.Click(Deck + "BottomButton/DeckAutoBtn");
+		Assert.Equal("4 / 10", PlayerStart.Find(Deck + "Team1/Cost/Cost").GetComponent<UILabel>().text);
+		Assert.True(ServerFixture.Until(() => !Account("Deck5").Decks[1][0].IsEmpty()));
+		Assert.Equal(start.OrderBy(i => i), Account("Deck5").Decks[1][0].Slots.OrderBy(i => i));
+		Assert.Equal(Account("Deck5").Decks[1][0].Slots[0], Account("Deck5").Decks[1][0].Leader);
+	}
+
+	// The server refuses a team over the account's team cost, and taking out the last hero of a deck.
+	[Fact]
+	public void RefusedTeamChangesShowTheirMessage()
+	{
+		ToDecks("Deck6");
+		int[] start = Account("Deck6").Decks[0][0].Slots.ToArray();
+		Account("Deck6").TeamCost = 1;
+		Return();
+		ServerFixture.Click("UI/Village/btns/TraningBtn");
+		ServerFixture.Click(Deck + "Deck2Btn");
+		ServerFixture.Click(Deck + "Team1/Team1Btn");
+		for (int i = 0; i < 2; i++)
+		{
+			ClickCard(start[i]);
+			ServerFixture.Click("UI/UIChild/UICardInfos/EquipBtn");
+			ServerFixture.Click("UI/UIChild/UITeamSetting/" + i);
+		}
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("The team's cost is over your team cost.", UIPopup.GetInst().transform.FindChild("Label2").GetComponent<UILabel>().text);
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		Assert.False(UIPopup.GetActive());
+		Assert.Equal(new[] { start[0], -1, -1, -1 }, Account("Deck6").Decks[1][0].Slots);
+
+		ServerFixture.Click("UI/UIChild/UITeamSetting/0");
+		ServerFixture.Click("UI/UIChild/UICardInfos/EquipBtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("A deck must keep at least one hero.", UIPopup.GetInst().transform.FindChild("Label2").GetComponent<UILabel>().text);
+		Assert.Equal(start[0], Account("Deck6").Decks[1][0].Slots[0]);
 	}
 }
