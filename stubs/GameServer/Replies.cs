@@ -5,6 +5,9 @@
 // A builder returning null sends nothing. It does not rebuild the game's rules.
 using System;
 using System.Collections.Generic;
+using System.Xml.Linq;
+using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -34,9 +37,6 @@ namespace GameServer
 		{
 			// WebManager.RecvCheckServerStatus: a = 200 running (400 maintenance, 404 down).
 			["checkserverstatus"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
-			// WebManager.RecvVersionChecker: a = 200 this build may play (404 asks for an update).
-			["versionchecker"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
-			["versioncheckerex"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
 			["userlogin"] = UserLogin,
 			// WebManager.RecvMobDifficulty / RecvMobHPMultiplier: the multipliers, 1 = unchanged.
 			["mobdifficulty"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1, ["b"] = 1, ["c"] = 1 },
@@ -47,9 +47,15 @@ namespace GameServer
 			["minigamereward"] = (r, a) => { a.Gold += r.Int(1); return new JsonObject { ["e"] = 0, ["a"] = a.Gold }; },
 			["herolist"] = HeroList,
 			["townstate"] = TownState,
-			// WebManager.RecvLimitProductList: the shop's limited products; none are limited here.
-			["limitproductlist"] = (r, a) => new JsonObject { ["e"] = 0, ["Product_LimitList"] = new JsonArray() },
 		};
+
+		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
+		static IEnumerable<XElement> Rows(Request r, string table, string key = null, string value = null)
+		{
+			return XDocument.Load(Path.Combine(r.State.Settings.DataFolder, table + ".xml")).Root.Elements("body")
+				.Where(b => key == null || (string)b.Attribute(key) == value);
+		}
+		static int Num(XElement row, string attr) { return row == null ? 0 : int.Parse((string)row.Attribute(attr)); }
 
 		/// <summary>Heroes a new master starts with (MobData rows of data/), all in team 0 of deck 0.</summary>
 		public static readonly int[] StartingHeroes = { 101, 102, 103, 104 };
@@ -59,7 +65,9 @@ namespace GameServer
 		static JsonObject UserLogin(Request r, Account a)
 		{
 			string id = r.Str(0);
+			if (r.State.WrongPassword(r)) { return new JsonObject { ["e"] = WrongPasswordError }; }
 			a = r.State.Login(string.IsNullOrEmpty(id) ? r.Str(5) : id);
+			if (a.Password == null) { a.Password = r.Str(1); }
 			r.Session.Account = a;
 			// RevUserLogin: IsNickName 0 sends a new player to the opening story; IsOpenServer 1 = open.
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject
@@ -109,19 +117,19 @@ namespace GameServer
 					["UserLevel"] = a.UserLevel, ["Gold"] = a.Gold, ["Exp"] = a.Exp, ["Jalsanix"] = a.Jalsanix, ["LastField"] = string.Empty,
 					["AccountID"] = a.AccountID, ["QuestNum"] = a.QuestNum, ["Difficult"] = 0, ["LeagueIndex"] = 0, ["LeagueRank"] = 0,
 					["Nation"] = a.Nation, ["IsGuild"] = a.GuildIndex < 0 ? 0 : 1, ["GuildIndex"] = a.GuildIndex, ["ManufactureStone"] = 0,
-					["AllDungeonClearCount"] = 0, ["IsAllDungeonClear"] = 0, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
-					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = -1, ["ClearDungeonIndex"] = -1,
+					["AllDungeonClearCount"] = a.AllDungeonClearCount, ["IsAllDungeonClear"] = a.IsAllDungeonClear, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
+					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = a.ClearChapter, ["ClearDungeonIndex"] = a.ClearDungeon,
 					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
-					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
-					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = 0, ["MaxMasterSkillPoint"] = 0, ["FirstMasterIndex"] = a.MasterIndex,
+					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = a.ClearTicket, ["RaidCoin"] = a.RaidCoin, ["DuelCoin"] = a.DuelCoin, ["DuelScore"] = 0,
+					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["MaxMasterSkillPoint"] = a.MaxMasterSkillPoint, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,
 				},
 				["PvPInfo"] = new JsonObject { ["Ranking"] = 0, ["IsPvPJoin"] = 0 },
 				["AchievementInfo"] = new JsonArray(),
 				["ChannelInfo"] = new JsonObject { ["Language"] = r.Int(2), ["ChannelNumber"] = 1 },
 				["userleagueinfo"] = new JsonArray(),
-				["dungeoninfo"] = new JsonArray(),
-				["masterinfo"] = a.MasterIndex < 0 ? new JsonArray() : new JsonArray(new JsonObject { ["MasterIndex"] = a.MasterIndex }),
+				["dungeoninfo"] = DungeonInfo(a),
+				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
 				["HeroBook"] = new JsonArray(),
 				["HeroPiece"] = new JsonArray(),
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
@@ -143,7 +151,7 @@ namespace GameServer
 				heroes.Add(new JsonObject
 				{
 					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
-					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = 0, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
+					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = h.IsLock, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
 					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 				});
 			}
@@ -156,6 +164,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["e"] = 0,
+				["TimeBonus"] = TimeBonusJson(a, new JsonObject()),
 				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
 				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Count > 0 ? 1 : 0, ["IsRequestFriend"] = 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};
