@@ -78,6 +78,13 @@ public class DecksTests : IClassFixture<ServerFixture>
 		UserManager.teamInfo team = Managers.I.UserInfo.GetTeamInfo(0, 1);
 		Assert.Equal(new[] { start[1], start[1] }, new[] { team.mobAccountIndex0, team.leaderIndex });
 		Assert.Equal(-1, Managers.I.UserInfo.GetTeamInfo(0, 0).mobAccountIndex1);
+		// The leader of team 1 chosen on its screen (LeaderBtn, then the hero's slot).
+		ServerFixture.Click("UI/Village/btns/TraningBtn");
+		ServerFixture.Click(Deck + "Team1/Team1Btn");
+		ServerFixture.Click("UI/UIChild/UITeamSetting/LeaderBtn");
+		ServerFixture.Click("UI/UIChild/UITeamSetting/2");
+		Assert.True(PlayerStart.Find("UI/UIChild/UITeamSetting/2/3Slot/main/LeaderBg").activeSelf);
+		Assert.True(ServerFixture.Until(() => Account("Deck2").Decks[0][0].Leader == start[2]));
 		Assert.True(Engine.ExceptionCount == 0, Engine.LastException + "");
 	}
 
