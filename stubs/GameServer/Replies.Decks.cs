@@ -1,10 +1,7 @@
 // Stand-in for the game's servers: the answers about decks and teams (slotchange, teamslotchange,
 // deckslotchange, leaderslot, changepvpdeck) and the decks each account keeps (herolist's dd).
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Text.Json.Nodes;
-using System.Xml.Linq;
 
 namespace GameServer
 {
@@ -101,29 +98,9 @@ namespace GameServer
 			foreach (int id in slots)
 			{
 				Hero h = a.Heroes.Find(x => x.MobAccountID == id);
-				if (h != null) { cost += r.State.MobCost(h.MobIndex); }
+				if (h != null) { cost += Num(Mob(r, h.MobIndex), "Cost"); }
 			}
 			return cost;
-		}
-	}
-
-	public sealed partial class GameState
-	{
-		Dictionary<int, int> mobCosts;
-
-		/// <summary>A hero's Cost from data/MobData.xml, the table the client reads.</summary>
-		public int MobCost(int mobIndex)
-		{
-			if (mobCosts == null)
-			{
-				mobCosts = new Dictionary<int, int>();
-				foreach (XElement row in XDocument.Load(Path.Combine(Settings.DataFolder, "MobData.xml")).Root.Elements("body"))
-				{
-					mobCosts[(int)row.Attribute("Index")] = (int)row.Attribute("Cost");
-				}
-			}
-			int cost;
-			return mobCosts.TryGetValue(mobIndex, out cost) ? cost : 0;
 		}
 	}
 
