@@ -6,21 +6,90 @@ using Xunit;
 // Guilds (GD1-GD11, RK2) and the guild war's lobby, record and reward, driven through the Village's guild button.
 public class GuildsTests : IClassFixture<ServerFixture>
 {
+	const string Home = "UI/UIChild/UIGuild/", List = "UI/UIChild/UIGuildlist/", Info = "UI/UIChild/UIGuildInfo/", Popup = "UI/UIChild/UIPopup/";
 	readonly ServerFixture f;
 	public GuildsTests(ServerFixture f) { this.f = f; }
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	// The screen of a UI/UIChild/<Screen>/... path is up (looking into it before would make a blank one).
+	static bool Up(string path)
+	{
+		System.Reflection.MethodInfo active = typeof(UIGuild).Assembly.GetType(path.Split('/')[2]).GetMethod("GetActive");
+		return (bool)active.Invoke(null, null);
+	}
 	// Runs frames until the label at path shows text.
 	static void Shows(string path, string text)
 	{
-		Assert.True(ServerFixture.Until(() => PlayerStart.Find(path) != null && Label(path) == text, 10), path + ": " + (PlayerStart.Find(path) == null ? "none" : Label(path)) + " " + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => Up(path) && Label(path) == text), path + ": " + (Up(path) ? Label(path) : "none") + " " + Engine.LastException);
+	}
+	static void Click(string path)
+	{
+		Assert.True(ServerFixture.Until(() => Up(path)), path + " " + Engine.LastException);
+		ServerFixture.Until(() => false, 0.1f);
+		ServerFixture.Click(path);
+	}
+
+	// Another account's guild in the GameServer's state, led by its first member.
+	Guild Seed(string name, int joinType, params string[] members)
+	{
+		GameState s = f.Host.State;
+		lock (s)
+		{
+			Guild g = new Guild { State = s, Index = s.NextGuildIndex++, Name = name, JoinType = joinType };
+			s.Guilds[g.Index] = g;
+			foreach (string nick in members)
+			{
+				Account a = s.Login(nick + g.Index);
+				a.NickName = nick;
+				g.Add(a, g.Members.Count == 0 ? Guild.Leader : 0);
+			}
+			g.Master = g.Members[0];
+			return g;
+		}
+	}
+	Account Me { get { return f.Host.State.Accounts[Managers.I.UserInfo.AccountID]; } }
+
+	// A new level-40 player at the guild home.
+	void AtGuildHome(string nick, int gold = 0)
+	{
+		// The old game saves its PlayerPrefs (the device's UDID) again as it quits: drop them first for a new device.
+		PlayerPrefs.DeleteAll();
+		f.NewPlayerInVillage(nick, 40, gold);
+		ServerFixture.Click("UI/Village/btns/GuildBtn");
+		Assert.True(ServerFixture.Until(() => UIGuild.GetActive()), "" + Engine.LastException);
 	}
 
 	[Fact]
-	public void GuildHomeOfAPlayerWithoutGuild()
+	public void GuildHomeOfAPlayerWithoutGuildBrowsesTheGuilds()
 	{
-		f.NewPlayerInVillage("Solo", 40);
-		ServerFixture.Click("UI/Village/btns/GuildBtn");
-		Shows("UI/UIChild/UIGuild/Top/info0/myguild", LangData.Get("Text_269"));
+		Guild g = Seed("Wolves", 1, "Ann");
+		AtGuildHome("Solo");
+		Shows(Home + "Top/info0/myguild", LangData.Get("Text_269"));
+		Click(Home + "Bottom/Btn");
+		Shows(List + "pPanel/" + g.Index + "/name", "Wolves");
+		Assert.Equal("1/30", Label(List + "pPanel/" + g.Index + "/count"));
+	}
+
+	[Fact]
+	public void CreatingAGuildChecksTheNameAndPaysItsCost()
+	{
+		Seed("Taken", 0, "Ann");
+		AtGuildHome("Maker", 50000);
+		Click(Home + "Bottom/Btn");
+		Click(List + "Top/CreateBtn");
+		ServerFixture.Type(List + "Top/CreateTop/NameInput", "Taken");
+		Click(List + "Top/CreateTop/CheckBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_367"));
+		Click(Popup + "decide");
+		ServerFixture.Type(List + "Top/CreateTop/NameInput", "Alpha");
+		Click(List + "Top/CreateTop/CheckBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_366"));
+		Click(Popup + "decide");
+		Click(List + "Bottom/CreateBottom/CreateBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_368"));
+		Click(Popup + "decide");
+		Shows(Home + "Top/guildinfo/name", "Alpha");
+		Assert.Equal(40000, Me.Gold);
+		Assert.Equal(Guild.Leader, f.Host.State.Guilds[Me.GuildIndex].Grades[Me.AccountID]);
 	}
 }
