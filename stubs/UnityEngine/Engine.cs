@@ -80,6 +80,8 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			// What the player's input destroyed between frames goes first, as at the end of the frame the input came in.
+			RunDestroys();
 			FrameCount++;
 			List<Action> posted;
 			lock (s_posted) { posted = new List<Action>(s_posted); s_posted.Clear(); }

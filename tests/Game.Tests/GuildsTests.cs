@@ -28,6 +28,11 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		ServerFixture.Until(() => false, 0.1f);
 		ServerFixture.Click(path);
 	}
+	static void Type(string path, string text)
+	{
+		Assert.True(ServerFixture.Until(() => Up(path)), path + " " + Engine.LastException);
+		ServerFixture.Type(path, text);
+	}
 
 	// Another account's guild in the GameServer's state, led by its first member.
 	Guild Seed(string name, int joinType, params string[] members)
@@ -40,7 +45,7 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			foreach (string nick in members)
 			{
 				Account a = s.Login(nick + g.Index);
-				a.NickName = nick;
+				a.NickName = nick; a.UserLevel = 40;
 				g.Add(a, g.Members.Count == 0 ? Guild.Leader : 0);
 			}
 			g.Master = g.Members[0];
@@ -77,11 +82,11 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		AtGuildHome("Maker", 50000);
 		Click(Home + "Bottom/Btn");
 		Click(List + "Top/CreateBtn");
-		ServerFixture.Type(List + "Top/CreateTop/NameInput", "Taken");
+		Type(List + "Top/CreateTop/NameInput", "Taken");
 		Click(List + "Top/CreateTop/CheckBtn");
 		Shows(Popup + "Label2", LangData.Get("Text_367"));
 		Click(Popup + "decide");
-		ServerFixture.Type(List + "Top/CreateTop/NameInput", "Alpha");
+		Type(List + "Top/CreateTop/NameInput", "Alpha");
 		Click(List + "Top/CreateTop/CheckBtn");
 		Shows(Popup + "Label2", LangData.Get("Text_366"));
 		Click(Popup + "decide");
@@ -91,5 +96,57 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		Shows(Home + "Top/guildinfo/name", "Alpha");
 		Assert.Equal(40000, Me.Gold);
 		Assert.Equal(Guild.Leader, f.Host.State.Guilds[Me.GuildIndex].Grades[Me.AccountID]);
+	}
+
+	// From the guild list to a guild's page through the search box.
+	void Find(string name, int index)
+	{
+		Type(List + "Top/JoinTop/NickInput", name);
+		Click(List + "Top/JoinTop/sBtn");
+		Click(List + "pPanel/" + index);
+		Shows(Info + "Top/Info/name", name);
+	}
+
+	[Fact]
+	public void SearchingFindsAGuildToViewAndJoin()
+	{
+		Guild g = Seed("Wolves", 1, "Ann");
+		AtGuildHome("Joiner");
+		Click(Home + "Bottom/Btn");
+		Type(List + "Top/JoinTop/NickInput", "Bears");
+		Click(List + "Top/JoinTop/sBtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.Guild.SearchGuilds.Count == 0 && PlayerStart.Find(List + "Top/JoinTop/NickInput").GetComponent<UIInput>().value == ""));
+		Find("Wolves", g.Index);
+		Assert.Equal("Lv.40 Ann", Label(Info + "pPanel/" + g.Members[0] + "/name"));
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_331"));
+		Click(Popup + "yes");
+		Click(Popup + "decide");
+		Shows(Home + "Top/guildinfo/name", "Wolves");
+		Assert.Equal(new[] { g.Members[0], Me.AccountID }, g.Members);
+	}
+
+	[Fact]
+	public void AskingToJoinWaitsForTheLeader()
+	{
+		Guild asks = Seed("Owls", 0, "Ann");
+		AtGuildHome("Asker");
+		Click(Home + "Bottom/Btn");
+		Find("Owls", asks.Index);
+		Click(Info + "Top/gBtn");
+		Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => asks.Applicants.ContainsKey(Me.AccountID)));
+		Assert.Equal(-1, Me.GuildIndex);
+	}
+
+	[Fact]
+	public void AClosedGuildRefusesWithoutAsking()
+	{
+		Guild closed = Seed("Crows", 2, "Bo");
+		AtGuildHome("Refused");
+		Click(Home + "Bottom/Btn");
+		Find("Crows", closed.Index);
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_328"));
 	}
 }
