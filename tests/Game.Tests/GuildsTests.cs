@@ -6,7 +6,8 @@ using Xunit;
 // Guilds (GD1-GD11, RK2) and the guild war's lobby, record and reward, driven through the Village's guild button.
 public class GuildsTests : IClassFixture<ServerFixture>
 {
-	const string Home = "UI/UIChild/UIGuild/", List = "UI/UIChild/UIGuildlist/", Info = "UI/UIChild/UIGuildInfo/", Popup = "UI/UIChild/UIPopup/";
+	const string Home = "UI/UIChild/UIGuild/", List = "UI/UIChild/UIGuildlist/", Info = "UI/UIChild/UIGuildInfo/", Popup = "UI/UIChild/UIPopup/",
+		Data = "UI/UIChild/UIPopupDataList/", Mgr = "UI/UIChild/UIGuildMgr/";
 	readonly ServerFixture f;
 	public GuildsTests(ServerFixture f) { this.f = f; }
 
@@ -54,12 +55,13 @@ public class GuildsTests : IClassFixture<ServerFixture>
 	}
 	Account Me { get { return f.Host.State.Accounts[Managers.I.UserInfo.AccountID]; } }
 
-	// A new level-40 player at the guild home.
-	void AtGuildHome(string nick, int gold = 0)
+	// A new level-40 player at the guild home, put into guild g with that grade first.
+	void AtGuildHome(string nick, int gold = 0, Guild g = null, int grade = 0)
 	{
 		// The old game saves its PlayerPrefs (the device's UDID) again as it quits: drop them first for a new device.
 		PlayerPrefs.DeleteAll();
 		f.NewPlayerInVillage(nick, 40, gold);
+		if (g != null) { lock (f.Host.State) { g.Add(Me, grade); if (grade == Guild.Leader) { g.Grades[g.Master] = 0; g.Master = Me.AccountID; } } }
 		ServerFixture.Click("UI/Village/btns/GuildBtn");
 		Assert.True(ServerFixture.Until(() => UIGuild.GetActive()), "" + Engine.LastException);
 	}
@@ -148,5 +150,85 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		Find("Crows", closed.Index);
 		Click(Info + "Top/gBtn");
 		Shows(Popup + "Label2", LangData.Get("Text_328"));
+	}
+
+	// The own guild's page from its home.
+	void MyGuildPage(string name)
+	{
+		Click(Home + "Top/guildMgrBtn");
+		Shows(Info + "Top/Info/name", name);
+	}
+
+	[Fact]
+	public void ALeaderHandsTheGuildOverBeforeLeaving()
+	{
+		Guild g = Seed("Foxes", 0, "Ann");
+		int ann = g.Members[0];
+		AtGuildHome("Boss", 0, g, Guild.Leader);
+		MyGuildPage("Foxes");
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_334"));
+		Click(Popup + "yes");
+		Click(Data + "pPanel/" + ann);
+		Click(Data + "decide");
+		Shows(Popup + "Label2", LangData.Get("Text_1343"));
+		Assert.Equal(ann, g.Master);
+		Click(Popup + "decide");
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_335"));
+		Click(Popup + "yes");
+		Shows(Popup + "Label2", LangData.Get("Text_1336"));
+		Click(Popup + "decide");
+		Shows(Home + "Top/info0/myguild", LangData.Get("Text_269"));
+		Assert.Equal(new[] { ann }, g.Members);
+	}
+
+	[Fact]
+	public void TheLeaderPromotesDemotesAndKicks()
+	{
+		Guild g = Seed("Hawks", 0, "Ann", "Cid");
+		int ann = g.Members[0], cid = g.Members[1];
+		AtGuildHome("Chief", 0, g, Guild.Leader);
+		MyGuildPage("Hawks");
+		Click(Info + "pPanel/" + cid);
+		Click(Info + "pPanel/" + cid + "/UpBtn");
+		Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => g.Grades[cid] == 1));
+		Shows(Info + "pPanel/" + cid + "/position", LangData.Get("Text_316"));
+		Click(Info + "pPanel/" + cid);
+		Click(Info + "pPanel/" + cid + "/DownBtn");
+		Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => g.Grades[cid] == 0));
+		Click(Info + "pPanel/" + ann);
+		Click(Info + "pPanel/" + ann + "/KickBtn");
+		Click(Popup + "yes");
+		Shows(Info + "Top/Info/userCnt", "2/30");
+		Assert.Equal(new[] { cid, Me.AccountID }, g.Members);
+		Assert.Equal(-1, f.Host.State.Accounts[ann].GuildIndex);
+	}
+
+	[Fact]
+	public void TheLeaderTakesInAnApplicantAndChangesTheJoinRule()
+	{
+		Guild g = Seed("Lynx", 0, "Ann");
+		Account dan = f.Host.State.Login("Dan");
+		dan.NickName = "Dan"; dan.UserLevel = 40;
+		g.Applicants[dan.AccountID] = "today";
+		AtGuildHome("Head", 0, g, Guild.Leader);
+		MyGuildPage("Lynx");
+		Click(Info + "Top/MgrBtn");
+		Click(Mgr + "JoinListBtn");
+		Shows(Data + "pPanel/" + dan.AccountID + "/name", "Lv.40 Dan");
+		Click(Data + "pPanel/" + dan.AccountID);
+		Click(Data + "yes");
+		Click(Popup + "decide");
+		Shows(Popup + "Label2", LangData.Get("Text_461"));
+		Assert.Equal(g.Index, dan.GuildIndex);
+		Click(Popup + "decide");
+		Click(Data + "closeBtn");
+		Click(Mgr + "joinRightBtn");
+		Shows(Mgr + "JoinType", LangData.Get("Text_372"));
+		Click(Mgr + "SaveBtn");
+		Assert.True(ServerFixture.Until(() => g.JoinType == 1));
 	}
 }
