@@ -231,4 +231,19 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		Click(Mgr + "SaveBtn");
 		Assert.True(ServerFixture.Until(() => g.JoinType == 1));
 	}
+
+	[Fact]
+	public void TheLeagueRankingShowsEachLeaguesGuildsBestFirst()
+	{
+		Guild low = Seed("Pawns", 0, "Ann"), high = Seed("Kings", 0, "Bo"), other = Seed("Dukes", 0, "Cy");
+		high.WarScore = 50; other.League = 2;
+		AtGuildHome("Ranker");
+		Click(Home + "Top/info1");
+		const string Rank = "UI/UIChild/UIGuildRankingList/";
+		Shows(Rank + "pPanel/" + high.Index + "/name", "Kings");
+		System.Collections.Generic.List<string> names = Managers.I.Guild.RankingGuilds.Select(g => g.Name).ToList();
+		Assert.True(names.IndexOf("Kings") == 0 && names.Contains("Pawns") && !names.Contains("Dukes"), string.Join(",", names));
+		Click(Rank + "Top/Top3/2Btn");
+		Assert.True(ServerFixture.Until(() => Managers.I.Guild.RankingGuilds.Select(g => g.Name).SequenceEqual(new[] { "Dukes" })));
+	}
 }
