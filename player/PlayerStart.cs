@@ -19,6 +19,7 @@ public static class PlayerStart
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
 		{ "LobbyLoading", new[] { "UITitleLoading" } },
+		{ "LobbyGuildBattle", new[] { "HNode" } },
 	};
 
 	// Points the client at the servers of the settings, the way the build's settings would.

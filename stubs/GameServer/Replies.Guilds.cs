@@ -12,7 +12,8 @@ namespace GameServer
 	public static partial class Replies
 	{
 		// Error codes of the guild replies (their English lines are in data/Text_Error_EN.csv).
-		const int NoSuchGuild = 5001, GuildNameTaken = 5002, GuildGoldShort = 5003, GuildFull = 5004, GuildNotAllowed = 5005, AlreadyInGuild = 5006;
+		const int NoSuchGuild = 5001, GuildNameTaken = 5002, GuildGoldShort = 5003, GuildFull = 5004, GuildNotAllowed = 5005, AlreadyInGuild = 5006,
+			NoEnemyGuild = 5007, WarRewardTaken = 5008, NotWarTime = 5009;
 
 		static partial void AddGuilds()
 		{
@@ -30,6 +31,83 @@ namespace GameServer
 			Table["changeguildinfo"] = ChangeGuildInfo;
 			Table["requestmaster"] = RequestMaster;
 			Table["leaguerank"] = LeagueRank;
+			Table["guildwarinfo"] = (r, a) => GuildWarInfo(r, a, true);
+			Table["guildwaruserinfo"] = (r, a) => GuildWarInfo(r, a, false);
+			Table["stateguildwar"] = (r, a) => new JsonObject { ["e"] = 0, ["stateinfo"] = new JsonArray(r.State.War.States.Where(x => (int)x["StateIndex"] > r.Int(2)).Select(x => x.DeepClone()).ToArray()) };
+			Table["rewardguildwar"] = RewardGuildWar;
+			Table["recordseasonguildwar"] = RecordSeason;
+			// UIGuildBattle's debug button: the war of the day starts over (pairs, attacks, scores, rewards).
+			Table["cheat_guildbattlereset"] = (r, a) => { r.State.War.Reset(); return new JsonObject { ["e"] = 0 }; };
+		}
+
+		/// <summary>arg [AccountID, guildIndex]: the war of the day: both guilds' members' war slots, scores, the reward gold
+		/// and first attacks; with enemy, the enemy guild and its members too. A guild meets the guild next to it in the
+		/// ranking that has no enemy yet; with none left the war has no enemy for it.</summary>
+		static JsonObject GuildWarInfo(Request r, Account a, bool enemy)
+		{
+			Guild g, e;
+			if (r.State.Settings.GuildWarState < 0) { return Error(NotWarTime); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return Error(NoSuchGuild); }
+			if ((e = r.State.War.Enemy(r.State, g)) == null) { return Error(NoEnemyGuild); }
+			JsonObject reply = new JsonObject
+			{
+				["e"] = 0,
+				["mywaruserinfo"] = WarRows(r.State, g), ["enemywaruserinfo"] = WarRows(r.State, e),
+				["score"] = new JsonArray(new JsonObject { ["MyScore"] = r.State.War.Score(g), ["EnemyScore"] = r.State.War.Score(e) }),
+				["guildgold"] = new JsonArray(new JsonObject { ["MyGuildGold"] = GuildWar.WinGold, ["EnemyGuildGold"] = GuildWar.WinGold }),
+				["firstinfo"] = new JsonArray(new JsonObject { ["FirstWin"] = 0, ["FirstAttack"] = 0, ["EnemyFirstWin"] = 0, ["EnemyFirstAttack"] = 0 }),
+			};
+			if (enemy)
+			{
+				reply["enemyguild"] = new JsonArray(GuildRow(r.State, e));
+				reply["enemyguilduser"] = MemberRows(r.State, e);
+			}
+			return reply;
+		}
+
+		static JsonArray WarRows(GameState s, Guild g)
+		{
+			JsonArray rows = new JsonArray();
+			for (int i = 0; i < g.Members.Count; i++)
+			{
+				GuildWar.Fighter w = s.War.Of(g.Members[i]);
+				rows.Add(new JsonObject
+				{
+					["AccountID"] = g.Members[i], ["IsJoinWar"] = 1, ["IsWarOfAttack"] = w.Target > 0 ? 1 : 0, ["IsWarOfDefense"] = 0, ["AttackCount"] = w.Attacks,
+					["WinOfAttack"] = w.WinAttack, ["LoseOfAttack"] = w.LoseAttack, ["WinOfDefense"] = w.WinDefense, ["LoseOfDefense"] = w.LoseDefense,
+					["BlindIndex"] = i, ["TargetAccountID"] = w.Target, ["SelectMasterIndex"] = s.Accounts[g.Members[i]].MasterIndex,
+					["AttackResultID1"] = -1, ["AttackResultID2"] = -1, ["Result1"] = 0, ["Result2"] = 0,
+				});
+			}
+			return rows;
+		}
+
+		/// <summary>arg [AccountID, guildIndex]: in the reward phase, the round is settled (the guild with more wins takes it,
+		/// the record is written) and the member takes his reward gold once: win, draw or loss pays its share.</summary>
+		static JsonObject RewardGuildWar(Request r, Account a)
+		{
+			Guild g, e;
+			if (r.State.Settings.GuildWarState != GuildWar.RewardTime) { return Error(NotWarTime); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return Error(NoSuchGuild); }
+			if ((e = r.State.War.Enemy(r.State, g)) == null) { return Error(NoEnemyGuild); }
+			if (!r.State.War.Rewarded.Add(a.AccountID)) { return Error(WarRewardTaken); }
+			int before = r.State.Rank(g);
+			int winner = r.State.War.Settle(r.State, g, e);
+			int gold = winner == g.Index ? GuildWar.WinGold : winner == 0 ? GuildWar.WinGold / 2 : GuildWar.WinGold / 5;
+			a.Gold += gold;
+			return Ok("info", new JsonObject
+			{
+				["RewardPrivateGold"] = gold, ["RewardGuildWarGold"] = gold, ["GetItemCount"] = 0, ["BeforeRank"] = before, ["CurrentRank"] = r.State.Rank(g),
+				["TotalRound"] = GuildWar.TotalRound, ["CurrentRound"] = r.State.War.Round, ["WarWinCount"] = g.WarWin, ["WarLoseCount"] = g.WarLose, ["WinGuildIndex"] = winner,
+			});
+		}
+
+		/// <summary>arg [AccountID, guildIndex, from]: the guild's war records of the season, newest first.</summary>
+		static JsonObject RecordSeason(Request r, Account a)
+		{
+			JsonArray d = new JsonArray();
+			foreach (JsonObject rec in Enumerable.Reverse(r.State.War.Records).Where(x => (int)x["GuildIndexA"] == r.Int(1) || (int)x["GuildIndexB"] == r.Int(1))) { d.Add(rec.DeepClone()); }
+			return new JsonObject { ["e"] = 0, ["d"] = d };
 		}
 
 		static JsonObject Ok(string key, JsonObject row) { return new JsonObject { ["e"] = 0, [key] = new JsonArray(row) }; }
@@ -298,11 +376,61 @@ namespace GameServer
 		}
 	}
 
-	/// <summary>The guild war's season as the GameServer keeps it.</summary>
+	/// <summary>The guild war's season as the GameServer keeps it: the round of the day's pairs of guilds, each member's
+	/// attacks, the war events (stateguildwar), the rewards taken and the records of settled rounds.</summary>
 	public sealed partial class GuildWar
 	{
-		public const int TotalRound = 10;
-		public int Season = 1, Round;
+		public const int TotalRound = 10, WinGold = 1000, AttacksADay = 2, RewardTime = 3;
+		public int Season = 1, Round = 1;
+		public readonly Dictionary<int, int> Pairs = new Dictionary<int, int>();
+		public readonly Dictionary<int, Fighter> Fighters = new Dictionary<int, Fighter>();
+		public readonly List<JsonObject> States = new List<JsonObject>();
+		public readonly HashSet<int> Rewarded = new HashSet<int>();
+		public readonly HashSet<int> Settled = new HashSet<int>();
+		public readonly List<JsonObject> Records = new List<JsonObject>();
+
+		public sealed class Fighter { public int Attacks = AttacksADay, WinAttack, LoseAttack, WinDefense, LoseDefense, Target = -1; }
+
+		public Fighter Of(int account) { Fighter f; if (!Fighters.TryGetValue(account, out f)) { Fighters[account] = f = new Fighter(); } return f; }
+
+		/// <summary>The guild's enemy of the day, paired on first asking with the next guild of the ranking left unpaired.</summary>
+		public Guild Enemy(GameState s, Guild g)
+		{
+			int e;
+			if (!Pairs.TryGetValue(g.Index, out e))
+			{
+				Guild free = s.Ranked().FirstOrDefault(x => x != g && !Pairs.ContainsKey(x.Index));
+				if (free == null) { return null; }
+				Pairs[g.Index] = free.Index; Pairs[free.Index] = g.Index;
+				e = free.Index;
+			}
+			return s.Guilds.TryGetValue(e, out Guild enemy) ? enemy : null;
+		}
+
+		/// <summary>The guild's wins of the day (its members' attack wins and defense wins).</summary>
+		public int Score(Guild g) { return g.Members.Sum(m => Of(m).WinAttack + Of(m).WinDefense); }
+
+		/// <summary>Ends the pair's round once: wins, losses and score go to the guilds and a record is written. The
+		/// winner's index, 0 for a draw.</summary>
+		public int Settle(GameState s, Guild g, Guild e)
+		{
+			int mine = Score(g), theirs = Score(e), winner = mine == theirs ? 0 : mine > theirs ? g.Index : e.Index;
+			if (Settled.Add(Math.Min(g.Index, e.Index)))
+			{
+				if (winner != 0) { Guild w = s.Guilds[winner], l = winner == g.Index ? e : g; w.WarWin++; l.WarLose++; w.WarScore += 3; }
+				else { g.WarScore++; e.WarScore++; }
+				Records.Add(new JsonObject
+				{
+					["RecordIndex"] = Records.Count + 1, ["SeasonIndex"] = Season, ["Round"] = Round, ["GuildIndexA"] = g.Index, ["GuildIndexB"] = e.Index,
+					["GuildNameA"] = g.Name, ["GuildNameB"] = e.Name, ["MarkAA"] = g.MarkA, ["MarkAB"] = g.MarkB, ["MarkBA"] = e.MarkA, ["MarkBB"] = e.MarkB,
+					["ScoreA"] = mine, ["ScoreB"] = theirs, ["UserCountA"] = g.Members.Count, ["UserCountB"] = e.Members.Count, ["WinGuildIndex"] = winner,
+					["RecordTime"] = DateTime.Now.ToString("yyyy-MM-dd"),
+				});
+			}
+			return winner;
+		}
+
+		public void Reset() { Pairs.Clear(); Fighters.Clear(); States.Clear(); Rewarded.Clear(); Settled.Clear(); }
 	}
 
 	public sealed partial class GameState

@@ -46,7 +46,7 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			foreach (string nick in members)
 			{
 				Account a = s.Login(nick + g.Index);
-				a.NickName = nick; a.UserLevel = 40;
+				a.NickName = nick; a.UserLevel = 40; a.MasterIndex = 1;
 				g.Add(a, g.Members.Count == 0 ? Guild.Leader : 0);
 			}
 			g.Master = g.Members[0];
@@ -245,5 +245,31 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		Assert.True(names.IndexOf("Kings") == 0 && names.Contains("Pawns") && !names.Contains("Dukes"), string.Join(",", names));
 		Click(Rank + "Top/Top3/2Btn");
 		Assert.True(ServerFixture.Until(() => Managers.I.Guild.RankingGuilds.Select(g => g.Name).SequenceEqual(new[] { "Dukes" })));
+	}
+
+	// The war of the day in phase state (TimeEventManager.DailyTimeStateType) between guilds a and b.
+	void War(Guild a, Guild b, int state)
+	{
+		f.Host.State.War.Reset();
+		f.Host.State.War.Pairs[a.Index] = b.Index;
+		f.Host.State.War.Pairs[b.Index] = a.Index;
+		f.Settings.GuildWarState = state;
+	}
+
+	[Fact]
+	public void AtWarTheGuildEntersTheLobbyFacingItsEnemy()
+	{
+		Guild mine = Seed("Reds", 0, "Ann"), enemy = Seed("Blues", 0, "Bo", "Cy");
+		War(mine, enemy, 0);
+		try
+		{
+			AtGuildHome("Warrior", 0, mine, 1);
+			Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.PlayTime));
+			Click(Home + "Bottom/Btn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "LobbyGuildBattle" && UIGuildBattle.GetActive()), "" + Engine.LastException);
+			Shows("UI/UIChild/UIGuildBattle/scoreBoard/EnemyGuild/Name", "Blues");
+			Assert.Equal(2, Managers.I.Guild.EnemyGuild._guildUsers.Count);
+		}
+		finally { f.Settings.GuildWarState = -1; }
 	}
 }
