@@ -13,10 +13,10 @@ public class ShopTests : IClassFixture<ServerFixture>
 	public ShopTests(ServerFixture f) { this.f = f; }
 
 	// A row the shop has made (Find would make a missing child of a placeholder).
-	static bool Row(string index)
+	static bool Row(string index, string grid = Grid)
 	{
-		GameObject grid = UIShop.GetActive() ? PlayerStart.Find(Grid.TrimEnd('/')) : null;
-		return grid != null && grid.transform.Cast<Transform>().Any(c => c.name == index);
+		GameObject g = UIShop.GetActive() || UISpecialShop.GetActive() ? PlayerStart.Find(grid.TrimEnd('/')) : null;
+		return g != null && g.transform.Cast<Transform>().Any(c => c.name == index);
 	}
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
 	Account Acc(string nick) { lock (f.Host.State) { return f.Host.State.Accounts.Values.First(a => a.NickName == nick); } }
@@ -156,5 +156,30 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
 		ServerFixture.Click(Btn);
 		Assert.False(PlayerStart.Find(Special + "buy_btn").GetComponent<UIButton>().isEnabled);
+	}
+
+	[Fact]
+	public void CoinShopSellsForDuelCoinsAndSaysWhenRaidCoinsAreShort()
+	{
+		f.NewPlayerInVillage("Shopper7", 10, 0, 0);
+		lock (f.Host.State) { Acc("Shopper7").DuelCoin = 15; }
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && Managers.I.UserInfo.DuelCoin == 15));
+		ServerFixture.Click("UI/Village/btns/SpecialShopBtn");
+		const string Coins = "UI/UIChild/UISpecialShop/tTop/ScrollView/Grid/";
+		Assert.True(ServerFixture.Until(() => Row("6051", Coins)));
+		ServerFixture.Click(Coins + "6051/Right/BuyBtn");
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
+		Assert.Equal(5, Managers.I.UserInfo.DuelCoin);
+		Assert.Equal(2000, Acc("Shopper7").Gold);
+
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		ServerFixture.Click("UI/UIChild/UISpecialShop/Tab2");
+		Assert.True(ServerFixture.Until(() => Row("6061", Coins)));
+		ServerFixture.Click(Coins + "6061/Right/BuyBtn");
+		Assert.True(PopupSays("Text_745"));
 	}
 }
