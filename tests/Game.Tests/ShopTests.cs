@@ -55,6 +55,8 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
 		Assert.Equal(40, Managers.I.UserInfo.CurrentActionPoint);
 		Assert.Equal("500", Label(Grid + "6002/Right/BuyBtn/Price"));
+		ServerFixture.Until(() => false, 1.5f);
+		Assert.StartsWith(LangData.Get("Text_741") + " : 23:59:5", Label(Grid + "6002/Right/t/timeLabel"));
 		UIShop.SetActive(false, EUtil.ShopTab.None);
 		ServerFixture.Click("UI/Village/btns/StoreBtn");
 		Assert.True(ServerFixture.Until(() => Row("6002")));

@@ -39,7 +39,7 @@ public class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-	string mSpriteName;
+	string mSpriteName = "";
 
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 }
