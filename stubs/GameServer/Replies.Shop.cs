@@ -179,10 +179,6 @@ namespace GameServer
 		static XElement Product(Request r, int index) { return Rows(r, "Product_Data").FirstOrDefault(e => (int)e.Attribute("ProductIndex") == index); }
 		static XElement Price(Request r, int index) { return Rows(r, "Product_Price").First(e => (int)e.Attribute("ProductIndex") == index && (int)e.Attribute("MarketType") == 1); }
 		static List<int> MobIndexes(Request r) { return Rows(r, "MobData").Select(e => (int)e.Attribute("Index")).ToList(); }
-		static IEnumerable<XElement> Rows(Request r, string table)
-		{
-			return XDocument.Load(Path.Combine(r.State.Settings.DataFolder, table + ".xml")).Root.Elements("body");
-		}
 	}
 
 	public sealed partial class GameState
