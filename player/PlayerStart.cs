@@ -100,8 +100,6 @@ public static class PlayerStart
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
-				// What the click destroyed goes at the end of its own frame, before the replies of its requests come.
-				Engine.RunDestroys();
 				Engine.Frame();
 				break;
 			case "type":

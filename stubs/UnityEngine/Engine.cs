@@ -407,8 +407,7 @@ namespace UnityEngine
 
 		// ---- destroy ----
 		internal static void ScheduleDestroy(Object o, float t) { s_destroys.Add(new KeyValuePair<Object, double>(o, s_time + t)); }
-		// Also the end of the frame that a click between frames belongs to (the player's and tests' clicks).
-		public static void RunDestroys()
+		static void RunDestroys()
 		{
 			List<KeyValuePair<Object, double>> due = s_destroys.FindAll(d => d.Value <= s_time + 1e-6);
 			s_destroys.RemoveAll(d => d.Value <= s_time + 1e-6);
