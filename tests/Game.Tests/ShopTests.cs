@@ -57,7 +57,8 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.Equal("500", Label(Grid + "6002/Right/BuyBtn/Price"));
 		ServerFixture.Until(() => false, 1.5f);
 		Assert.StartsWith(LangData.Get("Text_741") + " : 23:59:5", Label(Grid + "6002/Right/t/timeLabel"));
-		UIShop.SetActive(false, EUtil.ShopTab.None);
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.False(UIShop.GetActive());
 		ServerFixture.Click("UI/Village/btns/StoreBtn");
 		Assert.True(ServerFixture.Until(() => Row("6002")));
 		Assert.Equal("500", Label(Grid + "6002/Right/BuyBtn/Price"));
