@@ -5,6 +5,7 @@
 // A builder returning null sends nothing. It does not rebuild the game's rules.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -34,9 +35,6 @@ namespace GameServer
 		{
 			// WebManager.RecvCheckServerStatus: a = 200 running (400 maintenance, 404 down).
 			["checkserverstatus"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
-			// WebManager.RecvVersionChecker: a = 200 this build may play (404 asks for an update).
-			["versionchecker"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
-			["versioncheckerex"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 200 },
 			["userlogin"] = UserLogin,
 			// WebManager.RecvMobDifficulty / RecvMobHPMultiplier: the multipliers, 1 = unchanged.
 			["mobdifficulty"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1, ["b"] = 1, ["c"] = 1 },
@@ -59,7 +57,9 @@ namespace GameServer
 		static JsonObject UserLogin(Request r, Account a)
 		{
 			string id = r.Str(0);
+			if (r.State.WrongPassword(r)) { return new JsonObject { ["e"] = WrongPasswordError }; }
 			a = r.State.Login(string.IsNullOrEmpty(id) ? r.Str(5) : id);
+			if (a.Password == null) { a.Password = r.Str(1); }
 			r.Session.Account = a;
 			// RevUserLogin: IsNickName 0 sends a new player to the opening story; IsOpenServer 1 = open.
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject
@@ -83,12 +83,14 @@ namespace GameServer
 			a.NickName = nick;
 			if (a.Heroes.Count == 0)
 			{
+				Team team = a.Decks[0][0];
 				foreach (int mob in StartingHeroes)
 				{
 					Hero h = new Hero { MobAccountID = r.State.NextMobAccountID++, MobIndex = mob };
 					a.Heroes.Add(h);
-					a.Deck.Add(h.MobAccountID);
+					team.Slots[a.Heroes.Count - 1] = h.MobAccountID;
 				}
+				team.Leader = team.Slots[0];
 			}
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonObject { ["NickName"] = a.NickName } };
 		}
@@ -107,19 +109,19 @@ namespace GameServer
 					["UserLevel"] = a.UserLevel, ["Gold"] = a.Gold, ["Exp"] = a.Exp, ["Jalsanix"] = a.Jalsanix, ["LastField"] = string.Empty,
 					["AccountID"] = a.AccountID, ["QuestNum"] = a.QuestNum, ["Difficult"] = 0, ["LeagueIndex"] = 0, ["LeagueRank"] = 0,
 					["Nation"] = a.Nation, ["IsGuild"] = a.GuildIndex < 0 ? 0 : 1, ["GuildIndex"] = a.GuildIndex, ["ManufactureStone"] = 0,
-					["AllDungeonClearCount"] = 0, ["IsAllDungeonClear"] = 0, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
-					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = -1, ["ClearDungeonIndex"] = -1,
+					["AllDungeonClearCount"] = a.AllDungeonClearCount, ["IsAllDungeonClear"] = a.IsAllDungeonClear, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
+					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = a.ClearChapter, ["ClearDungeonIndex"] = a.ClearDungeon,
 					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
-					["FriendShipPoint"] = a.FriendshipPoint, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
-					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = 0, ["MaxMasterSkillPoint"] = 0, ["FirstMasterIndex"] = a.MasterIndex,
+					["FriendShipPoint"] = a.FriendshipPoint, ["ReputationPoint"] = 0, ["ClearTicket"] = a.ClearTicket, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
+					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["MaxMasterSkillPoint"] = a.MaxMasterSkillPoint, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,
 				},
 				["PvPInfo"] = new JsonObject { ["Ranking"] = 0, ["IsPvPJoin"] = 0 },
 				["AchievementInfo"] = new JsonArray(),
 				["ChannelInfo"] = new JsonObject { ["Language"] = a.ChatLanguage = r.Int(2), ["ChannelNumber"] = a.ChatChannel },
 				["userleagueinfo"] = new JsonArray(),
-				["dungeoninfo"] = new JsonArray(),
-				["masterinfo"] = a.MasterIndex < 0 ? new JsonArray() : new JsonArray(new JsonObject { ["MasterIndex"] = a.MasterIndex }),
+				["dungeoninfo"] = DungeonInfo(a),
+				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
 				["HeroBook"] = new JsonArray(),
 				["HeroPiece"] = new JsonArray(),
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
@@ -132,7 +134,7 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>arg [AccountID]: d = the heroes, dd = the filled deck teams (team 0 of deck 0 here).</summary>
+		/// <summary>arg [AccountID]: d = the heroes, dd = the teams that hold heroes (Replies.Decks.cs).</summary>
 		static JsonObject HeroList(Request r, Account a)
 		{
 			JsonArray heroes = new JsonArray();
@@ -141,18 +143,11 @@ namespace GameServer
 				heroes.Add(new JsonObject
 				{
 					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
-					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = 0, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
+					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = h.IsLock, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
 					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 				});
 			}
-			JsonArray decks = new JsonArray();
-			if (a.Deck.Count > 0)
-			{
-				JsonObject team = new JsonObject { ["DeckIdx"] = 0, ["TeamIdx"] = 0, ["LeaderSlot"] = a.Deck[0] };
-				for (int i = 0; i < 4; i++) { team["Slot" + i] = i < a.Deck.Count ? a.Deck[i] : -1; }
-				decks.Add(team);
-			}
-			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = decks };
+			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = DeckList(a) };
 		}
 
 		/// <summary>arg [AccountID]: the village's state; no raid boss (BossIndex -1) and no timed event.</summary>
@@ -161,6 +156,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["e"] = 0,
+				["TimeBonus"] = TimeBonusJson(a, new JsonObject()),
 				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
 				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Exists(m => !m.Got) ? 1 : 0, ["IsRequestFriend"] = a.FriendRequests.Count > 0 ? 1 : 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};
@@ -234,8 +230,6 @@ namespace GameServer
 		public int Gold;
 		public int Jalsanix;
 		public List<Hero> Heroes = new List<Hero>();
-		/// <summary>MobAccountIDs of the heroes in the deck slots (-1: empty).</summary>
-		public List<int> Deck = new List<int>();
 		public List<Mail> Mails = new List<Mail>();
 		public List<int> Friends = new List<int>();
 		public int GuildIndex = -1;
