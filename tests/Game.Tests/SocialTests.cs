@@ -185,6 +185,36 @@ public class SocialTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void GuildChatReachesTheOtherMembersOnly()
+	{
+		f.NewPlayerInVillage("Chief", 40);
+		using (OtherPlayer mate = new OtherPlayer(f, "Mate"))
+		using (OtherPlayer stranger = new OtherPlayer(f, "Stranger"))
+		{
+			GameState s = f.Host.State;
+			lock (s)
+			{
+				Guild g = new Guild { State = s, Index = s.NextGuildIndex++, Name = "Clan" };
+				s.Guilds[g.Index] = g;
+				g.Add(Me, Guild.Leader);
+				g.Add(s.Accounts[mate.AccountID], 0);
+			}
+			// Back in as a member (the guild comes with the profile).
+			f.Boot();
+			Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+			ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && Label("UI/TopInfos/Left/Profile/Name") == "Lv.40 Chief"), "" + Engine.LastException);
+			ServerFixture.Click("UI/Village/btns/GuildBtn");
+			Shown(UIChatting.GetActive);
+			ServerFixture.Click("UI/UIChild/UIChatting/OpenBtn");
+			mate.Emit("guildchatting", mate.AccountID, "Clan", "Mate", "Ready?");
+			Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIChatting/chatTextList/Label") == "Mate: Ready?"), "" + Engine.LastException);
+			Assert.Null(mate.Last("guildchatting"));
+			Assert.Null(stranger.Last("guildchatting"));
+		}
+	}
+
+	[Fact]
 	public void MailboxShowsTheWelcomeLetterAndItsGoldIsTaken()
 	{
 		f.NewPlayerInVillage("Mailer", 4, 100);
@@ -224,14 +254,20 @@ sealed class OtherPlayer : IDisposable
 		Send("userinfo", AccountID, nick + "-device", (int)EUtil.Language.English);
 	}
 
+	// Sends a request (some get no reply).
+	public void Emit(string pN, params object[] arg)
+	{
+		JsonArray a = new JsonArray(arg.Select(x => JsonValue.Create(x)).ToArray<JsonNode>());
+		string c = Convert.ToBase64String(Encoding.UTF8.GetBytes(new JsonObject { ["pN"] = pN, ["arg"] = a }.ToJsonString()));
+		io.EmitAsync("fromclient", new object[] { new Dictionary<string, string> { ["c"] = c } }).Wait();
+	}
+
 	// Sends a request and returns the server's reply to it.
 	public JsonNode Send(string pN, params object[] arg)
 	{
 		int seen;
 		lock (got) seen = got.Count;
-		JsonArray a = new JsonArray(arg.Select(x => JsonValue.Create(x)).ToArray<JsonNode>());
-		string c = Convert.ToBase64String(Encoding.UTF8.GetBytes(new JsonObject { ["pN"] = pN, ["arg"] = a }.ToJsonString()));
-		io.EmitAsync("fromclient", new object[] { new Dictionary<string, string> { ["c"] = c } }).Wait();
+		Emit(pN, arg);
 		JsonNode reply = null;
 		Assert.True(SpinWait.SpinUntil(() => (reply = Last(pN, seen)) != null, 10000), "no reply to " + pN);
 		return reply;

@@ -117,9 +117,17 @@ public class UITextList : MonoBehaviour
 
 	public float scrollValue { get { return mScroll; } set { mScroll = value < 0f ? 0f : value > 1f ? 1f : value; } }
 
-	public void Add(string text) { mLines.Add(text); }
+	public void Add(string text) { mLines.Add(text); Show(); }
 
-	public void Clear() { mLines.Clear(); }
+	public void Clear() { mLines.Clear(); Show(); }
+
+	// The lines are shown in the list's label (its child "Label"), one a line.
+	void Show()
+	{
+		Transform t = transform.Find("Label");
+		UILabel label = t == null ? null : t.GetComponent<UILabel>();
+		if (label != null) label.text = string.Join("\n", mLines);
+	}
 }
 
 public class UICamera : MonoBehaviour
