@@ -214,6 +214,28 @@ public class SocialTests : IClassFixture<ServerFixture>
 		}
 	}
 
+	// A guest's Facebook tab stays shut (the code turns it off for guests, so no Facebook sign-in is tried), and
+	// Google Play's achievements, asked for, have no one signed in to show.
+	[Fact]
+	public void SignInServicesFindNoOneSignedIn()
+	{
+		f.NewPlayerInVillage("Guest", 4);
+		List<string> log = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => log.Add(text);
+		OpenFriends();
+		ServerFixture.Click(Friends + "FBTab");
+		Assert.False(PlayerStart.Find(Friends + "fbFriend").activeSelf);
+		Assert.Equal(UIFriendList.FriendTab.RecommendFriend, CFunc.GetUICM().CurrentFriendTab);
+		ServerFixture.Click("UI/TopInfos/Left/Home");
+		Assert.True(ServerFixture.Until(() => !UIFriendList.GetActive()));
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Achievebtn");
+		Shown(UIAssignment.GetActive);
+		ServerFixture.Click("UI/UIChild/UIAssignment/Top/GoogleMissionBtn");
+		Assert.Contains("Social: ShowAchievementsUI", log);
+		Assert.False(Social.localUser.authenticated);
+		Assert.DoesNotContain(log, l => l.Contains("Facebook"));
+	}
+
 	[Fact]
 	public void MailboxShowsTheWelcomeLetterAndItsGoldIsTaken()
 	{
