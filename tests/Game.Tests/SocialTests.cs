@@ -151,6 +151,25 @@ public class SocialTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void FriendshipPointsPastTheDailyLimitStayInTheMail()
+	{
+		using (OtherPlayer one = Two("Capped", "Generous"))
+		{
+			Befriend(one);
+			one.Send("giftfriend", one.AccountID, Me.AccountID);
+			lock (f.Host.State) Me.FriendshipPointToday = 95;
+			ServerFixture.Click("UI/Village/btns/MailBtn");
+			Shown(UIMailBox.GetActive);
+			int index = Me.Mails.First(m => m.PostType == 0).PostIndex;
+			ServerFixture.Click(Box + "pPanel/" + index + "/cbtn");
+			Shown(UIPopup.GetActive);
+			Assert.Equal(LangData.Get("Text_1234"), Label("UI/UIChild/UIPopup/Label2"));
+			Assert.Equal(0, Managers.I.UserInfo.FriendShipPoint);
+			Assert.Contains(Me.Mails, m => m.PostIndex == index);
+		}
+	}
+
+	[Fact]
 	public void ChannelChatReachesEveryoneInTheChannel()
 	{
 		f.NewPlayerInVillage("Talker", 2);
@@ -219,7 +238,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void SignInServicesFindNoOneSignedIn()
 	{
-		f.NewPlayerInVillage("Guest", 4);
+		f.NewPlayerInVillage("Loner", 4);
 		List<string> log = new List<string>();
 		Application.logMessageReceived += (text, stack, type) => log.Add(text);
 		OpenFriends();
