@@ -19,7 +19,7 @@ namespace GameServer
 		/// <summary>Friendship points a friend's gift brings (no table holds the number).</summary>
 		public const int GiftPoints = 10;
 		// EUtil.MailPostType and EUtil.RewardType numbers.
-		const int FriendShipPost = 0, GiftPost = 2, NoticePost = 3;
+		const int FriendShipPost = 0, NoticePost = 3;
 		const int GoldReward = 1, JalsanixReward = 2, FriendshipPointReward = 6;
 
 		static partial void AddSocial()
@@ -287,11 +287,12 @@ namespace GameServer
 			return null;
 		}
 
-		/// <summary>arg [AccountID, guild name, nickname, language, channel, device ID]: back in the channel after
-		/// the connection came back.</summary>
+		/// <summary>arg [AccountID, guild name, nickname, language, channel, device ID]: the new connection is the
+		/// account's again (pushes reach it), back in its channel.</summary>
 		static JsonObject Reconnect(Request r, Account a)
 		{
-			if (a == null) { return new JsonObject { ["e"] = NoSuchPlayer }; }
+			if (!r.State.Accounts.TryGetValue(r.Int(0), out a)) { return new JsonObject { ["e"] = NoSuchPlayer }; }
+			r.Session.Account = a;
 			a.ChatLanguage = r.Int(3);
 			a.ChatChannel = r.Int(4);
 			return new JsonObject { ["e"] = 0 };
@@ -364,7 +365,6 @@ namespace GameServer
 		public int FromAccountID = -1;
 		/// <summary>A notice letter's gift was taken (the letter stays).</summary>
 		public bool Got;
-		public DateTime Sent = DateTime.Now;
 
 		/// <summary>The gifts as [type, subIndex, value] (none for a letter without a gift).</summary>
 		public IEnumerable<int[]> Gifts()
