@@ -188,6 +188,7 @@ public partial class WebManager : MonoBehaviour
 		//--Login
 		socket.On("facebooklogin", RecvFacebooklogin);
 		socket.On("sendcoupon", RecvCouponN);
+		socket.On("coupon", RecvCoupon);
 		socket.On("kick", RecvKick);
 
 		socket.On("lockhero", RecvLockHero);
@@ -584,8 +585,8 @@ public partial class WebManager : MonoBehaviour
 
         if (result == 200)
         {
-            Managers.I.ReadData.LoadXMLData( EUtil.DataType.ServerStatus, "ManagementServerStatus" );
-            CFunc.Loading( false );
+            // Asks whether the tap game is open; RecvPlayMiniGame then loads the server status.
+            PlayMiniGame();
         }
         else if (result == 404)
         {

@@ -5,6 +5,8 @@
 // A builder returning null sends nothing. It does not rebuild the game's rules.
 using System;
 using System.Collections.Generic;
+using System.Xml.Linq;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 
@@ -41,13 +43,17 @@ namespace GameServer
 			["mobhpmultiplier"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1 },
 			["nickname"] = NickName,
 			["userinfo"] = UserInfo,
-			// WebManager.RecvMinigameReward: arg [AccountID, coins tapped while loading]; a = the new gold total.
-			["minigamereward"] = (r, a) => { a.Gold += r.Int(1); return new JsonObject { ["e"] = 0, ["a"] = a.Gold }; },
 			["herolist"] = HeroList,
 			["townstate"] = TownState,
-			// WebManager.RecvLimitProductList: the shop's limited products; none are limited here.
-			["limitproductlist"] = (r, a) => new JsonObject { ["e"] = 0, ["Product_LimitList"] = new JsonArray() },
 		};
+
+		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
+		static IEnumerable<XElement> Rows(Request r, string table, string key = null, string value = null)
+		{
+			return XDocument.Load(Path.Combine(r.State.Settings.DataFolder, table + ".xml")).Root.Elements("body")
+				.Where(b => key == null || (string)b.Attribute(key) == value);
+		}
+		static int Num(XElement row, string attr) { return row == null ? 0 : int.Parse((string)row.Attribute(attr)); }
 
 		/// <summary>Heroes a new master starts with (MobData rows of data/), all in team 0 of deck 0.</summary>
 		public static readonly int[] StartingHeroes = { 101, 102, 103, 104 };
@@ -112,7 +118,7 @@ namespace GameServer
 					["AllDungeonClearCount"] = a.AllDungeonClearCount, ["IsAllDungeonClear"] = a.IsAllDungeonClear, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
 					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = a.ClearChapter, ["ClearDungeonIndex"] = a.ClearDungeon,
 					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
-					["FriendShipPoint"] = a.FriendshipPoint, ["ReputationPoint"] = 0, ["ClearTicket"] = a.ClearTicket, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
+					["FriendShipPoint"] = a.FriendshipPoint, ["ReputationPoint"] = 0, ["ClearTicket"] = a.ClearTicket, ["RaidCoin"] = a.RaidCoin, ["DuelCoin"] = a.DuelCoin, ["DuelScore"] = 0,
 					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["MaxMasterSkillPoint"] = a.MaxMasterSkillPoint, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,
 				},
@@ -122,8 +128,8 @@ namespace GameServer
 				["userleagueinfo"] = new JsonArray(),
 				["dungeoninfo"] = DungeonInfo(a),
 				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
-				["HeroBook"] = new JsonArray(),
-				["HeroPiece"] = new JsonArray(),
+				["HeroBook"] = new JsonArray(a.BookMobs().Select(m => (JsonNode)new JsonObject { ["MobIndex"] = m, ["IsReword"] = 0, ["Is20Lv"] = 0 }).ToArray()),
+				["HeroPiece"] = new JsonArray(a.Pieces.Select(p => (JsonNode)new JsonObject { ["MobIndex"] = p.Key, ["Count"] = p.Value }).ToArray()),
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
 				["ItemList"] = new JsonArray(),
 				["Tutorial"] = new JsonArray(tutorial),
