@@ -16,16 +16,22 @@ public static class PlayerStart
 
 	// The objects each scene holds that the code finds and does not make itself (the main camera comes with
 	// every scene): blank placeholders carrying the class of their name where there is one. A path places a
-	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Collider" gives it that collider.
+	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Class" gives it that component, ">Class.field"
+	// puts its transform in the first empty slot of that array field of the root's component.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
 		{ "LobbyLoading", new[] { "UITitleLoading" } },
-		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
+		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
+		// (CameraEvent); the field turns about the x axis
 		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
 		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
-		{ "BattleZone", new[] { "ZoneSetting@0,-10,0",
+		{ "BattleZone", new[] { "Main Camera+CameraEvent", "ZoneSetting@0,-10,0",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
-			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_00>ZoneSetting.HeroSp",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_01>ZoneSetting.HeroSp",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
 	};
 
 	// Points the client at the servers of the settings, the way the build's settings would.
@@ -47,7 +53,8 @@ public static class PlayerStart
 		if (!SceneObjects.TryGetValue(scene, out names)) return;
 		foreach (string entry in names)
 		{
-			string[] w = entry.Split('+');
+			string[] f = entry.Split('>');
+			string[] w = f[0].Split('+');
 			string[] t = w[0].Split(':');
 			string[] p = t[0].Split('@');
 			string[] path = p[0].Split(new char[] { '/' }, 2);
@@ -59,7 +66,14 @@ public static class PlayerStart
 				go.transform.localPosition = new Vector3(float.Parse(v[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(v[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(v[2], System.Globalization.CultureInfo.InvariantCulture));
 			}
 			if (t.Length > 1) go.tag = t[1];
-			if (w.Length > 1) go.AddComponent(typeof(Collider).Assembly.GetType("UnityEngine." + w[1]));
+			if (w.Length > 1) go.AddComponent(typeof(Managers).Assembly.GetType(w[1]) ?? typeof(Collider).Assembly.GetType("UnityEngine." + w[1]));
+			if (f.Length > 1)
+			{
+				string[] cf = f[1].Split('.');
+				Component c = root.GetComponent(cf[0]);
+				Array slots = (Array)c.GetType().GetField(cf[1]).GetValue(c);
+				slots.SetValue(go.transform, Array.IndexOf(slots, null));
+			}
 		}
 	}
 

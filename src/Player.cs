@@ -57,6 +57,43 @@ public class Player : MonoBehaviour
         UIInit(resources, (int)humanType, texture, weapon);
     }
 
+    bool _isCalling = false;
+
+    /// <summary>
+    /// The master leads a dungeon's zones: when the party has met a zone's enemies (BattleReady) it
+    /// calls its heroes onto their spawn points, the battle begins (and the camera is released) once all
+    /// have appeared, and when
+    /// a zone that is not the last is cleared the heroes go back and the party runs on.
+    /// </summary>
+    void Update()
+    {
+        if (_playerType != EUtil.PlayerType.Player || SingletonMono<Managers>.I.Battle.MainBattleType != EUtil.BattleType.Dungeon)
+            return;
+
+        MobManager mob = SingletonMono<Managers>.I.Mob;
+        if (CFunc.eGameMode == EUtil.GameMode.BattleReady && mob.NowBattleEnemyList.Count > 0)
+        {
+            if (!_isCalling)
+            {
+                if (mob.HeroList.Count == 0)
+                    mob.MyMonsterSetting(CFunc.GetOption().BattleDeck, CFunc.GetOption().BattleTeam);
+                mob.HeroVisible();
+                _isCalling = true;
+            }
+            else if (mob.BattleReadyCheck())
+            {
+                _isCalling = false;
+                CFunc.isCameraAni = false;
+                CFunc.eGameMode = EUtil.GameMode.Battle;
+            }
+        }
+        else if (CFunc.eGameMode == EUtil.GameMode.Battle && mob.NowBattleEnemyList.Count == 0 && !CFunc.CheckZoneClear())
+        {
+            mob.HeroNotVisible();
+            CFunc.eGameMode = EUtil.GameMode.Run;
+        }
+    }
+
     public void SetAni(string szAni)
     {
         if (szAni.Contains("Win"))

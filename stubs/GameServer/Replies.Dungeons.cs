@@ -109,17 +109,19 @@ namespace GameServer
 			reply["LevelUpInfo"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainSec"] = 0, ["TeamCost"] = a.TeamCost });
 		}
 
-		/// <summary>The account's dungeon rows for userinfo's dungeoninfo.</summary>
-		static JsonArray DungeonInfo(Account a)
+		/// <summary>userinfo's dungeoninfo: a row for every stage of the story (DungeonData), with its stars
+		/// (ClearLevel 0: not cleared), its chapter's state and rotation count.</summary>
+		static JsonArray DungeonInfo(Request r, Account a)
 		{
 			JsonArray list = new JsonArray();
-			foreach (KeyValuePair<string, int> c in a.ClearLevels)
+			foreach (Dictionary<string, string> s in Rows(r, "DungeonData"))
 			{
-				string[] k = c.Key.Split('-');
-				int chapter = int.Parse(k[0]);
+				int chapter = int.Parse(s["ChapterIndex"]);
+				int level;
+				a.ClearLevels.TryGetValue(chapter + "-" + s["DungeonIndex"], out level);
 				list.Add(new JsonObject
 				{
-					["ChapterIndex"] = chapter, ["DungeonIndex"] = int.Parse(k[1]), ["ClearLevel"] = c.Value, ["IsChapterClear"] = chapter < a.ClearChapter ? 1 : 0,
+					["ChapterIndex"] = chapter, ["DungeonIndex"] = int.Parse(s["DungeonIndex"]), ["ClearLevel"] = level, ["IsChapterClear"] = chapter < a.ClearChapter ? 1 : 0,
 					["IsChapterGetReward"] = a.ChapterRewards.Contains(chapter) ? 1 : 0, ["DungeonRotateClearCount"] = a.RotateCount(chapter), ["DungeonRotateClearIndex"] = 0,
 				});
 			}

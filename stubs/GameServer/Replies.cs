@@ -118,7 +118,7 @@ namespace GameServer
 				["AchievementInfo"] = new JsonArray(),
 				["ChannelInfo"] = new JsonObject { ["Language"] = r.Int(2), ["ChannelNumber"] = 1 },
 				["userleagueinfo"] = new JsonArray(),
-				["dungeoninfo"] = DungeonInfo(a),
+				["dungeoninfo"] = DungeonInfo(r, a),
 				["masterinfo"] = a.MasterIndex < 0 ? new JsonArray() : new JsonArray(new JsonObject { ["MasterIndex"] = a.MasterIndex }),
 				["HeroBook"] = new JsonArray(),
 				["HeroPiece"] = new JsonArray(),

@@ -1,5 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): animation, audio and particles — Animation/AnimationState/AnimationClip/AnimationEvent,
 // Animator, AudioSource/AudioClip, ParticleSystem. They keep their state (playing, clip, speed, volume) and animate nothing.
+// The clips' events are the game's asset data: <ResourcesPath>/Animation/clips.txt names each clip the game plays by name,
+// its length and its events, one clip a line: "<clip> <length> [<time>=<method>]...". An Animation holds those clips; playing
+// one (Animation.Play, Animator.Play of that state) sends each event's method to the object's behaviours at its time, unless
+// the Animator or Animation has played another clip by then; Animator.SetBool(name, true) where a clip has that name runs
+// that clip's events while the bool stays set.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,10 +37,64 @@ namespace UnityEngine
 		public float time { get; set; }
 	}
 
+	static class Clips
+	{
+		static string s_from;
+		static readonly Dictionary<string, KeyValuePair<float, List<KeyValuePair<float, string>>>> s_clips = new Dictionary<string, KeyValuePair<float, List<KeyValuePair<float, string>>>>();
+		static readonly List<KeyValuePair<double, Action>> s_due = new List<KeyValuePair<double, Action>>();
+		internal static Dictionary<string, KeyValuePair<float, List<KeyValuePair<float, string>>>> All
+		{
+			get
+			{
+				if (s_from != Engine.ResourcesPath)
+				{
+					s_from = Engine.ResourcesPath;
+					s_clips.Clear();
+					string f = string.IsNullOrEmpty(s_from) ? null : System.IO.Path.Combine(s_from, "Animation", "clips.txt");
+					if (f != null && System.IO.File.Exists(f))
+						foreach (string line in System.IO.File.ReadAllLines(f))
+						{
+							string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+							if (w.Length < 2 || w[0].StartsWith("#")) continue;
+							List<KeyValuePair<float, string>> ev = new List<KeyValuePair<float, string>>();
+							for (int i = 2; i < w.Length; i++)
+							{
+								string[] e = w[i].Split('=');
+								ev.Add(new KeyValuePair<float, string>(float.Parse(e[0], System.Globalization.CultureInfo.InvariantCulture), e[1]));
+							}
+							s_clips[w[0]] = new KeyValuePair<float, List<KeyValuePair<float, string>>>(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture), ev);
+						}
+				}
+				return s_clips;
+			}
+		}
+		// Schedules the events of clip name on c's object; still() tells whether the clip is still the one playing.
+		internal static void Play(Component c, string name, float speed, Func<bool> still)
+		{
+			KeyValuePair<float, List<KeyValuePair<float, string>>> clip;
+			if (name == null || !All.TryGetValue(name, out clip)) return;
+			foreach (KeyValuePair<float, string> e in clip.Value)
+			{
+				string method = e.Value;
+				s_due.Add(new KeyValuePair<double, Action>(Engine.s_time + e.Key / (speed > 0 ? speed : 1f), () =>
+				{
+					if (c != null && still() && c.gameObject.activeInHierarchy) c.gameObject.SendMessage(method);
+				}));
+			}
+		}
+		internal static void Run()
+		{
+			List<KeyValuePair<double, Action>> due = s_due.FindAll(d => d.Key <= Engine.s_time + 1e-6);
+			s_due.RemoveAll(d => d.Key <= Engine.s_time + 1e-6);
+			foreach (KeyValuePair<double, Action> d in due) d.Value();
+		}
+	}
+
 	// A clip "plays" from Play until its length has passed (a clip of length 0 for the rest of that frame) or until Stop.
 	public class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> m_states = new List<AnimationState>();
+		int m_plays;
 		AnimationState m_playing;
 		double m_endTime;
 		int m_playFrame = -1;
@@ -54,6 +113,9 @@ namespace UnityEngine
 		public bool Play(string animation) { return Start(State(animation)); }
 		bool Start(AnimationState s)
 		{
+			int play = ++m_plays;
+			if (s != null && Clips.All.TryGetValue(s.name, out var known) && s.clip.length == 0) s.clip.length = known.Key;
+			if (s != null) Clips.Play(this, s.name, s.speed, () => m_plays == play);
 			m_playing = s;
 			m_playFrame = Engine.FrameCount;
 			float len = s != null ? s.clip.length : 0f;
@@ -65,7 +127,7 @@ namespace UnityEngine
 		public void Stop() { m_playFrame = -1; m_endTime = 0; m_playing = null; }
 		public void Stop(string name) { if (m_playing != null && m_playing.name == name) Stop(); }
 		public bool isPlaying { get { return m_playFrame == Engine.FrameCount || Engine.s_time < m_endTime; } }
-		public IEnumerator GetEnumerator() { return m_states.ToArray().GetEnumerator(); }
+		public IEnumerator GetEnumerator() { foreach (string c in Clips.All.Keys) State(c); return m_states.ToArray().GetEnumerator(); }
 	}
 
 	public class Animator : Behaviour
@@ -73,12 +135,20 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
 		public float speed { get; set; } = 1f;
 		public string currentState { get; private set; }
-		public void SetBool(string name, bool value) { m_params[name] = value; }
+		int m_plays;
+		void Enter(string state) { currentState = state; int play = ++m_plays; Clips.Play(this, state, speed, () => m_plays == play); }
+		// A bool's clip runs its events while the bool stays set (the state machine goes back to it after other clips).
+		public void SetBool(string name, bool value)
+		{
+			bool was = m_params.TryGetValue(name, out object v) && v is bool b && b;
+			m_params[name] = value;
+			if (value && !was && Clips.All.ContainsKey(name)) Clips.Play(this, name, speed, () => m_params[name] is bool on && on);
+		}
 		public void SetFloat(string name, float value) { m_params[name] = value; }
 		public float GetFloat(string name) { return m_params.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-		public void Play(string stateName) { currentState = stateName; }
-		public void Play(string stateName, int layer) { currentState = stateName; }
-		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
+		public void Play(string stateName) { Enter(stateName); }
+		public void Play(string stateName, int layer) { Enter(stateName); }
+		public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); }
 	}
 
 	public class AudioClip : Object

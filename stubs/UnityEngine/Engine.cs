@@ -103,6 +103,7 @@ namespace UnityEngine
 			Each(bs, "Update");
 			RunCoroutines(Phase.Normal);
 			RunInvokes();
+			Clips.Run();
 			Each(bs, "LateUpdate");
 			Each(bs, "OnGUI");
 			RunCoroutines(Phase.End);

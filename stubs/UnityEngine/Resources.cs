@@ -46,10 +46,12 @@ namespace UnityEngine
 			return o;
 		}
 		// A prefab file holds what the prefab's serialized event lists hold, one entry a line:
-		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
+		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method> [<child path of
+		// the object bound to the method's parameter>]";
 		// the objects of serialized fields whose objects are not named after the field:
 		// "<child path> <Component on the root>.<field>" (an array or list field gets the child appended);
-		// and the components a prefab carries that nothing asks for by name (colliders): "<child path> <Component>".
+		// the components a prefab carries that nothing asks for by name (colliders): "<child path> <Component>";
+		// and the numbers of serialized fields: "<child path> <Component on the child>.<field> <number>".
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
@@ -60,9 +62,18 @@ namespace UnityEngine
 				if (w.Length == 2 && w[1].IndexOf('.') < 0) { child.AddComponent(Engine.FindBehaviourType(w[1]) ?? typeof(Resources).Assembly.GetType("UnityEngine." + w[1])); continue; }
 				if (w.Length == 2) { SetField(g, child, w[1].Split('.')); continue; }
 				string[] field = w[1].Split('.'), method = w[2].Split('.');
+				if (float.TryParse(w[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float number))
+				{
+					Component owner = child.GetComponent(Engine.FindBehaviourType(field[0]));
+					System.Reflection.FieldInfo f = owner.GetType().GetField(field[1]);
+					f.SetValue(owner, Convert.ChangeType(number, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+					continue;
+				}
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
-				list.Add(Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]));
+				object d = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], g.GetComponent(Engine.FindBehaviourType(method[0])), method[1]);
+				if (w.Length > 3) d.GetType().GetField("mParameter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(d, g.transform.Find(w[3]).gameObject);
+				list.Add(d);
 			}
 		}
 		static void SetField(GameObject g, GameObject child, string[] field)
