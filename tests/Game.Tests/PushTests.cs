@@ -18,6 +18,8 @@ public class PushTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Pusher");
 		Assert.Equal("push notice sent to 1 connection(s)", Push("push notice Pusher {\"Note\":\"Maintenance at noon\"}"));
 		Assert.True(ServerFixture.Until(() => Label("UI/Village/topChat/LastChatbg/Label") == "[Notice] Maintenance at noon"));
+		Push("push notice_hero * {\"NickName\":\"Lucky\",\"MobIndex\":101}");
+		Assert.True(ServerFixture.Until(() => Label("UI/Village/topChat/LastChatbg/Label").StartsWith("[Notice] Lucky got the ")));
 		Push("push custompopup Pusher {\"a\":\"Hello\",\"b\":\"A word from the operator\"}");
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("A word from the operator", Label("UI/UIChild/UIPopup/Label2"));
