@@ -80,6 +80,8 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			// What the player's input destroyed between frames goes first, as at the end of the frame the input came in.
+			RunDestroys();
 			FrameCount++;
 			// What the player's clicks destroyed between frames goes first, at the end of the frame the click belongs to.
 			RunDestroys();

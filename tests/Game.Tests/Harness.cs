@@ -46,7 +46,7 @@ public sealed class ServerFixture : IAsyncLifetime
 	public void Boot()
 	{
 		CFunc.coinRewardAtPatch = 0;
-		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete();
+		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete(); TutorialData.Delete(); AchievementData.Delete(); EventBannerData.BannerInfos.Clear();
 		PlayerStart.Boot(Settings);
 	}
 	// Started and settled at the login screen, the loading flow done: where the rule tests begin.
