@@ -73,10 +73,9 @@ namespace GameServer
 		{
 			string[] w = line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length < 3 || w[0] != "push") { return "usage: push <event> <nickname|*> <json>"; }
-			JsonObject data;
-			try { data = w.Length > 3 ? JsonNode.Parse(w[3]).AsObject() : new JsonObject(); }
-			catch (Exception ex) when (ex is System.Text.Json.JsonException || ex is InvalidOperationException) { return "not a JSON object: " + w[3]; }
-			return "push " + w[1] + " sent to " + Push(state, w[1], w[2], data) + " connection(s)";
+			// A typed mistake (not a JSON object, a field the event needs missing) is told, and the next line read.
+			try { return "push " + w[1] + " sent to " + Push(state, w[1], w[2], w.Length > 3 ? JsonNode.Parse(w[3]).AsObject() : new JsonObject()) + " connection(s)"; }
+			catch (Exception ex) { return "push " + w[1] + " not sent: " + ex.Message; }
 		}
 
 		/// <summary>Sends ev with data ("e" = 0 unless given) to the connections logged in as nick (* = all);

@@ -25,6 +25,7 @@ public class PushTests : IClassFixture<ServerFixture>
 		Assert.Equal("A word from the operator", Label("UI/UIChild/UIPopup/Label2"));
 		Assert.Equal("push kick sent to 0 connection(s)", Push("push kick Nobody {}"));
 		Assert.StartsWith("usage", Push("kick Pusher"));
+		Assert.StartsWith("push senditem not sent", Push("push senditem Pusher {\"a\":0}"));
 	}
 
 	[Fact]
