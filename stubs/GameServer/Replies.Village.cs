@@ -2,7 +2,7 @@
 // per-account state they keep.
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
 
@@ -24,7 +24,7 @@ namespace GameServer
 			Table["userinfo"] = (r, a) =>
 			{
 				a.Mission(LoginMission).Count = 1;
-				bool gift = Attend(r.State, a);
+				bool gift = Attend(r, a);
 				JsonObject o = userInfo(r, a);
 				o["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = a.Attendance - 1, ["IsGetGift"] = gift ? 0 : 1 };
 				JsonArray list = new JsonArray();
@@ -38,7 +38,7 @@ namespace GameServer
 		/// <summary>Seconds each of the four time bonuses waits after the one before (UITimeBonus.WaitTime).</summary>
 		public static readonly int[] TimeBonusWait = { 5 * 60, 30 * 60, 60 * 60, 120 * 60 };
 		/// <summary>Error codes of the Village's requests (Text_Error_EN.csv).</summary>
-		public const int ErrNotYet = 1001, ErrNoJalsanix = 1002;
+		public const int ErrNotYet = 1001;
 
 		/// <summary>The time bonus as timebonusinfo and townstate's TimeBonus carry it: State = the next bonus
 		/// (4: all taken), RemainTimeSec until it opens, GetRewardTimeBonus = the bonuses taken.</summary>
@@ -72,7 +72,7 @@ namespace GameServer
 		/// <summary>arg [AccountID]: the fourth bonus bought now for EtcData FreeBonus4thPieceCost gems.</summary>
 		static JsonObject RewardTimeBonusLast(Request r, Account a)
 		{
-			int cost = r.State.VillageEtc("FreeBonus4thPieceCost");
+			int cost = Etc(r, "FreeBonus4thPieceCost");
 			if (a.TimeBonusLast || a.TimeBonusState >= 4) { return new JsonObject { ["e"] = ErrNotYet }; }
 			if (a.Jalsanix < cost) { return new JsonObject { ["e"] = ErrNoJalsanix }; }
 			a.Jalsanix -= cost;
@@ -95,7 +95,7 @@ namespace GameServer
 			}
 			else
 			{
-				int count = r.State.VillageEtc("FreeBonus4thPieceAmount");
+				int count = Etc(r, "FreeBonus4thPieceAmount");
 				a.HeroPieces.TryGetValue(a.TimeBonusMob, out int had);
 				a.HeroPieces[a.TimeBonusMob] = had + count;
 				reward = new JsonObject { ["State"] = bonus, ["Type"] = RewardCardPiece, ["SubIndex"] = 1000 + a.TimeBonusMob, ["Value"] = count, ["ReceiveType"] = 0 };
@@ -117,11 +117,11 @@ namespace GameServer
 
 		/// <summary>The first login of a day after the account's first pays the next of the 28 attendance gifts
 		/// (Event_OrdinaryAttendanceReward, Index 0-27), at once.</summary>
-		static bool Attend(GameState s, Account a)
+		static bool Attend(Request r, Account a)
 		{
 			if (a.AttendedOn >= DateTime.Today) { return false; }
 			a.AttendedOn = DateTime.Today;
-			XElement row = s.VillageRow("Event_OrdinaryAttendanceReward", a.Attendance % 28);
+			XElement row = Row(r, "Event_OrdinaryAttendanceReward", a.Attendance % 28);
 			a.Attendance++;
 			int type = (int)row.Attribute("Prize_Type"), value = (int)row.Attribute("Prize_Values");
 			if (type == RewardGold) { a.Gold += value; } else if (type == RewardJalsanix) { a.Jalsanix += value; }
@@ -142,14 +142,14 @@ namespace GameServer
 		static JsonObject RewardAchievement(Request r, Account a)
 		{
 			int index = r.Int(1);
-			XElement row = r.State.VillageRow("AchievementData", index);
+			XElement row = Row(r, "AchievementData", index);
 			if (row == null) { return new JsonObject { ["e"] = ErrNotDone }; }
 			Account.MissionState m = a.Mission(index);
 			if (m.Rewarded) { return new JsonObject { ["e"] = ErrTaken }; }
 			if (m.Count < (int)row.Attribute("MaxCount")) { return new JsonObject { ["e"] = ErrNotDone }; }
 			m.Rewarded = true;
 			JsonArray rewards = new JsonArray(), changes = new JsonArray();
-			XElement prizes = r.State.VillageRow("Reward_DataClient", (int)row.Attribute("RewardIndex"));
+			XElement prizes = Row(r, "Reward_DataClient", (int)row.Attribute("RewardIndex"));
 			for (int i = 0; prizes != null && i < 4; i++)
 			{
 				int type = (int)prizes.Attribute("Prize" + i + "_Type"), value = (int)prizes.Attribute("Prize" + i + "_Values");
@@ -160,7 +160,7 @@ namespace GameServer
 			}
 			if ((int)row.Attribute("Type") != AllClear)
 			{
-				foreach (XElement other in r.State.VillageRows("AchievementData"))
+				foreach (XElement other in Rows(r, "AchievementData"))
 				{
 					if ((int)other.Attribute("Type") != AllClear || (int)other.Attribute("Category") != (int)row.Attribute("Category")) { continue; }
 					int all = (int)other.Attribute("Index");
@@ -172,39 +172,12 @@ namespace GameServer
 			return new JsonObject { ["e"] = 0, ["AchievementIndex"] = index, ["RewardList"] = rewards, ["ChangeList"] = changes };
 		}
 
+		static XElement Row(Request r, string table, int index) { return Rows(r, table, "Index", index.ToString()).FirstOrDefault(); }
+
 		/// <summary>EUtil.AchieveType.ALL_CLEAR.</summary>
 		const int AllClear = 1;
 		/// <summary>EUtil.RewardType values the replies use.</summary>
 		const int RewardGold = 1, RewardJalsanix = 2, RewardCardPiece = 13;
-	}
-
-	public sealed partial class GameState
-	{
-		/// <summary>The rows of a data/ table (the one the client reads).</summary>
-		public IEnumerable<XElement> VillageRows(string table)
-		{
-			return XDocument.Load(Path.Combine(Settings.DataFolder, table + ".xml")).Root.Elements("body");
-		}
-		public XElement VillageRow(string table, int index)
-		{
-			foreach (XElement row in VillageRows(table)) { if ((int)row.Attribute("Index") == index) { return row; } }
-			return null;
-		}
-
-		readonly Dictionary<string, int> villageEtc = new Dictionary<string, int>();
-
-		/// <summary>A number of data/EtcData.xml (the table the client reads), by its Index.</summary>
-		public int VillageEtc(string key)
-		{
-			if (villageEtc.Count == 0)
-			{
-				foreach (XElement row in VillageRows("EtcData"))
-				{
-					if (int.TryParse((string)row.Attribute("Value"), out int v)) { villageEtc[(string)row.Attribute("Index")] = v; }
-				}
-			}
-			return villageEtc.TryGetValue(key, out int value) ? value : 0;
-		}
 	}
 
 	public sealed partial class Account

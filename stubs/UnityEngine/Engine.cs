@@ -81,6 +81,8 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			FrameCount++;
+			// What the player's clicks destroyed between frames goes first, at the end of the frame the click belongs to.
+			RunDestroys();
 			List<Action> posted;
 			lock (s_posted) { posted = new List<Action>(s_posted); s_posted.Clear(); }
 			foreach (Action a in posted) Guard(a);
@@ -97,6 +99,7 @@ namespace UnityEngine
 			if (s_timeScale > 0)
 			{
 				Each(bs, "FixedUpdate");
+				Physics.Contacts(bs);
 				RunCoroutines(Phase.Fixed);
 			}
 			Each(bs, "Update");
@@ -234,7 +237,7 @@ namespace UnityEngine
 		}
 
 		static readonly Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
-		static MethodInfo[] Methods(Type t, string name)
+		internal static MethodInfo[] Methods(Type t, string name)
 		{
 			if (s_methods.TryGetValue((t, name), out MethodInfo[] ms)) return ms;
 			List<MethodInfo> l = new List<MethodInfo>();
