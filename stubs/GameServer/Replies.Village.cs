@@ -19,6 +19,7 @@ namespace GameServer
 			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
 			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["rewardachievement"] = RewardAchievement;
+			Table["otherdeckinfo"] = OtherDeckInfo;
 			// userinfo also carries the missions' progress (and counts the day's login mission).
 			Func<Request, Account, JsonObject> userInfo = Table["userinfo"];
 			Table["userinfo"] = (r, a) =>
@@ -115,6 +116,33 @@ namespace GameServer
 			return o;
 		}
 
+		/// <summary>arg [AccountID, target AccountID, EUtil.ReqUserInfoType, deck]: the target's profile, guild, heroes and
+		/// the teams of that deck; type echoes the request's. A target the GameServer does not hold gets ErrNoPlayer.</summary>
+		static JsonObject OtherDeckInfo(Request r, Account a)
+		{
+			Account t;
+			if (!r.State.Accounts.TryGetValue(r.Int(1), out t)) { return new JsonObject { ["e"] = ErrNoPlayer }; }
+			Guild g;
+			JsonObject guild = r.State.Guilds.TryGetValue(t.GuildIndex, out g)
+				? new JsonObject { ["IsGuild"] = 1, ["Name"] = g.Name, ["MarkA"] = g.MarkA, ["MarkB"] = g.MarkB, ["League"] = g.League, ["CurrentRank"] = r.State.Rank(g) }
+				: new JsonObject { ["IsGuild"] = 0 };
+			JsonObject heroes = HeroList(r, t);
+			JsonArray decks = new JsonArray();
+			foreach (JsonNode team in heroes["dd"].AsArray()) { if ((int)team["DeckIdx"] == r.Int(3)) { decks.Add(team.DeepClone()); } }
+			return new JsonObject
+			{
+				["e"] = 0, ["type"] = r.Int(2),
+				["userinfo"] = new JsonArray(new JsonObject
+				{
+					["AccountID"] = t.AccountID, ["NickName"] = t.NickName, ["Nation"] = t.Nation, ["DuelScore"] = 0, ["Tier"] = 1,
+					["SelectMasterIndex"] = t.MasterIndex, ["UserLevel"] = t.UserLevel, ["ReputationPoint"] = 0, ["LikeCount"] = t.LikeCount,
+				}),
+				["guildinfo"] = new JsonArray(guild),
+				["BeforePvPInfo"] = new JsonArray(new JsonObject { ["IsJoin"] = 0, ["Rank"] = 0, ["Percent"] = 0 }),
+				["herolist"] = heroes["d"].DeepClone(), ["deckinfo"] = decks, ["itemlist"] = new JsonArray(),
+			};
+		}
+
 		/// <summary>The first login of a day after the account's first pays the next of the 28 attendance gifts
 		/// (Event_OrdinaryAttendanceReward, Index 0-27), at once.</summary>
 		static bool Attend(Request r, Account a)
@@ -130,7 +158,7 @@ namespace GameServer
 
 		/// <summary>The AchievementData mission that counts the day's login.</summary>
 		public const int LoginMission = 1001;
-		public const int ErrNotDone = 1003, ErrTaken = 1004;
+		public const int ErrNotDone = 1003, ErrTaken = 1004, ErrNoPlayer = 1005;
 
 		static JsonObject MissionJson(int index, Account.MissionState m)
 		{

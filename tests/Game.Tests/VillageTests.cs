@@ -243,4 +243,31 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal("100", Label(Events + "tDaily/Week0/Reward0/Value"));
 		Assert.Equal(100, Account.Gold);
 	}
+
+	[Fact]
+	public void AnotherPlayersProfileShowsTheirHeroesAndTeam()
+	{
+		const string Info = "UI/UIChild/UIUserInfo/", Friends = "UI/UIChild/UIFriendList/recommendFriend/Bottom/";
+		f.NewPlayerInVillage("Look1", 4);
+		using (OtherPlayer other = new OtherPlayer(f, "Seen1"))
+		{
+			lock (f.Host.State) { f.Host.State.Accounts[other.AccountID].LikeCount = 3; }
+			ServerFixture.Click(Menu + "Menu/Friendbtn");
+			Assert.True(ServerFixture.Until(() => UIFriendList.GetActive()));
+			Engine.Frame();
+			ServerFixture.Type(Friends + "FindInput", "Seen1");
+			ServerFixture.Click(Friends + "FindBtn");
+			Assert.True(ServerFixture.Until(() => UIFriendFind.GetActive()));
+			Engine.Frame();
+			ServerFixture.Click("UI/UIChild/UIFriendFind/InfoBtn");
+			Assert.True(ServerFixture.Until(() => UIUserInfo.GetActive() && Label(Info + "Top/Infos/Like") == "3"));
+			Assert.Equal("Lv.4 Seen1", Label(Info + "Top/TopName/name"));
+			Assert.Equal(other.AccountID, Managers.I.UserInfo.OtherUserInfoData.accountID);
+			Assert.Equal(4, System.Array.FindAll(Managers.I.UserInfo.OtherUserInfoData.deckInfos[0].heros, h => h != null).Length);
+			Assert.True(Shown(Info + "Center/Btn3"));
+		}
+		Managers.I.Web.SendOtherDeckInfo(99999, EUtil.ReqUserInfoType.SearchUserInfo);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("No such player.", Label("UI/UIChild/UIPopup/Label2"));
+	}
 }
