@@ -20,6 +20,7 @@ namespace GameServer
 			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["rewardachievement"] = RewardAchievement;
 			Table["otherdeckinfo"] = OtherDeckInfo;
+			Table["tutorial_herolevelup"] = TutorialHeroLevelup;
 			// userinfo also carries the missions' progress (and counts the day's login mission).
 			Func<Request, Account, JsonObject> userInfo = Table["userinfo"];
 			Table["userinfo"] = (r, a) =>
@@ -143,6 +144,17 @@ namespace GameServer
 			};
 		}
 
+		/// <summary>arg [AccountID, MobAccountID]: the training tutorial raises that hero one level for free (to Hero.MaxLevel),
+		/// its exp starting over; ErrNoHero for a hero the account does not have.</summary>
+		static JsonObject TutorialHeroLevelup(Request r, Account a)
+		{
+			Hero h = a.Heroes.Find(x => x.MobAccountID == r.Int(1));
+			if (h == null) { return new JsonObject { ["e"] = ErrNoHero }; }
+			h.MobLevel = Math.Min(h.MobLevel + 1, Hero.MaxLevel);
+			h.MobExp = 0;
+			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["Exp"] = h.MobExp }) };
+		}
+
 		/// <summary>The first login of a day after the account's first pays the next of the 28 attendance gifts
 		/// (Event_OrdinaryAttendanceReward, Index 0-27), at once.</summary>
 		static bool Attend(Request r, Account a)
@@ -158,7 +170,7 @@ namespace GameServer
 
 		/// <summary>The AchievementData mission that counts the day's login.</summary>
 		public const int LoginMission = 1001;
-		public const int ErrNotDone = 1003, ErrTaken = 1004, ErrNoPlayer = 1005;
+		public const int ErrNotDone = 1003, ErrTaken = 1004, ErrNoPlayer = 1005, ErrNoHero = 1006;
 
 		static JsonObject MissionJson(int index, Account.MissionState m)
 		{

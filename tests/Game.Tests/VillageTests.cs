@@ -270,4 +270,22 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("No such player.", Label("UI/UIChild/UIPopup/Label2"));
 	}
+
+	[Fact]
+	public void TrainingTutorialLevelsTheHeroUpForFree()
+	{
+		f.NewPlayerInVillage("Tut3", 3);
+		int hero = Managers.I.UserInfo.Heros[0].MobAccountID;
+		Managers.I.Tutorial.tIndex = EUtil.TutorialIndex.Traning;
+		Managers.I.Tutorial.CurrentTIndex = 40;
+		Managers.I.Web.Sendtutorial_herolevelup(hero);
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GetHero(hero).MobLevel == 2 && UITutorialTalk.GetActive()));
+		Assert.Equal("Your hero reached a new level!", Label("UI/UIChild/UITutorialTalk/TopTalk/Label"));
+		Assert.Equal(2, Account.Heroes.Find(h => h.MobAccountID == hero).MobLevel);
+		Assert.Equal(0, Account.Gold);
+
+		Managers.I.Web.Sendtutorial_herolevelup(99999);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("No such hero.", Label("UI/UIChild/UIPopup/Label2"));
+	}
 }
