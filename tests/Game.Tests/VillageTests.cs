@@ -288,4 +288,20 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("No such hero.", Label("UI/UIChild/UIPopup/Label2"));
 	}
+
+	[Fact]
+	public void HelpTipOpensOnItsButtonAndClosesOnAClick()
+	{
+		f.NewPlayerInVillage("Tip1", 2);
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0/title").GetComponent<UILabel>().text != ""));
+		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
+		Assert.True(ServerFixture.Until(() => UIDungeonDetail.GetActive()));
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/tTop/tipBtn");
+		Assert.True(ServerFixture.Until(() => UITutorialDescPopup.GetActive() && Label("UI/UIChild/UITutorialDescPopup/pLabel") != ""));
+		Assert.Equal(LangData.Get("Text_955"), Label("UI/UIChild/UITutorialDescPopup/pLabel"));
+		ServerFixture.Click("UI/UIChild/UITutorialDescPopup");
+		Assert.True(ServerFixture.Until(() => !UITutorialDescPopup.GetActive()));
+	}
 }
