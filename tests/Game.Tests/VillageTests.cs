@@ -18,6 +18,9 @@ public class VillageTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Btns + "MailBtn");
 		Assert.Equal("Mail opens at level 2.", Label("UI/UIChild/UIPopup/Label2"));
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		Assert.Equal("Welcome to the village!", Label("UI/UIChild/UITutorialTalk/TopTalk/Label"));
+		ServerFixture.Click("UI/UIChild/UITutorialTalk/NextBtn");
+		Assert.False(UITutorialTalk.GetActive());
 		ServerFixture.Click(Menu + "HideBtn");
 		Assert.Equal("icon_slot_open_01", PlayerStart.Find(Menu + "HideBtn").GetComponent<UIButton>().normalSprite);
 
@@ -303,5 +306,23 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal(LangData.Get("Text_955"), Label("UI/UIChild/UITutorialDescPopup/pLabel"));
 		ServerFixture.Click("UI/UIChild/UITutorialDescPopup");
 		Assert.True(ServerFixture.Until(() => !UITutorialDescPopup.GetActive()));
+	}
+
+	[Fact]
+	public void TopBarCountersOpenTheirShopTabsFromLevel4()
+	{
+		f.NewPlayerInVillage("Bar1", 3);
+		ServerFixture.Click("UI/TopInfos/GoldCount");
+		Assert.False(ServerFixture.Until(() => UIShop.GetActive(), 2f));
+
+		f.NewPlayerInVillage("Bar2", 4);
+		ServerFixture.Click("UI/TopInfos/JalsanixCount");
+		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
+		Assert.Equal(EUtil.ShopTab.Jalsanix, CFunc.GetUICM().SelectShopTab);
+		ServerFixture.Click("UI/TopInfos/Left/Home");
+		Assert.True(ServerFixture.Until(() => !UIShop.GetActive()));
+		ServerFixture.Click("UI/TopInfos/DoCount");
+		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
+		Assert.Equal(EUtil.ShopTab.Function, CFunc.GetUICM().SelectShopTab);
 	}
 }
