@@ -22,6 +22,7 @@ public static class PlayerStart
 	{
 		// MiniGame: the character tapped for coins while loading.
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
+		{ "Village", new[] { "InfoValue", "3DUI" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
 		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
 		// 10, one every 20 degrees, so that the turning brings them to the party one by one.

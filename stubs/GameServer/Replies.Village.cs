@@ -2,7 +2,7 @@
 // per-account state they keep.
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
 
@@ -19,12 +19,14 @@ namespace GameServer
 			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
 			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["rewardachievement"] = RewardAchievement;
+			Table["otherdeckinfo"] = OtherDeckInfo;
+			Table["tutorial_herolevelup"] = TutorialHeroLevelup;
 			// userinfo also carries the missions' progress (and counts the day's login mission).
 			Func<Request, Account, JsonObject> userInfo = Table["userinfo"];
 			Table["userinfo"] = (r, a) =>
 			{
 				a.Mission(LoginMission).Count = 1;
-				bool gift = Attend(r.State, a);
+				bool gift = Attend(r, a);
 				JsonObject o = userInfo(r, a);
 				o["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = a.Attendance - 1, ["IsGetGift"] = gift ? 0 : 1 };
 				JsonArray list = new JsonArray();
@@ -72,7 +74,7 @@ namespace GameServer
 		/// <summary>arg [AccountID]: the fourth bonus bought now for EtcData FreeBonus4thPieceCost gems.</summary>
 		static JsonObject RewardTimeBonusLast(Request r, Account a)
 		{
-			int cost = r.State.VillageEtc("FreeBonus4thPieceCost");
+			int cost = Etc(r, "FreeBonus4thPieceCost");
 			if (a.TimeBonusLast || a.TimeBonusState >= 4) { return new JsonObject { ["e"] = ErrNotYet }; }
 			if (a.Jalsanix < cost) { return new JsonObject { ["e"] = ErrNoJalsanix }; }
 			a.Jalsanix -= cost;
@@ -95,7 +97,7 @@ namespace GameServer
 			}
 			else
 			{
-				int count = r.State.VillageEtc("FreeBonus4thPieceAmount");
+				int count = Etc(r, "FreeBonus4thPieceAmount");
 				a.HeroPieces.TryGetValue(a.TimeBonusMob, out int had);
 				a.HeroPieces[a.TimeBonusMob] = had + count;
 				reward = new JsonObject { ["State"] = bonus, ["Type"] = RewardCardPiece, ["SubIndex"] = 1000 + a.TimeBonusMob, ["Value"] = count, ["ReceiveType"] = 0 };
@@ -115,13 +117,51 @@ namespace GameServer
 			return o;
 		}
 
+		/// <summary>arg [AccountID, target AccountID, EUtil.ReqUserInfoType, deck]: the target's profile, guild, heroes and
+		/// the teams of that deck; type echoes the request's. A target the GameServer does not hold gets ErrNoPlayer.</summary>
+		static JsonObject OtherDeckInfo(Request r, Account a)
+		{
+			Account t;
+			if (!r.State.Accounts.TryGetValue(r.Int(1), out t)) { return new JsonObject { ["e"] = ErrNoPlayer }; }
+			Guild g;
+			JsonObject guild = r.State.Guilds.TryGetValue(t.GuildIndex, out g)
+				? new JsonObject { ["IsGuild"] = 1, ["Name"] = g.Name, ["MarkA"] = g.MarkA, ["MarkB"] = g.MarkB, ["League"] = g.League, ["CurrentRank"] = r.State.Rank(g) }
+				: new JsonObject { ["IsGuild"] = 0 };
+			JsonObject heroes = HeroList(r, t);
+			JsonArray decks = new JsonArray();
+			foreach (JsonNode team in heroes["dd"].AsArray()) { if ((int)team["DeckIdx"] == r.Int(3)) { decks.Add(team.DeepClone()); } }
+			return new JsonObject
+			{
+				["e"] = 0, ["type"] = r.Int(2),
+				["userinfo"] = new JsonArray(new JsonObject
+				{
+					["AccountID"] = t.AccountID, ["NickName"] = t.NickName, ["Nation"] = t.Nation, ["DuelScore"] = 0, ["Tier"] = 1,
+					["SelectMasterIndex"] = t.MasterIndex, ["UserLevel"] = t.UserLevel, ["ReputationPoint"] = 0, ["LikeCount"] = t.LikeCount,
+				}),
+				["guildinfo"] = new JsonArray(guild),
+				["BeforePvPInfo"] = new JsonArray(new JsonObject { ["IsJoin"] = 0, ["Rank"] = 0, ["Percent"] = 0 }),
+				["herolist"] = heroes["d"].DeepClone(), ["deckinfo"] = decks, ["itemlist"] = new JsonArray(),
+			};
+		}
+
+		/// <summary>arg [AccountID, MobAccountID]: the training tutorial raises that hero one level for free (to Hero.MaxLevel),
+		/// its exp starting over; ErrNoHero for a hero the account does not have.</summary>
+		static JsonObject TutorialHeroLevelup(Request r, Account a)
+		{
+			Hero h = a.Heroes.Find(x => x.MobAccountID == r.Int(1));
+			if (h == null) { return new JsonObject { ["e"] = ErrNoHero }; }
+			h.MobLevel = Math.Min(h.MobLevel + 1, Hero.MaxLevel);
+			h.MobExp = 0;
+			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["Exp"] = h.MobExp }) };
+		}
+
 		/// <summary>The first login of a day after the account's first pays the next of the 28 attendance gifts
 		/// (Event_OrdinaryAttendanceReward, Index 0-27), at once.</summary>
-		static bool Attend(GameState s, Account a)
+		static bool Attend(Request r, Account a)
 		{
 			if (a.AttendedOn >= DateTime.Today) { return false; }
 			a.AttendedOn = DateTime.Today;
-			XElement row = s.VillageRow("Event_OrdinaryAttendanceReward", a.Attendance % 28);
+			XElement row = Row(r, "Event_OrdinaryAttendanceReward", a.Attendance % 28);
 			a.Attendance++;
 			int type = (int)row.Attribute("Prize_Type"), value = (int)row.Attribute("Prize_Values");
 			if (type == RewardGold) { a.Gold += value; } else if (type == RewardJalsanix) { a.Jalsanix += value; }
@@ -130,7 +170,7 @@ namespace GameServer
 
 		/// <summary>The AchievementData mission that counts the day's login.</summary>
 		public const int LoginMission = 1001;
-		public const int ErrNotDone = 1003, ErrTaken = 1004;
+		public const int ErrNotDone = 1003, ErrTaken = 1004, ErrNoPlayer = 1005, ErrNoHero = 1006;
 
 		static JsonObject MissionJson(int index, Account.MissionState m)
 		{
@@ -142,14 +182,14 @@ namespace GameServer
 		static JsonObject RewardAchievement(Request r, Account a)
 		{
 			int index = r.Int(1);
-			XElement row = r.State.VillageRow("AchievementData", index);
+			XElement row = Row(r, "AchievementData", index);
 			if (row == null) { return new JsonObject { ["e"] = ErrNotDone }; }
 			Account.MissionState m = a.Mission(index);
 			if (m.Rewarded) { return new JsonObject { ["e"] = ErrTaken }; }
 			if (m.Count < (int)row.Attribute("MaxCount")) { return new JsonObject { ["e"] = ErrNotDone }; }
 			m.Rewarded = true;
 			JsonArray rewards = new JsonArray(), changes = new JsonArray();
-			XElement prizes = r.State.VillageRow("Reward_DataClient", (int)row.Attribute("RewardIndex"));
+			XElement prizes = Row(r, "Reward_DataClient", (int)row.Attribute("RewardIndex"));
 			for (int i = 0; prizes != null && i < 4; i++)
 			{
 				int type = (int)prizes.Attribute("Prize" + i + "_Type"), value = (int)prizes.Attribute("Prize" + i + "_Values");
@@ -160,7 +200,7 @@ namespace GameServer
 			}
 			if ((int)row.Attribute("Type") != AllClear)
 			{
-				foreach (XElement other in r.State.VillageRows("AchievementData"))
+				foreach (XElement other in Rows(r, "AchievementData"))
 				{
 					if ((int)other.Attribute("Type") != AllClear || (int)other.Attribute("Category") != (int)row.Attribute("Category")) { continue; }
 					int all = (int)other.Attribute("Index");
@@ -172,39 +212,12 @@ namespace GameServer
 			return new JsonObject { ["e"] = 0, ["AchievementIndex"] = index, ["RewardList"] = rewards, ["ChangeList"] = changes };
 		}
 
+		static XElement Row(Request r, string table, int index) { return Rows(r, table, "Index", index.ToString()).FirstOrDefault(); }
+
 		/// <summary>EUtil.AchieveType.ALL_CLEAR.</summary>
 		const int AllClear = 1;
 		/// <summary>EUtil.RewardType values the replies use.</summary>
 		const int RewardGold = 1, RewardJalsanix = 2, RewardCardPiece = 13;
-	}
-
-	public sealed partial class GameState
-	{
-		/// <summary>The rows of a data/ table (the one the client reads).</summary>
-		public IEnumerable<XElement> VillageRows(string table)
-		{
-			return XDocument.Load(Path.Combine(Settings.DataFolder, table + ".xml")).Root.Elements("body");
-		}
-		public XElement VillageRow(string table, int index)
-		{
-			foreach (XElement row in VillageRows(table)) { if ((int)row.Attribute("Index") == index) { return row; } }
-			return null;
-		}
-
-		readonly Dictionary<string, int> villageEtc = new Dictionary<string, int>();
-
-		/// <summary>A number of data/EtcData.xml (the table the client reads), by its Index.</summary>
-		public int VillageEtc(string key)
-		{
-			if (villageEtc.Count == 0)
-			{
-				foreach (XElement row in VillageRows("EtcData"))
-				{
-					if (int.TryParse((string)row.Attribute("Value"), out int v)) { villageEtc[(string)row.Attribute("Index")] = v; }
-				}
-			}
-			return villageEtc.TryGetValue(key, out int value) ? value : 0;
-		}
 	}
 
 	public sealed partial class Account

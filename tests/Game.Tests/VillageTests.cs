@@ -18,6 +18,9 @@ public class VillageTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Btns + "MailBtn");
 		Assert.Equal("Mail opens at level 2.", Label("UI/UIChild/UIPopup/Label2"));
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		Assert.Equal("Welcome to the village!", Label("UI/UIChild/UITutorialTalk/TopTalk/Label"));
+		ServerFixture.Click("UI/UIChild/UITutorialTalk/NextBtn");
+		Assert.False(UITutorialTalk.GetActive());
 		ServerFixture.Click(Menu + "HideBtn");
 		Assert.Equal("icon_slot_open_01", PlayerStart.Find(Menu + "HideBtn").GetComponent<UIButton>().normalSprite);
 
@@ -242,5 +245,84 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIEventPopup.GetActive() && Shown(Events + "tDaily/Week0/Reward0/Check")));
 		Assert.Equal("100", Label(Events + "tDaily/Week0/Reward0/Value"));
 		Assert.Equal(100, Account.Gold);
+	}
+
+	[Fact]
+	public void AnotherPlayersProfileShowsTheirHeroesAndTeam()
+	{
+		const string Info = "UI/UIChild/UIUserInfo/", Friends = "UI/UIChild/UIFriendList/recommendFriend/Bottom/";
+		f.NewPlayerInVillage("Look1", 4);
+		using (OtherPlayer other = new OtherPlayer(f, "Seen1"))
+		{
+			lock (f.Host.State) { f.Host.State.Accounts[other.AccountID].LikeCount = 3; }
+			ServerFixture.Click(Menu + "Menu/Friendbtn");
+			Assert.True(ServerFixture.Until(() => UIFriendList.GetActive()));
+			Engine.Frame();
+			ServerFixture.Type(Friends + "FindInput", "Seen1");
+			ServerFixture.Click(Friends + "FindBtn");
+			Assert.True(ServerFixture.Until(() => UIFriendFind.GetActive()));
+			Engine.Frame();
+			ServerFixture.Click("UI/UIChild/UIFriendFind/InfoBtn");
+			Assert.True(ServerFixture.Until(() => UIUserInfo.GetActive() && Label(Info + "Top/Infos/Like") == "3"));
+			Assert.Equal("Lv.4 Seen1", Label(Info + "Top/TopName/name"));
+			Assert.Equal(other.AccountID, Managers.I.UserInfo.OtherUserInfoData.accountID);
+			Assert.Equal(4, System.Array.FindAll(Managers.I.UserInfo.OtherUserInfoData.deckInfos[0].heros, h => h != null).Length);
+			Assert.True(Shown(Info + "Center/Btn3"));
+		}
+		Managers.I.Web.SendOtherDeckInfo(99999, EUtil.ReqUserInfoType.SearchUserInfo);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("No such player.", Label("UI/UIChild/UIPopup/Label2"));
+	}
+
+	[Fact]
+	public void TrainingTutorialLevelsTheHeroUpForFree()
+	{
+		f.NewPlayerInVillage("Tut3", 3);
+		int hero = Managers.I.UserInfo.Heros[0].MobAccountID;
+		Managers.I.Tutorial.tIndex = EUtil.TutorialIndex.Traning;
+		Managers.I.Tutorial.CurrentTIndex = 40;
+		Managers.I.Web.Sendtutorial_herolevelup(hero);
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GetHero(hero).MobLevel == 2 && UITutorialTalk.GetActive()));
+		Assert.Equal("Your hero reached a new level!", Label("UI/UIChild/UITutorialTalk/TopTalk/Label"));
+		Assert.Equal(2, Account.Heroes.Find(h => h.MobAccountID == hero).MobLevel);
+		Assert.Equal(0, Account.Gold);
+
+		Managers.I.Web.Sendtutorial_herolevelup(99999);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("No such hero.", Label("UI/UIChild/UIPopup/Label2"));
+	}
+
+	[Fact]
+	public void HelpTipOpensOnItsButtonAndClosesOnAClick()
+	{
+		f.NewPlayerInVillage("Tip1", 2);
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0/title").GetComponent<UILabel>().text != ""));
+		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
+		Assert.True(ServerFixture.Until(() => UIDungeonDetail.GetActive()));
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/tTop/tipBtn");
+		Assert.True(ServerFixture.Until(() => UITutorialDescPopup.GetActive() && Label("UI/UIChild/UITutorialDescPopup/pLabel") != ""));
+		Assert.Equal(LangData.Get("Text_955"), Label("UI/UIChild/UITutorialDescPopup/pLabel"));
+		ServerFixture.Click("UI/UIChild/UITutorialDescPopup");
+		Assert.True(ServerFixture.Until(() => !UITutorialDescPopup.GetActive()));
+	}
+
+	[Fact]
+	public void TopBarCountersOpenTheirShopTabsFromLevel4()
+	{
+		f.NewPlayerInVillage("Bar1", 3);
+		ServerFixture.Click("UI/TopInfos/GoldCount");
+		Assert.False(ServerFixture.Until(() => UIShop.GetActive(), 2f));
+
+		f.NewPlayerInVillage("Bar2", 4);
+		ServerFixture.Click("UI/TopInfos/JalsanixCount");
+		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
+		Assert.Equal(EUtil.ShopTab.Jalsanix, CFunc.GetUICM().SelectShopTab);
+		ServerFixture.Click("UI/TopInfos/Left/Home");
+		Assert.True(ServerFixture.Until(() => !UIShop.GetActive()));
+		ServerFixture.Click("UI/TopInfos/DoCount");
+		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
+		Assert.Equal(EUtil.ShopTab.Function, CFunc.GetUICM().SelectShopTab);
 	}
 }
