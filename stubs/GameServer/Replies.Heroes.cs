@@ -23,6 +23,7 @@ namespace GameServer
 			Table["selltotalheros"] = SellTotalHeros;
 			Table["addheroinven"] = AddHeroInven;
 			Table["manufacturehero"] = ManufactureHero;
+			Table["herolevelup"] = HeroLevelup;
 		}
 
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
@@ -136,6 +137,30 @@ namespace GameServer
 				["AddHero"] = new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = mob, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1 },
 				["NewInfo"] = new JsonObject { ["IsNew"] = 0 },
 			};
+		}
+		/// <summary>arg [AccountID, MobAccountID, six material MobAccountIDs (-1: none)]: the materials leave; their
+		/// Training_LevelUpEXPData ProvideExp (by rating and level) is added to the hero's exp, its level follows the table's
+		/// RequireExp up to its MaxLevel; Training_LevelUpConfigData's RequireGold of its rating is spent per material.</summary>
+		static JsonObject HeroLevelup(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			List<Hero> materials = Enumerable.Range(2, 6).Where(i => r.Int(i) >= 0).Select(i => a.Hero(r.Int(i))).ToList();
+			if (h == null || materials.Count == 0 || materials.Any(m => m == null || m == h || m.IsLock != 0)) { return new JsonObject { ["e"] = NoSuchHero }; }
+			int rating = Num(Mob(r, h.MobIndex), "Rating");
+			int price = Num(Rows(r, "Training_LevelUpConfigData", "Rate", rating.ToString()).FirstOrDefault(), "RequireGold") * materials.Count;
+			if (a.Gold < price) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			List<XElement> levels = Rows(r, "Training_LevelUpEXPData").ToList();
+			Func<int, XElement> level = l => levels.FirstOrDefault(x => Num(x, "Level") == l);
+			foreach (Hero m in materials)
+			{
+				h.MobExp += Num(level(m.MobLevel), "ProvideExp_Rate" + Num(Mob(r, m.MobIndex), "Rating"));
+				a.RemoveHero(m);
+			}
+			while (h.MobLevel < h.MaxLevel && level(h.MobLevel + 1) != null && Num(level(h.MobLevel + 1), "RequireExp_Rate" + rating) <= h.MobExp) { h.MobLevel++; }
+			// At the cap the exp stops at the cap's.
+			if (h.MobLevel == h.MaxLevel) { h.MobExp = Math.Min(h.MobExp, Num(level(h.MaxLevel), "RequireExp_Rate" + rating)); }
+			a.Gold -= price;
+			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["exp"] = h.MobExp, ["gold"] = a.Gold }) };
 		}
 		static int EtcValue(Request r, string name, int otherwise)
 		{

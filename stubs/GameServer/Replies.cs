@@ -141,7 +141,7 @@ namespace GameServer
 			{
 				heroes.Add(new JsonObject
 				{
-					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
+					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = h.MaxLevel,
 					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = h.IsLock, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
 					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 				});
@@ -245,7 +245,7 @@ namespace GameServer
 	{
 		public int MobAccountID;
 		public int MobIndex;
-		public const int MaxLevel = 20;
+		public int MaxLevel = 20;
 		public int MobLevel = 1;
 		public int MobExp;
 	}

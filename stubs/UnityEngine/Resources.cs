@@ -49,7 +49,8 @@ namespace UnityEngine
 		// "<child path, or . for the root> <Component>.<list field> <Component on the root>.<method>";
 		// and the objects of the root's array fields, one element a line in order: "<child path> <Component>.<array field>"
 		// (the same line names the object of a field that is no array); "<child path>" alone: an object the prefab holds
-		// that the code reaches by position (GetChild).
+		// that the code reaches by position (GetChild); "<child path> <Component>.<property> <value>": a property's value
+		// (e.g. a tween that waits to be started: TweenPosition.enabled false).
 		static void ApplyPrefab(GameObject g, string file)
 		{
 			foreach (string line in File.ReadAllLines(file))
@@ -70,6 +71,13 @@ namespace UnityEngine
 					old.CopyTo(arr, 0);
 					arr.SetValue(et == typeof(GameObject) ? child : (object)child.GetComponent(et), old.Length);
 					f.SetValue(owner, arr);
+					continue;
+				}
+				if (w[2].IndexOf('.') < 0)
+				{
+					Component vc = child.GetComponent(Engine.FindBehaviourType(field[0]));
+					System.Reflection.PropertyInfo p = vc.GetType().GetProperty(field[1]);
+					p.SetValue(vc, Convert.ChangeType(w[2], p.PropertyType, CultureInfo.InvariantCulture));
 					continue;
 				}
 				string[] method = w[2].Split('.');

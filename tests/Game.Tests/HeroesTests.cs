@@ -28,7 +28,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	{
 		ServerFixture.Click("UI/Village/btns/TraningBtn");
 		ServerFixture.Click("UI/UIChild/UIDeckSetting/Team1/Team1Btn");
-		Assert.True(Until(() => UICardList.GetActive()), "" + Engine.LastException);
+		Assert.True(Until(() => UICardList.GetActive() && Cards().Length == Managers.I.UserInfo.Heros.Count), "" + Engine.LastException);
 	}
 	// The MobAccountIDs the card list shows, in order (the cards are named by them).
 	static int[] Cards()
@@ -50,7 +50,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Cards", 4, 0, 150);
 		int[] ids = Account().Heroes.Select(h => h.MobAccountID).ToArray();
 		ToCardList();
-		Assert.True(Until(() => Cards().SequenceEqual(ids)), string.Join(",", Cards()));
+		Assert.Equal(ids, Cards());
 		ServerFixture.Click(List + "fireB");
 		Assert.True(Until(() => Cards().SequenceEqual(new[] { ids[1] })));
 
@@ -110,6 +110,64 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(200, Managers.I.UserInfo.Gold);
 		Assert.Equal(4, Account().Heroes.Count);
 		Assert.Equal(4, Managers.I.UserInfo.Heros.Count);
+	}
+
+	// Team 1's first hero on the level-up screen, with the materials the list offers.
+	void ToLevelup(int main, int materials)
+	{
+		ToCardList();
+		ServerFixture.Click(CardPath(main));
+		ServerFixture.Click(Card + "EnchantBtn");
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/LevelupBtn");
+		Assert.True(Until(() => UICardLevelup.GetActive() && Cards().Length == materials), string.Join(",", Cards()));
+	}
+
+	[Fact]
+	public void CardIsLevelledUpWithMaterialCards()
+	{
+		f.NewPlayerInVillage("Trainer", 4, 250);
+		GainHeroes(1, 102, 103);
+		int main = Account().Heroes[0].MobAccountID, m1 = Account().Heroes[4].MobAccountID, m2 = Account().Heroes[5].MobAccountID;
+		ToLevelup(main, 2);
+		ServerFixture.Click(CardPath(m1));
+		ServerFixture.Click(CardPath(m2));
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		Assert.Equal("200", Label(Popup + "purchase/Count"));
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 50), "" + Engine.LastException);
+		Assert.Equal(new[] { 3, 200 }, new[] { Managers.I.UserInfo.GetHero(main).MobLevel, Managers.I.UserInfo.GetHero(main).MobExp });
+		Assert.Equal(4, Account().Heroes.Count);
+		Assert.True(Until(() => Cards().Length == 0));
+	}
+
+	[Fact]
+	public void LevellingUpBeyondTheGoldOffersTheShop()
+	{
+		f.NewPlayerInVillage("Trainer3", 4, 50);
+		GainHeroes(1, 102);
+		ToLevelup(Account().Heroes[0].MobAccountID, 1);
+		ServerFixture.Click(CardPath(Account().Heroes[4].MobAccountID));
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		Assert.Equal(LangData.Get("Text_1173"), Label(Popup + "Label2"));
+	}
+
+	[Fact]
+	public void LevellingUpStopsAtTheCap()
+	{
+		f.NewPlayerInVillage("Trainer2", 3, 100);
+		Account().Heroes[0].MobLevel = 19;
+		Account().Heroes[0].MobExp = 1800;
+		GainHeroes(1, 102, 103);
+		int main = Account().Heroes[0].MobAccountID, m1 = Account().Heroes[4].MobAccountID, m2 = Account().Heroes[5].MobAccountID;
+		ToLevelup(main, 2);
+		ServerFixture.Click(CardPath(m1));
+		ServerFixture.Click(CardPath(m2));
+		Assert.Equal(LangData.Get("Text_156"), Label(Popup + "Label2"));
+		ServerFixture.Click(Popup + "decide");
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => UIMaxLevelPopup.GetActive()), "" + Engine.LastException);
+		Assert.Equal(new[] { 20, 1900, 0 }, new[] { Account().Hero(main).MobLevel, Account().Hero(main).MobExp, Account().Gold });
 	}
 
 	const string Craft = "UI/UIChild/UIManufactureList/";
