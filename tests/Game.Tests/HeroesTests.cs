@@ -170,6 +170,44 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { 20, 1900, 0 }, new[] { Account().Hero(main).MobLevel, Account().Hero(main).MobExp, Account().Gold });
 	}
 
+	const string Book = "UI/UIChild/UIHeroBook/";
+	// The MobIndexes the hero book shows, in order.
+	static int[] BookCards()
+	{
+		Transform row = PlayerStart.Find(Book + "Dic/CardView/UIScrollView2ItemIndex:0").transform;
+		return Enumerable.Range(0, 9).Select(i => int.Parse(row.Find("Slot" + i).GetChild(0).name)).Where(n => n > 0).ToArray();
+	}
+	static string BookCard(int slot, int mob) { return Book + "Dic/CardView/UIScrollView2ItemIndex:0/Slot" + slot + "/" + mob; }
+
+	[Fact]
+	public void HeroBookShowsOwnedHeroesTheirTeamsAndWhereToGetThem()
+	{
+		f.NewPlayerInVillage("Reader", 8, 0);
+		Account().Pieces[2001] = 10;
+		LogInAgain();
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
+		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 5), "" + Engine.LastException);
+		Assert.Equal(new[] { false, true }, new[] { PlayerStart.Find(BookCard(0, 101) + "/main/blind").activeSelf, PlayerStart.Find(BookCard(4, 2001) + "/main/blind").activeSelf });
+		ServerFixture.Click(Book + "fireB");
+		Assert.True(Until(() => BookCards().SequenceEqual(new[] { 102, 2001 })));
+
+		ServerFixture.Click(BookCard(0, 102));
+		Assert.True(Until(() => UIHeroBookInfo.GetActive()));
+		Assert.Equal("Fire Imp", Label("UI/UIChild/UIHeroBookInfo/CardInfo/Name"));
+		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/TeamBtn");
+		Assert.Equal("Sprite and Imp", Label("UI/UIChild/UIHeroBookTeamEffectView/CardView/UIScrollView2ItemIndex:0/Name"));
+		ServerFixture.Click("UI/UIChild/UIHeroBookTeamEffectView/AllPartyBtn");
+		Assert.True(Until(() => UIHeroBook.GetActive() && PlayerStart.Find(Book + "Team").activeSelf));
+		Assert.Equal("Sprite and Imp", Label(Book + "Team/CardView/UIScrollView2ItemIndex:0/Name"));
+
+		ServerFixture.Click(Book + "DetailTop/DicBtn");
+		Assert.True(Until(() => BookCards().Length > 0));
+		ServerFixture.Click(BookCard(1, 2001));
+		Assert.True(Until(() => UIHeroBookInfo.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/GetBtn");
+		Assert.True(Until(() => UIManufacture.GetActive()), "" + Engine.LastException);
+	}
+
 	const string Craft = "UI/UIChild/UIManufactureList/";
 
 	// The craftable heroes (the collection menu, level 8), the first one chosen.
