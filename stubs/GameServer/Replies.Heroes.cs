@@ -24,6 +24,7 @@ namespace GameServer
 			Table["addheroinven"] = AddHeroInven;
 			Table["manufacturehero"] = ManufactureHero;
 			Table["herolevelup"] = HeroLevelup;
+			Table["transcendencehero"] = TranscendenceHero;
 		}
 
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
@@ -161,6 +162,20 @@ namespace GameServer
 			if (h.MobLevel == h.MaxLevel) { h.MobExp = Math.Min(h.MobExp, Num(level(h.MaxLevel), "RequireExp_Rate" + rating)); }
 			a.Gold -= price;
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["exp"] = h.MobExp, ["gold"] = a.Gold }) };
+		}
+		/// <summary>arg [AccountID, MobAccountID, material MobAccountID]: a material of the same MobIndex leaves, the hero's
+		/// MaxLevel rises by Training_TranscendenceData's IncreaseMAXLevel (up to LimitMAXLevel) for its TranscendenceCost.</summary>
+		static JsonObject TranscendenceHero(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1)), m = a.Hero(r.Int(2));
+			if (h == null || m == null || m == h || m.IsLock != 0 || m.MobIndex != h.MobIndex) { return new JsonObject { ["e"] = NoSuchHero }; }
+			XElement row = Rows(r, "Training_TranscendenceData", "Rating", Num(Mob(r, h.MobIndex), "Rating").ToString()).First();
+			if (h.MaxLevel >= Num(row, "LimitMAXLevel")) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
+			if (a.Gold < Num(row, "TranscendenceCost")) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Gold -= Num(row, "TranscendenceCost");
+			a.RemoveHero(m);
+			h.MaxLevel = Math.Min(h.MaxLevel + Num(row, "IncreaseMAXLevel"), Num(row, "LimitMAXLevel"));
+			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MaxLevel"] = h.MaxLevel, ["Gold"] = a.Gold }) };
 		}
 		static int EtcValue(Request r, string name, int otherwise)
 		{

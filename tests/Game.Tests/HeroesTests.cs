@@ -170,6 +170,26 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { 20, 1900, 0 }, new[] { Account().Hero(main).MobLevel, Account().Hero(main).MobExp, Account().Gold });
 	}
 
+	[Fact]
+	public void CardIsTranscendedWithACardOfItsKind()
+	{
+		f.NewPlayerInVillage("Transcender", 4, 600);
+		GainHeroes(1, 101);
+		int main = Account().Heroes[0].MobAccountID, m = Account().Heroes[4].MobAccountID;
+		ToCardList();
+		ServerFixture.Click(CardPath(main));
+		ServerFixture.Click(Card + "EnchantBtn");
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/TranscendenceBtn");
+		Assert.True(Until(() => UICardTranscendence.GetActive() && Cards().SequenceEqual(new[] { m })), string.Join(",", Cards()));
+		ServerFixture.Click(CardPath(m));
+		ServerFixture.Click("UI/UIChild/UIPopupInfo/EquipBtn");
+		ServerFixture.Click("UI/UIChild/UICardTranscendence/TranscendenceBtn");
+		Assert.Equal("500", Label(Popup + "purchase/Count"));
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => Managers.I.UserInfo.GetHero(main).MaxLevel == 22), "" + Engine.LastException);
+		Assert.Equal(new[] { 100, 22, 4 }, new[] { Managers.I.UserInfo.Gold, Account().Hero(main).MaxLevel, Account().Heroes.Count });
+	}
+
 	const string Book = "UI/UIChild/UIHeroBook/";
 	// The MobIndexes the hero book shows, in order.
 	static int[] BookCards()
