@@ -25,6 +25,8 @@ namespace GameServer
 			Table["manufacturehero"] = ManufactureHero;
 			Table["herolevelup"] = HeroLevelup;
 			Table["transcendencehero"] = TranscendenceHero;
+			Table["composehero"] = ComposeHero;
+			Table["evolutionhero"] = EvolutionHero;
 		}
 
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
@@ -177,6 +179,50 @@ namespace GameServer
 			h.MaxLevel = Math.Min(h.MaxLevel + Num(row, "IncreaseMAXLevel"), Num(row, "LimitMAXLevel"));
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MaxLevel"] = h.MaxLevel, ["Gold"] = a.Gold }) };
 		}
+		static JsonObject NewHero(Hero h) { return new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1 }; }
+
+		/// <summary>arg [AccountID, MobAccountID, material MobAccountID]: two unlocked heroes of one rating below 4 at level 20
+		/// leave; the first MobData hero of the next rating joins for Training_ComposeConfigData's ComposeCost of that rating.</summary>
+		static JsonObject ComposeHero(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1)), m = a.Hero(r.Int(2));
+			int rating = h == null ? 0 : Num(Mob(r, h.MobIndex), "Rating");
+			if (h == null || m == null || m == h || h.IsLock + m.IsLock != 0 || rating >= 4 || Num(Mob(r, m.MobIndex), "Rating") != rating || Math.Min(h.MobLevel, m.MobLevel) < 20) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
+			int cost = Num(Rows(r, "Training_ComposeConfigData", "Rating", (rating + 1).ToString()).FirstOrDefault(), "ComposeCost");
+			if (a.Gold < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Gold -= cost;
+			a.RemoveHero(h);
+			a.RemoveHero(m);
+			JsonObject made = NewHero(a.AddHero(r.State, Num(Rows(r, "MobData", "Rating", (rating + 1).ToString()).First(), "Index")));
+			made["Gold"] = a.Gold;
+			return new JsonObject { ["e"] = 0, ["DelMobAccountID1"] = h.MobAccountID, ["DelMobAccountID2"] = m.MobAccountID, ["AddHero"] = new JsonArray(made) };
+		}
+
+		/// <summary>arg [AccountID, MobAccountID]: a hero of level 20 becomes its MobData EvolutionMobIndex (keeping its deck slot)
+		/// for Training_EvolutionConfigData's Cost and Material1_Quantity stones of Material1_Type (of the next rating and its
+		/// property).</summary>
+		static JsonObject EvolutionHero(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			XElement mob = h == null ? null : Mob(r, h.MobIndex);
+			XElement row = mob == null ? null : Rows(r, "Training_EvolutionConfigData", "Rating", (Num(mob, "Rating") + 1).ToString()).FirstOrDefault(x => (string)x.Attribute("MonsterProperty") == (string)mob.Attribute("Property"));
+			if (row == null || h.MobLevel < 20 || Num(mob, "EvolutionMobIndex") < 0) { return new JsonObject { ["e"] = NoSuchHero }; }
+			int stone = Num(row, "Material1_Type"), have;
+			a.Stones.TryGetValue(stone, out have);
+			if (have < Num(row, "Material1_Quantity")) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
+			if (a.Gold < Num(row, "Cost")) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Gold -= Num(row, "Cost");
+			a.Stones[stone] = have - Num(row, "Material1_Quantity");
+			int slot = a.Deck.IndexOf(h.MobAccountID);
+			a.RemoveHero(h);
+			Hero made = a.AddHero(r.State, Num(mob, "EvolutionMobIndex"));
+			if (slot >= 0) { a.Deck[slot] = made.MobAccountID; }
+			return new JsonObject
+			{
+				["e"] = 0, ["AddHero"] = new JsonArray(NewHero(made)),
+				["Info"] = new JsonArray(new JsonObject { ["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["EvolutionStoneType"] = stone, ["EvolutionStone"] = a.Stones[stone] }),
+			};
+		}
 		static int EtcValue(Request r, string name, int otherwise)
 		{
 			XElement row = Rows(r, "EtcData", "Index", name).FirstOrDefault();
@@ -186,6 +232,9 @@ namespace GameServer
 
 	public sealed partial class Account
 	{
+		/// <summary>Evolution stones by type (EUtil's EUpgradeItem: 201 blue, 202 red, 203 orange, 204 green, 205 gray).</summary>
+		public Dictionary<int, int> Stones = new Dictionary<int, int>();
+		public int Stone(int type) { int n; Stones.TryGetValue(type, out n); return n; }
 		/// <summary>Hero pieces by MobIndex (userinfo's HeroPiece).</summary>
 		public Dictionary<int, int> Pieces = new Dictionary<int, int>();
 		/// <summary>MobIndexes of the heroes the account has owned (userinfo's HeroBook), with those it holds.</summary>

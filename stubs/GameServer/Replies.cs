@@ -110,7 +110,7 @@ namespace GameServer
 					["Nation"] = a.Nation, ["IsGuild"] = a.GuildIndex < 0 ? 0 : 1, ["GuildIndex"] = a.GuildIndex, ["ManufactureStone"] = 0,
 					["AllDungeonClearCount"] = 0, ["IsAllDungeonClear"] = 0, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
 					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = -1, ["ClearDungeonIndex"] = -1,
-					["EvolutionStoneBlue"] = 0, ["EvolutionStoneRed"] = 0, ["EvolutionStoneOrange"] = 0, ["EvolutionStoneGreen"] = 0, ["EvolutionStoneGray"] = 0,
+					["EvolutionStoneBlue"] = a.Stone(201), ["EvolutionStoneRed"] = a.Stone(202), ["EvolutionStoneOrange"] = a.Stone(203), ["EvolutionStoneGreen"] = a.Stone(204), ["EvolutionStoneGray"] = a.Stone(205),
 					["FriendShipPoint"] = 0, ["ReputationPoint"] = 0, ["ClearTicket"] = 0, ["RaidCoin"] = 0, ["DuelCoin"] = 0, ["DuelScore"] = 0,
 					["LikeCount"] = 0, ["CurrentMasterSkillPoint"] = 0, ["MaxMasterSkillPoint"] = 0, ["FirstMasterIndex"] = a.MasterIndex,
 					["HeroInvenCount"] = a.HeroInvenCount,

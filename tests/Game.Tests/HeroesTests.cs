@@ -190,6 +190,51 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { 100, 22, 4 }, new[] { Managers.I.UserInfo.Gold, Account().Hero(main).MaxLevel, Account().Heroes.Count });
 	}
 
+	// Team 1's first hero (made level 20 with the given MobIndex) on the enchant menu.
+	void ToEnchantMenu(int mob, int gold, int blueStones, params int[] gained)
+	{
+		f.NewPlayerInVillage("Enchanter" + mob, 4, gold);
+		Account().Stones[201] = blueStones;
+		Account().Heroes[0].MobIndex = mob;
+		Account().Heroes[0].MobLevel = 20;
+		GainHeroes(20, gained);
+		ToCardList();
+		ServerFixture.Click(CardPath(Account().Heroes[0].MobAccountID));
+		ServerFixture.Click(Card + "EnchantBtn");
+	}
+
+	[Fact]
+	public void TwoCardsAreComposedIntoOneOfTheNextRating()
+	{
+		ToEnchantMenu(101, 1200, 0, 101);
+		int main = Account().Heroes[0].MobAccountID, m = Account().Heroes[4].MobAccountID;
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/Combine");
+		Assert.True(Until(() => UICardCompose.GetActive() && Cards().SequenceEqual(new[] { m })), string.Join(",", Cards()));
+		ServerFixture.Click(CardPath(m));
+		ServerFixture.Click("UI/UIChild/UIPopupInfo/EquipBtn");
+		ServerFixture.Click("UI/UIChild/UICardCompose/ComposeBtn");
+		Assert.Equal(LangData.Get("Text_86"), Label(Popup + "Label2"));
+		ServerFixture.Click(Popup + "yes");
+		ServerFixture.Click("UI/UIChild/UIPopupInfo2/Before/EquipBtn");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 200), "" + Engine.LastException);
+		Assert.Equal(new[] { 102, 103, 104, 2002 }, Account().Heroes.Select(h => h.MobIndex));
+		Assert.Equal(2002, Managers.I.UserInfo.Heros.Last().MobIndex);
+	}
+
+	[Fact]
+	public void CardEvolvesWithItsStones()
+	{
+		ToEnchantMenu(2002, 2500, 3);
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/EvolutionBtn");
+		Assert.True(Until(() => UICardEvolution.GetActive()));
+		ServerFixture.Click("UI/UIChild/UICardEvolution/EvolutionBtn");
+		ServerFixture.Click(Popup + "yes");
+		ServerFixture.Click("UI/UIChild/UIPopupInfo2/Before/EquipBtn");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 500), "" + Engine.LastException);
+		Assert.Equal(new[] { 0, 2003 }, new[] { Managers.I.UserInfo.EvolutionStoneBlue, Account().Heroes.Last().MobIndex });
+		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Deck[0]);
+	}
+
 	const string Book = "UI/UIChild/UIHeroBook/";
 	// The MobIndexes the hero book shows, in order.
 	static int[] BookCards()
@@ -206,7 +251,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Account().Pieces[2001] = 10;
 		LogInAgain();
 		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
-		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 5), "" + Engine.LastException);
+		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 7), "" + Engine.LastException);
 		Assert.Equal(new[] { false, true }, new[] { PlayerStart.Find(BookCard(0, 101) + "/main/blind").activeSelf, PlayerStart.Find(BookCard(4, 2001) + "/main/blind").activeSelf });
 		ServerFixture.Click(Book + "fireB");
 		Assert.True(Until(() => BookCards().SequenceEqual(new[] { 102, 2001 })));
