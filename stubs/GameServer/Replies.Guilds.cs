@@ -83,7 +83,8 @@ namespace GameServer
 		}
 
 		/// <summary>arg [AccountID, guildIndex]: in the reward phase, the round is settled (the guild with more wins takes it,
-		/// the record is written) and the member takes his reward gold once: win, draw or loss pays its share.</summary>
+		/// the record is written) and the member takes his reward gold once: win, draw or loss pays its share. The
+		/// round it answers is the next one (the one settled is over).</summary>
 		static JsonObject RewardGuildWar(Request r, Account a)
 		{
 			Guild g, e;
@@ -98,7 +99,7 @@ namespace GameServer
 			return Ok("info", new JsonObject
 			{
 				["RewardPrivateGold"] = gold, ["RewardGuildWarGold"] = gold, ["GetItemCount"] = 0, ["BeforeRank"] = before, ["CurrentRank"] = r.State.Rank(g),
-				["TotalRound"] = GuildWar.TotalRound, ["CurrentRound"] = r.State.War.Round, ["WarWinCount"] = g.WarWin, ["WarLoseCount"] = g.WarLose, ["WinGuildIndex"] = winner,
+				["TotalRound"] = GuildWar.TotalRound, ["CurrentRound"] = r.State.War.Round + 1, ["WarWinCount"] = g.WarWin, ["WarLoseCount"] = g.WarLose, ["WinGuildIndex"] = winner,
 			});
 		}
 
@@ -430,7 +431,8 @@ namespace GameServer
 			return winner;
 		}
 
-		public void Reset() { Pairs.Clear(); Fighters.Clear(); States.Clear(); Rewarded.Clear(); Settled.Clear(); }
+		/// <summary>A new day of war: after a settled round, the next round.</summary>
+		public void Reset() { if (Settled.Count > 0) { Round++; } Pairs.Clear(); Fighters.Clear(); States.Clear(); Rewarded.Clear(); Settled.Clear(); }
 	}
 
 	public sealed partial class GameState

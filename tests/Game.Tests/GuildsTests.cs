@@ -257,7 +257,7 @@ public class GuildsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void AtWarTheGuildEntersTheLobbyFacingItsEnemy()
+	public void AtWarTheGuildEntersTheLobbyFacingItsEnemyAndTheDebugButtonResetsTheWar()
 	{
 		Guild mine = Seed("Reds", 0, "Ann"), enemy = Seed("Blues", 0, "Bo", "Cy");
 		War(mine, enemy, 0);
@@ -269,6 +269,35 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "LobbyGuildBattle" && UIGuildBattle.GetActive()), "" + Engine.LastException);
 			Shows("UI/UIChild/UIGuildBattle/scoreBoard/EnemyGuild/Name", "Blues");
 			Assert.Equal(2, Managers.I.Guild.EnemyGuild._guildUsers.Count);
+			Click("UI/UIChild/UIGuildBattle/Reset");
+			Assert.True(ServerFixture.Until(() => f.Host.State.War.Pairs.Count == 0));
+		}
+		finally { f.Settings.GuildWarState = -1; }
+	}
+
+	[Fact]
+	public void TheRewardIsTakenOnceAndSettlesTheRoundIntoTheSeasonRecord()
+	{
+		Guild mine = Seed("Golds", 0, "Ann"), enemy = Seed("Irons", 0, "Bo");
+		War(mine, enemy, 3);
+		try
+		{
+			AtGuildHome("Victor", 0, mine, 1);
+			f.Host.State.War.Of(Me.AccountID).WinAttack = 1;
+			Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.RewardTime));
+			Click(Home + "Bottom/Btn");
+			Shows("UI/UIChild/UIGuildBattleReward/Gold", "1000");
+			Assert.Equal("1 / 0 / 0", Label("UI/UIChild/UIGuildBattleReward/Score"));
+			Assert.Equal(1000, Me.Gold);
+			Click("UI/UIChild/UIGuildBattleReward/OkBtn");
+			Click(Home + "Bottom/Btn");
+			Shows(Popup + "Label2", LangData.GetError("5008"));
+			Click(Popup + "decide");
+			Click(Home + "Top/leagueInfoBtn");
+			Assert.True(ServerFixture.Until(() => UIGuildRecord.GetActive()), "" + Engine.LastException);
+			GuildManager.GuildRecordInfo rec = Managers.I.Guild.GuildRecord.Single();
+			Assert.Equal(new object[] { "Golds", "Irons", 1, 0, mine.Index }, new object[] { rec.GuildNameA, rec.GuildNameB, rec.ScoreA, rec.ScoreB, rec.WinGuildIndex });
+			Assert.Equal(1, mine.WarWin);
 		}
 		finally { f.Settings.GuildWarState = -1; }
 	}
