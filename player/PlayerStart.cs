@@ -1,6 +1,6 @@
 // The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
 // managers, loads the first scene, runs frames, and takes typed commands (one a line):
-//   click <path> | type <path> <text> | wait <seconds> | screen | quit
+//   click <path> | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,10 +15,19 @@ public static class PlayerStart
 	public const string FirstScene = "LobbyLoading";
 
 	// The objects each scene holds that the code finds and does not make itself (the main camera comes with
-	// every scene): blank placeholders carrying the class of their name where there is one.
+	// every scene): blank placeholders carrying the class of their name where there is one. A path places a
+	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Collider" gives it that collider.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
-		{ "LobbyLoading", new[] { "UITitleLoading" } },
+		// MiniGame: the character tapped for coins while loading.
+		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
+		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
+		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
+		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
+		{ "BattleZone", new[] { "ZoneSetting@0,-10,0",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
+		{ "Village", new[] { "InfoValue", "3DUI" } },
 		{ "LobbyGuildBattle", new[] { "HNode" } },
 	};
 
@@ -38,8 +47,23 @@ public static class PlayerStart
 	static void PlaceSceneObjects(string scene)
 	{
 		string[] names;
-		if (SceneObjects.TryGetValue(scene, out names))
-			foreach (string name in names) Engine.Placeholder(name);
+		if (!SceneObjects.TryGetValue(scene, out names)) return;
+		foreach (string entry in names)
+		{
+			string[] w = entry.Split('+');
+			string[] t = w[0].Split(':');
+			string[] p = t[0].Split('@');
+			string[] path = p[0].Split(new char[] { '/' }, 2);
+			GameObject root = GameObject.Find(path[0]) ?? Engine.Placeholder(path[0]);
+			GameObject go = path.Length > 1 ? root.transform.Find(path[1]).gameObject : root;
+			if (p.Length > 1)
+			{
+				string[] v = p[1].Split(',');
+				go.transform.localPosition = new Vector3(float.Parse(v[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(v[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(v[2], System.Globalization.CultureInfo.InvariantCulture));
+			}
+			if (t.Length > 1) go.tag = t[1];
+			if (w.Length > 1) go.AddComponent(typeof(Collider).Assembly.GetType("UnityEngine." + w[1]));
+		}
 	}
 
 	public static void Boot(GameSettings s)
@@ -79,13 +103,21 @@ public static class PlayerStart
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
+				Input.MouseDown = true;
 				Engine.Frame();
+				Input.MouseDown = false;
 				break;
 			case "type":
 				UIInput input = go == null ? null : go.GetComponent<UIInput>();
 				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
 				input.value = w.Length > 2 ? w[2] : string.Empty;
 				Engine.Frame();
+				break;
+			case "key":
+				// A key held down for one frame, e.g. "key Escape" (the back button).
+				Input.KeyDown = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
+				Engine.Frame();
+				Input.KeyDown = null;
 				break;
 			case "wait":
 				Engine.Run(w.Length > 1 ? float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);
