@@ -86,13 +86,16 @@ public class ShopTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void TooFewGemsSaysSoAndBuysNothing()
+	public void TooFewGemsForTheSpecialPackageLeadsToTheGemTab()
 	{
-		OpenShop("Shopper3", 0, 10);
-		Buy("6001");
+		f.NewPlayerInVillage("Shopper3", 4, 0, 10);
+		const string Btn = "UI/Village/Bottom/Left/SpecialItems/Special_ItemBtn1";
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find(Btn) != null && Label(Btn + "/Label") == "Special Package"));
+		ServerFixture.Click(Btn);
+		ServerFixture.Click(Special + "buy_btn");
 		Assert.True(PopupSays("Text_474"));
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
-		ServerFixture.Until(() => false, 1f);
+		Assert.True(ServerFixture.Until(() => Row("6031")));
 		Assert.False(UIShopSpecial.GetActive());
 		Assert.Equal(10, Acc("Shopper3").Jalsanix);
 	}
