@@ -1,6 +1,6 @@
 // The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
 // managers, loads the first scene, runs frames, and takes typed commands (one a line):
-//   click <path> | type <path> <text> | wait <seconds> | screen | quit
+//   click <path> | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -19,13 +19,16 @@ public static class PlayerStart
 	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Collider" gives it that collider.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
-		{ "LobbyLoading", new[] { "UITitleLoading" } },
+		// MiniGame: the character tapped for coins while loading.
+		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
 		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
 		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
 		{ "BattleZone", new[] { "ZoneSetting@0,-10,0",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
+		{ "Village", new[] { "InfoValue", "3DUI" } },
+		{ "LobbyGuildBattle", new[] { "HNode" } },
 	};
 
 	// Points the client at the servers of the settings, the way the build's settings would.
@@ -100,13 +103,21 @@ public static class PlayerStart
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
+				Input.MouseDown = true;
 				Engine.Frame();
+				Input.MouseDown = false;
 				break;
 			case "type":
 				UIInput input = go == null ? null : go.GetComponent<UIInput>();
 				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
 				input.value = w.Length > 2 ? w[2] : string.Empty;
 				Engine.Frame();
+				break;
+			case "key":
+				// A key held down for one frame, e.g. "key Escape" (the back button).
+				Input.KeyDown = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
+				Engine.Frame();
+				Input.KeyDown = null;
 				break;
 			case "wait":
 				Engine.Run(w.Length > 1 ? float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);

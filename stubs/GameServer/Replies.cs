@@ -43,8 +43,6 @@ namespace GameServer
 			["mobhpmultiplier"] = (r, a) => new JsonObject { ["e"] = 0, ["a"] = 1 },
 			["nickname"] = NickName,
 			["userinfo"] = UserInfo,
-			// WebManager.RecvMinigameReward: arg [AccountID, coins tapped while loading]; a = the new gold total.
-			["minigamereward"] = (r, a) => { a.Gold += r.Int(1); return new JsonObject { ["e"] = 0, ["a"] = a.Gold }; },
 			["herolist"] = HeroList,
 			["townstate"] = TownState,
 		};
@@ -130,8 +128,8 @@ namespace GameServer
 				["userleagueinfo"] = new JsonArray(),
 				["dungeoninfo"] = DungeonInfo(a),
 				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
-				["HeroBook"] = new JsonArray(),
-				["HeroPiece"] = new JsonArray(),
+				["HeroBook"] = new JsonArray(a.BookMobs().Select(m => (JsonNode)new JsonObject { ["MobIndex"] = m, ["IsReword"] = 0, ["Is20Lv"] = 0 }).ToArray()),
+				["HeroPiece"] = new JsonArray(a.Pieces.Select(p => (JsonNode)new JsonObject { ["MobIndex"] = p.Key, ["Count"] = p.Value }).ToArray()),
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
 				["ItemList"] = new JsonArray(),
 				["Tutorial"] = new JsonArray(tutorial),

@@ -24,9 +24,9 @@ public class VillageTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("High1", 40);
 		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
 		ServerFixture.Click(Menu + "Menu/Achievebtn");
-		Assert.True(ServerFixture.Until(() => UIAssignment.GetActive()), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => UIAssignment.GetActive()));
 		ServerFixture.Click("UI/TopInfos/Left/Home");
-		Assert.True(ServerFixture.Until(() => !UIAssignment.GetActive()), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => !UIAssignment.GetActive()));
 		ServerFixture.Click(Btns + "TraningBtn");
 		Assert.True(ServerFixture.Until(() => UIDeckSetting.GetActive()));
 	}
@@ -84,5 +84,163 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal("Not enough gems.", Label("UI/UIChild/UIPopup/Label2"));
 		Assert.Equal(50, Account.Jalsanix);
 		Assert.Empty(Account.HeroPieces);
+	}
+
+	[Fact]
+	public void OptionsAreKeptForTheNextStart()
+	{
+		const string Opt = "UI/UIChild/UIOption/";
+		f.NewPlayerInVillage("Opt1", 2);
+		ServerFixture.Click("UI/TopInfos/Option");
+		Assert.True(ServerFixture.Until(() => UIOption.GetActive() && Shown(Opt + "BgmSoundBtn/On")));
+		ServerFixture.Click(Opt + "BgmSoundBtn");
+		ServerFixture.Click(Opt + "VibBtn");
+		Assert.False(Shown(Opt + "BgmSoundBtn/On"));
+		Assert.True(Shown(Opt + "VibBtn/On"));
+		Assert.False(Managers.I.Sound.IsMusic);
+		ServerFixture.Click(Opt + "CloseBtn");
+
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/TopInfos/Option") != null));
+		ServerFixture.Click("UI/TopInfos/Option");
+		Assert.True(ServerFixture.Until(() => UIOption.GetActive() && !Shown(Opt + "BgmSoundBtn/On")));
+		Assert.True(Shown(Opt + "VibBtn/On"));
+		Assert.False(Managers.I.Sound.IsMusic);
+	}
+
+	[Fact]
+	public void MyProfileShowsTheAccountsLikesAndTeam()
+	{
+		const string Info = "UI/UIChild/UIUserInfo/";
+		f.NewPlayerInVillage("Prof1", 2);
+		lock (f.Host.State) { Account.LikeCount = 7; }
+		ServerFixture.Click("UI/TopInfos/Left/MyInfo");
+		Assert.True(ServerFixture.Until(() => UIUserInfo.GetActive() && Label(Info + "Top/Infos/Like") == "7"));
+		Assert.Equal("Lv.2 Prof1", Label(Info + "Top/TopName/name"));
+		Assert.True(Shown(Info + "Center/Btn3"));
+		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
+	}
+
+	// A level-2 player whose tutorials the GameServer has not recorded, back in the Village, at the adventure screen.
+	void ToUnclearedExploration(string nick)
+	{
+		f.NewPlayerInVillage(nick, 2);
+		lock (f.Host.State) { Account.Tutorials.Clear(); }
+		ReturnAndOpenAdventure();
+	}
+	void ReturnAndOpenAdventure()
+	{
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive()));
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void SkippedTutorialIsRecordedAndNotShownAgain()
+	{
+		ToUnclearedExploration("Tut1");
+		Assert.True(UITutorialPopup.GetActive());
+		ServerFixture.Click("UI/UIChild/UITutorialPopup/no");
+		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(2)));
+
+		ReturnAndOpenAdventure();
+		Assert.False(UITutorialPopup.GetActive());
+	}
+
+	[Fact]
+	public void AcceptedTutorialTalksAndPointsItsSteps()
+	{
+		ToUnclearedExploration("Tut2");
+		ServerFixture.Click("UI/UIChild/UITutorialPopup/yes");
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		Assert.Equal("Let us go on an adventure! Pick the first chapter.", Label("UI/UIChild/UITutorialTalk/BottomTalk/Label"));
+		ServerFixture.Click("UI/UIChild/UITutorialTalk/NextBtn");
+		Assert.True(ServerFixture.Until(() => UITutorialTarget.GetActive()));
+		Assert.Equal(21, Managers.I.Tutorial.CurrentTIndex);
+	}
+
+	const string Missions = "UI/UIChild/UIAssignment/Top/";
+
+	[Fact]
+	public void MissionAndAllClearBonusArePaidOnce()
+	{
+		f.NewPlayerInVillage("Mis1", 4);
+		Assert.True(ServerFixture.Until(() => Shown(Menu + "Menu/Achievebtn/New")));
+		ServerFixture.Click(Menu + "Menu/Achievebtn");
+		Assert.True(ServerFixture.Until(() => UIAssignment.GetActive()));
+		ServerFixture.Click(Missions + "TabDaily");
+		Assert.Equal("Log in 1 time today.", Label(Missions + "ScrollView/Grid/1001/Desc"));
+		Assert.False(PlayerStart.Find(Missions + "AllClear/RewardClearAllBtn").GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click(Missions + "ScrollView/Grid/1001/RewradBtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Gold == 500 && PlayerStart.Find(Missions + "AllClear/RewardClearAllBtn").GetComponent<UIButton>().isEnabled));
+		Assert.True(Shown(Missions + "ScrollView/Grid/1001/Cover"));
+		ServerFixture.Click(Missions + "AllClear/RewardClearAllBtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Jalsanix == 10));
+		Assert.Equal(500, Account.Gold);
+		Assert.Equal(10, Account.Jalsanix);
+	}
+
+	[Fact]
+	public void MissionRewardNeedsTheMissionDoneAndIsNotPaidTwice()
+	{
+		f.NewPlayerInVillage("Mis2", 4);
+		Managers.I.Web.SendRewardAchievement(1002);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("This mission is not done yet.", Label("UI/UIChild/UIPopup/Label2"));
+		ServerFixture.Click("UI/UIChild/UIPopup/decide");
+		Managers.I.Web.SendRewardAchievement(1001);
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Gold == 500));
+		Managers.I.Web.SendRewardAchievement(1001);
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		Assert.Equal("This reward was already taken.", Label("UI/UIChild/UIPopup/Label2"));
+		Assert.Equal(500, Account.Gold);
+	}
+
+	const string Banner = "UI/UIChild/UIBanner/main/", Events = "UI/UIChild/UIEventPopup/";
+	static bool BannerShown() { return UIBanner.GetActive() && PlayerStart.Find(Banner + "Texture").GetComponent<UITexture>().mainTexture != null; }
+
+	[Fact]
+	public void EventBannerShowsOnArrivalAndLinksToTheShop()
+	{
+		f.NewPlayerInVillage("Ban1", 4);
+		Assert.True(ServerFixture.Until(() => BannerShown()));
+		Assert.Equal("event_1001_EN", PlayerStart.Find(Banner + "Texture").GetComponent<UITexture>().mainTexture.name);
+		ServerFixture.Click(Banner + "CloseBtn");
+		Assert.False(UIBanner.GetActive());
+		ServerFixture.Click("UI/Village/top/Event");
+		Assert.True(ServerFixture.Until(() => BannerShown()));
+		ServerFixture.Click(Banner + "Texture");
+		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
+		Assert.Equal(EUtil.ShopTab.Charge, CFunc.GetUICM().SelectShopTab);
+	}
+
+	[Fact]
+	public void EventNoticesAndTheDailyAttendanceGift()
+	{
+		f.NewPlayerInVillage("Day1", 4);
+		ServerFixture.Click(Menu + "HideBtn");
+		ServerFixture.Click(Menu + "Menu/EventBtn");
+		Assert.True(ServerFixture.Until(() => UIEventPopup.GetActive() && Label(Events + "tNotice/title") == "Welcome event"));
+		ServerFixture.Click(Events + "DailyTab");
+		Assert.True(Shown(Events + "tDaily/Week0/Reward0"));
+		Assert.False(Shown(Events + "tDaily/Week0/Reward0/Check"));
+		ServerFixture.Click(Events + "CloseBtn");
+
+		lock (f.Host.State) { Account.AttendedOn = System.DateTime.Today.AddDays(-1); }
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => BannerShown()));
+		Assert.Equal(100, Managers.I.UserInfo.Gold);
+		ServerFixture.Click(Banner + "CloseBtn");
+		Assert.True(ServerFixture.Until(() => UIEventPopup.GetActive() && Shown(Events + "tDaily/Week0/Reward0/Check")));
+		Assert.Equal("100", Label(Events + "tDaily/Week0/Reward0/Value"));
+		Assert.Equal(100, Account.Gold);
 	}
 }
