@@ -6,7 +6,6 @@
 // ConstraintType 1/2 (a gift) is free again FreePurchaseCycle hours after it was last taken.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
