@@ -130,6 +130,20 @@ namespace GameServer
 			return false;
 		}
 
+		/// <summary>The hero made of another (evolution) takes its slots and leads where it led.</summary>
+		public void ReplaceInTeams(int old, int made)
+		{
+			foreach (Team[] deck in Decks)
+			{
+				foreach (Team t in deck)
+				{
+					int slot = Array.IndexOf(t.Slots, old);
+					if (slot >= 0) { t.Slots[slot] = made; }
+					if (t.Leader == old) { t.Leader = made; }
+				}
+			}
+		}
+
 		public int DeckHeroCount(int deck)
 		{
 			int n = 0;

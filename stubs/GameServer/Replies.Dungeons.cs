@@ -114,7 +114,7 @@ namespace GameServer
 		static JsonArray DungeonInfo(Request r, Account a)
 		{
 			JsonArray list = new JsonArray();
-			foreach (Dictionary<string, string> s in Rows(r, "DungeonData"))
+			foreach (Dictionary<string, string> s in RowMaps(r, "DungeonData"))
 			{
 				int chapter = int.Parse(s["ChapterIndex"]);
 				int level;

@@ -206,10 +206,9 @@ namespace GameServer
 			if (a.Gold < Num(row, "Cost")) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Gold -= Num(row, "Cost");
 			a.Stones[stone] = have - Num(row, "Material1_Quantity");
-			int slot = a.Deck.IndexOf(h.MobAccountID);
-			a.RemoveHero(h);
 			Hero made = a.AddHero(r.State, Num(mob, "EvolutionMobIndex"));
-			if (slot >= 0) { a.Deck[slot] = made.MobAccountID; }
+			a.ReplaceInTeams(h.MobAccountID, made.MobAccountID);
+			a.RemoveHero(h);
 			return new JsonObject
 			{
 				["e"] = 0, ["AddHero"] = new JsonArray(NewHero(made)),

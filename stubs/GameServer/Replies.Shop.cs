@@ -110,7 +110,7 @@ namespace GameServer
 					rewards.Add(Reward(12, h.MobIndex, 1));
 					changes.Add(new JsonObject
 					{
-						["Type"] = 12, ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
+						["Type"] = 12, ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = h.MaxLevel,
 						["MobExp"] = h.MobExp, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 					});
 				}

@@ -150,7 +150,7 @@ namespace GameServer
 		{
 			Hero h = a.Heroes.Find(x => x.MobAccountID == r.Int(1));
 			if (h == null) { return new JsonObject { ["e"] = ErrNoHero }; }
-			h.MobLevel = Math.Min(h.MobLevel + 1, Hero.MaxLevel);
+			h.MobLevel = Math.Min(h.MobLevel + 1, h.MaxLevel);
 			h.MobExp = 0;
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["Exp"] = h.MobExp }) };
 		}

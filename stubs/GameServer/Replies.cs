@@ -126,7 +126,7 @@ namespace GameServer
 				["AchievementInfo"] = new JsonArray(),
 				["ChannelInfo"] = new JsonObject { ["Language"] = a.ChatLanguage = r.Int(2), ["ChannelNumber"] = a.ChatChannel },
 				["userleagueinfo"] = new JsonArray(),
-				["dungeoninfo"] = DungeonInfo(a),
+				["dungeoninfo"] = DungeonInfo(r, a),
 				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
 				["HeroBook"] = new JsonArray(a.BookMobs().Select(m => (JsonNode)new JsonObject { ["MobIndex"] = m, ["IsReword"] = 0, ["Is20Lv"] = 0 }).ToArray()),
 				["HeroPiece"] = new JsonArray(a.Pieces.Select(p => (JsonNode)new JsonObject { ["MobIndex"] = p.Key, ["Count"] = p.Value }).ToArray()),

@@ -232,7 +232,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopupInfo2/Before/EquipBtn");
 		Assert.True(Until(() => Managers.I.UserInfo.Gold == 500), "" + Engine.LastException);
 		Assert.Equal(new[] { 0, 2003 }, new[] { Managers.I.UserInfo.EvolutionStoneBlue, Account().Heroes.Last().MobIndex });
-		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Deck[0]);
+		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Decks[0][0].Slots[0]);
 	}
 
 	const string Book = "UI/UIChild/UIHeroBook/";
