@@ -133,7 +133,7 @@ namespace GameServer
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
 				["ItemList"] = new JsonArray(),
 				["Tutorial"] = new JsonArray(tutorial),
-				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = 0, ["JoinCount"] = 0, ["VideoCount"] = 0 },
+				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = Etc(r, "MAXBattleCountDailyDungeon"), ["JoinCount"] = a.DailyJoinCount, ["VideoCount"] = 0 },
 				["PieceDungeonInfo"] = new JsonArray(),
 				// IsGetGift 1: no daily gift waits (none is kept here).
 				["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = 1, ["IsGetGift"] = 1 },

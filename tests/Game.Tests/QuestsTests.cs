@@ -1,0 +1,56 @@
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The side contents, driven as the player drives them: today's dungeon, the piece dungeons, the NPC quests,
+// the tournament.
+public class QuestsTests : IClassFixture<ServerFixture>
+{
+	readonly ServerFixture f;
+	public QuestsTests(ServerFixture f) { this.f = f; }
+
+	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	Account Player(string nick) { foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; } return null; }
+
+	const string Daily = "UI/UIChild/UIDailyDungeonBattleReady/";
+	static bool PopupSays(string text) { return UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == text; }
+
+	// A new player of level 6 at today's dungeon's battle ready.
+	Account ToDaily(string nick)
+	{
+		f.NewPlayerInVillage(nick, 6);
+		ServerFixture.Click("UI/Village/btns/DayBtn");
+		Assert.True(ServerFixture.Until(() => UIDailyDungeonBattleReady.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		return Player(nick);
+	}
+
+	[Fact]
+	public void TodaysDungeonIsFoughtAndPaysItsStones()
+	{
+		Account a = ToDaily("DayFighter");
+		Assert.EndsWith(" : 0/3", Label(Daily + "tMid/Level/cnt"));
+		ServerFixture.Click(Daily + "tMid/Level/Normal");
+		ServerFixture.Click(Daily + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		Assert.Equal(1, a.DailyJoinCount);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResultDaily.GetActive(), 240f), "" + Engine.LastException);
+		Assert.Equal(2, a.Stone(201));
+		Assert.Equal(2, Managers.I.UserInfo.EvolutionStoneBlue);
+		Assert.True(a.Gold >= 400);
+		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIResultDaily/Detail/exp") == "200"));
+	}
+
+	// The day's joins used up (here on the server alone): the start is refused with its message.
+	[Fact]
+	public void TodaysDungeonWithNoJoinsLeftIsRefused()
+	{
+		Account a = ToDaily("DayLate");
+		a.DailyJoinCount = 3;
+		ServerFixture.Click(Daily + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => PopupSays("No entries left today.")));
+		Assert.Equal(30, a.ActionPoint);
+		Assert.True(UIDailyDungeonBattleReady.GetActive());
+	}
+}
