@@ -156,14 +156,14 @@ namespace GameServer
 			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = DeckList(a) };
 		}
 
-		/// <summary>arg [AccountID]: the village's state; no raid boss (BossIndex -1) and no timed event.</summary>
+		/// <summary>arg [AccountID]: the village's state: the account's raid boss (BossIndex -1: none, Replies.Raid.cs), no timed event.</summary>
 		static JsonObject TownState(Request r, Account a)
 		{
 			return new JsonObject
 			{
 				["e"] = 0,
 				["TimeBonus"] = TimeBonusJson(a, new JsonObject()),
-				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
+				["BossRaid"] = new JsonObject { ["BossIndex"] = r.State.BossOf(a)?.MobIndex ?? -1, ["RemainSec"] = r.State.BossOf(a)?.RemainSec() ?? 0, ["IsFriendNew"] = 0 },
 				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Exists(m => !m.Got) ? 1 : 0, ["IsRequestFriend"] = a.FriendRequests.Count > 0 ? 1 : 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};
 		}

@@ -40,6 +40,8 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(2, Managers.I.UserInfo.EvolutionStoneBlue);
 		Assert.True(a.Gold >= 400);
 		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIResultDaily/Detail/exp") == "200"));
+		ServerFixture.Click("UI/UIChild/UIResultDaily/Bottom/exitBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/DayBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
 	}
 
 	// The day's joins used up (here on the server alone): the start is refused with its message.

@@ -1,0 +1,46 @@
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The raid bosses, as the player meets them: a boss appears after a story stage, the raid list shows it.
+public class RaidTests : IClassFixture<ServerFixture>
+{
+	readonly ServerFixture f;
+	public RaidTests(ServerFixture f) { this.f = f; }
+
+	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+
+	// A new player of level 10 who won stage 1-0 and is back in the Village: its boss has appeared.
+	Account WithBoss(string nick)
+	{
+		f.NewPlayerInVillage(nick, 10);
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0") != null));
+		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeonDetail/pPanel/0") != null));
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/0");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIDungeonBattleReady/tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UIResult/Bottom/villageBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/BossBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
+		foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; }
+		return null;
+	}
+
+	[Fact]
+	public void RaidListShowsTheBossThatAppeared()
+	{
+		Account a = WithBoss("Raider");
+		RaidBoss b = f.Host.State.BossOf(a);
+		Assert.Equal(Replies.RaidBossMob, CFunc.BossIndex);
+		Assert.Equal(EUtil.BossRaidState.FriendBattle, CFunc.eBossRaidState);
+		ServerFixture.Click("UI/Village/btns/BossBtn");
+		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("Lv.10 Orc Chief", Label("UI/UIChild/UIBossRaid/UIBossRaidListItem/title"));
+		Assert.Equal(b.TotalHP + " / " + b.TotalHP, Label("UI/UIChild/UIBossRaid/UIBossRaidListItem/hpbarcnt"));
+	}
+}
