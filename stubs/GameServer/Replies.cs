@@ -134,7 +134,7 @@ namespace GameServer
 				["ItemList"] = new JsonArray(),
 				["Tutorial"] = new JsonArray(tutorial),
 				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = Etc(r, "MAXBattleCountDailyDungeon"), ["JoinCount"] = a.DailyJoinCount, ["VideoCount"] = 0 },
-				["PieceDungeonInfo"] = new JsonArray(),
+				["PieceDungeonInfo"] = PieceDungeonInfo(r, a),
 				// IsGetGift 1: no daily gift waits (none is kept here).
 				["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = 1, ["IsGetGift"] = 1 },
 			};

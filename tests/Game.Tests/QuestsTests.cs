@@ -55,4 +55,37 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(30, a.ActionPoint);
 		Assert.True(UIDailyDungeonBattleReady.GetActive());
 	}
+
+	const string PieceReady = "UI/UIChild/UIPieceDungeonBattleReady/";
+
+	// A new player of level 8 at the battle ready of piece dungeon 1 (Flame Wolf's pieces).
+	Account ToPieceDungeon(string nick, int jalsanix = 0)
+	{
+		f.NewPlayerInVillage(nick, 8, 0, jalsanix);
+		ServerFixture.Click("UI/Village/Bottom/Right/PieceDungeonBtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/EnterBtn") != null), "" + Engine.LastException);
+		Assert.EndsWith(" : 0/3", Label("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/cnt"));
+		ServerFixture.Click("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/EnterBtn");
+		Assert.True(ServerFixture.Until(() => UIPieceDungeonBattleReady.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		return Player(nick);
+	}
+
+	[Fact]
+	public void PieceDungeonIsFoughtAndPaysItsPieces()
+	{
+		Account a = ToPieceDungeon("PieceFighter");
+		Assert.Equal("0/10", Label(PieceReady + "tTop/cnt"));
+		ServerFixture.Click(PieceReady + "tMid/Hard");
+		ServerFixture.Click(PieceReady + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResultPiece.GetActive(), 240f), "" + Engine.LastException);
+		// Hard pays 3 pieces, and its first clear 3 more.
+		Assert.Equal(6, a.Pieces[2001]);
+		Assert.Equal(6, Managers.I.UserInfo.GetBookHeroPiece(2001).Count);
+		Assert.True(UIPopupPiece.GetActive());
+		Assert.Equal(1, Managers.I.UserInfo.GetPieceDungeon(1).IsHardClear);
+		Assert.True(a.Gold >= 400);
+	}
 }
