@@ -88,4 +88,18 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(1, Managers.I.UserInfo.GetPieceDungeon(1).IsHardClear);
 		Assert.True(a.Gold >= 400);
 	}
+
+	// With no joins left, the start offers more for gems; bought, the dungeon has three more.
+	[Fact]
+	public void PieceDungeonJoinsAreBoughtWhenNoneAreLeft()
+	{
+		Account a = ToPieceDungeon("PieceBuyer", 20);
+		a.PieceRuns[1].JoinCount = Managers.I.UserInfo.GetPieceDungeon(1).JoinCount = 3;
+		ServerFixture.Click(PieceReady + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GetPieceDungeon(1).MaxJoinCount == 6), "" + Engine.LastException);
+		Assert.Equal(0, a.Jalsanix);
+		Assert.EndsWith(" : 3/6", Label(PieceReady + "tMid/cnt"));
+	}
 }
