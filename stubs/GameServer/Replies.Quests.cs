@@ -21,8 +21,8 @@ namespace GameServer
 			Table["dailydungeonclear"] = DailyDungeonClear;
 		}
 
-		/// <summary>Today's dungeon of DailyDungeonData: Monday 0 to Sunday 6.</summary>
-		static int TodayDaily() { return ((int)DateTime.Now.DayOfWeek + 6) % 7; }
+		/// <summary>Today's dungeon of DailyDungeonData: Monday 1 to Sunday 7 (as CameraEventVillage counts them).</summary>
+		static int TodayDaily() { return ((int)DateTime.Now.DayOfWeek + 6) % 7 + 1; }
 
 		/// <summary>startcontent of today's dungeon (content type 2), arg [.., Level = difficulty, ..]: spends
 		/// EtcData ConsumeAPDailyDungeon and one of the day's MAXBattleCountDailyDungeon joins.</summary>
