@@ -102,4 +102,26 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(0, a.Jalsanix);
 		Assert.EndsWith(" : 3/6", Label(PieceReady + "tMid/cnt"));
 	}
+
+	const string Talk = "UI/UIChild/UITalk/";
+
+	// The elder's quest: its mark in the Village opens the talk, read to its end, taken with YesBtn.
+	[Fact]
+	public void NpcQuestIsTakenToItsBattle()
+	{
+		f.NewPlayerInVillage("Questor", 2);
+		Assert.True(ServerFixture.Until(() => UINpcQuest.GetActive()), "" + Engine.LastException);
+		ServerFixture.Click("UI/Village/Quests/1");
+		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("Elder", Label(Talk + "Title"));
+		Assert.Equal("Orcs have taken the road to the mine.", Label(Talk + "Subject"));
+		Assert.False(PlayerStart.Find(Talk + "YesBtn").GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click(Talk + "NextBtn");
+		Assert.Equal("Will you drive them out for me?", Label(Talk + "Subject"));
+		Assert.Equal("500", Label(Talk + "gold/Result"));
+		ServerFixture.Click(Talk + "YesBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		Assert.True(Managers.I.Battle.IsQuest);
+	}
 }
