@@ -147,7 +147,7 @@ public class UITalk : MonoBehaviour
 		}
 		else
 		{
-			if (SingletonMono<Managers>.I.QuestMgr.eEventState == EUtil.EventState.Success)
+			if (SingletonMono<Managers>.I.QuestMgr.eEventState == EUtil.EventState.Victory)
 			{
 				SingletonMono<Managers>.I.Web.SendEndQuest(SingletonMono<Managers>.I.UserInfo.QuestNum);
 			}

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the answers of the side contents (today's dungeon, piece dungeons, NPC
 // quests, tournament), with the counts and progress each account keeps. Rule numbers come from the same data/
-// tables the client reads (EtcData, DailyDungeonData, PieceDungeonData, Reward_DataClient).
+// tables the client reads (EtcData, DailyDungeonData, PieceDungeonData, QuestData, Reward_DataClient).
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -17,6 +17,8 @@ namespace GameServer
 			Table["startcontent"] = (r, a) => r.Int(1) == 2 ? StartDaily(r, a) : r.Int(1) == 1 ? StartPiece(r, a) : story(r, a);
 			Table["piecedungeonclear"] = PieceDungeonClear;
 			Table["addpiecedungeoncount"] = AddPieceDungeonCount;
+			Table["questclear"] = QuestClear;
+			Table["endquest"] = EndQuest;
 			Table["getdailydungeonindex"] = (r, a) => new JsonObject { ["e"] = 0, ["DailyDungeonIndex"] = TodayDaily() };
 			Table["dailydungeonclear"] = DailyDungeonClear;
 		}
@@ -194,6 +196,42 @@ namespace GameServer
 			}
 			return new JsonObject { ["e"] = 0, ["CurrentJalsanix"] = a.Jalsanix, ["SpendJalsanix"] = price, ["PieceDungeonList"] = list };
 		}
+
+		/// <summary>arg [AccountID, QuestNum, gold picked up]: the battle of the account's current quest is won
+		/// (the quest may be turned in); pays the gold picked up.</summary>
+		static JsonObject QuestClear(Request r, Account a)
+		{
+			if (r.Int(1) != a.QuestNum) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			a.QuestWon = a.QuestNum;
+			a.Gold += Math.Max(0, r.Int(2));
+			return new JsonObject { ["e"] = 0, ["CurrentGold"] = a.Gold, ["GetMobGold"] = Math.Max(0, r.Int(2)) };
+		}
+
+		/// <summary>arg [AccountID, QuestNum, master skill used]: turns in the current quest, its battle won
+		/// (quests of type Friend have none): pays its reward's gold and gems (QuestData RewardIndex of
+		/// Reward_DataClient, RewardType Gold 1, Jalsanix 2) and moves QuestNum on (IsAllClear past the last).</summary>
+		static JsonObject EndQuest(Request r, Account a)
+		{
+			Dictionary<string, string> quest = RowMaps(r, "QuestData").Find(q => q["Index"] == a.QuestNum.ToString());
+			if (r.Int(1) != a.QuestNum || quest == null || (quest["Type"] != "Friend" && a.QuestWon != a.QuestNum)) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			JsonArray rewards = new JsonArray(), changes = new JsonArray();
+			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == quest["RewardIndex"]);
+			for (int i = 0; prize != null && i < 4; i++)
+			{
+				int type = int.Parse(prize["Prize" + i + "_Type"]), n = int.Parse(prize["Prize" + i + "_Values"]);
+				if (type == 1) { a.Gold += n; changes.Add(new JsonObject { ["Type"] = 1, ["Gold"] = a.Gold }); }
+				else if (type == 2) { a.Jalsanix += n; changes.Add(new JsonObject { ["Type"] = 2, ["Jalsanix"] = a.Jalsanix }); }
+				else { continue; }
+				rewards.Add(new JsonObject { ["Type"] = type, ["SubIndex"] = int.Parse(prize["Prize" + i + "_SubIndex"]), ["Value"] = n, ["ReceiveType"] = 0 });
+			}
+			a.QuestNum++;
+			bool all = !RowMaps(r, "QuestData").Exists(q => q["Index"] == a.QuestNum.ToString());
+			return new JsonObject
+			{
+				["e"] = 0, ["RewardList"] = rewards, ["ChangeList"] = changes,
+				["Info"] = new JsonArray(new JsonObject { ["QuestNum"] = a.QuestNum, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["IsAllClear"] = all ? 1 : 0 }),
+			};
+		}
 	}
 
 	/// <summary>An account's runs of one piece dungeon: joins, the difficulty being fought (-1: none), the
@@ -210,6 +248,8 @@ namespace GameServer
 		public int DailyJoinCount;
 		public int DailyIndex = -1;
 		public int DailyDiff;
+		/// <summary>The quest whose battle was won last (0: none).</summary>
+		public int QuestWon;
 		public readonly Dictionary<int, PieceRun> PieceRuns = new Dictionary<int, PieceRun>();
 	}
 }

@@ -105,11 +105,10 @@ public class QuestsTests : IClassFixture<ServerFixture>
 
 	const string Talk = "UI/UIChild/UITalk/";
 
-	// The elder's quest: its mark in the Village opens the talk, read to its end, taken with YesBtn.
-	[Fact]
-	public void NpcQuestIsTakenToItsBattle()
+	// A new player of level 2 who took the elder's quest (its talk read to its end), in its battle.
+	Account TakeQuest(string nick)
 	{
-		f.NewPlayerInVillage("Questor", 2);
+		f.NewPlayerInVillage(nick, 2);
 		Assert.True(ServerFixture.Until(() => UINpcQuest.GetActive()), "" + Engine.LastException);
 		ServerFixture.Click("UI/Village/Quests/1");
 		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
@@ -122,6 +121,34 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal("500", Label(Talk + "gold/Result"));
 		ServerFixture.Click(Talk + "YesBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		return Player(nick);
+	}
+
+	[Fact]
+	public void NpcQuestIsTakenToItsBattle()
+	{
+		TakeQuest("Questor");
 		Assert.True(Managers.I.Battle.IsQuest);
+	}
+
+	// The quest's battle won (questclear), back in the Village the elder pays its reward (endquest) and
+	// the next quest comes.
+	[Fact]
+	public void NpcQuestWonIsTurnedIn()
+	{
+		Account a = TakeQuest("QuestWinner");
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Assert.Equal(1, a.QuestWon);
+		int gold = a.Gold;
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIResult/Bottom/exitBtn");
+		Assert.True(ServerFixture.Until(() => a.QuestNum == 2 && UITalk.GetActive(), 60f), "" + Engine.LastException);
+		Assert.Equal(gold + 500, a.Gold);
+		Assert.True(ServerFixture.Until(() => Label(Talk + "Subject") == "The road is free again. Take this for your trouble."));
+		ServerFixture.Click(Talk + "ConfirmBtn");
+		Assert.True(ServerFixture.Until(() => UIQuestResult.GetActive()), "" + Engine.LastException);
+		Assert.Equal(a.Gold, Managers.I.UserInfo.Gold);
+		Assert.Equal(2, Managers.I.UserInfo.QuestNum);
 	}
 }
