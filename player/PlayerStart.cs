@@ -1,6 +1,6 @@
 // The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
 // managers, loads the first scene, runs frames, and takes typed commands (one a line):
-//   click <path> | type <path> <text> | wait <seconds> | screen | quit
+//   click <path> | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,7 +20,8 @@ public static class PlayerStart
 	// puts its transform in the first empty slot of that array field of the root's component.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
-		{ "LobbyLoading", new[] { "UITitleLoading" } },
+		// MiniGame: the character tapped for coins while loading.
+		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
 		// (CameraEvent); the field turns about the x axis
 		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
@@ -32,6 +33,8 @@ public static class PlayerStart
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_01>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
+		{ "Village", new[] { "InfoValue", "3DUI" } },
+		{ "LobbyGuildBattle", new[] { "HNode" } },
 	};
 
 	// Points the client at the servers of the settings, the way the build's settings would.
@@ -114,13 +117,21 @@ public static class PlayerStart
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
+				Input.MouseDown = true;
 				Engine.Frame();
+				Input.MouseDown = false;
 				break;
 			case "type":
 				UIInput input = go == null ? null : go.GetComponent<UIInput>();
 				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
 				input.value = w.Length > 2 ? w[2] : string.Empty;
 				Engine.Frame();
+				break;
+			case "key":
+				// A key held down for one frame, e.g. "key Escape" (the back button).
+				Input.KeyDown = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
+				Engine.Frame();
+				Input.KeyDown = null;
 				break;
 			case "wait":
 				Engine.Run(w.Length > 1 ? float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);

@@ -1,0 +1,275 @@
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// Guilds (GD1-GD11, RK2) and the guild war's lobby, record and reward, driven through the Village's guild button.
+public class GuildsTests : IClassFixture<ServerFixture>
+{
+	const string Home = "UI/UIChild/UIGuild/", List = "UI/UIChild/UIGuildlist/", Info = "UI/UIChild/UIGuildInfo/", Popup = "UI/UIChild/UIPopup/",
+		Data = "UI/UIChild/UIPopupDataList/", Mgr = "UI/UIChild/UIGuildMgr/";
+	readonly ServerFixture f;
+	public GuildsTests(ServerFixture f) { this.f = f; }
+
+	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	// The screen of a UI/UIChild/<Screen>/... path is up (looking into it before would make a blank one).
+	static bool Up(string path)
+	{
+		System.Reflection.MethodInfo active = typeof(UIGuild).Assembly.GetType(path.Split('/')[2]).GetMethod("GetActive");
+		return (bool)active.Invoke(null, null);
+	}
+	// Runs frames until the label at path shows text.
+	static void Shows(string path, string text)
+	{
+		Assert.True(ServerFixture.Until(() => Up(path) && Label(path) == text), path + ": " + (Up(path) ? Label(path) : "none") + " " + Engine.LastException);
+	}
+	static void Click(string path)
+	{
+		Assert.True(ServerFixture.Until(() => Up(path)), path + " " + Engine.LastException);
+		ServerFixture.Until(() => false, 0.1f);
+		ServerFixture.Click(path);
+	}
+	static void Type(string path, string text)
+	{
+		Assert.True(ServerFixture.Until(() => Up(path)), path + " " + Engine.LastException);
+		ServerFixture.Type(path, text);
+	}
+
+	// Another account's guild in the GameServer's state, led by its first member.
+	Guild Seed(string name, int joinType, params string[] members)
+	{
+		GameState s = f.Host.State;
+		lock (s)
+		{
+			Guild g = new Guild { State = s, Index = s.NextGuildIndex++, Name = name, JoinType = joinType };
+			s.Guilds[g.Index] = g;
+			foreach (string nick in members)
+			{
+				Account a = s.Login(nick + g.Index);
+				a.NickName = nick; a.UserLevel = 40; a.MasterIndex = 1;
+				g.Add(a, g.Members.Count == 0 ? Guild.Leader : 0);
+			}
+			g.Master = g.Members[0];
+			return g;
+		}
+	}
+	Account Me { get { return f.Host.State.Accounts[Managers.I.UserInfo.AccountID]; } }
+
+	// A new level-40 player at the guild home, put into guild g with that grade first.
+	void AtGuildHome(string nick, int gold = 0, Guild g = null, int grade = 0)
+	{
+		// The old game saves its PlayerPrefs (the device's UDID) again as it quits: drop them first for a new device.
+		PlayerPrefs.DeleteAll();
+		f.NewPlayerInVillage(nick, 40, gold);
+		if (g != null) { lock (f.Host.State) { g.Add(Me, grade); if (grade == Guild.Leader) { g.Grades[g.Master] = 0; g.Master = Me.AccountID; } } }
+		ServerFixture.Click("UI/Village/btns/GuildBtn");
+		Assert.True(ServerFixture.Until(() => UIGuild.GetActive()), "" + Engine.LastException);
+	}
+
+	[Fact]
+	public void GuildHomeOfAPlayerWithoutGuildBrowsesTheGuilds()
+	{
+		Guild g = Seed("Wolves", 1, "Ann");
+		AtGuildHome("Solo");
+		Shows(Home + "Top/info0/myguild", LangData.Get("Text_269"));
+		Click(Home + "Bottom/Btn");
+		Shows(List + "pPanel/" + g.Index + "/name", "Wolves");
+		Assert.Equal("1/30", Label(List + "pPanel/" + g.Index + "/count"));
+	}
+
+	[Fact]
+	public void CreatingAGuildChecksTheNameAndPaysItsCost()
+	{
+		Seed("Taken", 0, "Ann");
+		AtGuildHome("Maker", 50000);
+		Click(Home + "Bottom/Btn");
+		Click(List + "Top/CreateBtn");
+		Type(List + "Top/CreateTop/NameInput", "Taken");
+		Click(List + "Top/CreateTop/CheckBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_367"));
+		Click(Popup + "decide");
+		Type(List + "Top/CreateTop/NameInput", "Alpha");
+		Click(List + "Top/CreateTop/CheckBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_366"));
+		Click(Popup + "decide");
+		Click(List + "Bottom/CreateBottom/CreateBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_368"));
+		Click(Popup + "decide");
+		Shows(Home + "Top/guildinfo/name", "Alpha");
+		Assert.Equal(40000, Me.Gold);
+		Assert.Equal(Guild.Leader, f.Host.State.Guilds[Me.GuildIndex].Grades[Me.AccountID]);
+	}
+
+	// From the guild list to a guild's page through the search box.
+	void Find(string name, int index)
+	{
+		Type(List + "Top/JoinTop/NickInput", name);
+		Click(List + "Top/JoinTop/sBtn");
+		Click(List + "pPanel/" + index);
+		Shows(Info + "Top/Info/name", name);
+	}
+
+	[Fact]
+	public void SearchingFindsAGuildToViewAndJoin()
+	{
+		Guild g = Seed("Wolves", 1, "Ann");
+		AtGuildHome("Joiner");
+		Click(Home + "Bottom/Btn");
+		Type(List + "Top/JoinTop/NickInput", "Bears");
+		Click(List + "Top/JoinTop/sBtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.Guild.SearchGuilds.Count == 0 && PlayerStart.Find(List + "Top/JoinTop/NickInput").GetComponent<UIInput>().value == ""));
+		Find("Wolves", g.Index);
+		Assert.Equal("Lv.40 Ann", Label(Info + "pPanel/" + g.Members[0] + "/name"));
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_331"));
+		Click(Popup + "yes");
+		Click(Popup + "decide");
+		Shows(Home + "Top/guildinfo/name", "Wolves");
+		Assert.Equal(new[] { g.Members[0], Me.AccountID }, g.Members);
+	}
+
+	[Fact]
+	public void AskingToJoinWaitsForTheLeader()
+	{
+		Guild asks = Seed("Owls", 0, "Ann");
+		AtGuildHome("Asker");
+		Click(Home + "Bottom/Btn");
+		Find("Owls", asks.Index);
+		Click(Info + "Top/gBtn");
+		Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => asks.Applicants.ContainsKey(Me.AccountID)));
+		Assert.Equal(-1, Me.GuildIndex);
+	}
+
+	[Fact]
+	public void AClosedGuildRefusesWithoutAsking()
+	{
+		Guild closed = Seed("Crows", 2, "Bo");
+		AtGuildHome("Refused");
+		Click(Home + "Bottom/Btn");
+		Find("Crows", closed.Index);
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_328"));
+	}
+
+	// The own guild's page from its home.
+	void MyGuildPage(string name)
+	{
+		Click(Home + "Top/guildMgrBtn");
+		Shows(Info + "Top/Info/name", name);
+	}
+
+	[Fact]
+	public void ALeaderHandsTheGuildOverBeforeLeaving()
+	{
+		Guild g = Seed("Foxes", 0, "Ann");
+		int ann = g.Members[0];
+		AtGuildHome("Boss", 0, g, Guild.Leader);
+		MyGuildPage("Foxes");
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_334"));
+		Click(Popup + "yes");
+		Click(Data + "pPanel/" + ann);
+		Click(Data + "decide");
+		Shows(Popup + "Label2", LangData.Get("Text_1343"));
+		Assert.Equal(ann, g.Master);
+		Click(Popup + "decide");
+		Click(Info + "Top/gBtn");
+		Shows(Popup + "Label2", LangData.Get("Text_335"));
+		Click(Popup + "yes");
+		Shows(Popup + "Label2", LangData.Get("Text_1336"));
+		Click(Popup + "decide");
+		Shows(Home + "Top/info0/myguild", LangData.Get("Text_269"));
+		Assert.Equal(new[] { ann }, g.Members);
+	}
+
+	[Fact]
+	public void TheLeaderPromotesDemotesAndKicks()
+	{
+		Guild g = Seed("Hawks", 0, "Ann", "Cid");
+		int ann = g.Members[0], cid = g.Members[1];
+		AtGuildHome("Chief", 0, g, Guild.Leader);
+		MyGuildPage("Hawks");
+		Click(Info + "pPanel/" + cid);
+		Click(Info + "pPanel/" + cid + "/UpBtn");
+		Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => g.Grades[cid] == 1));
+		Shows(Info + "pPanel/" + cid + "/position", LangData.Get("Text_316"));
+		Click(Info + "pPanel/" + cid);
+		Click(Info + "pPanel/" + cid + "/DownBtn");
+		Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => g.Grades[cid] == 0));
+		Click(Info + "pPanel/" + ann);
+		Click(Info + "pPanel/" + ann + "/KickBtn");
+		Click(Popup + "yes");
+		Shows(Info + "Top/Info/userCnt", "2/30");
+		Assert.Equal(new[] { cid, Me.AccountID }, g.Members);
+		Assert.Equal(-1, f.Host.State.Accounts[ann].GuildIndex);
+	}
+
+	[Fact]
+	public void TheLeaderTakesInAnApplicantAndChangesTheJoinRule()
+	{
+		Guild g = Seed("Lynx", 0, "Ann");
+		Account dan = f.Host.State.Login("Dan");
+		dan.NickName = "Dan"; dan.UserLevel = 40;
+		g.Applicants[dan.AccountID] = "today";
+		AtGuildHome("Head", 0, g, Guild.Leader);
+		MyGuildPage("Lynx");
+		Click(Info + "Top/MgrBtn");
+		Click(Mgr + "JoinListBtn");
+		Shows(Data + "pPanel/" + dan.AccountID + "/name", "Lv.40 Dan");
+		Click(Data + "pPanel/" + dan.AccountID);
+		Click(Data + "yes");
+		Click(Popup + "decide");
+		Shows(Popup + "Label2", LangData.Get("Text_461"));
+		Assert.Equal(g.Index, dan.GuildIndex);
+		Click(Popup + "decide");
+		Click(Data + "closeBtn");
+		Click(Mgr + "joinRightBtn");
+		Shows(Mgr + "JoinType", LangData.Get("Text_372"));
+		Click(Mgr + "SaveBtn");
+		Assert.True(ServerFixture.Until(() => g.JoinType == 1));
+	}
+
+	[Fact]
+	public void TheLeagueRankingShowsEachLeaguesGuildsBestFirst()
+	{
+		Guild low = Seed("Pawns", 0, "Ann"), high = Seed("Kings", 0, "Bo"), other = Seed("Dukes", 0, "Cy");
+		high.WarScore = 50; other.League = 2;
+		AtGuildHome("Ranker");
+		Click(Home + "Top/info1");
+		const string Rank = "UI/UIChild/UIGuildRankingList/";
+		Shows(Rank + "pPanel/" + high.Index + "/name", "Kings");
+		System.Collections.Generic.List<string> names = Managers.I.Guild.RankingGuilds.Select(g => g.Name).ToList();
+		Assert.True(names.IndexOf("Kings") == 0 && names.Contains("Pawns") && !names.Contains("Dukes"), string.Join(",", names));
+		Click(Rank + "Top/Top3/2Btn");
+		Assert.True(ServerFixture.Until(() => Managers.I.Guild.RankingGuilds.Select(g => g.Name).SequenceEqual(new[] { "Dukes" })));
+	}
+
+	// The war of the day in phase state (TimeEventManager.DailyTimeStateType) between guilds a and b.
+	void War(Guild a, Guild b, int state)
+	{
+		f.Host.State.War.Reset();
+		f.Host.State.War.Pairs[a.Index] = b.Index;
+		f.Host.State.War.Pairs[b.Index] = a.Index;
+		f.Settings.GuildWarState = state;
+	}
+
+	[Fact]
+	public void AtWarTheGuildEntersTheLobbyFacingItsEnemy()
+	{
+		Guild mine = Seed("Reds", 0, "Ann"), enemy = Seed("Blues", 0, "Bo", "Cy");
+		War(mine, enemy, 0);
+		try
+		{
+			AtGuildHome("Warrior", 0, mine, 1);
+			Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.PlayTime));
+			Click(Home + "Bottom/Btn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "LobbyGuildBattle" && UIGuildBattle.GetActive()), "" + Engine.LastException);
+			Shows("UI/UIChild/UIGuildBattle/scoreBoard/EnemyGuild/Name", "Blues");
+			Assert.Equal(2, Managers.I.Guild.EnemyGuild._guildUsers.Count);
+		}
+		finally { f.Settings.GuildWarState = -1; }
+	}
+}
