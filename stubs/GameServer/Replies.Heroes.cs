@@ -27,6 +27,9 @@ namespace GameServer
 			Table["transcendencehero"] = TranscendenceHero;
 			Table["composehero"] = ComposeHero;
 			Table["evolutionhero"] = EvolutionHero;
+			Table["equipheroitem"] = EquipHeroItem;
+			Table["unequipheroitem"] = UnequipHeroItem;
+			Table["sellheroitem"] = SellHeroItem;
 		}
 
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
@@ -81,7 +84,7 @@ namespace GameServer
 			a.RemoveHero(h);
 			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject
 			{
-				["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["DelEquipItem0"] = -1, ["DelEquipItem1"] = -1, ["DelEquipItem2"] = -1,
+				["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["DelEquipItem0"] = h.Equip[0], ["DelEquipItem1"] = h.Equip[1], ["DelEquipItem2"] = h.Equip[2],
 			}) };
 		}
 
@@ -223,6 +226,45 @@ namespace GameServer
 				["Info"] = new JsonArray(new JsonObject { ["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["EvolutionStoneType"] = stone, ["EvolutionStone"] = a.Stones[stone] }),
 			};
 		}
+		/// <summary>arg [AccountID, MobAccountID, slot, SerialNumber]: an unequipped sticker goes into a slot the hero's MobData
+		/// EquipItemCount has; a sticker that was there is gone (DelItem).</summary>
+		static JsonObject EquipHeroItem(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			Sticker s = a.Stickers.Find(x => x.SerialNumber == r.Int(3));
+			int pos = r.Int(2);
+			if (h == null || s == null || s.IsEquip != 0 || pos < 0 || pos >= Num(Mob(r, h.MobIndex), "EquipItemCount")) { return new JsonObject { ["e"] = NoSuchHero }; }
+			int old = h.Equip[pos];
+			a.Stickers.RemoveAll(x => x.SerialNumber == old);
+			h.Equip[pos] = s.SerialNumber;
+			s.IsEquip = 1;
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["EquipPos"] = pos, ["EquipItem"] = s.SerialNumber, ["DelItem"] = old }) };
+		}
+
+		/// <summary>arg [AccountID, MobAccountID, slot, SerialNumber]: the sticker comes off for EtcData's UnequipCost in jalsanix.</summary>
+		static JsonObject UnequipHeroItem(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			int pos = r.Int(2), cost = EtcValue(r, "UnequipCost", 0);
+			if (h == null || pos < 0 || pos > 2 || h.Equip[pos] != r.Int(3)) { return new JsonObject { ["e"] = NoSuchHero }; }
+			if (a.Jalsanix < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Jalsanix -= cost;
+			a.Stickers.Find(x => x.SerialNumber == h.Equip[pos]).IsEquip = 0;
+			h.Equip[pos] = -1;
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["EquipPos"] = pos, ["UpEquipItem"] = r.Int(3), ["Jalsanix"] = a.Jalsanix }) };
+		}
+
+		/// <summary>arg [AccountID, SerialNumber]: an unequipped sticker is sold. No table holds a sticker's price: the stand-in
+		/// pays 100 gold a rating step (Normal 100, Legend 200).</summary>
+		static JsonObject SellHeroItem(Request r, Account a)
+		{
+			Sticker s = a.Stickers.Find(x => x.SerialNumber == r.Int(1));
+			if (s == null || s.IsEquip != 0) { return new JsonObject { ["e"] = NoSuchHero }; }
+			int gold = 100 * (s.Rating + 1);
+			a.Stickers.Remove(s);
+			a.Gold += gold;
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["SellEquipItem"] = s.SerialNumber, ["SellGold"] = gold, ["CurrentGold"] = a.Gold }) };
+		}
 		static int EtcValue(Request r, string name, int otherwise)
 		{
 			XElement row = Rows(r, "EtcData", "Index", name).FirstOrDefault();
@@ -232,6 +274,8 @@ namespace GameServer
 
 	public sealed partial class Account
 	{
+		/// <summary>Stickers (userinfo's ItemList).</summary>
+		public List<Sticker> Stickers = new List<Sticker>();
 		/// <summary>Evolution stones by type (EUtil's EUpgradeItem: 201 blue, 202 red, 203 orange, 204 green, 205 gray).</summary>
 		public Dictionary<int, int> Stones = new Dictionary<int, int>();
 		public int Stone(int type) { int n; Stones.TryGetValue(type, out n); return n; }
@@ -262,10 +306,11 @@ namespace GameServer
 
 		public Hero Hero(int mobAccountID) { return Heroes.Find(h => h.MobAccountID == mobAccountID); }
 
-		/// <summary>The hero leaves the account and its deck slot.</summary>
+		/// <summary>The hero leaves the account and its deck slot; its stickers go with it.</summary>
 		public void RemoveHero(Hero h)
 		{
 			Heroes.Remove(h);
+			Stickers.RemoveAll(x => Array.IndexOf(h.Equip, x.SerialNumber) >= 0);
 			int slot = Deck.IndexOf(h.MobAccountID);
 			if (slot >= 0) { Deck[slot] = -1; }
 		}
@@ -274,5 +319,26 @@ namespace GameServer
 	public sealed partial class Hero
 	{
 		public int IsLock;
+		/// <summary>SerialNumbers of the stickers in the three slots (-1: none).</summary>
+		public int[] Equip = { -1, -1, -1 };
+	}
+
+	/// <summary>A sticker: ItemIndex and Name of its kind, Rating (0 normal, 1 legend), Equipment_AbilitySet indexes of its five
+	/// options (stat 1-2, passive 1-3; -1 none).</summary>
+	public sealed class Sticker
+	{
+		public int SerialNumber, ItemIndex, Rating, IsEquip;
+		public string Name = string.Empty;
+		public int[] Abilities = { -1, -1, -1, -1, -1 };
+
+		public JsonObject ToJson()
+		{
+			return new JsonObject
+			{
+				["SerialNumber"] = SerialNumber, ["ItemIndex"] = ItemIndex, ["Category"] = 0, ["Rating"] = Rating, ["Name"] = Name, ["IsEquip"] = IsEquip,
+				["StatAbilitySetIndex1"] = Abilities[0], ["StatAbilitySetIndex2"] = Abilities[1],
+				["PassiveAbilitySetIndex1"] = Abilities[2], ["PassiveAbilitySetIndex2"] = Abilities[3], ["PassiveAbilitySetIndex3"] = Abilities[4],
+			};
+		}
 	}
 }

@@ -124,7 +124,7 @@ namespace GameServer
 				["HeroBook"] = new JsonArray(a.BookMobs().Select(m => (JsonNode)new JsonObject { ["MobIndex"] = m, ["IsReword"] = 0, ["Is20Lv"] = 0 }).ToArray()),
 				["HeroPiece"] = new JsonArray(a.Pieces.Select(p => (JsonNode)new JsonObject { ["MobIndex"] = p.Key, ["Count"] = p.Value }).ToArray()),
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
-				["ItemList"] = new JsonArray(),
+				["ItemList"] = new JsonArray(a.Stickers.Select(x => (JsonNode)x.ToJson()).ToArray()),
 				["Tutorial"] = new JsonArray(tutorial),
 				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = 0, ["JoinCount"] = 0, ["VideoCount"] = 0 },
 				["PieceDungeonInfo"] = new JsonArray(),
@@ -142,7 +142,7 @@ namespace GameServer
 				heroes.Add(new JsonObject
 				{
 					["MobAccountID"] = h.MobAccountID, ["AccountID"] = a.AccountID, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = h.MaxLevel,
-					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = h.IsLock, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
+					["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex, ["IsLock"] = h.IsLock, ["EquipItem0"] = h.Equip[0], ["EquipItem1"] = h.Equip[1], ["EquipItem2"] = h.Equip[2],
 					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 				});
 			}

@@ -235,6 +235,36 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Deck[0]);
 	}
 
+	const string Items = "UI/UIChild/UIItemList/";
+
+	[Fact]
+	public void StickersAreEquippedTakenOffAndSold()
+	{
+		f.NewPlayerInVillage("Stickers", 4, 0, 100);
+		Account().Heroes[0].MobIndex = 2001;
+		for (int i = 1; i <= 2; i++) { Account().Stickers.Add(new Sticker { SerialNumber = 2000 + i, ItemIndex = 2001, Name = "Item_Name_2001" }); }
+		LogInAgain();
+		ToCardList();
+		ServerFixture.Click(CardPath(Account().Heroes[0].MobAccountID));
+		ServerFixture.Click(Card + "Top/Items/Equip0");
+		Assert.True(Until(() => UIItemList.GetActive() && PlayerStart.Find(Items + "ItemPanel/table/1") != null), "" + Engine.LastException);
+		Assert.Equal("Flame Sticker", Label(Items + "ItemPanel/table/0/Name"));
+		ServerFixture.Click(Items + "ItemPanel/table/0/EquipBtn");
+		Assert.True(Until(() => Label(Items + "Equip0/info/Name") == "Flame Sticker"));
+		Assert.Equal(2001, Account().Heroes[0].Equip[0]);
+
+		ServerFixture.Click(Items + "Equip0");
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(Until(() => Managers.I.UserInfo.Jalsanix == 50));
+		Assert.Equal(new[] { -1, 0 }, new[] { Account().Heroes[0].Equip[0], Account().Stickers[0].IsEquip });
+
+		ServerFixture.Click(Items + "ItemPanel/table/0/SellBtn");
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 100));
+		Assert.Single(Account().Stickers);
+		Assert.Single(Managers.I.UserInfo.Inventory);
+	}
+
 	const string Book = "UI/UIChild/UIHeroBook/";
 	// The MobIndexes the hero book shows, in order.
 	static int[] BookCards()
