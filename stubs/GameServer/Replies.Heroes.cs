@@ -30,6 +30,7 @@ namespace GameServer
 			Table["equipheroitem"] = EquipHeroItem;
 			Table["unequipheroitem"] = UnequipHeroItem;
 			Table["sellheroitem"] = SellHeroItem;
+			Table["changestickeroption"] = ChangeStickerOption;
 		}
 
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
@@ -264,6 +265,27 @@ namespace GameServer
 			a.Stickers.Remove(s);
 			a.Gold += gold;
 			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["SellEquipItem"] = s.SerialNumber, ["SellGold"] = gold, ["CurrentGold"] = a.Gold }) };
+		}
+		/// <summary>arg [AccountID, SerialNumber, option position]: the option becomes the next Equipment_AbilitySet row of its
+		/// kind (Rarity 1 for the unique options 0-1, paid with EtcData's EquipUniqueOptionCost in jalsanix; Rarity 0 for the
+		/// normal ones, EquipNormalOptionCost in gold).</summary>
+		static JsonObject ChangeStickerOption(Request r, Account a)
+		{
+			Sticker s = a.Stickers.Find(x => x.SerialNumber == r.Int(1));
+			int pos = r.Int(2);
+			if (s == null || pos < 0 || pos > 4) { return new JsonObject { ["e"] = NoSuchHero }; }
+			bool unique = pos < 2;
+			int cost = EtcValue(r, unique ? "EquipUniqueOptionCost" : "EquipNormalOptionCost", 0);
+			if ((unique ? a.Jalsanix : a.Gold) < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			List<int> kind = Rows(r, "Equipment_AbilitySet", "Rarity", unique ? "1" : "0").Select(x => Num(x, "Index")).ToList();
+			if (kind.Count == 0) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
+			if (unique) { a.Jalsanix -= cost; } else { a.Gold -= cost; }
+			s.Abilities[pos] = kind.FirstOrDefault(i => i > s.Abilities[pos], kind[0]);
+			return new JsonObject
+			{
+				["e"] = 0, ["AssetType"] = unique ? 1 : 0, ["CurrentAsset"] = unique ? a.Jalsanix : a.Gold,
+				["AfterAbilitySetIndex"] = s.Abilities[pos], ["SerialNumber"] = s.SerialNumber, ["OptionPosition"] = pos,
+			};
 		}
 		static int EtcValue(Request r, string name, int otherwise)
 		{

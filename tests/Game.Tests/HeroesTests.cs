@@ -265,6 +265,29 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Single(Managers.I.UserInfo.Inventory);
 	}
 
+	[Fact]
+	public void StickerOptionIsChangedForItsPrice()
+	{
+		f.NewPlayerInVillage("Options", 4, 400, 150);
+		Account().Stickers.Add(new Sticker { SerialNumber = 2005, ItemIndex = 2001, Name = "Item_Name_2001", Abilities = new[] { 2001, -1, 2003, -1, -1 } });
+		LogInAgain();
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/StickerBtn");
+		Assert.True(Until(() => UIStickerList.GetActive()), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UIStickerList/Grid/2005/OptionBtn");
+		Assert.True(Until(() => UIStickerOption.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/UniqueOption/Option0");
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/ChangeBtn");
+		ServerFixture.Click("UI/UIChild/UIStickerPopup/yes");
+		Assert.True(Until(() => UIStickerOptionPopup.GetActive() && Managers.I.UserInfo.Jalsanix == 50), "" + Engine.LastException);
+		Assert.Equal(2002, Account().Stickers[0].Abilities[0]);
+		Assert.Equal(2002, Managers.I.UserInfo.GetItem(2005).AbilitySets[0].Index);
+
+		ServerFixture.Click("UI/UIChild/UIStickerOptionPopup/BackBtn");
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/NormalOption/Option2");
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/ChangeBtn");
+		Assert.Equal(LangData.Get("Text_1173"), Label(Popup + "Label2"));
+	}
+
 	const string Book = "UI/UIChild/UIHeroBook/";
 	// The MobIndexes the hero book shows, in order.
 	static int[] BookCards()
