@@ -96,6 +96,7 @@ namespace GameServer
 			int[] count = new int[5];
 			int gold = 0;
 			JsonArray deleted = new JsonArray();
+			List<Hero> sold = new List<Hero>();
 			foreach (Hero h in a.Heroes.ToArray())
 			{
 				XElement mob = Mob(r, h.MobIndex);
@@ -103,11 +104,13 @@ namespace GameServer
 				if (rating < 1 || rating > 4 || r.Int(rating) != 1 || h.IsLock != 0 || a.Deck.Contains(h.MobAccountID) || (r.Int(5) == 1 && h.MobLevel >= 20)) { continue; }
 				count[rating]++;
 				gold += Num(mob, "Price");
-				a.RemoveHero(h);
+				sold.Add(h);
 				deleted.Add(new JsonObject { ["DelMobAccountID"] = h.MobAccountID });
 			}
 			a.Gold += gold;
-			return new JsonObject { ["e"] = 0, ["DelHero"] = deleted, ["DelItem"] = new JsonArray(), ["SellInfo"] = new JsonArray(new JsonObject
+			JsonArray gone = DelItems(sold.ToArray());
+			sold.ForEach(a.RemoveHero);
+			return new JsonObject { ["e"] = 0, ["DelHero"] = deleted, ["DelItem"] = gone, ["SellInfo"] = new JsonArray(new JsonObject
 			{
 				["DelCount_Rate1"] = count[1], ["DelCount_Rate2"] = count[2], ["DelCount_Rate3"] = count[3], ["DelCount_Rate4"] = count[4],
 				["SellGold"] = gold, ["TotalGold"] = a.Gold,
@@ -157,6 +160,7 @@ namespace GameServer
 			int price = Num(Rows(r, "Training_LevelUpConfigData", "Rate", rating.ToString()).FirstOrDefault(), "RequireGold") * materials.Count;
 			if (a.Gold < price) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			List<XElement> levels = Rows(r, "Training_LevelUpEXPData").ToList();
+			JsonArray gone = DelItems(materials.ToArray());
 			Func<int, XElement> level = l => levels.FirstOrDefault(x => Num(x, "Level") == l);
 			foreach (Hero m in materials)
 			{
@@ -167,7 +171,7 @@ namespace GameServer
 			// At the cap the exp stops at the cap's.
 			if (h.MobLevel == h.MaxLevel) { h.MobExp = Math.Min(h.MobExp, Num(level(h.MaxLevel), "RequireExp_Rate" + rating)); }
 			a.Gold -= price;
-			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["exp"] = h.MobExp, ["gold"] = a.Gold }) };
+			return new JsonObject { ["e"] = 0, ["DelItem"] = gone, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["exp"] = h.MobExp, ["gold"] = a.Gold }) };
 		}
 		/// <summary>arg [AccountID, MobAccountID, material MobAccountID]: a material of the same MobIndex leaves, the hero's
 		/// MaxLevel rises by Training_TranscendenceData's IncreaseMAXLevel (up to LimitMAXLevel) for its TranscendenceCost.</summary>
@@ -183,6 +187,11 @@ namespace GameServer
 			h.MaxLevel = Math.Min(h.MaxLevel + Num(row, "IncreaseMAXLevel"), Num(row, "LimitMAXLevel"));
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MaxLevel"] = h.MaxLevel, ["Gold"] = a.Gold }) };
 		}
+		/// <summary>The stickers of heroes about to leave (the replies' DelItem).</summary>
+		static JsonArray DelItems(params Hero[] heroes)
+		{
+			return new JsonArray(heroes.SelectMany(h => h.Equip).Where(n => n >= 0).Select(n => (JsonNode)new JsonObject { ["DelSerialNumber"] = n }).ToArray());
+		}
 		static JsonObject NewHero(Hero h) { return new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1 }; }
 
 		/// <summary>arg [AccountID, MobAccountID, material MobAccountID]: two unlocked heroes of one rating below 4 at level 20
@@ -195,11 +204,12 @@ namespace GameServer
 			int cost = Num(Rows(r, "Training_ComposeConfigData", "Rating", (rating + 1).ToString()).FirstOrDefault(), "ComposeCost");
 			if (a.Gold < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Gold -= cost;
+			JsonArray gone = DelItems(h, m);
 			a.RemoveHero(h);
 			a.RemoveHero(m);
 			JsonObject made = NewHero(a.AddHero(r.State, Num(Rows(r, "MobData", "Rating", (rating + 1).ToString()).First(), "Index")));
 			made["Gold"] = a.Gold;
-			return new JsonObject { ["e"] = 0, ["DelMobAccountID1"] = h.MobAccountID, ["DelMobAccountID2"] = m.MobAccountID, ["AddHero"] = new JsonArray(made) };
+			return new JsonObject { ["e"] = 0, ["DelMobAccountID1"] = h.MobAccountID, ["DelMobAccountID2"] = m.MobAccountID, ["AddHero"] = new JsonArray(made), ["DelItem"] = gone };
 		}
 
 		/// <summary>arg [AccountID, MobAccountID]: a hero of level 20 becomes its MobData EvolutionMobIndex (keeping its deck slot)
@@ -217,13 +227,14 @@ namespace GameServer
 			if (a.Gold < Num(row, "Cost")) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Gold -= Num(row, "Cost");
 			a.Stones[stone] = have - Num(row, "Material1_Quantity");
+			JsonArray gone = DelItems(h);
 			int slot = a.Deck.IndexOf(h.MobAccountID);
 			a.RemoveHero(h);
 			Hero made = a.AddHero(r.State, Num(mob, "EvolutionMobIndex"));
 			if (slot >= 0) { a.Deck[slot] = made.MobAccountID; }
 			return new JsonObject
 			{
-				["e"] = 0, ["AddHero"] = new JsonArray(NewHero(made)),
+				["e"] = 0, ["AddHero"] = new JsonArray(NewHero(made)), ["DelItem"] = gone,
 				["Info"] = new JsonArray(new JsonObject { ["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["EvolutionStoneType"] = stone, ["EvolutionStone"] = a.Stones[stone] }),
 			};
 		}

@@ -238,7 +238,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	const string Items = "UI/UIChild/UIItemList/";
 
 	[Fact]
-	public void StickersAreEquippedTakenOffAndSold()
+	public void CardSkillIsShownAndStickersAreEquippedTakenOffAndSold()
 	{
 		f.NewPlayerInVillage("Stickers", 4, 0, 100);
 		Account().Heroes[0].MobIndex = 2001;
@@ -246,6 +246,8 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		LogInAgain();
 		ToCardList();
 		ServerFixture.Click(CardPath(Account().Heroes[0].MobAccountID));
+		ServerFixture.Click(Card + "Top/Skills/skill0");
+		Assert.Equal("Flame Bite", Label("UI/UIChild/UIDescPopup/Right/Title"));
 		ServerFixture.Click(Card + "Top/Items/Equip0");
 		Assert.True(Until(() => UIItemList.GetActive() && PlayerStart.Find(Items + "ItemPanel/table/1") != null), "" + Engine.LastException);
 		Assert.Equal("Flame Sticker", Label(Items + "ItemPanel/table/0/Name"));
