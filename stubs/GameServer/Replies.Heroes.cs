@@ -27,6 +27,10 @@ namespace GameServer
 			Table["transcendencehero"] = TranscendenceHero;
 			Table["composehero"] = ComposeHero;
 			Table["evolutionhero"] = EvolutionHero;
+			Table["equipheroitem"] = EquipHeroItem;
+			Table["unequipheroitem"] = UnequipHeroItem;
+			Table["sellheroitem"] = SellHeroItem;
+			Table["changestickeroption"] = ChangeStickerOption;
 		}
 
 		static XElement Mob(Request r, int mobIndex) { return Rows(r, "MobData", "Index", mobIndex.ToString()).FirstOrDefault(); }
@@ -74,7 +78,7 @@ namespace GameServer
 			a.RemoveHero(h);
 			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject
 			{
-				["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["DelEquipItem0"] = -1, ["DelEquipItem1"] = -1, ["DelEquipItem2"] = -1,
+				["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["DelEquipItem0"] = h.Equip[0], ["DelEquipItem1"] = h.Equip[1], ["DelEquipItem2"] = h.Equip[2],
 			}) };
 		}
 
@@ -85,6 +89,7 @@ namespace GameServer
 			int[] count = new int[5];
 			int gold = 0;
 			JsonArray deleted = new JsonArray();
+			List<Hero> sold = new List<Hero>();
 			foreach (Hero h in a.Heroes.ToArray())
 			{
 				XElement mob = Mob(r, h.MobIndex);
@@ -92,11 +97,13 @@ namespace GameServer
 				if (rating < 1 || rating > 4 || r.Int(rating) != 1 || h.IsLock != 0 || a.InTeam(h.MobAccountID) || (r.Int(5) == 1 && h.MobLevel >= 20)) { continue; }
 				count[rating]++;
 				gold += Num(mob, "Price");
-				a.RemoveHero(h);
+				sold.Add(h);
 				deleted.Add(new JsonObject { ["DelMobAccountID"] = h.MobAccountID });
 			}
 			a.Gold += gold;
-			return new JsonObject { ["e"] = 0, ["DelHero"] = deleted, ["DelItem"] = new JsonArray(), ["SellInfo"] = new JsonArray(new JsonObject
+			JsonArray gone = DelItems(sold.ToArray());
+			sold.ForEach(a.RemoveHero);
+			return new JsonObject { ["e"] = 0, ["DelHero"] = deleted, ["DelItem"] = gone, ["SellInfo"] = new JsonArray(new JsonObject
 			{
 				["DelCount_Rate1"] = count[1], ["DelCount_Rate2"] = count[2], ["DelCount_Rate3"] = count[3], ["DelCount_Rate4"] = count[4],
 				["SellGold"] = gold, ["TotalGold"] = a.Gold,
@@ -146,6 +153,7 @@ namespace GameServer
 			int price = Num(Rows(r, "Training_LevelUpConfigData", "Rate", rating.ToString()).FirstOrDefault(), "RequireGold") * materials.Count;
 			if (a.Gold < price) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			List<XElement> levels = Rows(r, "Training_LevelUpEXPData").ToList();
+			JsonArray gone = DelItems(materials.ToArray());
 			Func<int, XElement> level = l => levels.FirstOrDefault(x => Num(x, "Level") == l);
 			foreach (Hero m in materials)
 			{
@@ -156,7 +164,7 @@ namespace GameServer
 			// At the cap the exp stops at the cap's.
 			if (h.MobLevel == h.MaxLevel) { h.MobExp = Math.Min(h.MobExp, Num(level(h.MaxLevel), "RequireExp_Rate" + rating)); }
 			a.Gold -= price;
-			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["exp"] = h.MobExp, ["gold"] = a.Gold }) };
+			return new JsonObject { ["e"] = 0, ["DelItem"] = gone, ["Info"] = new JsonArray(new JsonObject { ["MainHero"] = h.MobAccountID, ["Level"] = h.MobLevel, ["exp"] = h.MobExp, ["gold"] = a.Gold }) };
 		}
 		/// <summary>arg [AccountID, MobAccountID, material MobAccountID]: a material of the same MobIndex leaves, the hero's
 		/// MaxLevel rises by Training_TranscendenceData's IncreaseMAXLevel (up to LimitMAXLevel) for its TranscendenceCost.</summary>
@@ -172,6 +180,11 @@ namespace GameServer
 			h.MaxLevel = Math.Min(h.MaxLevel + Num(row, "IncreaseMAXLevel"), Num(row, "LimitMAXLevel"));
 			return new JsonObject { ["e"] = 0, ["Info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MaxLevel"] = h.MaxLevel, ["Gold"] = a.Gold }) };
 		}
+		/// <summary>The stickers of heroes about to leave (the replies' DelItem).</summary>
+		static JsonArray DelItems(params Hero[] heroes)
+		{
+			return new JsonArray(heroes.SelectMany(h => h.Equip).Where(n => n >= 0).Select(n => (JsonNode)new JsonObject { ["DelSerialNumber"] = n }).ToArray());
+		}
 		static JsonObject NewHero(Hero h) { return new JsonObject { ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1 }; }
 
 		/// <summary>arg [AccountID, MobAccountID, material MobAccountID]: two unlocked heroes of one rating below 4 at level 20
@@ -184,11 +197,12 @@ namespace GameServer
 			int cost = Num(Rows(r, "Training_ComposeConfigData", "Rating", (rating + 1).ToString()).FirstOrDefault(), "ComposeCost");
 			if (a.Gold < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Gold -= cost;
+			JsonArray gone = DelItems(h, m);
 			a.RemoveHero(h);
 			a.RemoveHero(m);
 			JsonObject made = NewHero(a.AddHero(r.State, Num(Rows(r, "MobData", "Rating", (rating + 1).ToString()).First(), "Index")));
 			made["Gold"] = a.Gold;
-			return new JsonObject { ["e"] = 0, ["DelMobAccountID1"] = h.MobAccountID, ["DelMobAccountID2"] = m.MobAccountID, ["AddHero"] = new JsonArray(made) };
+			return new JsonObject { ["e"] = 0, ["DelMobAccountID1"] = h.MobAccountID, ["DelMobAccountID2"] = m.MobAccountID, ["AddHero"] = new JsonArray(made), ["DelItem"] = gone };
 		}
 
 		/// <summary>arg [AccountID, MobAccountID]: a hero of level 20 becomes its MobData EvolutionMobIndex (keeping its deck slot)
@@ -206,13 +220,74 @@ namespace GameServer
 			if (a.Gold < Num(row, "Cost")) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Gold -= Num(row, "Cost");
 			a.Stones[stone] = have - Num(row, "Material1_Quantity");
+			JsonArray gone = DelItems(h);
 			Hero made = a.AddHero(r.State, Num(mob, "EvolutionMobIndex"));
 			a.ReplaceInTeams(h.MobAccountID, made.MobAccountID);
 			a.RemoveHero(h);
 			return new JsonObject
 			{
-				["e"] = 0, ["AddHero"] = new JsonArray(NewHero(made)),
+				["e"] = 0, ["AddHero"] = new JsonArray(NewHero(made)), ["DelItem"] = gone,
 				["Info"] = new JsonArray(new JsonObject { ["DelMobAccountID"] = h.MobAccountID, ["Gold"] = a.Gold, ["EvolutionStoneType"] = stone, ["EvolutionStone"] = a.Stones[stone] }),
+			};
+		}
+		/// <summary>arg [AccountID, MobAccountID, slot, SerialNumber]: an unequipped sticker goes into a slot the hero's MobData
+		/// EquipItemCount has; a sticker that was there is gone (DelItem).</summary>
+		static JsonObject EquipHeroItem(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			Sticker s = a.Stickers.Find(x => x.SerialNumber == r.Int(3));
+			int pos = r.Int(2);
+			if (h == null || s == null || s.IsEquip != 0 || pos < 0 || pos >= Num(Mob(r, h.MobIndex), "EquipItemCount")) { return new JsonObject { ["e"] = NoSuchHero }; }
+			int old = h.Equip[pos];
+			a.Stickers.RemoveAll(x => x.SerialNumber == old);
+			h.Equip[pos] = s.SerialNumber;
+			s.IsEquip = 1;
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["EquipPos"] = pos, ["EquipItem"] = s.SerialNumber, ["DelItem"] = old }) };
+		}
+
+		/// <summary>arg [AccountID, MobAccountID, slot, SerialNumber]: the sticker comes off for EtcData's UnequipCost in jalsanix.</summary>
+		static JsonObject UnequipHeroItem(Request r, Account a)
+		{
+			Hero h = a.Hero(r.Int(1));
+			int pos = r.Int(2), cost = EtcValue(r, "UnequipCost", 0);
+			if (h == null || pos < 0 || pos > 2 || h.Equip[pos] != r.Int(3)) { return new JsonObject { ["e"] = NoSuchHero }; }
+			if (a.Jalsanix < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			a.Jalsanix -= cost;
+			a.Stickers.Find(x => x.SerialNumber == h.Equip[pos]).IsEquip = 0;
+			h.Equip[pos] = -1;
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["MobAccountID"] = h.MobAccountID, ["EquipPos"] = pos, ["UpEquipItem"] = r.Int(3), ["Jalsanix"] = a.Jalsanix }) };
+		}
+
+		/// <summary>arg [AccountID, SerialNumber]: an unequipped sticker is sold. No table holds a sticker's price: the stand-in
+		/// pays 100 gold a rating step (Normal 100, Legend 200).</summary>
+		static JsonObject SellHeroItem(Request r, Account a)
+		{
+			Sticker s = a.Stickers.Find(x => x.SerialNumber == r.Int(1));
+			if (s == null || s.IsEquip != 0) { return new JsonObject { ["e"] = NoSuchHero }; }
+			int gold = 100 * (s.Rating + 1);
+			a.Stickers.Remove(s);
+			a.Gold += gold;
+			return new JsonObject { ["e"] = 0, ["info"] = new JsonArray(new JsonObject { ["SellEquipItem"] = s.SerialNumber, ["SellGold"] = gold, ["CurrentGold"] = a.Gold }) };
+		}
+		/// <summary>arg [AccountID, SerialNumber, option position]: the option becomes the next Equipment_AbilitySet row of its
+		/// kind (Rarity 1 for the unique options 0-1, paid with EtcData's EquipUniqueOptionCost in jalsanix; Rarity 0 for the
+		/// normal ones, EquipNormalOptionCost in gold).</summary>
+		static JsonObject ChangeStickerOption(Request r, Account a)
+		{
+			Sticker s = a.Stickers.Find(x => x.SerialNumber == r.Int(1));
+			int pos = r.Int(2);
+			if (s == null || pos < 0 || pos > 4) { return new JsonObject { ["e"] = NoSuchHero }; }
+			bool unique = pos < 2;
+			int cost = EtcValue(r, unique ? "EquipUniqueOptionCost" : "EquipNormalOptionCost", 0);
+			if ((unique ? a.Jalsanix : a.Gold) < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
+			List<int> kind = Rows(r, "Equipment_AbilitySet", "Rarity", unique ? "1" : "0").Select(x => Num(x, "Index")).ToList();
+			if (kind.Count == 0) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
+			if (unique) { a.Jalsanix -= cost; } else { a.Gold -= cost; }
+			s.Abilities[pos] = kind.FirstOrDefault(i => i > s.Abilities[pos], kind[0]);
+			return new JsonObject
+			{
+				["e"] = 0, ["AssetType"] = unique ? 1 : 0, ["CurrentAsset"] = unique ? a.Jalsanix : a.Gold,
+				["AfterAbilitySetIndex"] = s.Abilities[pos], ["SerialNumber"] = s.SerialNumber, ["OptionPosition"] = pos,
 			};
 		}
 		static int EtcValue(Request r, string name, int otherwise)
@@ -224,6 +299,8 @@ namespace GameServer
 
 	public sealed partial class Account
 	{
+		/// <summary>Stickers (userinfo's ItemList).</summary>
+		public List<Sticker> Stickers = new List<Sticker>();
 		/// <summary>Evolution stones by type (EUtil's EUpgradeItem: 201 blue, 202 red, 203 orange, 204 green, 205 gray).</summary>
 		public Dictionary<int, int> Stones = new Dictionary<int, int>();
 		public int Stone(int type) { int n; Stones.TryGetValue(type, out n); return n; }
@@ -254,10 +331,11 @@ namespace GameServer
 
 		public Hero Hero(int mobAccountID) { return Heroes.Find(h => h.MobAccountID == mobAccountID); }
 
-		/// <summary>The hero leaves the account and its team slots.</summary>
+		/// <summary>The hero leaves the account and its team slots; its stickers go with it.</summary>
 		public void RemoveHero(Hero h)
 		{
 			Heroes.Remove(h);
+			Stickers.RemoveAll(x => Array.IndexOf(h.Equip, x.SerialNumber) >= 0);
 			foreach (Team[] deck in Decks) { foreach (Team t in deck) { int slot = Array.IndexOf(t.Slots, h.MobAccountID); if (slot >= 0) { t.Slots[slot] = -1; } } }
 		}
 	}
@@ -265,5 +343,26 @@ namespace GameServer
 	public sealed partial class Hero
 	{
 		public int IsLock;
+		/// <summary>SerialNumbers of the stickers in the three slots (-1: none).</summary>
+		public int[] Equip = { -1, -1, -1 };
+	}
+
+	/// <summary>A sticker: ItemIndex and Name of its kind, Rating (0 normal, 1 legend), Equipment_AbilitySet indexes of its five
+	/// options (stat 1-2, passive 1-3; -1 none).</summary>
+	public sealed class Sticker
+	{
+		public int SerialNumber, ItemIndex, Rating, IsEquip;
+		public string Name = string.Empty;
+		public int[] Abilities = { -1, -1, -1, -1, -1 };
+
+		public JsonObject ToJson()
+		{
+			return new JsonObject
+			{
+				["SerialNumber"] = SerialNumber, ["ItemIndex"] = ItemIndex, ["Category"] = 0, ["Rating"] = Rating, ["Name"] = Name, ["IsEquip"] = IsEquip,
+				["StatAbilitySetIndex1"] = Abilities[0], ["StatAbilitySetIndex2"] = Abilities[1],
+				["PassiveAbilitySetIndex1"] = Abilities[2], ["PassiveAbilitySetIndex2"] = Abilities[3], ["PassiveAbilitySetIndex3"] = Abilities[4],
+			};
+		}
 	}
 }
