@@ -45,6 +45,7 @@ public sealed class ServerFixture : IAsyncLifetime
 	// hand) start over.
 	public void Boot()
 	{
+		CFunc.coinRewardAtPatch = 0;
 		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete(); TutorialData.Delete(); AchievementData.Delete(); EventBannerData.BannerInfos.Clear();
 		PlayerStart.Boot(Settings);
 	}
@@ -60,6 +61,11 @@ public sealed class ServerFixture : IAsyncLifetime
 	{
 		Fresh();
 		BootToLogin();
+		// The terms, agreed to on the first start.
+		Assert.True(Until(() => UIAgree.GetActive() && !PlayerStart.Find("UI/UIChild/UIAgree/OkBtn").GetComponent<UIButton>().isEnabled));
+		Click("UI/UIChild/UIAgree/InfoAgree/CheckBoxInfo");
+		Click("UI/UIChild/UIAgree/PersonAgree/CheckBoxPerson");
+		Click("UI/UIChild/UIAgree/OkBtn");
 		Click("UI/UIChild/UITitleLogin/GuestBtn");
 		Assert.True(Until(() => UIOpening.GetActive()));
 		Click("UI/UIChild/UIOpening/SkipBtn");
