@@ -17,7 +17,6 @@ namespace GameServer
 			Table["rewardtimebonus_last"] = RewardTimeBonusLast;
 			// WebManager.RecvMyInfo: arg [AccountID]; the likes the account has been given.
 			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
-			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["rewardachievement"] = RewardAchievement;
 			Table["otherdeckinfo"] = OtherDeckInfo;
 			Table["tutorial_herolevelup"] = TutorialHeroLevelup;
@@ -34,6 +33,7 @@ namespace GameServer
 				o["AchievementInfo"] = list;
 				return o;
 			};
+			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["cleartutorial"] = (r, a) => { if (!a.Tutorials.Contains(r.Int(1))) { a.Tutorials.Add(r.Int(1)); } return new JsonObject { ["e"] = 0 }; };
 		}
 
