@@ -22,7 +22,7 @@ namespace GameServer
 			Table["getguildlist"] = (r, a) => GuildList(r.State.Guilds.Values.Where(g => g.Members.Count < Guild.MaxUser), "type", r.Int(1));
 			Table["searchguild"] = (r, a) => GuildList(r.State.Guilds.Values.Where(g => g.Name.Contains(r.Str(1), StringComparison.OrdinalIgnoreCase)), "type", r.Int(7));
 			Table["joinguild"] = JoinGuild;
-			Table["checkoverlapguild"] = (r, a) => Ok("d", new JsonObject { ["result"] = r.State.Guilds.Values.Any(g => g.Name == r.Str(1)) ? 1 : 0 });
+			Table["checkoverlapguild"] = (r, a) => GuildOk("d", new JsonObject { ["result"] = r.State.Guilds.Values.Any(g => g.Name == r.Str(1)) ? 1 : 0 });
 			Table["createguild"] = CreateGuild;
 			Table["leaveguild"] = LeaveGuild;
 			Table["appointguildgrade"] = AppointGrade;
@@ -38,6 +38,94 @@ namespace GameServer
 			Table["recordseasonguildwar"] = RecordSeason;
 			// UIGuildBattle's debug button: the war of the day starts over (pairs, attacks, scores, rewards).
 			Table["cheat_guildbattlereset"] = (r, a) => { r.State.War.Reset(); return new JsonObject { ["e"] = 0 }; };
+			Table["startattackguild"] = StartWarAttack;
+			Table["reportguildround"] = (r, a) => { GuildWar.Fighter w = r.State.War.Of(a.AccountID); w.RoundWin = r.Int(2); w.RoundLose = r.Int(3); return new JsonObject { ["e"] = 0 }; };
+			Table["reconnectguildwar"] = ReconnectWar;
+			Table["endattackguild"] = EndWarAttack;
+			Table["otherdeckinfo"] = OtherDeckInfo;
+		}
+
+		/// <summary>arg [AccountID, guildIndex, targetID, targetGuildIndex]: while the war plays, a member with attacks
+		/// left attacks an enemy member not under attack; the attack is his until endattackguild.</summary>
+		static JsonObject StartWarAttack(Request r, Account a)
+		{
+			Guild g;
+			if (r.State.Settings.GuildWarState != 0) { return GuildError(NotWarTime); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return GuildError(NoSuchGuild); }
+			Guild e = r.State.War.Enemy(r.State, g);
+			int target = r.Int(2);
+			GuildWar.Fighter w = r.State.War.Of(a.AccountID);
+			if (e == null || e.Index != r.Int(3) || !e.Members.Contains(target) || w.Attacks <= 0 || w.Target > 0 || r.State.War.Fighters.Values.Any(x => x.Target == target)) { return GuildError(GuildNotAllowed); }
+			w.Attacks--; w.Target = target; w.RoundWin = w.RoundLose = 0; w.Started = DateTime.Now;
+			return GuildOk("result", new JsonObject { ["TargetAccountID"] = target });
+		}
+
+		/// <summary>arg [AccountID, guildIndex]: the attack left unfinished, its rounds and the seconds left of it.</summary>
+		static JsonObject ReconnectWar(Request r, Account a)
+		{
+			GuildWar.Fighter w = r.State.War.Of(a.AccountID);
+			if (w.Target <= 0) { return GuildError(GuildNotAllowed); }
+			int left = GuildWar.AttackSeconds - (int)(DateTime.Now - w.Started).TotalSeconds;
+			return GuildOk("info", new JsonObject { ["RoundWin"] = w.RoundWin, ["RoundLose"] = w.RoundLose, ["TargetAccountID"] = w.Target, ["RemainTime"] = left });
+		}
+
+		/// <summary>arg [AccountID, guildIndex, targetID, targetGuildIndex, result]: the attack ends (EUtil.BattleResult: 0 won,
+		/// 1 lost, 2 drawn): the wins go to the attacker or the defender and the war's events get the fight.</summary>
+		static JsonObject EndWarAttack(Request r, Account a)
+		{
+			Guild g, e;
+			GuildWar.Fighter w = r.State.War.Of(a.AccountID);
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !r.State.Guilds.TryGetValue(r.Int(3), out e) || w.Target != r.Int(2)) { return GuildError(GuildNotAllowed); }
+			GuildWar.Fighter d = r.State.War.Of(w.Target);
+			int result = r.Int(4), winner = result == 0 ? g.Index : result == 1 ? e.Index : 0;
+			if (result == 0) { w.WinAttack++; d.LoseDefense++; }
+			else if (result == 1) { w.LoseAttack++; d.WinDefense++; }
+			r.State.War.States.Add(new JsonObject
+			{
+				["StateIndex"] = r.State.War.States.Count + 1, ["AttackGuildIndex"] = g.Index, ["AttackNickName"] = a.NickName, ["DefenseGuildIndex"] = e.Index,
+				["DefenseNickName"] = r.State.Accounts[w.Target].NickName, ["WinGuildIndex"] = winner, ["EndTime"] = DateTime.Now.ToString("HH:mm:ss"),
+			});
+			w.Target = -1;
+			return GuildOk("result", new JsonObject { ["WinGuildIndex"] = winner, ["RewardType"] = 0 });
+		}
+
+		/// <summary>arg [AccountID, targetID, type, deck]: another player's profile, guild, heroes and the three teams of
+		/// that deck, as RecvOtherDeckInfo reads them; type is echoed (it routes the reply).</summary>
+		static JsonObject OtherDeckInfo(Request r, Account a)
+		{
+			Account o;
+			if (!r.State.Accounts.TryGetValue(r.Int(1), out o)) { return GuildError(NoSuchGuild); }
+			Guild g;
+			bool guild = r.State.Guilds.TryGetValue(o.GuildIndex, out g);
+			JsonArray heroes = new JsonArray(), decks = new JsonArray();
+			foreach (Hero h in o.Heroes)
+			{
+				heroes.Add(new JsonObject
+				{
+					["MobAccountID"] = h.MobAccountID, ["AccountID"] = o.AccountID, ["MobLevel"] = h.MobLevel, ["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex,
+					["MaxLevel"] = Hero.MaxLevel, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
+					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
+				});
+			}
+			for (int t = 0; t < 3; t++)
+			{
+				Team team = o.Decks[r.Int(3)][t];
+				decks.Add(new JsonObject { ["TeamIdx"] = t, ["Slot0"] = team.Slots[0], ["Slot1"] = team.Slots[1], ["Slot2"] = team.Slots[2], ["Slot3"] = team.Slots[3], ["LeaderSlot"] = team.Leader });
+			}
+			return new JsonObject
+			{
+				["e"] = 0, ["type"] = r.Int(2),
+				["userinfo"] = new JsonArray(new JsonObject
+				{
+					["AccountID"] = o.AccountID, ["NickName"] = o.NickName, ["Nation"] = o.Nation, ["DuelScore"] = 0, ["Tier"] = 1, ["SelectMasterIndex"] = o.MasterIndex,
+					["UserLevel"] = o.UserLevel, ["ReputationPoint"] = 0, ["LikeCount"] = 0,
+				}),
+				["guildinfo"] = new JsonArray(guild
+					? new JsonObject { ["IsGuild"] = 1, ["Name"] = g.Name, ["MarkA"] = g.MarkA, ["MarkB"] = g.MarkB, ["League"] = g.League, ["CurrentRank"] = r.State.Rank(g) }
+					: new JsonObject { ["IsGuild"] = 0 }),
+				["BeforePvPInfo"] = new JsonArray(new JsonObject { ["IsJoin"] = 0, ["Rank"] = 0, ["Percent"] = 0 }),
+				["herolist"] = heroes, ["deckinfo"] = decks, ["itemlist"] = new JsonArray(),
+			};
 		}
 
 		/// <summary>arg [AccountID, guildIndex]: the war of the day: both guilds' members' war slots, scores, the reward gold
@@ -46,9 +134,9 @@ namespace GameServer
 		static JsonObject GuildWarInfo(Request r, Account a, bool enemy)
 		{
 			Guild g, e;
-			if (r.State.Settings.GuildWarState < 0) { return Error(NotWarTime); }
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return Error(NoSuchGuild); }
-			if ((e = r.State.War.Enemy(r.State, g)) == null) { return Error(NoEnemyGuild); }
+			if (r.State.Settings.GuildWarState < 0) { return GuildError(NotWarTime); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return GuildError(NoSuchGuild); }
+			if ((e = r.State.War.Enemy(r.State, g)) == null) { return GuildError(NoEnemyGuild); }
 			JsonObject reply = new JsonObject
 			{
 				["e"] = 0,
@@ -88,15 +176,15 @@ namespace GameServer
 		static JsonObject RewardGuildWar(Request r, Account a)
 		{
 			Guild g, e;
-			if (r.State.Settings.GuildWarState != GuildWar.RewardTime) { return Error(NotWarTime); }
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return Error(NoSuchGuild); }
-			if ((e = r.State.War.Enemy(r.State, g)) == null) { return Error(NoEnemyGuild); }
-			if (!r.State.War.Rewarded.Add(a.AccountID)) { return Error(WarRewardTaken); }
+			if (r.State.Settings.GuildWarState != GuildWar.RewardTime) { return GuildError(NotWarTime); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return GuildError(NoSuchGuild); }
+			if ((e = r.State.War.Enemy(r.State, g)) == null) { return GuildError(NoEnemyGuild); }
+			if (!r.State.War.Rewarded.Add(a.AccountID)) { return GuildError(WarRewardTaken); }
 			int before = r.State.Rank(g);
 			int winner = r.State.War.Settle(r.State, g, e);
 			int gold = winner == g.Index ? GuildWar.WinGold : winner == 0 ? GuildWar.WinGold / 2 : GuildWar.WinGold / 5;
 			a.Gold += gold;
-			return Ok("info", new JsonObject
+			return GuildOk("info", new JsonObject
 			{
 				["RewardPrivateGold"] = gold, ["RewardGuildWarGold"] = gold, ["GetItemCount"] = 0, ["BeforeRank"] = before, ["CurrentRank"] = r.State.Rank(g),
 				["TotalRound"] = GuildWar.TotalRound, ["CurrentRound"] = r.State.War.Round + 1, ["WarWinCount"] = g.WarWin, ["WarLoseCount"] = g.WarLose, ["WinGuildIndex"] = winner,
@@ -111,11 +199,11 @@ namespace GameServer
 			return new JsonObject { ["e"] = 0, ["d"] = d };
 		}
 
-		static JsonObject Ok(string key, JsonObject row) { return new JsonObject { ["e"] = 0, [key] = new JsonArray(row) }; }
-		static JsonObject Error(int code) { return new JsonObject { ["e"] = code }; }
+		static JsonObject GuildOk(string key, JsonObject row) { return new JsonObject { ["e"] = 0, [key] = new JsonArray(row) }; }
+		static JsonObject GuildError(int code) { return new JsonObject { ["e"] = code }; }
 
 		/// <summary>A number of data/EtcData.xml (the rows the client reads too), 0 when missing.</summary>
-		static int Etc(GameState s, string key)
+		static int EtcValue(GameState s, string key)
 		{
 			XElement row = XDocument.Load(Path.Combine(s.Settings.DataFolder, "EtcData.xml")).Root.Elements("body").FirstOrDefault(b => (string)b.Attribute("Index") == key);
 			return row == null ? 0 : int.Parse((string)row.Attribute("Value"));
@@ -126,7 +214,7 @@ namespace GameServer
 		{
 			_ = r.Session.EmitAsync("eventinfo", EventInfo(r.State));
 			bool member = a.GuildIndex > 0 && r.State.Guilds.ContainsKey(a.GuildIndex);
-			return Ok("d", new JsonObject
+			return GuildOk("d", new JsonObject
 			{
 				["IsGuild"] = member ? 1 : 0, ["GuildIndex"] = member ? a.GuildIndex : 0,
 				["SeasonIndex"] = r.State.War.Season, ["TotalRound"] = GuildWar.TotalRound, ["CurrentRound"] = r.State.War.Round,
@@ -182,8 +270,8 @@ namespace GameServer
 		static JsonObject GetGuildInfo(Request r, Account a)
 		{
 			Guild g;
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
-			JsonObject reply = Ok("d", new JsonObject { ["guildindex"] = g.Index, ["result"] = 1 });
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return GuildError(NoSuchGuild); }
+			JsonObject reply = GuildOk("d", new JsonObject { ["guildindex"] = g.Index, ["result"] = 1 });
 			reply["type"] = r.Int(2);
 			reply["dd"] = new JsonArray(GuildRow(r.State, g));
 			reply["ddd"] = MemberRows(r.State, g);
@@ -207,25 +295,25 @@ namespace GameServer
 		static JsonObject JoinGuild(Request r, Account a)
 		{
 			Guild g;
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
-			if (a.GuildIndex > 0) { return Error(AlreadyInGuild); }
-			if (g.Members.Count >= Guild.MaxUser) { return Error(GuildFull); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return GuildError(NoSuchGuild); }
+			if (a.GuildIndex > 0) { return GuildError(AlreadyInGuild); }
+			if (g.Members.Count >= Guild.MaxUser) { return GuildError(GuildFull); }
 			if (g.JoinType == Guild.Free) { g.Add(a, 0); }
-			else if (g.JoinType == Guild.Accept) { g.Applicants[a.AccountID] = Now(); }
-			else { return Error(GuildNotAllowed); }
-			return Ok("d", new JsonObject { ["result"] = 1, ["guildindex"] = g.Index, ["joinconditiontype"] = g.JoinType });
+			else if (g.JoinType == Guild.Accept) { g.Applicants[a.AccountID] = GuildNow(); }
+			else { return GuildError(GuildNotAllowed); }
+			return GuildOk("d", new JsonObject { ["result"] = 1, ["guildindex"] = g.Index, ["joinconditiontype"] = g.JoinType });
 		}
 
-		static string Now() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }
+		static string GuildNow() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }
 
 		/// <summary>arg [AccountID, name, markA, markB, nation, joinType, joinPoint, notice]: a new guild led by the
 		/// player, paid with EtcData's RequireGoldGuildCreation.</summary>
 		static JsonObject CreateGuild(Request r, Account a)
 		{
-			int cost = Etc(r.State, "RequireGoldGuildCreation");
-			if (r.State.Guilds.Values.Any(x => x.Name == r.Str(1))) { return Error(GuildNameTaken); }
-			if (a.GuildIndex > 0) { return Error(AlreadyInGuild); }
-			if (a.Gold < cost) { return Error(GuildGoldShort); }
+			int cost = EtcValue(r.State, "RequireGoldGuildCreation");
+			if (r.State.Guilds.Values.Any(x => x.Name == r.Str(1))) { return GuildError(GuildNameTaken); }
+			if (a.GuildIndex > 0) { return GuildError(AlreadyInGuild); }
+			if (a.Gold < cost) { return GuildError(GuildGoldShort); }
 			a.Gold -= cost;
 			Guild g = new Guild
 			{
@@ -234,7 +322,7 @@ namespace GameServer
 			};
 			r.State.Guilds[g.Index] = g;
 			g.Add(a, Guild.Leader);
-			JsonObject reply = Ok("d", new JsonObject { ["result"] = 1, ["guildindex"] = g.Index });
+			JsonObject reply = GuildOk("d", new JsonObject { ["result"] = 1, ["guildindex"] = g.Index });
 			reply["dd"] = new JsonArray(GuildRow(r.State, g));
 			reply["ddd"] = MemberRows(r.State, g);
 			return reply;
@@ -245,10 +333,10 @@ namespace GameServer
 		static JsonObject LeaveGuild(Request r, Account a)
 		{
 			Guild g;
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(r.Int(0))) { return Error(NoSuchGuild); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(r.Int(0))) { return GuildError(NoSuchGuild); }
 			int target = r.Int(0), type = r.Int(2);
-			if (type == 1 ? !g.Grades.ContainsKey(a.AccountID) || g.Grades[a.AccountID] <= g.Grades[target] : target != a.AccountID) { return Error(GuildNotAllowed); }
-			if (type == 0 && g.Master == target && g.Members.Count > 1) { return Error(GuildNotAllowed); }
+			if (type == 1 ? !g.Grades.ContainsKey(a.AccountID) || g.Grades[a.AccountID] <= g.Grades[target] : target != a.AccountID) { return GuildError(GuildNotAllowed); }
+			if (type == 0 && g.Master == target && g.Members.Count > 1) { return GuildError(GuildNotAllowed); }
 			g.Remove(r.State.Accounts[target]);
 			if (g.Members.Count == 0) { r.State.Guilds.Remove(g.Index); }
 			return new JsonObject { ["e"] = 0, ["type"] = type };
@@ -260,12 +348,12 @@ namespace GameServer
 		{
 			Guild g;
 			int target = r.Int(1), grade = r.Int(3);
-			if (!r.State.Guilds.TryGetValue(r.Int(2), out g) || !g.Members.Contains(target)) { return Error(NoSuchGuild); }
+			if (!r.State.Guilds.TryGetValue(r.Int(2), out g) || !g.Members.Contains(target)) { return GuildError(NoSuchGuild); }
 			int mine = g.Grades.GetValueOrDefault(a.AccountID, -1);
-			if (target == a.AccountID || mine <= g.Grades[target] || grade < 0 || grade > mine) { return Error(GuildNotAllowed); }
+			if (target == a.AccountID || mine <= g.Grades[target] || grade < 0 || grade > mine) { return GuildError(GuildNotAllowed); }
 			g.Grades[target] = grade;
 			if (grade == Guild.Leader) { g.Grades[a.AccountID] = Guild.Leader - 1; g.Master = target; }
-			JsonObject reply = Ok("d", new JsonObject
+			JsonObject reply = GuildOk("d", new JsonObject
 			{
 				["guildindex"] = g.Index, ["accountid"] = a.AccountID, ["grade"] = g.Grades[a.AccountID], ["tagetaccountid"] = target, ["targetgrade"] = grade,
 			});
@@ -277,8 +365,8 @@ namespace GameServer
 		static JsonObject WaitJoinList(Request r, Account a)
 		{
 			Guild g;
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
-			if (g.Grades.GetValueOrDefault(a.AccountID, -1) < Guild.Leader - 1) { return Error(GuildNotAllowed); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return GuildError(NoSuchGuild); }
+			if (g.Grades.GetValueOrDefault(a.AccountID, -1) < Guild.Leader - 1) { return GuildError(GuildNotAllowed); }
 			JsonArray dd = new JsonArray();
 			foreach (KeyValuePair<int, string> ap in g.Applicants)
 			{
@@ -294,13 +382,13 @@ namespace GameServer
 		{
 			Guild g;
 			int target = r.Int(1), accept = r.Int(2);
-			if (!r.State.Guilds.TryGetValue(r.Int(3), out g) || !g.Applicants.ContainsKey(target)) { return Error(NoSuchGuild); }
-			if (g.Grades.GetValueOrDefault(a.AccountID, -1) < Guild.Leader - 1) { return Error(GuildNotAllowed); }
+			if (!r.State.Guilds.TryGetValue(r.Int(3), out g) || !g.Applicants.ContainsKey(target)) { return GuildError(NoSuchGuild); }
+			if (g.Grades.GetValueOrDefault(a.AccountID, -1) < Guild.Leader - 1) { return GuildError(GuildNotAllowed); }
 			Account m = r.State.Accounts[target];
-			if (accept == 1 && g.Members.Count >= Guild.MaxUser) { return Error(GuildFull); }
+			if (accept == 1 && g.Members.Count >= Guild.MaxUser) { return GuildError(GuildFull); }
 			g.Applicants.Remove(target);
-			if (accept == 1 && m.GuildIndex > 0) { return Error(AlreadyInGuild); }
-			JsonObject reply = Ok("d", new JsonObject { ["isjoin"] = accept });
+			if (accept == 1 && m.GuildIndex > 0) { return GuildError(AlreadyInGuild); }
+			JsonObject reply = GuildOk("d", new JsonObject { ["isjoin"] = accept });
 			if (accept == 1)
 			{
 				g.Add(m, 0);
@@ -313,8 +401,8 @@ namespace GameServer
 		static JsonObject ChangeGuildInfo(Request r, Account a)
 		{
 			Guild g;
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return Error(NoSuchGuild); }
-			if (g.Master != a.AccountID) { return Error(GuildNotAllowed); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g)) { return GuildError(NoSuchGuild); }
+			if (g.Master != a.AccountID) { return GuildError(GuildNotAllowed); }
 			g.MarkA = r.Int(2); g.MarkB = r.Int(3); g.JoinType = r.Int(4); g.JoinCondition = r.Int(5); g.Note = r.Str(6);
 			return new JsonObject { ["e"] = 0 };
 		}
@@ -323,8 +411,8 @@ namespace GameServer
 		static JsonObject RequestMaster(Request r, Account a)
 		{
 			Guild g;
-			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return Error(NoSuchGuild); }
-			if (g.Master == a.AccountID) { return Error(GuildNotAllowed); }
+			if (!r.State.Guilds.TryGetValue(r.Int(1), out g) || !g.Members.Contains(a.AccountID)) { return GuildError(NoSuchGuild); }
+			if (g.Master == a.AccountID) { return GuildError(GuildNotAllowed); }
 			g.MasterRequests.Add(a.AccountID);
 			return new JsonObject { ["e"] = 0 };
 		}
@@ -381,7 +469,7 @@ namespace GameServer
 	/// attacks, the war events (stateguildwar), the rewards taken and the records of settled rounds.</summary>
 	public sealed partial class GuildWar
 	{
-		public const int TotalRound = 10, WinGold = 1000, AttacksADay = 2, RewardTime = 3;
+		public const int TotalRound = 10, WinGold = 1000, AttacksADay = 2, RewardTime = 3, AttackSeconds = 600;
 		public int Season = 1, Round = 1;
 		public readonly Dictionary<int, int> Pairs = new Dictionary<int, int>();
 		public readonly Dictionary<int, Fighter> Fighters = new Dictionary<int, Fighter>();
@@ -390,7 +478,13 @@ namespace GameServer
 		public readonly HashSet<int> Settled = new HashSet<int>();
 		public readonly List<JsonObject> Records = new List<JsonObject>();
 
-		public sealed class Fighter { public int Attacks = AttacksADay, WinAttack, LoseAttack, WinDefense, LoseDefense, Target = -1; }
+		/// <summary>A member's war of the day: attacks left, fights won and lost, and the attack going on (its target,
+		/// rounds reported and start).</summary>
+		public sealed class Fighter
+		{
+			public int Attacks = AttacksADay, WinAttack, LoseAttack, WinDefense, LoseDefense, Target = -1, RoundWin, RoundLose;
+			public DateTime Started = DateTime.Now;
+		}
 
 		public Fighter Of(int account) { Fighter f; if (!Fighters.TryGetValue(account, out f)) { Fighters[account] = f = new Fighter(); } return f; }
 

@@ -301,4 +301,54 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		}
 		finally { f.Settings.GuildWarState = -1; }
 	}
+
+	// A member at war (play phase) whose attack on the enemy's first member was cut off, at the war lobby's resume prompt.
+	Account CutOffAttack(string nick)
+	{
+		Guild mine = Seed("Ants" + nick, 0, "Ann"), enemy = Seed("Bees" + nick, 0, "Bo");
+		Account bo = f.Host.State.Accounts[enemy.Members[0]];
+		for (int t = 0; t < 3; t++)
+		{
+			Hero h = new Hero { MobAccountID = f.Host.State.NextMobAccountID++, MobIndex = 101 };
+			bo.Heroes.Add(h);
+			bo.Decks[0][t].Slots[0] = bo.Decks[0][t].Leader = h.MobAccountID;
+		}
+		War(mine, enemy, 0);
+		AtGuildHome(nick, 0, mine, 1);
+		GuildWar.Fighter w = f.Host.State.War.Of(Me.AccountID);
+		w.Target = bo.AccountID; w.Attacks = 1;
+		Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.PlayTime));
+		Click(Home + "Bottom/Btn");
+		Assert.True(ServerFixture.Until(() => UIGuildBattle.GetActive() && UIGuildBattle.GetInst().CurrentUIState == UIGuildBattle.BattleUIState.Reconnect), "" + Engine.LastException);
+		return bo;
+	}
+
+	[Fact]
+	public void AnAttackCutOffIsResumedOnTheBattleField()
+	{
+		try
+		{
+			CutOffAttack("Resumer");
+			Click("UI/UIChild/UIGuildBattle/reconnect/ReBattleBtn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_0")), "" + Engine.LastException);
+			Assert.Equal(EUtil.BattleType.GuildBattle, Managers.I.Battle.MainBattleType);
+			Assert.Equal("Bo", Managers.I.UserInfo.OtherUserInfoData.nickname);
+		}
+		finally { f.Settings.GuildWarState = -1; }
+	}
+
+	[Fact]
+	public void GivingUpAnAttackCutOffLosesIt()
+	{
+		try
+		{
+			Account bo = CutOffAttack("Quitter");
+			Click("UI/UIChild/UIGuildBattle/reconnect/EndBattleBtn");
+			Click(Popup + "yes");
+			Assert.True(ServerFixture.Until(() => f.Host.State.War.Of(bo.AccountID).WinDefense == 1));
+			Assert.Equal(new[] { 1, -1 }, new[] { f.Host.State.War.Of(Me.AccountID).LoseAttack, f.Host.State.War.Of(Me.AccountID).Target });
+			Assert.Equal("Bo", (string)f.Host.State.War.States.Single()["DefenseNickName"]);
+		}
+		finally { f.Settings.GuildWarState = -1; }
+	}
 }
