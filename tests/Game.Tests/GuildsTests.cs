@@ -268,7 +268,10 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Click(Home + "Bottom/Btn");
 			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "LobbyGuildBattle" && UIGuildBattle.GetActive()), "" + Engine.LastException);
 			Shows("UI/UIChild/UIGuildBattle/scoreBoard/EnemyGuild/Name", "Blues");
-			Assert.Equal(2, Managers.I.Guild.EnemyGuild._guildUsers.Count);
+			Click("UI/UIChild/UIGuildBattle/scoreBoard/EnemyGuild");
+			Click("UI/UIChild/UIGuildBattleInfo/EnemyGuildTab");
+			Shows("UI/UIChild/UIGuildBattleInfo/ScrollView/Grid/1/Label", "Lv.40 Cy  Attack 0/0  Defense 0/0");
+			Click("UI/UIChild/UIGuildBattleInfo/CloseBtn");
 			Click("UI/UIChild/UIGuildBattle/Reset");
 			Assert.True(ServerFixture.Until(() => f.Host.State.War.Pairs.Count == 0));
 		}
