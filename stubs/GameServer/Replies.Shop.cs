@@ -6,7 +6,6 @@
 // ConstraintType 1/2 (a gift) is free again FreePurchaseCycle hours after it was last taken.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
@@ -111,7 +110,7 @@ namespace GameServer
 					rewards.Add(Reward(12, h.MobIndex, 1));
 					changes.Add(new JsonObject
 					{
-						["Type"] = 12, ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = Hero.MaxLevel,
+						["Type"] = 12, ["MobAccountID"] = h.MobAccountID, ["MobIndex"] = h.MobIndex, ["MobLevel"] = h.MobLevel, ["MaxLevel"] = h.MaxLevel,
 						["MobExp"] = h.MobExp, ["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
 					});
 				}

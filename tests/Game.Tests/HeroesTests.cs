@@ -28,7 +28,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	{
 		ServerFixture.Click("UI/Village/btns/TraningBtn");
 		ServerFixture.Click("UI/UIChild/UIDeckSetting/Team1/Team1Btn");
-		Assert.True(Until(() => UICardList.GetActive()), "" + Engine.LastException);
+		Assert.True(Until(() => UICardList.GetActive() && Cards().Length == Managers.I.UserInfo.Heros.Count), "" + Engine.LastException);
 	}
 	// The MobAccountIDs the card list shows, in order (the cards are named by them).
 	static int[] Cards()
@@ -50,7 +50,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Cards", 4, 0, 150);
 		int[] ids = Account().Heroes.Select(h => h.MobAccountID).ToArray();
 		ToCardList();
-		Assert.True(Until(() => Cards().SequenceEqual(ids)), string.Join(",", Cards()));
+		Assert.Equal(ids, Cards());
 		ServerFixture.Click(List + "fireB");
 		Assert.True(Until(() => Cards().SequenceEqual(new[] { ids[1] })));
 
@@ -110,6 +110,167 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(200, Managers.I.UserInfo.Gold);
 		Assert.Equal(4, Account().Heroes.Count);
 		Assert.Equal(4, Managers.I.UserInfo.Heros.Count);
+	}
+
+	// Team 1's first hero on the level-up screen, with the materials the list offers.
+	void ToLevelup(int main, int materials)
+	{
+		ToCardList();
+		ServerFixture.Click(CardPath(main));
+		ServerFixture.Click(Card + "EnchantBtn");
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/LevelupBtn");
+		Assert.True(Until(() => UICardLevelup.GetActive() && Cards().Length == materials), string.Join(",", Cards()));
+	}
+
+	[Fact]
+	public void CardIsLevelledUpWithMaterialCards()
+	{
+		f.NewPlayerInVillage("Trainer", 4, 250);
+		GainHeroes(1, 102, 103);
+		int main = Account().Heroes[0].MobAccountID, m1 = Account().Heroes[4].MobAccountID, m2 = Account().Heroes[5].MobAccountID;
+		ToLevelup(main, 2);
+		ServerFixture.Click(CardPath(m1));
+		ServerFixture.Click(CardPath(m2));
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		Assert.Equal("200", Label(Popup + "purchase/Count"));
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 50), "" + Engine.LastException);
+		Assert.Equal(new[] { 3, 200 }, new[] { Managers.I.UserInfo.GetHero(main).MobLevel, Managers.I.UserInfo.GetHero(main).MobExp });
+		Assert.Equal(4, Account().Heroes.Count);
+		Assert.True(Until(() => Cards().Length == 0));
+	}
+
+	[Fact]
+	public void LevellingUpBeyondTheGoldOffersTheShop()
+	{
+		f.NewPlayerInVillage("Trainer3", 4, 50);
+		GainHeroes(1, 102);
+		ToLevelup(Account().Heroes[0].MobAccountID, 1);
+		ServerFixture.Click(CardPath(Account().Heroes[4].MobAccountID));
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		Assert.Equal(LangData.Get("Text_1173"), Label(Popup + "Label2"));
+	}
+
+	[Fact]
+	public void LevellingUpStopsAtTheCap()
+	{
+		f.NewPlayerInVillage("Trainer2", 3, 100);
+		Account().Heroes[0].MobLevel = 19;
+		Account().Heroes[0].MobExp = 1800;
+		GainHeroes(1, 102, 103);
+		int main = Account().Heroes[0].MobAccountID, m1 = Account().Heroes[4].MobAccountID, m2 = Account().Heroes[5].MobAccountID;
+		ToLevelup(main, 2);
+		ServerFixture.Click(CardPath(m1));
+		ServerFixture.Click(CardPath(m2));
+		Assert.Equal(LangData.Get("Text_156"), Label(Popup + "Label2"));
+		ServerFixture.Click(Popup + "decide");
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => UIMaxLevelPopup.GetActive()), "" + Engine.LastException);
+		Assert.Equal(new[] { 20, 1900, 0 }, new[] { Account().Hero(main).MobLevel, Account().Hero(main).MobExp, Account().Gold });
+	}
+
+	[Fact]
+	public void CardIsTranscendedWithACardOfItsKind()
+	{
+		f.NewPlayerInVillage("Transcender", 4, 600);
+		GainHeroes(1, 101);
+		int main = Account().Heroes[0].MobAccountID, m = Account().Heroes[4].MobAccountID;
+		ToCardList();
+		ServerFixture.Click(CardPath(main));
+		ServerFixture.Click(Card + "EnchantBtn");
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/TranscendenceBtn");
+		Assert.True(Until(() => UICardTranscendence.GetActive() && Cards().SequenceEqual(new[] { m })), string.Join(",", Cards()));
+		ServerFixture.Click(CardPath(m));
+		ServerFixture.Click("UI/UIChild/UIPopupInfo/EquipBtn");
+		ServerFixture.Click("UI/UIChild/UICardTranscendence/TranscendenceBtn");
+		Assert.Equal("500", Label(Popup + "purchase/Count"));
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => Managers.I.UserInfo.GetHero(main).MaxLevel == 22), "" + Engine.LastException);
+		Assert.Equal(new[] { 100, 22, 4 }, new[] { Managers.I.UserInfo.Gold, Account().Hero(main).MaxLevel, Account().Heroes.Count });
+	}
+
+	// Team 1's first hero (made level 20 with the given MobIndex) on the enchant menu.
+	void ToEnchantMenu(int mob, int gold, int blueStones, params int[] gained)
+	{
+		f.NewPlayerInVillage("Enchanter" + mob, 4, gold);
+		Account().Stones[201] = blueStones;
+		Account().Heroes[0].MobIndex = mob;
+		Account().Heroes[0].MobLevel = 20;
+		GainHeroes(20, gained);
+		ToCardList();
+		ServerFixture.Click(CardPath(Account().Heroes[0].MobAccountID));
+		ServerFixture.Click(Card + "EnchantBtn");
+	}
+
+	[Fact]
+	public void TwoCardsAreComposedIntoOneOfTheNextRating()
+	{
+		ToEnchantMenu(101, 1200, 0, 101);
+		int main = Account().Heroes[0].MobAccountID, m = Account().Heroes[4].MobAccountID;
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/Combine");
+		Assert.True(Until(() => UICardCompose.GetActive() && Cards().SequenceEqual(new[] { m })), string.Join(",", Cards()));
+		ServerFixture.Click(CardPath(m));
+		ServerFixture.Click("UI/UIChild/UIPopupInfo/EquipBtn");
+		ServerFixture.Click("UI/UIChild/UICardCompose/ComposeBtn");
+		Assert.Equal(LangData.Get("Text_86"), Label(Popup + "Label2"));
+		ServerFixture.Click(Popup + "yes");
+		ServerFixture.Click("UI/UIChild/UIPopupInfo2/Before/EquipBtn");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 200), "" + Engine.LastException);
+		Assert.Equal(new[] { 102, 103, 104, 2002 }, Account().Heroes.Select(h => h.MobIndex));
+		Assert.Equal(2002, Managers.I.UserInfo.Heros.Last().MobIndex);
+	}
+
+	[Fact]
+	public void CardEvolvesWithItsStones()
+	{
+		ToEnchantMenu(2002, 2500, 3);
+		ServerFixture.Click("UI/UIChild/UICardEnchantMenu/EvolutionBtn");
+		Assert.True(Until(() => UICardEvolution.GetActive()));
+		ServerFixture.Click("UI/UIChild/UICardEvolution/EvolutionBtn");
+		ServerFixture.Click(Popup + "yes");
+		ServerFixture.Click("UI/UIChild/UIPopupInfo2/Before/EquipBtn");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 500), "" + Engine.LastException);
+		Assert.Equal(new[] { 0, 2003 }, new[] { Managers.I.UserInfo.EvolutionStoneBlue, Account().Heroes.Last().MobIndex });
+		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Decks[0][0].Slots[0]);
+	}
+
+	const string Book = "UI/UIChild/UIHeroBook/";
+	// The MobIndexes the hero book shows, in order.
+	static int[] BookCards()
+	{
+		Transform row = PlayerStart.Find(Book + "Dic/CardView/UIScrollView2ItemIndex:0").transform;
+		return Enumerable.Range(0, 9).Select(i => int.Parse(row.Find("Slot" + i).GetChild(0).name)).Where(n => n > 0).ToArray();
+	}
+	static string BookCard(int slot, int mob) { return Book + "Dic/CardView/UIScrollView2ItemIndex:0/Slot" + slot + "/" + mob; }
+
+	[Fact]
+	public void HeroBookShowsOwnedHeroesTheirTeamsAndWhereToGetThem()
+	{
+		f.NewPlayerInVillage("Reader", 8, 0);
+		Account().Pieces[2001] = 10;
+		LogInAgain();
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
+		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 7), "" + Engine.LastException);
+		Assert.Equal(new[] { false, true }, new[] { PlayerStart.Find(BookCard(0, 101) + "/main/blind").activeSelf, PlayerStart.Find(BookCard(4, 2001) + "/main/blind").activeSelf });
+		ServerFixture.Click(Book + "fireB");
+		Assert.True(Until(() => BookCards().SequenceEqual(new[] { 102, 2001 })));
+
+		ServerFixture.Click(BookCard(0, 102));
+		Assert.True(Until(() => UIHeroBookInfo.GetActive()));
+		Assert.Equal("Fire Imp", Label("UI/UIChild/UIHeroBookInfo/CardInfo/Name"));
+		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/TeamBtn");
+		Assert.Equal("Sprite and Imp", Label("UI/UIChild/UIHeroBookTeamEffectView/CardView/UIScrollView2ItemIndex:0/Name"));
+		ServerFixture.Click("UI/UIChild/UIHeroBookTeamEffectView/AllPartyBtn");
+		Assert.True(Until(() => UIHeroBook.GetActive() && PlayerStart.Find(Book + "Team").activeSelf));
+		Assert.Equal("Sprite and Imp", Label(Book + "Team/CardView/UIScrollView2ItemIndex:0/Name"));
+
+		ServerFixture.Click(Book + "DetailTop/DicBtn");
+		Assert.True(Until(() => BookCards().Length > 0));
+		ServerFixture.Click(BookCard(1, 2001));
+		Assert.True(Until(() => UIHeroBookInfo.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/GetBtn");
+		Assert.True(Until(() => UIManufacture.GetActive()), "" + Engine.LastException);
 	}
 
 	const string Craft = "UI/UIChild/UIManufactureList/";
