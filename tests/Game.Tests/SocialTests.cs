@@ -219,7 +219,7 @@ public class SocialTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void SignInServicesFindNoOneSignedIn()
 	{
-		f.NewPlayerInVillage("Guest", 4);
+		f.NewPlayerInVillage("Unsigned", 4);
 		List<string> log = new List<string>();
 		Application.logMessageReceived += (text, stack, type) => log.Add(text);
 		OpenFriends();
