@@ -29,7 +29,6 @@ public static class PlayerStart
 		{ "BattleZone", new[] { "Main Camera+CameraEvent", "ZoneSetting@0,-10,0",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
-		{ "Village", new[] { "InfoValue", "3DUI" } },
 		{ "LobbyGuildBattle", new[] { "HNode" } },
 	};
 
