@@ -328,6 +328,19 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.True(Until(() => UIManufacture.GetActive()), "" + Engine.LastException);
 	}
 
+	[Fact]
+	public void NextRatingsOfAHeroAreShown()
+	{
+		f.NewPlayerInVillage("Reader2", 8);
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
+		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 7));
+		ServerFixture.Click(BookCard(4, 2002));
+		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/NextRatingBtn");
+		Assert.True(Until(() => UIEvolutionInfo.GetActive()));
+		string info = "UI/UIChild/UIEvolutionInfo/EvolutionScroll/Info";
+		Assert.Equal(new[] { "Water Knight", "3", "Sea Lord", "5" }, new[] { Label(info + "1/Name"), Label(info + "1/Label"), Label(info + "2/Name"), Label(info + "2/Label") });
+	}
+
 	const string Craft = "UI/UIChild/UIManufactureList/";
 
 	// The craftable heroes (the collection menu, level 8), the first one chosen.
