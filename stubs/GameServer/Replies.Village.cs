@@ -20,10 +20,15 @@ namespace GameServer
 			Table["rewardachievement"] = RewardAchievement;
 			Table["otherdeckinfo"] = OtherDeckInfo;
 			Table["tutorial_herolevelup"] = TutorialHeroLevelup;
-			// userinfo also carries the missions' progress (and counts the day's login mission).
+			// userinfo also carries the missions' progress (the daily ones begin again each day; the day's login counts).
 			Func<Request, Account, JsonObject> userInfo = Table["userinfo"];
 			Table["userinfo"] = (r, a) =>
 			{
+				if (a.MissionDay < DateTime.Today)
+				{
+					a.MissionDay = DateTime.Today;
+					foreach (XElement row in Rows(r, "AchievementData", "Category", DailyMissions)) { a.Missions.Remove(Num(row, "Index")); }
+				}
 				a.Mission(LoginMission).Count = 1;
 				bool gift = Attend(r, a);
 				JsonObject o = userInfo(r, a);
@@ -214,6 +219,8 @@ namespace GameServer
 
 		static XElement Row(Request r, string table, int index) { return Rows(r, table, "Index", index.ToString()).FirstOrDefault(); }
 
+		/// <summary>EUtil.AssignCategory.Day.</summary>
+		const string DailyMissions = "1";
 		/// <summary>EUtil.AchieveType.ALL_CLEAR.</summary>
 		const int AllClear = 1;
 		/// <summary>EUtil.RewardType values the replies use.</summary>
@@ -236,6 +243,7 @@ namespace GameServer
 		/// <summary>Missions (AchievementData) by Index: progress and whether their reward was taken.</summary>
 		public sealed class MissionState { public int Count; public bool Rewarded; }
 		public SortedDictionary<int, MissionState> Missions = new SortedDictionary<int, MissionState>();
+		public DateTime MissionDay;
 		public MissionState Mission(int index)
 		{
 			if (!Missions.TryGetValue(index, out MissionState m)) { Missions[index] = m = new MissionState(); }

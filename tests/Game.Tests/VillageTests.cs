@@ -203,6 +203,14 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("This reward was already taken.", Label("UI/UIChild/UIPopup/Label2"));
 		Assert.Equal(500, Account.Gold);
+
+		lock (f.Host.State) { Account.MissionDay = System.DateTime.Today.AddDays(-1); }
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && !AchievementData.I.GetAchievementInfo(1001).Value.IsReward));
+		Managers.I.Web.SendRewardAchievement(1001);
+		Assert.True(ServerFixture.Until(() => Account.Gold == 1000));
 	}
 
 	const string Banner = "UI/UIChild/UIBanner/main/", Events = "UI/UIChild/UIEventPopup/";
