@@ -42,7 +42,6 @@ namespace GameServer
 			Table["reportguildround"] = (r, a) => { GuildWar.Fighter w = r.State.War.Of(a.AccountID); w.RoundWin = r.Int(2); w.RoundLose = r.Int(3); return new JsonObject { ["e"] = 0 }; };
 			Table["reconnectguildwar"] = ReconnectWar;
 			Table["endattackguild"] = EndWarAttack;
-			Table["otherdeckinfo"] = OtherDeckInfo;
 		}
 
 		/// <summary>arg [AccountID, guildIndex, targetID, targetGuildIndex]: while the war plays, a member with attacks
@@ -87,45 +86,6 @@ namespace GameServer
 			});
 			w.Target = -1;
 			return GuildOk("result", new JsonObject { ["WinGuildIndex"] = winner, ["RewardType"] = 0 });
-		}
-
-		/// <summary>arg [AccountID, targetID, type, deck]: another player's profile, guild, heroes and the three teams of
-		/// that deck, as RecvOtherDeckInfo reads them; type is echoed (it routes the reply).</summary>
-		static JsonObject OtherDeckInfo(Request r, Account a)
-		{
-			Account o;
-			if (!r.State.Accounts.TryGetValue(r.Int(1), out o)) { return GuildError(NoSuchGuild); }
-			Guild g;
-			bool guild = r.State.Guilds.TryGetValue(o.GuildIndex, out g);
-			JsonArray heroes = new JsonArray(), decks = new JsonArray();
-			foreach (Hero h in o.Heroes)
-			{
-				heroes.Add(new JsonObject
-				{
-					["MobAccountID"] = h.MobAccountID, ["AccountID"] = o.AccountID, ["MobLevel"] = h.MobLevel, ["MobExp"] = h.MobExp, ["MobIndex"] = h.MobIndex,
-					["MaxLevel"] = Hero.MaxLevel, ["EquipItem0"] = -1, ["EquipItem1"] = -1, ["EquipItem2"] = -1,
-					["PassiveSkillA"] = -1, ["PassiveSkillB"] = -1, ["PassiveSkillC"] = -1, ["PassiveSkillD"] = -1,
-				});
-			}
-			for (int t = 0; t < 3; t++)
-			{
-				Team team = o.Decks[r.Int(3)][t];
-				decks.Add(new JsonObject { ["TeamIdx"] = t, ["Slot0"] = team.Slots[0], ["Slot1"] = team.Slots[1], ["Slot2"] = team.Slots[2], ["Slot3"] = team.Slots[3], ["LeaderSlot"] = team.Leader });
-			}
-			return new JsonObject
-			{
-				["e"] = 0, ["type"] = r.Int(2),
-				["userinfo"] = new JsonArray(new JsonObject
-				{
-					["AccountID"] = o.AccountID, ["NickName"] = o.NickName, ["Nation"] = o.Nation, ["DuelScore"] = 0, ["Tier"] = 1, ["SelectMasterIndex"] = o.MasterIndex,
-					["UserLevel"] = o.UserLevel, ["ReputationPoint"] = 0, ["LikeCount"] = 0,
-				}),
-				["guildinfo"] = new JsonArray(guild
-					? new JsonObject { ["IsGuild"] = 1, ["Name"] = g.Name, ["MarkA"] = g.MarkA, ["MarkB"] = g.MarkB, ["League"] = g.League, ["CurrentRank"] = r.State.Rank(g) }
-					: new JsonObject { ["IsGuild"] = 0 }),
-				["BeforePvPInfo"] = new JsonArray(new JsonObject { ["IsJoin"] = 0, ["Rank"] = 0, ["Percent"] = 0 }),
-				["herolist"] = heroes, ["deckinfo"] = decks, ["itemlist"] = new JsonArray(),
-			};
 		}
 
 		/// <summary>arg [AccountID, guildIndex]: the war of the day: both guilds' members' war slots, scores, the reward gold
