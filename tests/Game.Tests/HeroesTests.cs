@@ -235,6 +235,61 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Decks[0][0].Slots[0]);
 	}
 
+	const string Items = "UI/UIChild/UIItemList/";
+
+	[Fact]
+	public void CardSkillIsShownAndStickersAreEquippedTakenOffAndSold()
+	{
+		f.NewPlayerInVillage("Stickers", 4, 0, 100);
+		Account().Heroes[0].MobIndex = 2001;
+		for (int i = 1; i <= 2; i++) { Account().Stickers.Add(new Sticker { SerialNumber = 2000 + i, ItemIndex = 2001, Name = "Item_Name_2001" }); }
+		LogInAgain();
+		ToCardList();
+		ServerFixture.Click(CardPath(Account().Heroes[0].MobAccountID));
+		ServerFixture.Click(Card + "Top/Skills/skill0");
+		Assert.Equal("Flame Bite", Label("UI/UIChild/UIDescPopup/Right/Title"));
+		ServerFixture.Click(Card + "Top/Items/Equip0");
+		Assert.True(Until(() => UIItemList.GetActive() && PlayerStart.Find(Items + "ItemPanel/table/1") != null), "" + Engine.LastException);
+		Assert.Equal("Flame Sticker", Label(Items + "ItemPanel/table/0/Name"));
+		ServerFixture.Click(Items + "ItemPanel/table/0/EquipBtn");
+		Assert.True(Until(() => Label(Items + "Equip0/info/Name") == "Flame Sticker"));
+		Assert.Equal(2001, Account().Heroes[0].Equip[0]);
+
+		ServerFixture.Click(Items + "Equip0");
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(Until(() => Managers.I.UserInfo.Jalsanix == 50));
+		Assert.Equal(new[] { -1, 0 }, new[] { Account().Heroes[0].Equip[0], Account().Stickers[0].IsEquip });
+
+		ServerFixture.Click(Items + "ItemPanel/table/0/SellBtn");
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(Until(() => Managers.I.UserInfo.Gold == 100));
+		Assert.Single(Account().Stickers);
+		Assert.Single(Managers.I.UserInfo.Inventory);
+	}
+
+	[Fact]
+	public void StickerOptionIsChangedForItsPrice()
+	{
+		f.NewPlayerInVillage("Options", 4, 400, 150);
+		Account().Stickers.Add(new Sticker { SerialNumber = 2005, ItemIndex = 2001, Name = "Item_Name_2001", Abilities = new[] { 2001, -1, 2003, -1, -1 } });
+		LogInAgain();
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/StickerBtn");
+		Assert.True(Until(() => UIStickerList.GetActive()), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UIStickerList/Grid/2005/OptionBtn");
+		Assert.True(Until(() => UIStickerOption.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/UniqueOption/Option0");
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/ChangeBtn");
+		ServerFixture.Click("UI/UIChild/UIStickerPopup/yes");
+		Assert.True(Until(() => UIStickerOptionPopup.GetActive() && Managers.I.UserInfo.Jalsanix == 50), "" + Engine.LastException);
+		Assert.Equal(2002, Account().Stickers[0].Abilities[0]);
+		Assert.Equal(2002, Managers.I.UserInfo.GetItem(2005).AbilitySets[0].Index);
+
+		ServerFixture.Click("UI/UIChild/UIStickerOptionPopup/BackBtn");
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/NormalOption/Option2");
+		ServerFixture.Click("UI/UIChild/UIStickerOption/Top/ChangeBtn");
+		Assert.Equal(LangData.Get("Text_1173"), Label(Popup + "Label2"));
+	}
+
 	const string Book = "UI/UIChild/UIHeroBook/";
 	// The MobIndexes the hero book shows, in order.
 	static int[] BookCards()
@@ -271,6 +326,19 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		Assert.True(Until(() => UIHeroBookInfo.GetActive()));
 		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/GetBtn");
 		Assert.True(Until(() => UIManufacture.GetActive()), "" + Engine.LastException);
+	}
+
+	[Fact]
+	public void NextRatingsOfAHeroAreShown()
+	{
+		f.NewPlayerInVillage("Reader2", 8);
+		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
+		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 7));
+		ServerFixture.Click(BookCard(4, 2002));
+		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/NextRatingBtn");
+		Assert.True(Until(() => UIEvolutionInfo.GetActive()));
+		string info = "UI/UIChild/UIEvolutionInfo/EvolutionScroll/Info";
+		Assert.Equal(new[] { "Water Knight", "3", "Sea Lord", "5" }, new[] { Label(info + "1/Name"), Label(info + "1/Label"), Label(info + "2/Name"), Label(info + "2/Label") });
 	}
 
 	const string Craft = "UI/UIChild/UIManufactureList/";
