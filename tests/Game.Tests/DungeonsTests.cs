@@ -26,6 +26,91 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		return null;
 	}
 
+	// The account's story progress set on the GameServer, seen by the client at its next login.
+	Account Progress(string nick, int clearDungeon, int jalsanix, int stars = 1)
+	{
+		f.NewPlayerInVillage(nick, 5, 0, jalsanix);
+		Account a = null;
+		foreach (Account x in f.Host.State.Accounts.Values) { if (x.NickName == nick) { a = x; } }
+		a.ClearDungeon = clearDungeon;
+		for (int i = 0; i < stars; i++) { a.ClearLevels["0-" + i] = 3; }
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0") != null));
+		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeonDetail/pPanel/0") != null));
+		return a;
+	}
+
+	[Fact]
+	public void FallenPartyRevivesForGemsUntilTheyRunOutThenGivesUp()
+	{
+		Account a = Progress("Loser", 2, 25);
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/3");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f));
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		string reset = "UI/HUD/BattleReset/Bottom/";
+		System.Func<bool> fallen = () => PlayerStart.Find("UI/HUD/BattleReset").activeSelf;
+		Assert.True(ServerFixture.Until(fallen, 240f), "" + Engine.LastException);
+		ServerFixture.Click(reset + "Play");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Jalsanix == 0), "" + a.Jalsanix);
+		Assert.True(ServerFixture.Until(() => !fallen()), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(fallen, 240f), "" + Engine.LastException);
+		ServerFixture.Click(reset + "Play");
+		Assert.True(ServerFixture.Until(() => UIBuyZemPopup.GetActive()));
+		UIBuyZemPopup.SetActive(false);
+		ServerFixture.Click(reset + "Giveup");
+		Assert.True(ServerFixture.Until(() => UIGiveupPopup.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIGiveupPopup/GoVillageBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null, 60f), "" + Engine.LastException);
+		Assert.False(a.ClearLevels.ContainsKey("0-3"));
+	}
+
+	[Fact]
+	public void ClearedStageIsSweptWithATicketAndUnclearedOneIsNot()
+	{
+		Account a = Progress("Sweeper", 1, 0);
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/1");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		Assert.False(PlayerStart.Find(Ready + "tBottom/QuickBtn").GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.True(ServerFixture.Until(() => !UIDungeonBattleReady.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/0");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		ServerFixture.Click(Ready + "tBottom/QuickBtn");
+		Assert.True(ServerFixture.Until(() => UIQuickBattlePopup.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIQuickBattlePopup/Start/yes");
+		Assert.False(UIQuickBattlePopup.GetActive());
+		a.ClearTicket = Managers.I.UserInfo.ClearTicket = 2;
+		ServerFixture.Click(Ready + "tBottom/QuickBtn");
+		Assert.True(ServerFixture.Until(() => UIQuickBattlePopup.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIQuickBattlePopup/Start/yes");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.ClearTicket == 1), "" + Engine.LastException);
+		Assert.Equal(100, a.Gold);
+		Assert.Equal(25, a.ActionPoint);
+		Assert.Equal(100, Managers.I.UserInfo.Gold);
+	}
+
+	[Fact]
+	public void ChapterRewardIsPaidOnceAllItsStarsAreCollected()
+	{
+		Account a = Progress("Collector", 3, 0, 4);
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && !UIDungeonDetail.GetActive()));
+		string btn = "UI/UIChild/UIDungeon/pPanel/0/Reward/rewardBtn";
+		Assert.True(PlayerStart.Find(btn).GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click(btn);
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Gold == 1000), a.Gold + " " + a.ClearTicket + Engine.LastException);
+		Assert.Equal(3, a.ClearTicket);
+		Assert.Equal(3, Managers.I.UserInfo.ClearTicket);
+		Assert.False(PlayerStart.Find(btn).GetComponent<UIButton>().isEnabled);
+	}
+
 	[Fact]
 	public void StageIsFoughtOnAutoToItsResultAndPaid()
 	{
@@ -42,5 +127,17 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIResult/Detail/Labelgold/gold") == a.Gold.ToString()));
 		Assert.Equal(a.Gold, Managers.I.UserInfo.Gold);
 		Assert.Equal(50, a.Exp);
+	}
+
+	[Fact]
+	public void TooFewActionPointsKeepTheTeamAtTheReadyScreen()
+	{
+		Account a = ToBattleReady("Tired");
+		a.ActionPoint = Managers.I.UserInfo.CurrentActionPoint = 4;
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		ServerFixture.Until(() => false, 3f);
+		Assert.Equal("Village", Application.loadedLevelName);
+		Assert.Equal(4, a.ActionPoint);
 	}
 }
