@@ -27,13 +27,15 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	}
 
 	// The account's story progress set on the GameServer, seen by the client at its next login.
-	Account Progress(string nick, int clearDungeon, int jalsanix, int stars = 1)
+	Account Progress(string nick, int clearDungeon, int jalsanix, int stars = 1, int rotations = 0, bool allCleared = false)
 	{
 		f.NewPlayerInVillage(nick, 5, 0, jalsanix);
 		Account a = null;
 		foreach (Account x in f.Host.State.Accounts.Values) { if (x.NickName == nick) { a = x; } }
 		a.ClearDungeon = clearDungeon;
 		for (int i = 0; i < stars; i++) { a.ClearLevels["0-" + i] = 3; }
+		a.Rotations[0] = rotations;
+		a.IsAllDungeonClear = allCleared ? 1 : 0;
 		f.Boot();
 		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
 		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
@@ -109,6 +111,32 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		Assert.Equal(3, a.ClearTicket);
 		Assert.Equal(3, Managers.I.UserInfo.ClearTicket);
 		Assert.False(PlayerStart.Find(btn).GetComponent<UIButton>().isEnabled);
+	}
+
+	[Fact]
+	public void TenClearsInAChapterBringItsMissionRewardAndCountAgain()
+	{
+		Account a = Progress("Rotator", 1, 0, 1, 10);
+		string btn = "UI/UIChild/UIDungeonDetail/tTop/Reward/RewardBtn";
+		Assert.True(PlayerStart.Find(btn).GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click(btn);
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Jalsanix == 10), "" + Engine.LastException);
+		Assert.Equal(0, a.RotateCount(0));
+		Assert.Equal(0, Managers.I.UserInfo.GetDungeonRotateCount(0));
+	}
+
+	[Fact]
+	public void StoryClearedOpensTheNextRoundFromTheFirstStage()
+	{
+		Account a = Progress("Veteran", 3, 0, 4, 0, true);
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && !UIDungeonDetail.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/UIDungeonNextEpisode/NextEpisodeBtn");
+		ServerFixture.Click("UI/UIChild/UIPopup/yes");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.AllDungeonClearCount == 1), "" + Engine.LastException);
+		Assert.Equal(0, a.ClearLevels.Count);
+		Assert.Equal(0, Managers.I.UserInfo.GetAllChapterStar());
+		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIDungeon/tTop/Title/Label") == "Adventure - Round 2"));
 	}
 
 	[Fact]
