@@ -88,7 +88,6 @@ namespace GameServer
 			return GuildOk("result", new JsonObject { ["WinGuildIndex"] = winner, ["RewardType"] = 0 });
 		}
 
-
 		/// <summary>arg [AccountID, guildIndex]: the war of the day: both guilds' members' war slots, scores, the reward gold
 		/// and first attacks; with enemy, the enemy guild and its members too. A guild meets the guild next to it in the
 		/// ranking that has no enemy yet; with none left the war has no enemy for it.</summary>
