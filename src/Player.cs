@@ -62,7 +62,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// The master leads a dungeon's zones: when the party has met a zone's enemies (BattleReady) it
     /// calls its heroes onto their spawn points, the battle begins (and the camera is released) once all
-    /// have appeared, and when
+    /// have appeared (the heroes' buttons open on the party's turn), and when
     /// a zone that is not the last is cleared the heroes go back and the party runs on.
     /// </summary>
     void Update()
@@ -85,6 +85,8 @@ public class Player : MonoBehaviour
                 _isCalling = false;
                 CFunc.isCameraAni = false;
                 CFunc.eGameMode = EUtil.GameMode.Battle;
+                if (SingletonMono<Managers>.I.Battle.IsHeroTurnCheck)
+                    mob.ReSettingHeroBattle(true);
             }
         }
         else if (CFunc.eGameMode == EUtil.GameMode.Battle && mob.NowBattleEnemyList.Count == 0 && !CFunc.CheckZoneClear())

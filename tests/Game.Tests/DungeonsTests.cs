@@ -158,6 +158,22 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void HeroButtonsOrderTheirAttackAndFastSpeedsTheBattle()
+	{
+		ToBattleReady("Commander");
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle && Managers.I.Battle.IsHeroTurnCheck, 60f), "" + Engine.LastException);
+		if (CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		ServerFixture.Click("UI/HUD/Battle/HeroBtns/hero0/rotate/hero0btn");
+		ServerFixture.Click("UI/HUD/BattleSkill/skills/Attackbtn");
+		Assert.True(ServerFixture.Until(() => Managers.I.Mob.NowBattleEnemyList.Exists(b => b.Stat.HP < b.Stat.MaxHP), 10f), "" + Engine.LastException);
+		ServerFixture.Click("UI/HUD/BattleBottomHUD/fastbtn");
+		Assert.Equal(2f, Time.timeScale);
+		ServerFixture.Click("UI/HUD/BattleBottomHUD/fastbtn");
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
 	public void TooFewActionPointsKeepTheTeamAtTheReadyScreen()
 	{
 		Account a = ToBattleReady("Tired");
