@@ -49,11 +49,11 @@ namespace UnityEngine
 		// A prefab file holds what the prefab's serialized fields hold, one entry a line:
 		// "<child path, or . for the root> <Component>.<list field> [<child path>:]<Component>.<method> [<child path>]":
 		// an event list entry, the method's component on the root (or on the child before ':'), the last word the
-		// object the method is given;
+		// object bound to the method's parameter of its type;
+		// "<child path> <Component on the child>.<field> <number>": the number a serialized field holds;
 		// "<child path> <Component on the root>.<field>": the field holds that child, its Transform or its component
 		// of the field's type (an array or list field gets it appended);
 		// "<child path> <Component>": a component the prefab carries that nothing asks for by name (colliders);
-		// "<child path> <Component on the child>.<field> <number>": a number the field holds;
 		// "<child path>": a child the code reaches by position (GetChild), not by name.
 		static void ApplyPrefab(GameObject g, string file)
 		{
@@ -79,7 +79,7 @@ namespace UnityEngine
 				Component c = child.GetComponent(Engine.FindBehaviourType(field[0]));
 				IList list = (IList)c.GetType().GetField(field[1]).GetValue(c);
 				object d = Activator.CreateInstance(list.GetType().GetGenericArguments()[0], target.GetComponent(Engine.FindBehaviourType(method[0])), method[1]);
-				if (w.Length == 4) d.GetType().GetField("mArgs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(d, new object[] { Child(g, w[3]) });
+				if (w.Length == 4) d.GetType().GetField("mParameter", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(d, Child(g, w[3]));
 				list.Add(d);
 			}
 		}

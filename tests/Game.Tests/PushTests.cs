@@ -18,11 +18,14 @@ public class PushTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Pusher");
 		Assert.Equal("push notice sent to 1 connection(s)", Push("push notice Pusher {\"Note\":\"Maintenance at noon\"}"));
 		Assert.True(ServerFixture.Until(() => Label("UI/Village/topChat/LastChatbg/Label") == "[Notice] Maintenance at noon"));
+		Push("push notice_hero * {\"NickName\":\"Lucky\",\"MobIndex\":101}");
+		Assert.True(ServerFixture.Until(() => Label("UI/Village/topChat/LastChatbg/Label").StartsWith("[Notice] Lucky got the ")));
 		Push("push custompopup Pusher {\"a\":\"Hello\",\"b\":\"A word from the operator\"}");
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("A word from the operator", Label("UI/UIChild/UIPopup/Label2"));
 		Assert.Equal("push kick sent to 0 connection(s)", Push("push kick Nobody {}"));
 		Assert.StartsWith("usage", Push("kick Pusher"));
+		Assert.StartsWith("push senditem not sent", Push("push senditem Pusher {\"a\":0}"));
 	}
 
 	[Fact]
