@@ -135,7 +135,7 @@ namespace GameServer
 				["e"] = 0, ["type"] = r.Int(2),
 				["userinfo"] = new JsonArray(new JsonObject
 				{
-					["AccountID"] = t.AccountID, ["NickName"] = t.NickName, ["Nation"] = t.Nation, ["DuelScore"] = 0, ["Tier"] = 1,
+					["AccountID"] = t.AccountID, ["NickName"] = t.NickName, ["Nation"] = t.Nation, ["DuelScore"] = t.DuelScore, ["Tier"] = 1,
 					["SelectMasterIndex"] = t.MasterIndex, ["UserLevel"] = t.UserLevel, ["ReputationPoint"] = 0, ["LikeCount"] = t.LikeCount,
 				}),
 				["guildinfo"] = new JsonArray(guild),

@@ -1,0 +1,134 @@
+// Stand-in for the game's servers: the duels' answers (the duel hall, duels against another account's deck
+// played by the client, duel tickets), with the duel score, record and tickets each account keeps. Opponents
+// are the other accounts the GameServer holds. Rule numbers come from EtcData (WinDS_Normal, LoseDS_Normal,
+// WinDC_Normal, LoseDC_Normal, DuelBattleCountPrice, LimitBattleCountDuel).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static partial class Replies
+	{
+		/// <summary>Duel tickets an account has each day (no table holds the number).</summary>
+		public const int DuelTicketsADay = 5;
+		public const int ErrNoOpponent = 109001, ErrNoDuelTicket = 109002, ErrDuelTicketLimit = 109003;
+
+		static partial void AddPvp()
+		{
+			Table["getpvpinfo"] = GetPvpInfo;
+			Table["startpvpmatch_ai"] = StartPvpMatchAI;
+			Table["startpvp_ai"] = StartPvpAI;
+			Table["endpvp_ai"] = EndPvpAI;
+		}
+
+		/// <summary>arg [AccountID]: the account's duel state; the season runs to next Monday (the weekly reward).</summary>
+		static JsonObject GetPvpInfo(Request r, Account a)
+		{
+			DateTime now = DateTime.Now;
+			DateTime end = now.Date.AddDays(((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7 + 1);
+			return new JsonObject
+			{
+				["e"] = 0,
+				["PvPInfo"] = new JsonArray(new JsonObject
+				{
+					["IsPvPJoin"] = a.DuelTotal > 0 ? 1 : 0, ["DuelScore"] = a.DuelScore, ["PvPCount"] = a.DuelTickets, ["MaxPvpCount"] = a.DuelTicketsBought,
+					["Rank"] = DuelRank(r, a), ["TotalDuel"] = a.DuelTotal, ["WinDuel"] = a.DuelWins, ["WinningStreak"] = a.DuelStreak,
+					["RemainTime"] = (int)(end - now).TotalSeconds, ["SeasonIndex"] = 1, ["IsBeforeSeason"] = 0, ["IsOpenRealPvp"] = 1,
+				}),
+			};
+		}
+
+		/// <summary>The account's place among the accounts that dueled, by duel score.</summary>
+		static int DuelRank(Request r, Account a)
+		{
+			return 1 + r.State.Accounts.Values.Count(o => o != a && o.DuelTotal > 0 && o.DuelScore > a.DuelScore);
+		}
+
+		/// <summary>arg [AccountID]: up to three other accounts with heroes, the nearest in duel score first
+		/// (ErrNoOpponent when there is none); their SelectLevel (0 normal) adds no bonus.</summary>
+		static JsonObject StartPvpMatchAI(Request r, Account a)
+		{
+			if (a.DuelTickets <= 0) { return new JsonObject { ["e"] = ErrNoDuelTicket }; }
+			List<Account> found = r.State.Accounts.Values.Where(o => o != a && o.Heroes.Count > 0 && o.NickName.Length > 0)
+				.OrderBy(o => Math.Abs(o.DuelScore - a.DuelScore)).Take(3).ToList();
+			if (found.Count == 0) { return new JsonObject { ["e"] = ErrNoOpponent }; }
+			JsonArray list = new JsonArray();
+			foreach (Account o in found)
+			{
+				list.Add(new JsonObject
+				{
+					["SelectLevel"] = 0, ["AccountID"] = o.AccountID, ["SelectMasterIndex"] = o.MasterIndex, ["NickName"] = o.NickName,
+					["UserLevel"] = o.UserLevel, ["DuelScore"] = o.DuelScore, ["Nation"] = o.Nation, ["IsGuild"] = 0,
+				});
+			}
+			return new JsonObject { ["e"] = 0, ["SearchInfo"] = list };
+		}
+
+		/// <summary>arg [AccountID, chosen AccountID]: spends a duel ticket; the client then asks for that account's deck.</summary>
+		static JsonObject StartPvpAI(Request r, Account a)
+		{
+			if (!r.State.Accounts.ContainsKey(r.Int(1))) { return new JsonObject { ["e"] = ErrNoPlayer }; }
+			if (a.DuelTickets <= 0) { return new JsonObject { ["e"] = ErrNoDuelTicket }; }
+			a.DuelTickets--;
+			return new JsonObject { ["e"] = 0, ["StartInfo"] = new JsonObject { ["SelectAccountID"] = r.Int(1), ["IsDoubleGame"] = 0 } };
+		}
+
+		/// <summary>arg [AccountID, target AccountID, isWin, PvpMode]: the AI duel's end (WebManager.SendEndPvp names it
+		/// endpvp_ai), answered on "endpvp", the event RecvEndPvp listens to.</summary>
+		static JsonObject EndPvpAI(Request r, Account a)
+		{
+			Account t;
+			r.State.Accounts.TryGetValue(r.Int(1), out t);
+			JsonObject reply = EndDuel(r, a, t, r.Int(2) == 1, "Normal", 1);
+			_ = r.Session.EmitAsync("endpvp", reply);
+			return null;
+		}
+
+		/// <summary>Records a duel's result for a (type 1 AI, 0 live): the EtcData score and coins of a win or
+		/// loss of that kind ("Normal" or "RealTime"), the streak; the EndInfo RecvEndPvp reads.</summary>
+		static JsonObject EndDuel(Request r, Account a, Account t, bool win, string kind, int type)
+		{
+			int score = Etc(r, (win ? "WinDS_" : "LoseDS_") + kind), coin = Etc(r, (win ? "WinDC_" : "LoseDC_") + kind);
+			a.DuelScore = Math.Max(0, a.DuelScore + score);
+			a.DuelCoin += coin;
+			a.DuelTotal++;
+			if (win) { a.DuelWins++; a.DuelStreak++; } else { a.DuelStreak = 0; }
+			string time = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+			if (t != null) { a.DuelRecords.Insert(0, new DuelRecord { Target = t.AccountID, Win = win, Type = type, Time = time }); }
+			return new JsonObject
+			{
+				["e"] = 0,
+				["EndInfo"] = new JsonObject
+				{
+					["WinAccountID"] = win ? a.AccountID : (t == null ? 0 : t.AccountID), ["IsSeasonEnd"] = 0, ["DuelCoin"] = a.DuelCoin, ["WinningStreak"] = a.DuelStreak,
+					["DuelScore"] = a.DuelScore, ["Ranking"] = DuelRank(r, a), ["GetDuelScore"] = score, ["BonusDuelScore"] = 0, ["WinningStreakBonus"] = 0,
+					["GetDuelCoin"] = coin, ["IsDoubleGame"] = 0, ["MyPvPCount"] = a.DuelTickets, ["OtherPvPCount"] = t == null ? 0 : t.DuelTickets, ["CreateTime"] = time,
+				},
+			};
+		}
+	}
+
+	public sealed partial class Account
+	{
+		public int DuelScore;
+		public int DuelTotal;
+		public int DuelWins;
+		public int DuelStreak;
+		public int DuelTickets = Replies.DuelTicketsADay;
+		/// <summary>Duel tickets bought today (up to EtcData LimitBattleCountDuel).</summary>
+		public int DuelTicketsBought;
+		/// <summary>The account's duels, the latest first.</summary>
+		public List<DuelRecord> DuelRecords = new List<DuelRecord>();
+	}
+
+	public sealed class DuelRecord
+	{
+		public int Target;
+		public bool Win;
+		/// <summary>1 a duel against an account's deck, 0 a live duel.</summary>
+		public int Type;
+		public string Time;
+	}
+}
