@@ -30,7 +30,26 @@ public static class PlayerStart
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
 		{ "LobbyGuildBattle", new[] { "HNode" } },
+		// A duel's field (UIPvpStart: "pvp_00" to "pvp_05").
+		{ "pvp_00", PvpField("pvp_00") }, { "pvp_01", PvpField("pvp_01") }, { "pvp_02", PvpField("pvp_02") },
+		{ "pvp_03", PvpField("pvp_03") }, { "pvp_04", PvpField("pvp_04") }, { "pvp_05", PvpField("pvp_05") },
 	};
+
+	// A duel's field: under ZoneSetting its ground's spawn points (MapManager), the heroes' spawn_00-03
+	// (ZoneSetting.HeroSp) and centre facing the rival's team (spawn_04-07) and the rival (spawn_09) four
+	// units away, the next rival behind it (spawn_10).
+	static string[] PvpField(string map)
+	{
+		string sp = "ZoneSetting/" + map + "_00/" + map + "_00_data/SP_Dummy_00_01/spawn_point/spawn_";
+		List<string> e = new List<string> { "Main Camera+CameraEvent", "ZoneSetting" };
+		for (int i = 0; i < 4; i++)
+		{
+			e.Add(sp + "0" + i + "@" + (i - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0,-2>ZoneSetting.HeroSp");
+			e.Add(sp + "0" + (i + 4) + "@" + (i - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0,2");
+		}
+		e.AddRange(new[] { sp + "center@0,0,-2", sp + "09@0,0,3", sp + "10@0,0,4" });
+		return e.ToArray();
+	}
 
 	// Points the client at the servers of the settings, the way the build's settings would.
 	public static void ApplySettings(GameSettings s)

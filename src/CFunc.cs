@@ -920,13 +920,16 @@ public static class CFunc
     }
 
     /// <summary>
-    /// True when the last enemy of the battle is gone: every zone of a dungeon map, or the one
-    /// fight of any other battle.
+    /// True when the last enemy of the battle is gone: every zone of a dungeon map, the deciding
+    /// round of a duel or guild battle, or the one fight of any other battle.
     /// </summary>
     public static bool CheckZoneClear()
     {
         if (SingletonMono<Managers>.I.Mob.NowBattleEnemyList.Count > 0)
             return false;
+        // Duels and guild battles are best of three: the round won now is the second.
+        if (SingletonMono<Managers>.I.Battle.MainBattleType == EUtil.BattleType.Pvp || SingletonMono<Managers>.I.Battle.MainBattleType == EUtil.BattleType.GuildBattle)
+            return SingletonMono<Managers>.I.Battle.TournamentWinHero >= 1;
         if (SingletonMono<Managers>.I.Battle.MainBattleType != EUtil.BattleType.Dungeon)
             return true;
         return MapData.I.GetMapZoneCount(SingletonMono<Managers>.I.Map.CurrentMapID) == SingletonMono<Managers>.I.Map.NowFightZoneIndx - 1;

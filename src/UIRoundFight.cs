@@ -67,7 +67,14 @@ public class UIRoundFight : MonoBehaviour {
         Invoke("Close", 1.5f);
     }
 
+    // A duel or guild battle goes on with the next round: both sides' teams of its number, none fallen yet.
     void Close() {
         UIRoundFight.SetActive(false, type, 0);
+        EUtil.BattleType battle = SingletonMono<Managers>.I.Battle.MainBattleType;
+        if (battle == EUtil.BattleType.Pvp || battle == EUtil.BattleType.GuildBattle) {
+            SingletonMono<Managers>.I.Battle.AllDieCheck = false;
+            SingletonMono<Managers>.I.Mob.TournamentGameReSetting();
+            SingletonMono<Managers>.I.Mob.Rival.SetRivalAni("Call");
+        }
     }
 }

@@ -46,12 +46,13 @@ namespace GameServer
 			return 1 + r.State.Accounts.Values.Count(o => o != a && o.DuelTotal > 0 && o.DuelScore > a.DuelScore);
 		}
 
-		/// <summary>arg [AccountID]: up to three other accounts with heroes, the nearest in duel score first
-		/// (ErrNoOpponent when there is none); their SelectLevel (0 normal) adds no bonus.</summary>
+		/// <summary>arg [AccountID]: up to three other accounts whose duel deck (deck 0, which the client asks for)
+		/// has a hero in each of its teams, the nearest in duel score first (ErrNoOpponent when there is none);
+		/// their SelectLevel (0 normal) adds no bonus.</summary>
 		static JsonObject StartPvpMatchAI(Request r, Account a)
 		{
 			if (a.DuelTickets <= 0) { return new JsonObject { ["e"] = ErrNoDuelTicket }; }
-			List<Account> found = r.State.Accounts.Values.Where(o => o != a && o.Heroes.Count > 0 && o.NickName.Length > 0)
+			List<Account> found = r.State.Accounts.Values.Where(o => o != a && o.Decks[0].All(t => t.HeroCount() > 0))
 				.OrderBy(o => Math.Abs(o.DuelScore - a.DuelScore)).Take(3).ToList();
 			if (found.Count == 0) { return new JsonObject { ["e"] = ErrNoOpponent }; }
 			JsonArray list = new JsonArray();

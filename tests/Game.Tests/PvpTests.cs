@@ -41,4 +41,48 @@ public class PvpTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPvpRewardPopup/CloseBtn");
 		Assert.False(UIPvpRewardPopup.GetActive());
 	}
+
+	// The account's four heroes spread over the three teams of deck 0 (a duel needs every team).
+	static void ThreeTeams(Account a)
+	{
+		int[] h = a.Heroes.Select(x => x.MobAccountID).ToArray();
+		int[][] teams = { new[] { h[0], h[1], -1, -1 }, new[] { h[2], -1, -1, -1 }, new[] { h[3], -1, -1, -1 } };
+		for (int t = 0; t < 3; t++) { teams[t].CopyTo(a.Decks[0][t].Slots, 0); a.Decks[0][t].Leader = teams[t][0]; }
+	}
+
+	[Fact]
+	public void DuelAgainstAnotherAccountsDeckIsFoughtAndScored()
+	{
+		f.NewPlayerInVillage("Rival2", 12);
+		ThreeTeams(Account("Rival2"));
+		Account a = ToHall("Duel2");
+		ThreeTeams(a);
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/PvpBtn") != null));
+		ServerFixture.Click("UI/Village/btns/PvpBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click(Hall + "Top/Menu/AIRanking");
+		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpAISelect.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("Lv.12 Rival2", Label("UI/UIChild/UIPvpAISelect/Target1/Level"));
+		ServerFixture.Click("UI/UIChild/UIPvpAISelect/Target1");
+		Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
+		Assert.Equal(4, a.DuelTickets);
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_") && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), Application.loadedLevelName + " " + CFunc.eGameMode + " " + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
+		Assert.Equal(1, a.DuelTotal);
+		// Lost two rounds of three: the loss's coins (EtcData LoseDC_Normal), the score no lower than 0.
+		Assert.Equal(new[] { 0, 0, 3 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
+		Engine.Frame();
+		Assert.Equal("3", Label("UI/UIChild/UIPvpResult/Info/DuelCoin"));
+		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && UIPvpBattle.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("0 wins 1 losses (0 in a row)", Label(Hall + "Top/MyInfo/Score"));
+	}
 }
