@@ -133,8 +133,8 @@ namespace GameServer
 				["ActionPoint"] = new JsonArray(new JsonObject { ["CurrentActionPoint"] = a.ActionPoint, ["MaxActionPoint"] = a.MaxActionPoint, ["RemainTime"] = 0 }),
 				["ItemList"] = new JsonArray(a.Stickers.Select(x => (JsonNode)x.ToJson()).ToArray()),
 				["Tutorial"] = new JsonArray(tutorial),
-				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = 0, ["JoinCount"] = 0, ["VideoCount"] = 0 },
-				["PieceDungeonInfo"] = new JsonArray(),
+				["DailyDungeonInfo"] = new JsonObject { ["MaxJoinCount"] = Etc(r, "MAXBattleCountDailyDungeon"), ["JoinCount"] = a.DailyJoinCount, ["VideoCount"] = 0 },
+				["PieceDungeonInfo"] = PieceDungeonInfo(r, a),
 				// IsGetGift 1: no daily gift waits (none is kept here).
 				["RollBookInfo"] = new JsonObject { ["ConnectionCount"] = 1, ["IsGetGift"] = 1 },
 			};
@@ -156,14 +156,14 @@ namespace GameServer
 			return new JsonObject { ["e"] = 0, ["d"] = heroes, ["dd"] = DeckList(a) };
 		}
 
-		/// <summary>arg [AccountID]: the village's state; no raid boss (BossIndex -1) and no timed event.</summary>
+		/// <summary>arg [AccountID]: the village's state: the account's raid boss (BossIndex -1: none, Replies.Raid.cs), no timed event.</summary>
 		static JsonObject TownState(Request r, Account a)
 		{
 			return new JsonObject
 			{
 				["e"] = 0,
 				["TimeBonus"] = TimeBonusJson(a, new JsonObject()),
-				["BossRaid"] = new JsonObject { ["BossIndex"] = -1, ["RemainSec"] = 0, ["IsFriendNew"] = 0 },
+				["BossRaid"] = new JsonObject { ["BossIndex"] = r.State.BossOf(a)?.MobIndex ?? -1, ["RemainSec"] = r.State.BossOf(a)?.RemainSec() ?? 0, ["IsFriendNew"] = 0 },
 				["GameState"] = new JsonObject { ["IsNewPost"] = a.Mails.Exists(m => !m.Got) ? 1 : 0, ["IsRequestFriend"] = a.FriendRequests.Count > 0 ? 1 : 0, ["IsPvPCount"] = 0, ["IsFreeProduct"] = 0, ["IsEvent"] = 0 },
 			};
 		}

@@ -1,0 +1,105 @@
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// The side contents, driven as the player drives them: today's dungeon, the piece dungeons, the NPC quests,
+// the tournament.
+public class QuestsTests : IClassFixture<ServerFixture>
+{
+	readonly ServerFixture f;
+	public QuestsTests(ServerFixture f) { this.f = f; }
+
+	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	Account Player(string nick) { foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; } return null; }
+
+	const string Daily = "UI/UIChild/UIDailyDungeonBattleReady/";
+	static bool PopupSays(string text) { return UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == text; }
+
+	// A new player of level 6 at today's dungeon's battle ready.
+	Account ToDaily(string nick)
+	{
+		f.NewPlayerInVillage(nick, 6);
+		ServerFixture.Click("UI/Village/btns/DayBtn");
+		Assert.True(ServerFixture.Until(() => UIDailyDungeonBattleReady.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		return Player(nick);
+	}
+
+	[Fact]
+	public void TodaysDungeonIsFoughtAndPaysItsStones()
+	{
+		Account a = ToDaily("DayFighter");
+		Assert.EndsWith(" : 0/3", Label(Daily + "tMid/Level/cnt"));
+		ServerFixture.Click(Daily + "tMid/Level/Normal");
+		ServerFixture.Click(Daily + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		Assert.Equal(1, a.DailyJoinCount);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResultDaily.GetActive(), 240f), "" + Engine.LastException);
+		Assert.Equal(2, a.Stone(201));
+		Assert.Equal(2, Managers.I.UserInfo.EvolutionStoneBlue);
+		Assert.True(a.Gold >= 400);
+		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIResultDaily/Detail/exp") == "200"));
+		ServerFixture.Click("UI/UIChild/UIResultDaily/Bottom/exitBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/DayBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
+	}
+
+	// The day's joins used up (here on the server alone): the start is refused with its message.
+	[Fact]
+	public void TodaysDungeonWithNoJoinsLeftIsRefused()
+	{
+		Account a = ToDaily("DayLate");
+		a.DailyJoinCount = 3;
+		ServerFixture.Click(Daily + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => PopupSays("No entries left today.")));
+		Assert.Equal(30, a.ActionPoint);
+		Assert.True(UIDailyDungeonBattleReady.GetActive());
+	}
+
+	const string PieceReady = "UI/UIChild/UIPieceDungeonBattleReady/";
+
+	// A new player of level 8 at the battle ready of piece dungeon 1 (Flame Wolf's pieces).
+	Account ToPieceDungeon(string nick, int jalsanix = 0)
+	{
+		f.NewPlayerInVillage(nick, 8, 0, jalsanix);
+		ServerFixture.Click("UI/Village/Bottom/Right/PieceDungeonBtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/EnterBtn") != null), "" + Engine.LastException);
+		Assert.EndsWith(" : 0/3", Label("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/cnt"));
+		ServerFixture.Click("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/EnterBtn");
+		Assert.True(ServerFixture.Until(() => UIPieceDungeonBattleReady.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		return Player(nick);
+	}
+
+	[Fact]
+	public void PieceDungeonIsFoughtAndPaysItsPieces()
+	{
+		Account a = ToPieceDungeon("PieceFighter");
+		Assert.Equal("0/10", Label(PieceReady + "tTop/cnt"));
+		ServerFixture.Click(PieceReady + "tMid/Hard");
+		ServerFixture.Click(PieceReady + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResultPiece.GetActive(), 240f), "" + Engine.LastException);
+		// Hard pays 3 pieces, and its first clear 3 more.
+		Assert.Equal(6, a.Pieces[2001]);
+		Assert.Equal(6, Managers.I.UserInfo.GetBookHeroPiece(2001).Count);
+		Assert.True(UIPopupPiece.GetActive());
+		Assert.Equal(1, Managers.I.UserInfo.GetPieceDungeon(1).IsHardClear);
+		Assert.True(a.Gold >= 400);
+	}
+
+	// With no joins left, the start offers more for gems; bought, the dungeon has three more.
+	[Fact]
+	public void PieceDungeonJoinsAreBoughtWhenNoneAreLeft()
+	{
+		Account a = ToPieceDungeon("PieceBuyer", 20);
+		a.PieceRuns[1].JoinCount = Managers.I.UserInfo.GetPieceDungeon(1).JoinCount = 3;
+		ServerFixture.Click(PieceReady + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GetPieceDungeon(1).MaxJoinCount == 6), "" + Engine.LastException);
+		Assert.Equal(0, a.Jalsanix);
+		Assert.EndsWith(" : 3/6", Label(PieceReady + "tMid/cnt"));
+	}
+}
