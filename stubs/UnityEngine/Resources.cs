@@ -50,7 +50,8 @@ namespace UnityEngine
 		// "<child path, or . for the root> <Component>.<list field> [<child path>:]<Component>.<method> [<child path>]":
 		// an event list entry, the method's component on the root (or on the child before ':'), the last word the
 		// object bound to the method's parameter of its type;
-		// "<child path> <Component on the child>.<field> <number>": the number a serialized field holds;
+		// "<child path> <Component on the child>.<field or property> <number, true or false>": the value it holds
+		// (e.g. a tween that waits to be started: TweenPosition.enabled false);
 		// "<child path> <Component on the root>.<field>": the field holds that child, its Transform or its component
 		// of the field's type (an array or list field gets it appended);
 		// "<child path> <Component>": a component the prefab carries that nothing asks for by name (colliders);
@@ -66,11 +67,14 @@ namespace UnityEngine
 				if (w.Length == 2 && w[1].IndexOf('.') < 0) { child.AddComponent(Engine.FindBehaviourType(w[1]) ?? typeof(Resources).Assembly.GetType("UnityEngine." + w[1])); continue; }
 				string[] field = w[1].Split('.');
 				if (w.Length == 2) { SetField(g, child, field); continue; }
-				if (float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float number))
+				object value = float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float number) ? number : bool.TryParse(w[2], out bool flag) ? flag : null;
+				if (value != null)
 				{
 					Component owner = child.GetComponent(Engine.FindBehaviourType(field[0]));
 					FieldInfo nf = owner.GetType().GetField(field[1]);
-					nf.SetValue(owner, Convert.ChangeType(number, nf.FieldType, CultureInfo.InvariantCulture));
+					PropertyInfo np = nf == null ? owner.GetType().GetProperty(field[1]) : null;
+					if (nf != null) nf.SetValue(owner, Convert.ChangeType(value, nf.FieldType, CultureInfo.InvariantCulture));
+					else np.SetValue(owner, Convert.ChangeType(value, np.PropertyType, CultureInfo.InvariantCulture));
 					continue;
 				}
 				int colon = w[2].IndexOf(':');
