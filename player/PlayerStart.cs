@@ -23,12 +23,17 @@ public static class PlayerStart
 		// MiniGame: the character tapped for coins while loading.
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		{ "Village", new[] { "InfoValue", "3DUI" } },
-		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
+		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
+		// (CameraEvent); the field turns about the x axis
 		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
 		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
 		{ "BattleZone", new[] { "Main Camera+CameraEvent", "ZoneSetting@0,-10,0",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
-			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider" } },
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_00>ZoneSetting.HeroSp",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_01>ZoneSetting.HeroSp",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
+			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
 		{ "LobbyGuildBattle", new[] { "HNode" } },
 	};
 
