@@ -232,7 +232,8 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopupInfo2/Before/EquipBtn");
 		Assert.True(Until(() => Managers.I.UserInfo.Gold == 500), "" + Engine.LastException);
 		Assert.Equal(new[] { 0, 2003 }, new[] { Managers.I.UserInfo.EvolutionStoneBlue, Account().Heroes.Last().MobIndex });
-		Assert.Equal(Account().Heroes.Last().MobAccountID, Account().Decks[0][0].Slots[0]);
+		// The client takes the hero out of its team before it evolves (UIPopupInfo2), and the server's team agrees.
+		Assert.Equal(new[] { -1, -1 }, new[] { Account().Decks[0][0].Slots[0], Managers.I.UserInfo.GetTeamInfo(0, 0).GetSlot(0) });
 	}
 
 	const string Items = "UI/UIChild/UIItemList/";
