@@ -136,17 +136,17 @@ public class UITitleLoading : MonoBehaviour
         StartCoroutine(StartLoading());
     }
 
-    // The loading flow: the server addresses, the server status (which goes on to the data tables), then
-    // the language texts once the tables are in.
+    // The loading flow: the options (which the tables' loading reads), the server addresses, the server
+    // status (which goes on to the data tables), then the language texts once the tables are in.
     IEnumerator StartLoading()
     {
+        SingletonMono<Managers>.I.Initialize2nd();
         yield return StartCoroutine(gameObject.AddComponent<QualavioManager>().CheckQualavio());
         while (!CFunc.isConnecting)
             yield return null;
         SingletonMono<Managers>.I.Web.CheckServerStatus();
         while (!SingletonMono<Managers>.I.ReadData.LoadedStep1)
             yield return null;
-        SingletonMono<Managers>.I.Initialize2nd();
         LangData.Init(CFunc.GetOption().gameOption.Language);
     }
 
