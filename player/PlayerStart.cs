@@ -114,6 +114,8 @@ public static class PlayerStart
 		{
 			case "click":
 				if (go == null) { o.WriteLine("no object " + w[1]); break; }
+				// A click comes in a frame's update, after the frame has started what became active.
+				Engine.RunStarts();
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);

@@ -92,10 +92,8 @@ namespace UnityEngine
 			LoadPendingScene();
 			s_unscaled += Step;
 			s_time += Step * s_timeScale;
-			s_behaviours.RemoveAll(b => b.m_destroyed);
+			RunStarts();
 			MonoBehaviour[] bs = s_behaviours.ToArray();
-			foreach (MonoBehaviour b in bs)
-				if (!b.m_started && !b.m_destroyed && b.isActiveAndEnabled) { b.m_started = true; Call(b, "Start"); }
 			if (s_timeScale > 0)
 			{
 				Each(bs, "FixedUpdate");
@@ -111,6 +109,14 @@ namespace UnityEngine
 			RunCoroutines(Phase.End);
 			RunDestroys();
 			LoadPendingScene();
+		}
+		// Start for the behaviours that became active since; a frame runs them before its updates, and so before
+		// the input its updates deliver.
+		public static void RunStarts()
+		{
+			s_behaviours.RemoveAll(b => b.m_destroyed);
+			foreach (MonoBehaviour b in s_behaviours.ToArray())
+				if (!b.m_started && !b.m_destroyed && b.isActiveAndEnabled) { b.m_started = true; Call(b, "Start"); }
 		}
 		static void Each(MonoBehaviour[] bs, string msg)
 		{

@@ -70,7 +70,6 @@ public sealed class ServerFixture : IAsyncLifetime
 		Assert.True(Until(() => UIOpening.GetActive()));
 		Click("UI/UIChild/UIOpening/SkipBtn");
 		Assert.True(Until(() => UIStartSetting.GetActive()));
-		Engine.Frame(); // its Start, which finds its buttons
 		Click(Setting + "Nation/Nation1");
 		Click(Setting + "Bottom/NextBtn");
 		Click(Setting + "Master/Master0");
