@@ -24,9 +24,9 @@ public static class PlayerStart
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		{ "Village", new[] { "InfoValue", "3DUI" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
-		// (CameraEvent); the field turns about the x axis
-		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
-		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
+		// (CameraEvent); the field turns about the x axis (ZoneSetting) under the party (Road/PNode, at the
+		// origin), its battle triggers on a circle of radius 10, one every 20 degrees, so that the turning brings
+		// them to the party one by one; the heroes' spawn points (ZoneSetting.HeroSp).
 		{ "BattleZone", new[] { "Main Camera+CameraEvent", "ZoneSetting@0,-10,0",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider",
