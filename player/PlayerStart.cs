@@ -24,9 +24,10 @@ public static class PlayerStart
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		// Npcs: the quest givers of NpcImageData (named as its Name); the camera moves to them (CameraEventVillage).
 		{ "Village", new[] { "InfoValue", "3DUI", "Npcs/Npc_Name_1", "Main Camera+CameraEventVillage", "Main Camera+Animation" } },
-		// A stage's battle field (DungeonData Mapimage "BattleZone"): the field turns about the x axis
-		// (ZoneSetting) under the party (Road/PNode, at the origin), its battle triggers on a circle of radius
-		// 10, one every 20 degrees, so that the turning brings them to the party one by one.
+		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
+		// (CameraEvent); the field turns about the x axis (ZoneSetting) under the party (Road/PNode, at the
+		// origin), its battle triggers on a circle of radius 10, one every 20 degrees, so that the turning brings
+		// them to the party one by one; the heroes' spawn points (ZoneSetting.HeroSp).
 		{ "BattleZone", new[] { "Main Camera+CameraEvent", "ZoneSetting@0,-10,0",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_01@0,9.397,3.42:BattleTrigger+BoxCollider",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/trigger_00_02@0,7.66,6.428:BattleTrigger+BoxCollider",
@@ -35,7 +36,26 @@ public static class PlayerStart
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
 		{ "LobbyGuildBattle", new[] { "HNode" } },
+		// A duel's field (UIPvpStart: "pvp_00" to "pvp_05").
+		{ "pvp_00", PvpField("pvp_00") }, { "pvp_01", PvpField("pvp_01") }, { "pvp_02", PvpField("pvp_02") },
+		{ "pvp_03", PvpField("pvp_03") }, { "pvp_04", PvpField("pvp_04") }, { "pvp_05", PvpField("pvp_05") },
 	};
+
+	// A duel's field: under ZoneSetting its ground's spawn points (MapManager), the heroes' spawn_00-03
+	// (ZoneSetting.HeroSp) and centre facing the rival's team (spawn_04-07) and the rival (spawn_09) four
+	// units away, the next rival behind it (spawn_10).
+	static string[] PvpField(string map)
+	{
+		string sp = "ZoneSetting/" + map + "_00/" + map + "_00_data/SP_Dummy_00_01/spawn_point/spawn_";
+		List<string> e = new List<string> { "Main Camera+CameraEvent", "ZoneSetting" };
+		for (int i = 0; i < 4; i++)
+		{
+			e.Add(sp + "0" + i + "@" + (i - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0,-2>ZoneSetting.HeroSp");
+			e.Add(sp + "0" + (i + 4) + "@" + (i - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0,2");
+		}
+		e.AddRange(new[] { sp + "center@0,0,-2", sp + "09@0,0,3", sp + "10@0,0,4" });
+		return e.ToArray();
+	}
 
 	// Points the client at the servers of the settings, the way the build's settings would.
 	public static void ApplySettings(GameSettings s)
@@ -114,6 +134,8 @@ public static class PlayerStart
 		{
 			case "click":
 				if (go == null) { o.WriteLine("no object " + w[1]); break; }
+				// A click comes in a frame's update, after the frame has started what became active.
+				Engine.RunStarts();
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);

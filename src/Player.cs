@@ -62,7 +62,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// The master leads a dungeon's zones: when the party has met a zone's enemies (BattleReady) it
     /// calls its heroes onto their spawn points, the battle begins (and the camera is released) once all
-    /// have appeared, and when
+    /// have appeared (the heroes' buttons open on the party's turn), and when
     /// a zone that is not the last is cleared the heroes go back and the party runs on.
     /// </summary>
     void Update()
@@ -85,6 +85,8 @@ public class Player : MonoBehaviour
                 _isCalling = false;
                 CFunc.isCameraAni = false;
                 CFunc.eGameMode = EUtil.GameMode.Battle;
+                if (SingletonMono<Managers>.I.Battle.IsHeroTurnCheck)
+                    mob.ReSettingHeroBattle(true);
             }
         }
         else if (CFunc.eGameMode == EUtil.GameMode.Battle && mob.NowBattleEnemyList.Count == 0 && !CFunc.CheckZoneClear())
@@ -92,6 +94,30 @@ public class Player : MonoBehaviour
             mob.HeroNotVisible();
             CFunc.eGameMode = EUtil.GameMode.Run;
         }
+    }
+
+    /// <summary>
+    /// The rival's call (the event of its "Call" clip) in a duel or a guild battle: the rival's
+    /// team of this round (from OtherUserInfoData) appears, and the player's own team of the same
+    /// number when it is not out yet; the battle begins once all the heroes have appeared.
+    /// </summary>
+    public void firecall()
+    {
+        EUtil.BattleType type = SingletonMono<Managers>.I.Battle.MainBattleType;
+        if (_playerType == EUtil.PlayerType.Rival && (type == EUtil.BattleType.Pvp || type == EUtil.BattleType.GuildBattle))
+            StartCoroutine(CallRound());
+    }
+
+    IEnumerator CallRound()
+    {
+        MobManager mob = SingletonMono<Managers>.I.Mob;
+        yield return StartCoroutine(SingletonMono<Managers>.I.Map.PvpEnemyMonsterSetting(SingletonMono<Managers>.I.Battle.CurrnetRound));
+        if (mob.HeroList.Count == 0)
+            mob.MyMonsterSetting(CFunc.GetOption().BattleDeck, SingletonMono<Managers>.I.Battle.CurrnetRound);
+        mob.HeroVisible();
+        while (!mob.BattleReadyCheck())
+            yield return null;
+        CFunc.eGameMode = EUtil.GameMode.Battle;
     }
 
     public void SetAni(string szAni)

@@ -17,14 +17,18 @@ namespace GameServer
 			Table["rewardtimebonus_last"] = RewardTimeBonusLast;
 			// WebManager.RecvMyInfo: arg [AccountID]; the likes the account has been given.
 			Table["likecount"] = (r, a) => new JsonObject { ["e"] = 0, ["likecount"] = a.LikeCount };
-			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["rewardachievement"] = RewardAchievement;
 			Table["otherdeckinfo"] = OtherDeckInfo;
 			Table["tutorial_herolevelup"] = TutorialHeroLevelup;
-			// userinfo also carries the missions' progress (and counts the day's login mission).
+			// userinfo also carries the missions' progress (the daily ones begin again each day; the day's login counts).
 			Func<Request, Account, JsonObject> userInfo = Table["userinfo"];
 			Table["userinfo"] = (r, a) =>
 			{
+				if (a.MissionDay < DateTime.Today)
+				{
+					a.MissionDay = DateTime.Today;
+					foreach (XElement row in Rows(r, "AchievementData", "Category", DailyMissions)) { a.Missions.Remove(Num(row, "Index")); }
+				}
 				a.Mission(LoginMission).Count = 1;
 				bool gift = Attend(r, a);
 				JsonObject o = userInfo(r, a);
@@ -34,6 +38,7 @@ namespace GameServer
 				o["AchievementInfo"] = list;
 				return o;
 			};
+			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
 			Table["cleartutorial"] = (r, a) => { if (!a.Tutorials.Contains(r.Int(1))) { a.Tutorials.Add(r.Int(1)); } return new JsonObject { ["e"] = 0 }; };
 		}
 
@@ -135,7 +140,7 @@ namespace GameServer
 				["e"] = 0, ["type"] = r.Int(2),
 				["userinfo"] = new JsonArray(new JsonObject
 				{
-					["AccountID"] = t.AccountID, ["NickName"] = t.NickName, ["Nation"] = t.Nation, ["DuelScore"] = 0, ["Tier"] = 1,
+					["AccountID"] = t.AccountID, ["NickName"] = t.NickName, ["Nation"] = t.Nation, ["DuelScore"] = t.DuelScore, ["Tier"] = 1,
 					["SelectMasterIndex"] = t.MasterIndex, ["UserLevel"] = t.UserLevel, ["ReputationPoint"] = 0, ["LikeCount"] = t.LikeCount,
 				}),
 				["guildinfo"] = new JsonArray(guild),
@@ -214,6 +219,8 @@ namespace GameServer
 
 		static XElement Row(Request r, string table, int index) { return Rows(r, table, "Index", index.ToString()).FirstOrDefault(); }
 
+		/// <summary>EUtil.AssignCategory.Day.</summary>
+		const string DailyMissions = "1";
 		/// <summary>EUtil.AchieveType.ALL_CLEAR.</summary>
 		const int AllClear = 1;
 		/// <summary>EUtil.RewardType values the replies use.</summary>
@@ -236,6 +243,7 @@ namespace GameServer
 		/// <summary>Missions (AchievementData) by Index: progress and whether their reward was taken.</summary>
 		public sealed class MissionState { public int Count; public bool Rewarded; }
 		public SortedDictionary<int, MissionState> Missions = new SortedDictionary<int, MissionState>();
+		public DateTime MissionDay;
 		public MissionState Mission(int index)
 		{
 			if (!Missions.TryGetValue(index, out MissionState m)) { Missions[index] = m = new MissionState(); }

@@ -1,0 +1,88 @@
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+// Issue 18: duels (PV1-PV9) and the duel ranking (RK1), from the Village's duel button (level 12).
+public class PvpTests : IClassFixture<ServerFixture>
+{
+	const string Hall = "UI/UIChild/UIPvpBattle/";
+	readonly ServerFixture f;
+	public PvpTests(ServerFixture f) { this.f = f; }
+
+	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	Account Account(string nick) { return f.Host.State.Accounts.Values.First(a => a.NickName == nick); }
+
+	// A new player of level 12 in the duel hall.
+	Account ToHall(string nick, int jalsanix = 0)
+	{
+		f.NewPlayerInVillage(nick, 12, 0, jalsanix);
+		ServerFixture.Click("UI/Village/btns/PvpBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		return Account(nick);
+	}
+
+	[Fact]
+	public void DuelHallShowsTheAccountsDuelStateAndTheWeeklyRewards()
+	{
+		ToHall("Hall1");
+		Assert.Equal("0 wins 0 losses (0 in a row)", Label(Hall + "Top/MyInfo/Score"));
+		Assert.Equal("Leagues : --", Label(Hall + "Top/MyInfo/Ranking"));
+		ServerFixture.Click(Hall + "Top/Menu/AIRanking");
+		Assert.Equal("Start (5 left)", Label(Hall + "BottomBtn/StartBtn/Label"));
+		Assert.Equal("Win: +20 points", Label(Hall + "Top/Menu/AIRanking/Point"));
+		ServerFixture.Click(Hall + "Top/MyInfo/RewardInfo");
+		Assert.True(ServerFixture.Until(() => UIPvpRewardPopup.GetActive()));
+		Engine.Frame();
+		Assert.Equal("th 2 ~ th 10", Label("UI/UIChild/UIPvpRewardPopup/ScrollViewPanel/Grid/1/Label"));
+		Assert.Equal("100", Label("UI/UIChild/UIPvpRewardPopup/ScrollViewPanel/Grid/1/Jalsanix/Label"));
+		Assert.Equal("50%", Label("UI/UIChild/UIPvpRewardPopup/ScrollViewPanel/Grid/2/Label"));
+		ServerFixture.Click("UI/UIChild/UIPvpRewardPopup/CloseBtn");
+		Assert.False(UIPvpRewardPopup.GetActive());
+	}
+
+	// The account's four heroes spread over the three teams of deck 0 (a duel needs every team).
+	static void ThreeTeams(Account a)
+	{
+		int[] h = a.Heroes.Select(x => x.MobAccountID).ToArray();
+		int[][] teams = { new[] { h[0], h[1], -1, -1 }, new[] { h[2], -1, -1, -1 }, new[] { h[3], -1, -1, -1 } };
+		for (int t = 0; t < 3; t++) { teams[t].CopyTo(a.Decks[0][t].Slots, 0); a.Decks[0][t].Leader = teams[t][0]; }
+	}
+
+	[Fact]
+	public void DuelAgainstAnotherAccountsDeckIsFoughtAndScored()
+	{
+		f.NewPlayerInVillage("Rival2", 12);
+		ThreeTeams(Account("Rival2"));
+		Account a = ToHall("Duel2");
+		ThreeTeams(a);
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/PvpBtn") != null));
+		ServerFixture.Click("UI/Village/btns/PvpBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click(Hall + "Top/Menu/AIRanking");
+		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpAISelect.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("Lv.12 Rival2", Label("UI/UIChild/UIPvpAISelect/Target1/Level"));
+		ServerFixture.Click("UI/UIChild/UIPvpAISelect/Target1");
+		Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
+		Assert.Equal(4, a.DuelTickets);
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_") && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), Application.loadedLevelName + " " + CFunc.eGameMode + " " + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
+		Assert.Equal(1, a.DuelTotal);
+		// Lost two rounds of three: the loss's coins (EtcData LoseDC_Normal), the score no lower than 0.
+		Assert.Equal(new[] { 0, 0, 3 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
+		Engine.Frame();
+		Assert.Equal("3", Label("UI/UIChild/UIPvpResult/Info/DuelCoin"));
+		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && UIPvpBattle.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("0 wins 1 losses (0 in a row)", Label(Hall + "Top/MyInfo/Score"));
+	}
+}
