@@ -24,6 +24,7 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Engine.Frame();
 		ServerFixture.Click("UI/UIChild/UIResult/Bottom/villageBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/BossBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
 		foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; }
