@@ -36,6 +36,9 @@ public static class PlayerStart
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
 		{ "LobbyGuildBattle", new[] { "HNode" } },
+		// The raid boss's field (BossRaidManager.StartBossRaid): the camera with its clips' events (CameraEvent),
+		// the heroes' points (MobManager).
+		{ "ground_boss", new[] { "Main Camera+CameraEvent", "ground_boss_Character_point" } },
 		// A duel's field (UIPvpStart: "pvp_00" to "pvp_05").
 		{ "pvp_00", PvpField("pvp_00") }, { "pvp_01", PvpField("pvp_01") }, { "pvp_02", PvpField("pvp_02") },
 		{ "pvp_03", PvpField("pvp_03") }, { "pvp_04", PvpField("pvp_04") }, { "pvp_05", PvpField("pvp_05") },

@@ -18,6 +18,30 @@ namespace GameServer
 		{
 			Table["bossraidlist"] = BossRaidList;
 			Table["findbossraid"] = FindBossRaid;
+			Table["hitbossraid"] = HitBossRaid;
+		}
+
+		/// <summary>arg [AccountID, OwnerAccountID, BossRaidIndex, damage]: a hit on a boss, the account's first on
+		/// it free and each further one for EtcData RaidBossEnterCost gems; the damage comes off its hit points.
+		/// RemainHitPoint + HitPoint is what the boss had before the hit (RecvHitBossRaid adds them back).</summary>
+		static JsonObject HitBossRaid(Request r, Account a)
+		{
+			RaidBoss b = r.State.Bosses.Find(x => x.Index == r.Int(2) && x.Owner == r.Int(1));
+			if (b == null || b.RemainHP <= 0 || b.RemainSec() <= 0) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			int cost = b.Hits(a.AccountID) == 0 ? 0 : Etc(r, "RaidBossEnterCost");
+			if (a.Jalsanix < cost) { return new JsonObject { ["e"] = ErrNoJalsanix }; }
+			a.Jalsanix -= cost;
+			int before = b.RemainHP, hit = Math.Min(before, (int)Math.Max(0, r.Long(3)));
+			b.RemainHP -= hit;
+			b.HitCounts[a.AccountID] = b.Hits(a.AccountID) + 1;
+			long done;
+			b.Damage.TryGetValue(a.AccountID, out done);
+			b.Damage[a.AccountID] = done + hit;
+			return new JsonObject
+			{
+				["e"] = 0, ["RewardList"] = new JsonArray(), ["ChangeList"] = new JsonArray(),
+				["Info"] = new JsonObject { ["Jalsanix"] = a.Jalsanix, ["SpendJalsanix"] = cost, ["BossRaidIndex"] = b.Index, ["RemainHitPoint"] = before - hit, ["HitPoint"] = hit, ["GetRaidCoin"] = 0 },
+			};
 		}
 
 		/// <summary>arg [AccountID], sent on leaving a dungeon with no boss about: the account's boss, which

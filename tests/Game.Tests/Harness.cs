@@ -45,7 +45,7 @@ public sealed class ServerFixture : IAsyncLifetime
 	// hand) start over.
 	public void Boot()
 	{
-		CFunc.coinRewardAtPatch = 0;
+		CFunc.coinRewardAtPatch = 0; CFunc.eBossRaidState = EUtil.BossRaidState.None;
 		MobData.Delete(); MasterData.Delete(); UserLevelupData.Delete(); PieceDungeonData.Delete(); DailyDungeonData.Delete(); TutorialData.Delete(); AchievementData.Delete(); EventBannerData.BannerInfos.Clear();
 		PlayerStart.Boot(Settings);
 	}

@@ -44,4 +44,32 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.Equal("Lv.10 Orc Chief", Label("UI/UIChild/UIBossRaid/UIBossRaidListItem/title"));
 		Assert.Equal(b.TotalHP + " / " + b.TotalHP, Label("UI/UIChild/UIBossRaid/UIBossRaidListItem/hpbarcnt"));
 	}
+
+	// In its owner's time (the last RaidBossTimeStep2 seconds) the boss is fought on the raid field, the
+	// damage done taken off its hit points (hitbossraid).
+	[Fact]
+	public void BossIsHitInItsOwnersTime()
+	{
+		Account a = WithBoss("Hitter");
+		RaidBoss b = f.Host.State.BossOf(a);
+		b.Ends = System.DateTime.Now.AddSeconds(600);
+		ServerFixture.Click("UI/Village/btns/BossBtn");
+		// The list brings the boss's time left; in its owner's time the list is opened again.
+		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive() && CFunc.eBossRaidState == EUtil.BossRaidState.MyBattle), "" + CFunc.eBossRaidState + Engine.LastException);
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.True(ServerFixture.Until(() => !UIBossRaid.GetActive()));
+		ServerFixture.Click("UI/Village/btns/BossBtn");
+		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive()));
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIBossRaid/UIBossRaidListItem/battleBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "ground_boss", 60f), Application.loadedLevelName + Engine.LastException);
+		long damage = b.Damage[a.AccountID];
+		Assert.True(damage > 0);
+		Assert.Equal(b.TotalHP - damage, b.RemainHP);
+		Assert.True(ServerFixture.Until(() => UIBossRaidResult.GetActive(), 240f), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.StartsWith("DAMAGE : " + damage + "(", Label("UI/UIChild/UIBossRaidResult/ResultMy/Damage/Text"));
+		ServerFixture.Click("UI/UIChild/UIBossRaidResult/Bottom/GoVillageBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/BossBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
+	}
 }
