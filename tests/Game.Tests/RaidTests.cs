@@ -45,14 +45,11 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.Equal(b.TotalHP + " / " + b.TotalHP, Label("UI/UIChild/UIBossRaid/UIBossRaidListItem/hpbarcnt"));
 	}
 
-	// In its owner's time (the last RaidBossTimeStep2 seconds) the boss is fought on the raid field, the
-	// damage done taken off its hit points (hitbossraid).
-	[Fact]
-	public void BossIsHitInItsOwnersTime()
+	// The boss of a new player of level 10, in its owner's time, its raid list open.
+	Account InOwnersTime(string nick)
 	{
-		Account a = WithBoss("Hitter");
-		RaidBoss b = f.Host.State.BossOf(a);
-		b.Ends = System.DateTime.Now.AddSeconds(600);
+		Account a = WithBoss(nick);
+		f.Host.State.BossOf(a).Ends = System.DateTime.Now.AddSeconds(600);
 		ServerFixture.Click("UI/Village/btns/BossBtn");
 		// The list brings the boss's time left; in its owner's time the list is opened again.
 		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive() && CFunc.eBossRaidState == EUtil.BossRaidState.MyBattle), "" + CFunc.eBossRaidState + Engine.LastException);
@@ -61,6 +58,16 @@ public class RaidTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/Village/btns/BossBtn");
 		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive()));
 		Engine.Frame();
+		return a;
+	}
+
+	// In its owner's time (the last RaidBossTimeStep2 seconds) the boss is fought on the raid field, the
+	// damage done taken off its hit points (hitbossraid).
+	[Fact]
+	public void BossIsHitInItsOwnersTime()
+	{
+		Account a = InOwnersTime("Hitter");
+		RaidBoss b = f.Host.State.BossOf(a);
 		ServerFixture.Click("UI/UIChild/UIBossRaid/UIBossRaidListItem/battleBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "ground_boss", 60f), Application.loadedLevelName + Engine.LastException);
 		long damage = b.Damage[a.AccountID];
@@ -71,5 +78,22 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.StartsWith("DAMAGE : " + damage + "(", Label("UI/UIChild/UIBossRaidResult/ResultMy/Damage/Text"));
 		ServerFixture.Click("UI/UIChild/UIBossRaidResult/Bottom/GoVillageBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/BossBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
+	}
+
+	// A second hit costs gems: without them the player is sent to the shop, the boss untouched.
+	[Fact]
+	public void SecondHitWithoutGemsIsRefused()
+	{
+		Account a = InOwnersTime("PoorHitter");
+		RaidBoss b = f.Host.State.BossOf(a);
+		b.HitCounts[a.AccountID] = 1;
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.True(ServerFixture.Until(() => !UIBossRaid.GetActive()));
+		ServerFixture.Click("UI/Village/btns/BossBtn");
+		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive() && Managers.I.UserInfo.JoinCount == 1));
+		ServerFixture.Click("UI/UIChild/UIBossRaid/UIBossRaidListItem/battleBtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == LangData.Get("Text_474")));
+		Assert.Equal(b.TotalHP, b.RemainHP);
+		Assert.Equal("Village", Application.loadedLevelName);
 	}
 }
