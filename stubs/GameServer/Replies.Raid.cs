@@ -19,6 +19,22 @@ namespace GameServer
 			Table["bossraidlist"] = BossRaidList;
 			Table["findbossraid"] = FindBossRaid;
 			Table["hitbossraid"] = HitBossRaid;
+			Table["bossraidjoinuser"] = BossRaidJoinUser;
+		}
+
+		/// <summary>arg [AccountID, OwnerAccountID, BossRaidIndex]: the accounts that hit the boss, the most damage
+		/// first.</summary>
+		static JsonObject BossRaidJoinUser(Request r, Account a)
+		{
+			RaidBoss b = r.State.Bosses.Find(x => x.Index == r.Int(2) && x.Owner == r.Int(1));
+			if (b == null) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			JsonArray list = new JsonArray();
+			foreach (KeyValuePair<int, long> d in b.Damage.OrderByDescending(d => d.Value))
+			{
+				Account u = r.State.Accounts[d.Key];
+				list.Add(new JsonObject { ["MasterIndex"] = u.MasterIndex, ["Level"] = u.UserLevel, ["NickName"] = u.NickName, ["TotalHit"] = d.Value });
+			}
+			return new JsonObject { ["e"] = 0, ["TotalBossHP"] = b.TotalHP, ["OwnerAccountID"] = b.Owner, ["BossJoinUserList"] = list };
 		}
 
 		/// <summary>arg [AccountID, OwnerAccountID, BossRaidIndex, damage]: a hit on a boss, the account's first on

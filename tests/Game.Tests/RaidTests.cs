@@ -96,4 +96,26 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.Equal(b.TotalHP, b.RemainHP);
 		Assert.Equal("Village", Application.loadedLevelName);
 	}
+
+	// The boss's participants, the most damage first: its owner and another player who hit it (here by
+	// the GameServer's state, as a second player's hit leaves it).
+	[Fact]
+	public void ParticipantsOfTheBossAreListed()
+	{
+		Account a = WithBoss("Owner");
+		RaidBoss b = f.Host.State.BossOf(a);
+		Account other = new Account { AccountID = 99001, NickName = "Helper", UserLevel = 12, MasterIndex = a.MasterIndex };
+		f.Host.State.Accounts[other.AccountID] = other;
+		b.Damage[a.AccountID] = 30;
+		b.Damage[other.AccountID] = 50;
+		ServerFixture.Click("UI/Village/btns/BossBtn");
+		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIBossRaid/UIBossRaidListItem/fBtn");
+		Assert.True(ServerFixture.Until(() => UIPopupBossRaidUserList.GetActive() && Managers.I.UserInfo.BossRaidUserInfos.Count == 2), "" + Engine.LastException);
+		Assert.Equal("Helper", Managers.I.UserInfo.BossRaidUserInfos[0].NickName);
+		Transform grid = PlayerStart.Find("UI/UIChild/UIPopupBossRaidUserList").GetComponent<UIPopupBossRaidUserList>().pPanel.GetComponentInChildren<UIGrid>().transform;
+		Assert.True(ServerFixture.Until(() => grid.childCount == 10));
+		Assert.Equal("Lv.12 Helper", grid.GetChild(0).Find("name").GetComponent<UILabel>().text);
+		Assert.Equal("Lv.10 Owner", grid.GetChild(1).Find("name").GetComponent<UILabel>().text);
+	}
 }
