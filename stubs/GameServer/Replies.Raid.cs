@@ -20,6 +20,35 @@ namespace GameServer
 			Table["findbossraid"] = FindBossRaid;
 			Table["hitbossraid"] = HitBossRaid;
 			Table["bossraidjoinuser"] = BossRaidJoinUser;
+			Table["rewardbossraid"] = RewardBossRaid;
+		}
+
+		/// <summary>The reward row (Reward_DataClient) of a beaten boss: raid coins.</summary>
+		const string BeatenBossReward = "10007";
+
+		/// <summary>arg [AccountID, BossRaidIndex]: the end of the account's boss, once: a beaten boss pays
+		/// its reward's raid coins (RewardType RaidCoin 9), one that got away nothing; the boss is then gone.</summary>
+		static JsonObject RewardBossRaid(Request r, Account a)
+		{
+			RaidBoss b = r.State.Bosses.Find(x => x.Index == r.Int(1) && (x.Owner == a.AccountID || x.Damage.ContainsKey(a.AccountID)));
+			if (b == null || (b.RemainHP > 0 && b.RemainSec() > 0)) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			if (b.Rewarded.Contains(a.AccountID)) { return new JsonObject { ["e"] = ErrAlreadyTaken }; }
+			b.Rewarded.Add(a.AccountID);
+			bool killed = b.RemainHP <= 0;
+			JsonArray rewards = new JsonArray(), changes = new JsonArray();
+			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == BeatenBossReward);
+			if (killed && prize != null)
+			{
+				int n = int.Parse(prize["Prize0_Values"]);
+				a.RaidCoin += n;
+				rewards.Add(new JsonObject { ["Type"] = 9, ["SubIndex"] = -1, ["Value"] = n, ["ReceiveType"] = 0 });
+				changes.Add(new JsonObject { ["Type"] = 9, ["RaidCoin"] = a.RaidCoin });
+			}
+			return new JsonObject
+			{
+				["e"] = 0, ["RewardList"] = rewards, ["ChangeList"] = changes,
+				["Info"] = new JsonObject { ["BossIndex"] = b.MobIndex, ["BossLevel"] = b.Level, ["IsKill"] = killed ? 1 : 0 },
+			};
 		}
 
 		/// <summary>arg [AccountID, OwnerAccountID, BossRaidIndex]: the accounts that hit the boss, the most damage

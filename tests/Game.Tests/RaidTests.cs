@@ -118,4 +118,23 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.Equal("Lv.12 Helper", grid.GetChild(0).Find("name").GetComponent<UILabel>().text);
 		Assert.Equal("Lv.10 Owner", grid.GetChild(1).Find("name").GetComponent<UILabel>().text);
 	}
+
+	// A beaten boss (its hit points taken, here by the GameServer's state) pays its raid coins, and is gone.
+	[Fact]
+	public void BeatenBossPaysItsRewardAndIsGone()
+	{
+		Account a = WithBoss("Victor");
+		RaidBoss b = f.Host.State.BossOf(a);
+		b.Damage[a.AccountID] = b.TotalHP;
+		b.RemainHP = 0;
+		ServerFixture.Click("UI/Village/btns/BossBtn");
+		Assert.True(ServerFixture.Until(() => UIBossRaid.GetActive() && CFunc.eBossRaidState == EUtil.BossRaidState.Reward));
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIBossRaid/UIBossRaidListItem/battleBtn");
+		Assert.True(ServerFixture.Until(() => UIRewardPopup.GetActive()), "" + Engine.LastException);
+		Assert.Equal(10, a.RaidCoin);
+		Assert.Equal(10, Managers.I.UserInfo.RaidCoin);
+		Assert.Null(f.Host.State.BossOf(a));
+		Assert.Equal(EUtil.BossRaidState.None, CFunc.eBossRaidState);
+	}
 }
