@@ -12,7 +12,7 @@ namespace GameServer
 	public static partial class Replies
 	{
 		/// <summary>The raid boss's MobData row (the stage bosses' orc chief).</summary>
-		public const int RaidBossMob = 4004;
+		public const int RaidBossMob = 14004;
 
 		static partial void AddRaid()
 		{
