@@ -21,6 +21,9 @@ namespace GameServer
 			Table["startpvpmatch_ai"] = StartPvpMatchAI;
 			Table["startpvp_ai"] = StartPvpAI;
 			Table["endpvp_ai"] = EndPvpAI;
+			Table["addpvpcount"] = AddPvpCount;
+			Table["pvpranking"] = PvpRanking;
+			Table["pvprecord"] = PvpRecord;
 		}
 
 		/// <summary>arg [AccountID]: the account's duel state; the season runs to next Monday (the weekly reward).</summary>
@@ -85,6 +88,56 @@ namespace GameServer
 			JsonObject reply = EndDuel(r, a, t, r.Int(2) == 1, "Normal", 1);
 			_ = r.Session.EmitAsync("endpvp", reply);
 			return null;
+		}
+
+		/// <summary>arg [AccountID]: buys a duel ticket for EtcData DuelBattleCountPrice gems, up to LimitBattleCountDuel
+		/// a day (ErrDuelTicketLimit past it, ErrNoJalsanix when the gems are short).</summary>
+		static JsonObject AddPvpCount(Request r, Account a)
+		{
+			int price = Etc(r, "DuelBattleCountPrice");
+			if (a.DuelTicketsBought >= Etc(r, "LimitBattleCountDuel")) { return new JsonObject { ["e"] = ErrDuelTicketLimit }; }
+			if (a.Jalsanix < price) { return new JsonObject { ["e"] = ErrNoJalsanix }; }
+			a.Jalsanix -= price;
+			a.DuelTicketsBought++;
+			a.DuelTickets++;
+			return new JsonObject { ["e"] = 0, ["ChangeInfo"] = new JsonObject { ["CurrentJalsanix"] = a.Jalsanix, ["SpendJalsanix"] = price, ["CurrentPvPCount"] = a.DuelTickets } };
+		}
+
+		/// <summary>arg [AccountID]: the accounts that dueled, the highest duel score first, and those of the
+		/// account's nation.</summary>
+		static JsonObject PvpRanking(Request r, Account a)
+		{
+			List<Account> ranked = r.State.Accounts.Values.Where(o => o.DuelTotal > 0).OrderByDescending(o => o.DuelScore).ToList();
+			return new JsonObject
+			{
+				["e"] = 0,
+				["RankList"] = new JsonArray(ranked.Select(o => (JsonNode)DuelistJson(r, o, new JsonObject())).ToArray()),
+				["NationRankList"] = new JsonArray(ranked.Where(o => o.Nation == a.Nation).Select(o => (JsonNode)DuelistJson(r, o, new JsonObject())).ToArray()),
+			};
+		}
+
+		/// <summary>arg [AccountID]: the account's duels, the latest first, with each opponent as it is now.</summary>
+		static JsonObject PvpRecord(Request r, Account a)
+		{
+			JsonArray list = new JsonArray();
+			foreach (DuelRecord d in a.DuelRecords)
+			{
+				Account t;
+				if (!r.State.Accounts.TryGetValue(d.Target, out t)) { continue; }
+				list.Add(DuelistJson(r, t, new JsonObject { ["DuelType"] = d.Type, ["Result"] = d.Win ? 1 : 0, ["Createtime"] = d.Time, ["TargetAccountID"] = t.AccountID }));
+			}
+			return new JsonObject { ["e"] = 0, ["RecordList"] = list };
+		}
+
+		/// <summary>A duelist's row of the ranking and record lists (with its guild's marks and league).</summary>
+		static JsonObject DuelistJson(Request r, Account o, JsonObject row)
+		{
+			row["AccountID"] = o.AccountID; row["NickName"] = o.NickName; row["UserLevel"] = o.UserLevel; row["SelectMasterIndex"] = o.MasterIndex;
+			row["ReputationPoint"] = 0; row["DuelScore"] = o.DuelScore; row["Nation"] = o.Nation;
+			Guild g;
+			row["IsGuild"] = r.State.Guilds.TryGetValue(o.GuildIndex, out g) ? 1 : 0;
+			if (g != null) { row["MarkA"] = g.MarkA; row["MarkB"] = g.MarkB; row["League"] = g.League; }
+			return row;
 		}
 
 		/// <summary>Records a duel's result for a (type 1 AI, 0 live): the EtcData score and coins of a win or

@@ -13,10 +13,11 @@ public class PvpTests : IClassFixture<ServerFixture>
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
 	Account Account(string nick) { return f.Host.State.Accounts.Values.First(a => a.NickName == nick); }
 
-	// A new player of level 12 in the duel hall.
-	Account ToHall(string nick, int jalsanix = 0)
+	// A new player of level 12 in the duel hall, its account first given what setup sets.
+	Account ToHall(string nick, int jalsanix = 0, System.Action<Account> setup = null)
 	{
 		f.NewPlayerInVillage(nick, 12, 0, jalsanix);
+		if (setup != null) setup(Account(nick));
 		ServerFixture.Click("UI/Village/btns/PvpBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
@@ -84,5 +85,59 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
 		Assert.Equal("0 wins 1 losses (0 in a row)", Label(Hall + "Top/MyInfo/Score"));
+	}
+
+	[Fact]
+	public void RankingListsTheDuelistsByScoreAndTheRecord()
+	{
+		f.NewPlayerInVillage("Rank2", 12);
+		Account other = Account("Rank2");
+		Account a = ToHall("Rank1");
+		other.DuelScore = 50; other.DuelTotal = 1; other.Nation = 2;
+		a.DuelScore = 20; a.DuelTotal = 1;
+		a.DuelRecords.Add(new DuelRecord { Target = other.AccountID, Win = false, Type = 1, Time = "2026-12-14T01:00:00" });
+		ServerFixture.Click(Hall + "Top/MyInfo/RankingInfoBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpRanking.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		const string Row = "UI/UIChild/UIPvpRanking/ScrollView/UIScrollView2ItemIndex:";
+		Assert.Equal(new[] { "Lv.12 Rank2", "50", "Lv.12 Rank1" }, new[] { Label(Row + "0/main/Name"), Label(Row + "0/main/Point/Label"), Label(Row + "1/main/Name") });
+		ServerFixture.Click("UI/UIChild/UIPvpRanking/TabButton/NationlBtn");
+		Assert.Equal("Lv.12 Rank1", Label(Row + "0/main/Name"));
+		ServerFixture.Click("UI/UIChild/UIPvpRanking/TabButton/BattleBtn");
+		Assert.Equal("Lv.12 Rank2", Label(Row + "0/main/Name"));
+		Assert.Equal(1, Managers.I.UserInfo.PvpRecordInfos.Count);
+		Assert.False(Managers.I.UserInfo.PvpRecordInfos[0].IsWin);
+	}
+
+	// No tickets left: the start button offers one for EtcData DuelBattleCountPrice gems.
+	UIPopup StartWithoutTickets(string nick, int jalsanix, int bought)
+	{
+		ToHall(nick, jalsanix, a => { a.DuelTickets = 0; a.DuelTicketsBought = bought; });
+		ServerFixture.Click(Hall + "Top/Menu/AIRanking");
+		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
+		return UIPopup.GetInst();
+	}
+
+	[Fact]
+	public void DuelTicketIsBoughtWithGems()
+	{
+		StartWithoutTickets("Ticket1", 30, 0);
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		Assert.True(ServerFixture.Until(() => Label(Hall + "BottomBtn/StartBtn/Label") == "Start (1 left)"), "" + Engine.LastException);
+		Assert.Equal(new[] { 10, 1, 1 }, new[] { Account("Ticket1").Jalsanix, Account("Ticket1").DuelTickets, Account("Ticket1").DuelTicketsBought });
+		Assert.Equal(10, Managers.I.UserInfo.Jalsanix);
+	}
+
+	[Fact]
+	public void DuelTicketIsNotBoughtShortOfGemsOrPastTheDaysLimit()
+	{
+		StartWithoutTickets("Ticket2", 10, 0);
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		// Short of gems the client asks nothing (it offers the gem shop instead).
+		Engine.Run(2f);
+		Assert.Equal(new[] { 10, 0 }, new[] { Account("Ticket2").Jalsanix, Account("Ticket2").DuelTicketsBought });
+		UIPopup p = StartWithoutTickets("Ticket3", 100, 5);
+		Assert.Equal("No more tickets can be bought today.", p.transform.FindChild("Label2").GetComponent<UILabel>().text);
 	}
 }
