@@ -144,4 +144,20 @@ public class DecksTests : IClassFixture<ServerFixture>
 		Assert.Equal("A deck must keep at least one hero.", UIPopup.GetInst().transform.FindChild("Label2").GetComponent<UILabel>().text);
 		Assert.Equal(start[0], Account("Deck6").Decks[1][0].Slots[0]);
 	}
+
+	// The duel hall's deck buttons pick the battle deck, as the deck screen's tabs do.
+	[Fact]
+	public void DuelHallPicksTheBattleDeck()
+	{
+		f.NewPlayerInVillage("Deck7", 12);
+		ServerFixture.Click("UI/Village/btns/PvpBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		const string Hall = "UI/UIChild/UIPvpBattle/Top/Deck/";
+		// Its Start shows the battle deck: deck 1's button disabled.
+		Assert.True(ServerFixture.Until(() => !Button(Hall + "1DeckBtn").isEnabled));
+		ServerFixture.Click(Hall + "3DeckBtn");
+		Assert.Equal(2, CFunc.GetOption().BattleDeck);
+		Assert.Equal(new[] { true, false }, new[] { Button(Hall + "1DeckBtn").isEnabled, Button(Hall + "3DeckBtn").isEnabled });
+		Assert.False(PlayerStart.Find("UI/UIChild/UIPvpBattle/Top/Deck/Deck/1Team").activeSelf);
+	}
 }
