@@ -269,30 +269,6 @@ namespace GameServer
 		{
 			return RowMaps(r, "DungeonData").Find(s => s["ChapterIndex"] == chapter.ToString() && s["DungeonIndex"] == dungeon.ToString());
 		}
-
-		/// <summary>An EtcData value by its name (0 when the table has no row of it).</summary>
-		static int Etc(Request r, string name)
-		{
-			Dictionary<string, string> row = RowMaps(r, "EtcData").Find(e => e["Index"] == name);
-			return row == null ? 0 : (int)double.Parse(row["Value"], System.Globalization.CultureInfo.InvariantCulture);
-		}
-
-		static readonly Dictionary<string, List<Dictionary<string, string>>> s_tables = new Dictionary<string, List<Dictionary<string, string>>>();
-		/// <summary>The rows of a data/ table (one &lt;body&gt; a row) as name/value pairs, read once.</summary>
-		static List<Dictionary<string, string>> RowMaps(Request r, string table)
-		{
-			string file = Path.Combine(r.State.Settings.DataFolder, table + ".xml");
-			List<Dictionary<string, string>> rows;
-			if (s_tables.TryGetValue(file, out rows)) { return rows; }
-			rows = new List<Dictionary<string, string>>();
-			foreach (XElement body in XDocument.Load(file).Root.Elements("body"))
-			{
-				Dictionary<string, string> row = new Dictionary<string, string>();
-				foreach (XAttribute at in body.Attributes()) { row[at.Name.LocalName] = at.Value; }
-				rows.Add(row);
-			}
-			return s_tables[file] = rows;
-		}
 	}
 
 	public sealed partial class Account

@@ -162,12 +162,6 @@ namespace GameServer
 		static JsonObject GuildOk(string key, JsonObject row) { return new JsonObject { ["e"] = 0, [key] = new JsonArray(row) }; }
 		static JsonObject GuildError(int code) { return new JsonObject { ["e"] = code }; }
 
-		/// <summary>A number of data/EtcData.xml (the rows the client reads too), 0 when missing.</summary>
-		static int EtcValue(GameState s, string key)
-		{
-			XElement row = XDocument.Load(Path.Combine(s.Settings.DataFolder, "EtcData.xml")).Root.Elements("body").FirstOrDefault(b => (string)b.Attribute("Index") == key);
-			return row == null ? 0 : int.Parse((string)row.Attribute("Value"));
-		}
 
 		/// <summary>arg [AccountID]: d = the membership and the season's rounds (RevGuildstate).</summary>
 		static JsonObject GuildStateReply(Request r, Account a)
@@ -270,7 +264,7 @@ namespace GameServer
 		/// player, paid with EtcData's RequireGoldGuildCreation.</summary>
 		static JsonObject CreateGuild(Request r, Account a)
 		{
-			int cost = EtcValue(r.State, "RequireGoldGuildCreation");
+			int cost = Etc(r, "RequireGoldGuildCreation");
 			if (r.State.Guilds.Values.Any(x => x.Name == r.Str(1))) { return GuildError(GuildNameTaken); }
 			if (a.GuildIndex > 0) { return GuildError(AlreadyInGuild); }
 			if (a.Gold < cost) { return GuildError(GuildGoldShort); }

@@ -110,11 +110,10 @@ namespace GameServer
 			}) };
 		}
 
-		/// <summary>arg [AccountID]: ten more hero slots for EtcData's InventoryBuyPrice in jalsanix, up to LimitInventoryCount
-		/// (the client's defaults, 100 and 150, where data/EtcData.xml has no row).</summary>
+		/// <summary>arg [AccountID]: ten more hero slots for EtcData's InventoryBuyPrice in jalsanix, up to LimitInventoryCount.</summary>
 		static JsonObject AddHeroInven(Request r, Account a)
 		{
-			int price = EtcValue(r, "InventoryBuyPrice", 100), limit = EtcValue(r, "LimitInventoryCount", 150);
+			int price = Etc(r, "InventoryBuyPrice"), limit = Etc(r, "LimitInventoryCount");
 			if (a.HeroInvenCount >= limit) { return new JsonObject { ["e"] = InvenFull }; }
 			if (a.Jalsanix < price) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Jalsanix -= price;
@@ -249,7 +248,7 @@ namespace GameServer
 		static JsonObject UnequipHeroItem(Request r, Account a)
 		{
 			Hero h = a.Hero(r.Int(1));
-			int pos = r.Int(2), cost = EtcValue(r, "UnequipCost", 0);
+			int pos = r.Int(2), cost = Etc(r, "UnequipCost");
 			if (h == null || pos < 0 || pos > 2 || h.Equip[pos] != r.Int(3)) { return new JsonObject { ["e"] = NoSuchHero }; }
 			if (a.Jalsanix < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			a.Jalsanix -= cost;
@@ -278,7 +277,7 @@ namespace GameServer
 			int pos = r.Int(2);
 			if (s == null || pos < 0 || pos > 4) { return new JsonObject { ["e"] = NoSuchHero }; }
 			bool unique = pos < 2;
-			int cost = EtcValue(r, unique ? "EquipUniqueOptionCost" : "EquipNormalOptionCost", 0);
+			int cost = Etc(r, unique ? "EquipUniqueOptionCost" : "EquipNormalOptionCost");
 			if ((unique ? a.Jalsanix : a.Gold) < cost) { return new JsonObject { ["e"] = NotEnoughMoney }; }
 			List<int> kind = Rows(r, "Equipment_AbilitySet", "Rarity", unique ? "1" : "0").Select(x => Num(x, "Index")).ToList();
 			if (kind.Count == 0) { return new JsonObject { ["e"] = NotEnoughMaterial }; }
@@ -289,11 +288,6 @@ namespace GameServer
 				["e"] = 0, ["AssetType"] = unique ? 1 : 0, ["CurrentAsset"] = unique ? a.Jalsanix : a.Gold,
 				["AfterAbilitySetIndex"] = s.Abilities[pos], ["SerialNumber"] = s.SerialNumber, ["OptionPosition"] = pos,
 			};
-		}
-		static int EtcValue(Request r, string name, int otherwise)
-		{
-			XElement row = Rows(r, "EtcData", "Index", name).FirstOrDefault();
-			return row == null ? otherwise : Num(row, "Value");
 		}
 	}
 

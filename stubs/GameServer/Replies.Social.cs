@@ -308,22 +308,6 @@ namespace GameServer
 		{
 			a.Post(this, new Mail { PostType = 3, Text = "Welcome", Note = "Welcome to the village! Here is some gold to start with.", Type = 1, Value = 500 });
 		}
-		readonly Dictionary<string, int> etc = new Dictionary<string, int>();
-
-		/// <summary>A value of data/EtcData.xml (the table the client reads), 0 when it has no such row.</summary>
-		public int Etc(string key)
-		{
-			if (etc.Count == 0)
-			{
-				foreach (XElement row in XDocument.Load(Path.Combine(Settings.DataFolder, "EtcData.xml")).Root.Elements("body"))
-				{
-					int v;
-					if (int.TryParse((string)row.Attribute("Value"), out v)) { etc[(string)row.Attribute("Index")] = v; }
-				}
-			}
-			int value;
-			return etc.TryGetValue(key, out value) ? value : 0;
-		}
 	}
 
 	public sealed partial class Account

@@ -50,10 +50,15 @@ namespace GameServer
 		/// <summary>The rows of data/&lt;table&gt;.xml whose attribute key is value (all rows when key is null).</summary>
 		static IEnumerable<XElement> Rows(Request r, string table, string key = null, string value = null)
 		{
-			return XDocument.Load(Path.Combine(r.State.Settings.DataFolder, table + ".xml")).Root.Elements("body")
-				.Where(b => key == null || (string)b.Attribute(key) == value);
+			return r.State.Table(table).Where(b => key == null || (string)b.Attribute(key) == value);
+		}
+		/// <summary>The same rows as name/value pairs.</summary>
+		static List<Dictionary<string, string>> RowMaps(Request r, string table)
+		{
+			return Rows(r, table).Select(b => b.Attributes().ToDictionary(at => at.Name.LocalName, at => at.Value)).ToList();
 		}
 		static int Num(XElement row, string attr) { return row == null ? 0 : int.Parse((string)row.Attribute(attr)); }
+		static int Etc(Request r, string name) { return r.State.Etc(name); }
 
 		/// <summary>Heroes a new master starts with (MobData rows of data/), all in team 0 of deck 0.</summary>
 		public static readonly int[] StartingHeroes = { 101, 102, 103, 104 };
@@ -200,6 +205,22 @@ namespace GameServer
 		public int NextMobAccountID = 1;
 		/// <summary>The GameServer's settings (the progress a new account begins with).</summary>
 		public GameSettings Settings = new GameSettings();
+
+		readonly Dictionary<string, List<XElement>> tables = new Dictionary<string, List<XElement>>();
+		/// <summary>The rows of data/&lt;table&gt;.xml, the tables the client reads (one &lt;body&gt; a row), read once.</summary>
+		public List<XElement> Table(string table)
+		{
+			List<XElement> rows;
+			if (!tables.TryGetValue(table, out rows)) { tables[table] = rows = XDocument.Load(Path.Combine(Settings.DataFolder, table + ".xml")).Root.Elements("body").ToList(); }
+			return rows;
+		}
+
+		/// <summary>An EtcData value by its name (0 when the table has no row of it).</summary>
+		public int Etc(string name)
+		{
+			XElement row = Table("EtcData").FirstOrDefault(b => (string)b.Attribute("Index") == name);
+			return row == null ? 0 : (int)double.Parse((string)row.Attribute("Value"), System.Globalization.CultureInfo.InvariantCulture);
+		}
 
 		/// <summary>The account of userID (a guest's device ID), made at its first userlogin with the settings'
 		/// level and money; from level 2 on its tutorials count as cleared.</summary>
