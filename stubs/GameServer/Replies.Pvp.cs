@@ -24,6 +24,15 @@ namespace GameServer
 			Table["addpvpcount"] = AddPvpCount;
 			Table["pvpranking"] = PvpRanking;
 			Table["pvprecord"] = PvpRecord;
+			Table["startpvpmatch"] = StartPvpMatch;
+			Table["cancelpvpmatch"] = CancelPvpMatch;
+			Table["pvpaction"] = (r, a) => { ToOther(r, a, "pvpaction", new JsonObject { ["e"] = 0, ["actiondata"] = r.arg[0].DeepClone() }); return null; };
+			// The side whose rival let its turn run out: the rival is told (RecvPvpTurnWaitLose ends its duel).
+			Table["pvpturnsync"] = (r, a) => { ToOther(r, a, "pvpturnsync", new JsonObject { ["e"] = 0 }); return null; };
+			Table["pvpchatting_type"] = (r, a) => { ToOther(r, a, "pvpchatting_type", new JsonObject { ["e"] = 0, ["Type"] = r.Int(2) }); return null; };
+			Table["pvpgiveup"] = (r, a) => ToRoom(r, a, "pvpgiveup", new JsonObject { ["e"] = 0, ["AccountID"] = a.AccountID });
+			Table["leavepvproom"] = LeavePvpRoom;
+			Table["endpvp"] = EndPvp;
 		}
 
 		/// <summary>arg [AccountID]: the account's duel state; the season runs to next Monday (the weekly reward).</summary>
@@ -140,6 +149,86 @@ namespace GameServer
 			return row;
 		}
 
+		/// <summary>arg [AccountID, deck]: waits for a live duel (ErrNoDuelTicket without a ticket); with another
+		/// account waiting, the two are paired: each spends a ticket and both get startpvp, the one who waited first
+		/// taking the first turn.</summary>
+		static JsonObject StartPvpMatch(Request r, Account a)
+		{
+			if (a.DuelTickets <= 0) { return new JsonObject { ["e"] = ErrNoDuelTicket }; }
+			GameState st = r.State;
+			st.DuelQueue.RemoveAll(w => w.Account == a);
+			_ = r.Session.EmitAsync("startpvpmatch", new JsonObject { ["e"] = 0 });
+			if (st.DuelQueue.Count == 0)
+			{
+				st.DuelQueue.Add(new DuelRoom { Account = a, Deck = r.Int(1) });
+				return null;
+			}
+			DuelRoom room = st.DuelQueue[0];
+			st.DuelQueue.RemoveAt(0);
+			room.Other = a;
+			room.OtherDeck = r.Int(1);
+			st.DuelRooms[room.Account.AccountID] = st.DuelRooms[a.AccountID] = room;
+			room.Account.DuelTickets--;
+			a.DuelTickets--;
+			JsonObject info = new JsonObject
+			{
+				["First"] = room.Account.AccountID, ["MapNumber"] = 0, ["AccountIDA"] = room.Account.AccountID, ["AccountIDB"] = a.AccountID,
+				["SelectDeckA"] = room.Deck, ["SelectDeckB"] = room.OtherDeck, ["IsDoubleGameA"] = 0, ["IsDoubleGameB"] = 0,
+			};
+			ToRoom(r, a, "startpvp", new JsonObject { ["e"] = 0, ["PvPInfo"] = info });
+			return null;
+		}
+
+		/// <summary>arg [AccountID]: leaves the wait for a live duel.</summary>
+		static JsonObject CancelPvpMatch(Request r, Account a)
+		{
+			r.State.DuelQueue.RemoveAll(w => w.Account == a);
+			return new JsonObject { ["e"] = 0 };
+		}
+
+		/// <summary>arg [AccountID]: leaves the duel's room; both sides are told who left (the other's
+		/// result screen closes its chat and rematch).</summary>
+		static JsonObject LeavePvpRoom(Request r, Account a)
+		{
+			JsonObject o = ToRoom(r, a, "leavepvproom", new JsonObject { ["e"] = 0, ["AccountID"] = a.AccountID });
+			r.State.DuelRooms.Remove(a.AccountID);
+			return o;
+		}
+
+		/// <summary>arg [AccountID, target AccountID, isWin, PvpMode]: a live duel's end as its sender saw it; the
+		/// first end of a room records both sides (EtcData "RealTime" score and coins) and tells both, the other
+		/// side's own end then gets its recorded result.</summary>
+		static JsonObject EndPvp(Request r, Account a)
+		{
+			DuelRoom room;
+			if (!r.State.DuelRooms.TryGetValue(a.AccountID, out room)) { return new JsonObject { ["e"] = ErrNoOpponent }; }
+			if (room.Ends.Count == 0)
+			{
+				Account t = room.Account == a ? room.Other : room.Account;
+				room.Ends[a.AccountID] = EndDuel(r, a, t, r.Int(2) == 1, "RealTime", 0);
+				room.Ends[t.AccountID] = EndDuel(r, t, a, r.Int(2) != 1, "RealTime", 0);
+				ToOther(r, a, "endpvp", room.Ends[t.AccountID]);
+			}
+			return (JsonObject)room.Ends[a.AccountID].DeepClone();
+		}
+
+		/// <summary>Sends ev to the connections of a's rival in its duel room.</summary>
+		static void ToOther(Request r, Account a, string ev, JsonObject data)
+		{
+			DuelRoom room;
+			if (!r.State.DuelRooms.TryGetValue(a.AccountID, out room)) { return; }
+			Account t = room.Account == a ? room.Other : room.Account;
+			foreach (SocketSession s in r.State.Sessions) { if (s.Account == t) { _ = s.EmitAsync(ev, data.DeepClone()); } }
+		}
+
+		/// <summary>Sends ev to both sides of a's duel room (a's own copy as the reply).</summary>
+		static JsonObject ToRoom(Request r, Account a, string ev, JsonObject data)
+		{
+			ToOther(r, a, ev, (JsonObject)data.DeepClone());
+			if (ev != r.pN) { _ = r.Session.EmitAsync(ev, data); return null; }
+			return data;
+		}
+
 		/// <summary>Records a duel's result for a (type 1 AI, 0 live): the EtcData score and coins of a win or
 		/// loss of that kind ("Normal" or "RealTime"), the streak; the EndInfo RecvEndPvp reads.</summary>
 		static JsonObject EndDuel(Request r, Account a, Account t, bool win, string kind, int type)
@@ -175,6 +264,24 @@ namespace GameServer
 		public int DuelTicketsBought;
 		/// <summary>The account's duels, the latest first.</summary>
 		public List<DuelRecord> DuelRecords = new List<DuelRecord>();
+	}
+
+	public sealed partial class GameState
+	{
+		/// <summary>Accounts waiting for a live duel (Account and Deck of a room not yet paired).</summary>
+		public readonly List<DuelRoom> DuelQueue = new List<DuelRoom>();
+		/// <summary>The live duel room of each account in one.</summary>
+		public readonly Dictionary<int, DuelRoom> DuelRooms = new Dictionary<int, DuelRoom>();
+	}
+
+	/// <summary>A live duel: the account that waited (Account, Deck) and its rival; the end each side gets.</summary>
+	public sealed class DuelRoom
+	{
+		public Account Account;
+		public int Deck;
+		public Account Other;
+		public int OtherDeck;
+		public readonly Dictionary<int, JsonObject> Ends = new Dictionary<int, JsonObject>();
 	}
 
 	public sealed class DuelRecord

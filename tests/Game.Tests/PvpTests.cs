@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -51,12 +52,10 @@ public class PvpTests : IClassFixture<ServerFixture>
 		for (int t = 0; t < 3; t++) { teams[t].CopyTo(a.Decks[0][t].Slots, 0); a.Decks[0][t].Leader = teams[t][0]; }
 	}
 
-	[Fact]
-	public void DuelAgainstAnotherAccountsDeckIsFoughtAndScored()
+	// A new player of level 12 whose heroes fill the three teams, started again, in the duel hall.
+	Account DuelistInHall(string nick)
 	{
-		f.NewPlayerInVillage("Rival2", 12);
-		ThreeTeams(Account("Rival2"));
-		Account a = ToHall("Duel2");
+		Account a = ToHall(nick);
 		ThreeTeams(a);
 		f.Boot();
 		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
@@ -65,6 +64,17 @@ public class PvpTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/Village/btns/PvpBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
+		return a;
+	}
+
+	[Fact]
+	public void DuelAgainstAnotherAccountsDeckIsFoughtAndScored()
+	{
+		f.NewPlayerInVillage("Rival2", 12);
+		ThreeTeams(Account("Rival2"));
+		Account a = DuelistInHall("Duel2");
+		// The nearest in duel score is offered first (other tests' duelists score less).
+		a.DuelScore = Account("Rival2").DuelScore = 1000;
 		ServerFixture.Click(Hall + "Top/Menu/AIRanking");
 		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpAISelect.GetActive()), "" + Engine.LastException);
@@ -77,8 +87,8 @@ public class PvpTests : IClassFixture<ServerFixture>
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
 		Assert.Equal(1, a.DuelTotal);
-		// Lost two rounds of three: the loss's coins (EtcData LoseDC_Normal), the score no lower than 0.
-		Assert.Equal(new[] { 0, 0, 3 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
+		// Lost two rounds of three: the loss's score and coins (EtcData LoseDS_Normal, LoseDC_Normal).
+		Assert.Equal(new[] { 0, 990, 3 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
 		Engine.Frame();
 		Assert.Equal("3", Label("UI/UIChild/UIPvpResult/Info/DuelCoin"));
 		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
@@ -93,14 +103,14 @@ public class PvpTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Rank2", 12);
 		Account other = Account("Rank2");
 		Account a = ToHall("Rank1");
-		other.DuelScore = 50; other.DuelTotal = 1; other.Nation = 2;
-		a.DuelScore = 20; a.DuelTotal = 1;
+		other.DuelScore = 500; other.DuelTotal = 1; other.Nation = 2;
+		a.DuelScore = 400; a.DuelTotal = 1;
 		a.DuelRecords.Add(new DuelRecord { Target = other.AccountID, Win = false, Type = 1, Time = "2026-12-14T01:00:00" });
 		ServerFixture.Click(Hall + "Top/MyInfo/RankingInfoBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpRanking.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
 		const string Row = "UI/UIChild/UIPvpRanking/ScrollView/UIScrollView2ItemIndex:";
-		Assert.Equal(new[] { "Lv.12 Rank2", "50", "Lv.12 Rank1" }, new[] { Label(Row + "0/main/Name"), Label(Row + "0/main/Point/Label"), Label(Row + "1/main/Name") });
+		Assert.Equal(new[] { "Lv.12 Rank2", "500", "Lv.12 Rank1" }, new[] { Label(Row + "0/main/Name"), Label(Row + "0/main/Point/Label"), Label(Row + "1/main/Name") });
 		ServerFixture.Click("UI/UIChild/UIPvpRanking/TabButton/NationlBtn");
 		Assert.Equal("Lv.12 Rank1", Label(Row + "0/main/Name"));
 		ServerFixture.Click("UI/UIChild/UIPvpRanking/TabButton/BattleBtn");
@@ -139,5 +149,67 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { 10, 0 }, new[] { Account("Ticket2").Jalsanix, Account("Ticket2").DuelTicketsBought });
 		UIPopup p = StartWithoutTickets("Ticket3", 100, 5);
 		Assert.Equal("No more tickets can be bought today.", p.transform.FindChild("Label2").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void LiveDuelPairsTwoPlayersRelaysChatAndEndsForBoth()
+	{
+		Account a = DuelistInHall("Live1");
+		using (OtherPlayer other = new OtherPlayer(f, "Live2"))
+		{
+			ThreeTeams(Account("Live2"));
+			other.Send("startpvpmatch", other.AccountID, 0);
+			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
+			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
+			Assert.NotNull(other.Last("startpvp"));
+			Engine.Frame();
+			Assert.Equal("Lv.12 Live2", Label("UI/UIChild/UIPvpStart/Ani/EnemyInfo/Level"));
+			// Quick chat both ways (PV6).
+			ServerFixture.Click("UI/UIChild/UIPvpStart/BottomBtn/Quick1Btn");
+			Assert.True(SpinWait.SpinUntil(() => other.Last("pvpchatting_type") != null, 5000));
+			Assert.Equal(0, (int)other.Last("pvpchatting_type")["Type"]);
+			other.Emit("pvpchatting_type", other.AccountID, "Live2", 3);
+			Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIPvpStart/RightTalk/Label") != null && Label("UI/UIChild/UIPvpStart/RightTalk/Label") == "Well played!"));
+			// The other side (first to move) never moves: its turn runs out, the player wins.
+			Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
+			Assert.True(SpinWait.SpinUntil(() => other.Last("endpvp") != null, 5000));
+			Assert.Equal(a.AccountID, (int)other.Last("endpvp")["EndInfo"]["WinAccountID"]);
+			Assert.NotNull(other.Last("pvpturnsync"));
+			Assert.Equal(new[] { 1, 30, 0 }, new[] { a.DuelWins, a.DuelScore, Account("Live2").DuelWins });
+			// Leaving the result: the other side is told (PV5).
+			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+			Assert.True(SpinWait.SpinUntil(() => other.Last("leavepvproom") != null, 5000));
+			Assert.Equal(a.AccountID, (int)other.Last("leavepvproom")["AccountID"]);
+			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		}
+	}
+
+	[Fact]
+	public void LiveDuelSearchIsCancelledAndARivalsGiveUpIsAWin()
+	{
+		Account a = DuelistInHall("Live3");
+		ServerFixture.Click(Hall + "Top/Menu/RealRanking");
+		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpWait.GetActive()), "" + Engine.LastException);
+		Assert.Single(f.Host.State.DuelQueue);
+		ServerFixture.Click("UI/UIChild/UIPvpReady/CancelWaitBtn");
+		Assert.True(ServerFixture.Until(() => !UIPvpWait.GetActive() && UIPvpBattle.GetActive()), "" + Engine.LastException);
+		Assert.Empty(f.Host.State.DuelQueue);
+		// PV5: searching again, paired with a rival that gives up.
+		using (OtherPlayer other = new OtherPlayer(f, "Live4"))
+		{
+			ThreeTeams(Account("Live4"));
+			Engine.Frame();
+			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpWait.GetActive()), "" + Engine.LastException);
+			other.Send("startpvpmatch", other.AccountID, 0);
+			Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
+			other.Send("pvpgiveup", other.AccountID);
+			Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive()), "" + Engine.LastException);
+			Assert.Equal(new[] { 1, 1, 0 }, new[] { a.DuelWins, Account("Live4").DuelTotal, Account("Live4").DuelWins });
+			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		}
 	}
 }
