@@ -1,6 +1,6 @@
 // The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
 // managers, loads the first scene, runs frames, and takes typed commands (one a line):
-//   click <path> | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
+//   click <path> (a touch on it when it is a 3D object with a collider) | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -34,7 +34,9 @@ public static class PlayerStart
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_01>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
-		{ "LobbyGuildBattle", new[] { "HNode" } },
+		// The guild war lobby: the enemy members' figures stand on HNode's points (UIGuildBattle), a row along x
+		// ten units before the camera, which scrolls along it (GuildBattleCamera).
+		{ "LobbyGuildBattle", HNode() },
 		// A duel's field (UIPvpStart: "pvp_00" to "pvp_05").
 		{ "pvp_00", PvpField("pvp_00") }, { "pvp_01", PvpField("pvp_01") }, { "pvp_02", PvpField("pvp_02") },
 		{ "pvp_03", PvpField("pvp_03") }, { "pvp_04", PvpField("pvp_04") }, { "pvp_05", PvpField("pvp_05") },
@@ -53,6 +55,13 @@ public static class PlayerStart
 			e.Add(sp + "0" + (i + 4) + "@" + (i - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0,2");
 		}
 		e.AddRange(new[] { sp + "center@0,0,-2", sp + "09@0,0,3", sp + "10@0,0,4" });
+		return e.ToArray();
+	}
+
+	static string[] HNode()
+	{
+		List<string> e = new List<string> { "Main Camera+GuildBattleCamera", "HNode" };
+		for (int i = 0; i < 30; i++) e.Add("HNode/Point" + i + "@" + (2 * i) + ",0,10");
 		return e.ToArray();
 	}
 
@@ -135,6 +144,19 @@ public static class PlayerStart
 				if (go == null) { o.WriteLine("no object " + w[1]); break; }
 				// A click comes in a frame's update, after the frame has started what became active.
 				Engine.RunStarts();
+				if (go.GetComponents<Collider>().Length > 0 && go.GetComponentInParent<UI>() == null)
+				{
+					// A 3D object (a collider outside the HUD): one finger put down on its point of the screen in one
+					// frame and lifted in the next, which the code reads from Input and casts a ray from.
+					Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
+					Input.mousePosition = new Vector3(p.x, p.y, 0f);
+					Input.Finger = new Touch { position = new Vector2(p.x, p.y), phase = TouchPhase.Began };
+					Engine.Frame();
+					Input.Finger = new Touch { position = new Vector2(p.x, p.y), phase = TouchPhase.Ended };
+					Engine.Frame();
+					Input.Finger = null;
+					break;
+				}
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);

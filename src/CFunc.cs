@@ -342,7 +342,7 @@ public static class CFunc
         return false;
     }
 
-    // No colliders exist without the physics engine, so no touch hits a UI or a 3D object.
+    // The player's touches are its clicks on 3D objects (its NGUI clicks go through UICamera), so none lands on the UI.
     public static bool IsUITouch(Vector3 pos)
     {
         return false;
@@ -372,10 +372,10 @@ public static class CFunc
         return false;
     }
 
+    // The war lobby's figures (under HNode's points) carry the colliders that the main camera's ray meets.
     public static bool IsGuildBattlePlayerTouch(Vector3 pos, out RaycastHit hit)
     {
-        hit = default(RaycastHit);
-        return false;
+        return Physics.Raycast(Camera.main.ScreenPointToRay(pos), out hit);
     }
 
     /// <summary>

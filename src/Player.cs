@@ -45,10 +45,12 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Display model of a menu screen (no battle role).
+    /// Display model of a menu screen (no battle role), standing on the point it was put under
+    /// (the guild war lobby's and the profile's callers place it no further).
     /// </summary>
     public void UIInit(string resources, int humanType, string texture, string weapon = "")
     {
+        transform.localPosition = Vector3.zero;
         SetAni("Stand");
     }
 

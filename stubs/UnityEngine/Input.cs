@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode. No touches, keys or mouse unless a caller sets them (the player presses a key or the mouse button for a frame).
+// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode. No touches, keys or mouse unless a caller sets them (the player presses a key or the mouse button for a frame, or puts one finger down and lifts it).
 using System;
 using System.Collections.Generic;
 
@@ -19,9 +19,11 @@ namespace UnityEngine
 	public static class Input
 	{
 		public static Vector3 mousePosition { get; set; }
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		/// <summary>The one finger the player puts down or lifts in this frame (its click on a 3D object), or null.</summary>
+		public static Touch? Finger { get; set; }
+		public static int touchCount { get { return Finger.HasValue ? 1 : 0; } }
+		public static Touch[] touches { get { return Finger.HasValue ? new[] { Finger.Value } : new Touch[0]; } }
+		public static Touch GetTouch(int index) { if (index != 0 || !Finger.HasValue) throw new ArgumentException("Index out of bounds."); return Finger.Value; }
 		public static float GetAxis(string axisName) { return 0f; }
 		public static bool GetMouseButton(int button) { return false; }
 		/// <summary>The left button pressed for one frame (the player's click), or not.</summary>

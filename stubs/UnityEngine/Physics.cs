@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine): physics — Physics, Ray, RaycastHit, LayerMask, colliders, Rigidbody, Gizmos. State only, but for trigger contacts:
-// a behaviour with OnTriggerEnter gets it once when its object's collider comes to overlap another active collider
-// (spheres of the colliders' radii, or half the box's largest side, around their objects' world positions).
+// Stand-in for the Unity engine (UnityEngine): physics — Physics, Ray, RaycastHit, LayerMask, colliders, Rigidbody, Gizmos. State only, but for trigger contacts and rays:
+// a behaviour with OnTriggerEnter gets it once when its object's collider comes to overlap another active collider,
+// and a ray hits the nearest active collider it passes through (spheres of the colliders' radii, or half the box's
+// largest side, around their objects' world positions).
 using System;
 using System.Collections.Generic;
 
@@ -37,6 +38,24 @@ namespace UnityEngine
 			if (c is CapsuleCollider k) return k.radius;
 			if (c is BoxCollider x) return Math.Max(x.size.x, Math.Max(x.size.y, x.size.z)) / 2;
 			return 0.5f;
+		}
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+		{
+			hitInfo = default(RaycastHit);
+			float best = float.MaxValue;
+			foreach (Object o in Engine.SceneObjects(typeof(Collider), false))
+			{
+				Collider c = (Collider)o;
+				if (!c.enabled || !c.gameObject.activeInHierarchy) continue;
+				Vector3 to = c.transform.position - ray.origin;
+				float along = Vector3.Dot(to, ray.direction), r = Radius(c), off = to.sqrMagnitude - along * along;
+				if (off > r * r) continue;
+				float d = along - (float)Math.Sqrt(r * r - off);
+				if (d < 0f || d >= best) continue;
+				best = d;
+				hitInfo = new RaycastHit { collider = c, distance = d, point = ray.origin + ray.direction * d };
+			}
+			return hitInfo.collider != null;
 		}
 		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }

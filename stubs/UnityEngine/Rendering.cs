@@ -53,6 +53,11 @@ namespace UnityEngine
 			return new Vector3((rect.x + v.x * rect.width) * Screen.width, (rect.y + v.y * rect.height) * Screen.height, v.z);
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
+		public Ray ScreenPointToRay(Vector3 s)
+		{
+			Vector3 o = ScreenToWorldPoint(new Vector3(s.x, s.y, 0f));
+			return new Ray(o, ScreenToWorldPoint(new Vector3(s.x, s.y, 1f)) - o);
+		}
 		public Vector3 ScreenToViewportPoint(Vector3 s)
 		{
 			return new Vector3((s.x / Screen.width - rect.x) / rect.width, (s.y / Screen.height - rect.y) / rect.height, s.z);

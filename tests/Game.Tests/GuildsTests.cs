@@ -327,6 +327,44 @@ public class GuildsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void TouchingAnEnemyFigureOpensItsPanelWhoseAttackStartsTheBattle()
+	{
+		Guild mine = Seed("Oaks", 0, "Ann"), enemy = Seed("Elms", 0, "Bo");
+		Account bo = f.Host.State.Accounts[enemy.Members[0]];
+		for (int t = 0; t < 3; t++)
+		{
+			Hero h = new Hero { MobAccountID = f.Host.State.NextMobAccountID++, MobIndex = 101 };
+			bo.Heroes.Add(h);
+			bo.Decks[0][t].Slots[0] = bo.Decks[0][t].Leader = h.MobAccountID;
+		}
+		War(mine, enemy, 0);
+		try
+		{
+			AtGuildHome("Toucher", 0, mine, 1);
+			// A hero in each team of deck 0, which the client reads at its next login.
+			for (int t = 0; t < 3; t++) Me.Decks[0][t].Slots[0] = Me.Decks[0][t].Leader = Me.Heroes[t].MobAccountID;
+			f.Boot();
+			Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+			ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+			Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/Village/btns/GuildBtn") != null));
+			ServerFixture.Until(() => false, 2f);
+			ServerFixture.Click("UI/Village/btns/GuildBtn");
+			Assert.True(ServerFixture.Until(() => UIGuild.GetActive()), "" + Engine.LastException);
+			Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.PlayTime));
+			Click(Home + "Bottom/Btn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "LobbyGuildBattle" && UIGuildBattle.GetActive() && GameObject.Find("HNode/Point0").GetComponentsInChildren<Player>().Length > 0), "" + Engine.LastException);
+			ServerFixture.Click("HNode/Point0/master_1");
+			Assert.Equal(UIGuildBattle.BattleUIState.PlayerInfo, UIGuildBattle.GetInst().CurrentUIState);
+			Click("UI/UIChild/UIGuildBattle/playerInfo/StartGameBtn");
+			Click(Popup + "yes");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_0")), "" + Engine.LastException);
+			Assert.Equal(EUtil.BattleType.GuildBattle, Managers.I.Battle.MainBattleType);
+			Assert.Equal("Bo", Managers.I.UserInfo.OtherUserInfoData.nickname);
+		}
+		finally { f.Settings.GuildWarState = -1; }
+	}
+
+	[Fact]
 	public void AnAttackCutOffIsResumedOnTheBattleField()
 	{
 		try
