@@ -357,9 +357,16 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Assert.Equal(UIGuildBattle.BattleUIState.PlayerInfo, UIGuildBattle.GetInst().CurrentUIState);
 			Click("UI/UIChild/UIGuildBattle/playerInfo/StartGameBtn");
 			Click(Popup + "yes");
-			Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_0")), "" + Engine.LastException);
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_0") && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), Application.loadedLevelName + " " + CFunc.eGameMode + " " + Engine.LastException);
 			Assert.Equal(EUtil.BattleType.GuildBattle, Managers.I.Battle.MainBattleType);
 			Assert.Equal("Bo", Managers.I.UserInfo.OtherUserInfoData.nickname);
+			if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+			Assert.True(ServerFixture.Until(() => UIBattleResult.GetActive(), 300f), "" + Engine.LastException);
+			GuildWar.Fighter me = f.Host.State.War.Of(Me.AccountID);
+			Assert.Equal(new[] { 1, -1 }, new[] { me.WinAttack + me.LoseAttack, me.Target });
+			Assert.Equal("Bo", (string)f.Host.State.War.States.Single()["DefenseNickName"]);
+			Click("UI/UIChild/UIBattleResult/OkBtn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village"), "" + Engine.LastException);
 		}
 		finally { f.Settings.GuildWarState = -1; }
 	}
@@ -389,6 +396,8 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => f.Host.State.War.Of(bo.AccountID).WinDefense == 1));
 			Assert.Equal(new[] { 1, -1 }, new[] { f.Host.State.War.Of(Me.AccountID).LoseAttack, f.Host.State.War.Of(Me.AccountID).Target });
 			Assert.Equal("Bo", (string)f.Host.State.War.States.Single()["DefenseNickName"]);
+			Click("UI/UIChild/UIBattleResult/OkBtn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village"), "" + Engine.LastException);
 		}
 		finally { f.Settings.GuildWarState = -1; }
 	}
