@@ -22,7 +22,8 @@ public static class PlayerStart
 	{
 		// MiniGame: the character tapped for coins while loading.
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
-		{ "Village", new[] { "InfoValue", "3DUI" } },
+		// Npcs: the quest givers of NpcImageData (named as its Name); the camera moves to them (CameraEventVillage).
+		{ "Village", new[] { "InfoValue", "3DUI", "Npcs/Npc_Name_1", "Main Camera+CameraEventVillage", "Main Camera+Animation" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
 		// (CameraEvent); the field turns about the x axis (ZoneSetting) under the party (Road/PNode, at the
 		// origin), its battle triggers on a circle of radius 10, one every 20 degrees, so that the turning brings
@@ -37,6 +38,9 @@ public static class PlayerStart
 		// The guild war lobby: the enemy members' figures stand on HNode's points (UIGuildBattle), a row along x
 		// ten units before the camera, which scrolls along it (GuildBattleCamera).
 		{ "LobbyGuildBattle", HNode() },
+		// The raid boss's field (BossRaidManager.StartBossRaid): the camera with its clips' events (CameraEvent),
+		// the heroes' points (MobManager).
+		{ "ground_boss", new[] { "Main Camera+CameraEvent", "ground_boss_Character_point" } },
 		// A duel's field (UIPvpStart: "pvp_00" to "pvp_05").
 		{ "pvp_00", PvpField("pvp_00") }, { "pvp_01", PvpField("pvp_01") }, { "pvp_02", PvpField("pvp_02") },
 		{ "pvp_03", PvpField("pvp_03") }, { "pvp_04", PvpField("pvp_04") }, { "pvp_05", PvpField("pvp_05") },
