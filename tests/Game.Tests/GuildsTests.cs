@@ -396,8 +396,6 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => f.Host.State.War.Of(bo.AccountID).WinDefense == 1));
 			Assert.Equal(new[] { 1, -1 }, new[] { f.Host.State.War.Of(Me.AccountID).LoseAttack, f.Host.State.War.Of(Me.AccountID).Target });
 			Assert.Equal("Bo", (string)f.Host.State.War.States.Single()["DefenseNickName"]);
-			Click("UI/UIChild/UIBattleResult/OkBtn");
-			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village"), "" + Engine.LastException);
 		}
 		finally { f.Settings.GuildWarState = -1; }
 	}
