@@ -23,7 +23,7 @@ public static class PlayerStart
 		// MiniGame: the character tapped for coins while loading.
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		// Npcs: the quest givers of NpcImageData (named as its Name); the camera moves to them (CameraEventVillage).
-		{ "Village", new[] { "InfoValue", "3DUI", "Npcs/Npc_Name_1", "Main Camera+CameraEventVillage", "Main Camera+Animation" } },
+		{ "Village", new[] { "InfoValue", "3DUI", "Npcs/Npc_Name_1", "Npcs/Npc_Name_2", "Main Camera+CameraEventVillage", "Main Camera+Animation" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
 		// (CameraEvent); the field turns about the x axis (ZoneSetting) under the party (Road/PNode, at the
 		// origin), its battle triggers on a circle of radius 10, one every 20 degrees, so that the turning brings

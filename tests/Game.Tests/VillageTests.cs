@@ -333,4 +333,24 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIShop.GetActive()));
 		Assert.Equal(EUtil.ShopTab.Function, CFunc.GetUICM().SelectShopTab);
 	}
+
+	// VL2: a content NPC's quest (QuestData Type Expedition, the scout's) taken on its talk opens the dungeons.
+	[Fact]
+	public void ContentNpcsQuestTakenOpensItsScreen()
+	{
+		f.NewPlayerInVillage("Scouted", 5);
+		Account.QuestNum = 3;
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => UINpcQuest.GetActive() && PlayerStart.Find("UI/Village/Quests/3") != null), "" + Engine.LastException);
+		ServerFixture.Click("UI/Village/Quests/3");
+		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("Scout", Label("UI/UIChild/UITalk/Title"));
+		ServerFixture.Click("UI/UIChild/UITalk/NextBtn");
+		ServerFixture.Click("UI/UIChild/UITalk/YesBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive()), "" + Engine.LastException);
+		Assert.True(Managers.I.QuestMgr.CheckProcessExtraQuest());
+	}
 }
