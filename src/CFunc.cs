@@ -348,6 +348,7 @@ public static class CFunc
         return false;
     }
 
+    // The picks below (hero book, card flip, battle targets) are not joined to the rays yet: they find nothing.
     public static bool GetUIPickObject(Vector3 pos, out RaycastHit hit)
     {
         hit = default(RaycastHit);
