@@ -347,7 +347,8 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
 			ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
 			Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/Village/btns/GuildBtn") != null));
-			ServerFixture.Until(() => false, 2f);
+			// The Village is settled once the login's event banner shows.
+			Assert.True(ServerFixture.Until(() => UIBanner.GetActive()));
 			ServerFixture.Click("UI/Village/btns/GuildBtn");
 			Assert.True(ServerFixture.Until(() => UIGuild.GetActive()), "" + Engine.LastException);
 			Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.PlayTime));
