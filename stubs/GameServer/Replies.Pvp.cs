@@ -33,6 +33,7 @@ namespace GameServer
 			Table["pvpgiveup"] = (r, a) => ToRoom(r, a, "pvpgiveup", new JsonObject { ["e"] = 0, ["AccountID"] = a.AccountID });
 			Table["leavepvproom"] = LeavePvpRoom;
 			Table["endpvp"] = EndPvp;
+			Table["friendshippvplist"] = FriendShipPvpList;
 		}
 
 		/// <summary>arg [AccountID]: the account's duel state; the season runs to next Monday (the weekly reward).</summary>
@@ -227,6 +228,15 @@ namespace GameServer
 			ToOther(r, a, ev, (JsonObject)data.DeepClone());
 			if (ev != r.pN) { _ = r.Session.EmitAsync(ev, data); return null; }
 			return data;
+		}
+
+		/// <summary>arg [AccountID]: the friends and the guild's other members, who may be dueled for friendship.</summary>
+		static JsonObject FriendShipPvpList(Request r, Account a)
+		{
+			Guild g;
+			IEnumerable<int> guild = r.State.Guilds.TryGetValue(a.GuildIndex, out g) ? g.Members.Where(m => m != a.AccountID) : Enumerable.Empty<int>();
+			Func<IEnumerable<int>, JsonArray> list = ids => new JsonArray(ids.Where(r.State.Accounts.ContainsKey).Select(id => (JsonNode)FriendInfo(r.State, a, r.State.Accounts[id])).ToArray());
+			return new JsonObject { ["e"] = 0, ["FriendList"] = list(a.Friends), ["GuildList"] = list(guild) };
 		}
 
 		/// <summary>Records a duel's result for a (type 1 AI, 0 live): the EtcData score and coins of a win or

@@ -242,7 +242,7 @@ namespace GameServer
 			{
 				["SelectMasterIndex"] = f.MasterIndex, ["AccountID"] = f.AccountID, ["UserLevel"] = f.UserLevel, ["NickName"] = f.NickName,
 				["LastConnectTime"] = online ? 0 : (int)(DateTime.Now - DateTime.Parse(f.Created)).TotalSeconds,
-				["RemainTime"] = GiftWait(s, a, f.AccountID), ["Nation"] = f.Nation, ["DuelScore"] = 0, ["ReputationPoint"] = 0, ["IsGuild"] = 0,
+				["RemainTime"] = GiftWait(s, a, f.AccountID), ["Nation"] = f.Nation, ["DuelScore"] = f.DuelScore, ["ReputationPoint"] = 0, ["IsGuild"] = 0,
 			};
 		}
 

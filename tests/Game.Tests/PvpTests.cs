@@ -212,4 +212,26 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 		}
 	}
+
+	[Fact]
+	public void FriendlyDuelIsFoughtAgainstAFriendWithoutScore()
+	{
+		f.NewPlayerInVillage("Pal2", 12);
+		ThreeTeams(Account("Pal2"));
+		Account a = DuelistInHall("Pal1");
+		a.Friends.Add(Account("Pal2").AccountID);
+		ServerFixture.Click(Hall + "Top/Menu/NormalBattle");
+		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpFriendList.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		const string Row = "UI/UIChild/UIPvpFriendList/Top/ScrollView/Grid/0/";
+		Assert.Equal("Lv.12 Pal2", Label(Row + "Name"));
+		ServerFixture.Click(Row + "BattleBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_") && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
+		Assert.Equal(new[] { 0, 0 }, new[] { a.DuelTotal, a.DuelScore });
+		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+	}
 }
