@@ -34,6 +34,8 @@ namespace GameServer
 			Table["leavepvproom"] = LeavePvpRoom;
 			Table["endpvp"] = EndPvp;
 			Table["friendshippvplist"] = FriendShipPvpList;
+			Table["reqchallenge"] = ReqChallenge;
+			Table["ackchallenge"] = AckChallenge;
 		}
 
 		/// <summary>arg [AccountID]: the account's duel state; the season runs to next Monday (the weekly reward).</summary>
@@ -168,15 +170,43 @@ namespace GameServer
 			st.DuelQueue.RemoveAt(0);
 			room.Other = a;
 			room.OtherDeck = r.Int(1);
-			st.DuelRooms[room.Account.AccountID] = st.DuelRooms[a.AccountID] = room;
+			StartDuel(r, a, room);
+			return null;
+		}
+
+		/// <summary>Opens the room of two accounts: a ticket each, startpvp to both (the room's Account first).</summary>
+		static void StartDuel(Request r, Account a, DuelRoom room)
+		{
+			r.State.DuelRooms[room.Account.AccountID] = r.State.DuelRooms[room.Other.AccountID] = room;
 			room.Account.DuelTickets--;
-			a.DuelTickets--;
+			room.Other.DuelTickets--;
 			JsonObject info = new JsonObject
 			{
-				["First"] = room.Account.AccountID, ["MapNumber"] = 0, ["AccountIDA"] = room.Account.AccountID, ["AccountIDB"] = a.AccountID,
+				["First"] = room.Account.AccountID, ["MapNumber"] = 0, ["AccountIDA"] = room.Account.AccountID, ["AccountIDB"] = room.Other.AccountID,
 				["SelectDeckA"] = room.Deck, ["SelectDeckB"] = room.OtherDeck, ["IsDoubleGameA"] = 0, ["IsDoubleGameB"] = 0,
 			};
 			ToRoom(r, a, "startpvp", new JsonObject { ["e"] = 0, ["PvPInfo"] = info });
+		}
+
+		/// <summary>arg [AccountID]: asks the rival of an ended live duel for a rematch (both are told who asked);
+		/// ErrNoOpponent when the rival left, ErrNoDuelTicket when either has no ticket.</summary>
+		static JsonObject ReqChallenge(Request r, Account a)
+		{
+			DuelRoom room;
+			if (!r.State.DuelRooms.TryGetValue(a.AccountID, out room) || room.Left) { return new JsonObject { ["e"] = ErrNoOpponent }; }
+			if (room.Account.DuelTickets <= 0 || room.Other.DuelTickets <= 0) { return new JsonObject { ["e"] = ErrNoDuelTicket }; }
+			room.Challenger = a;
+			return ToRoom(r, a, "reqchallenge", new JsonObject { ["e"] = 0, ["AccountID"] = a.AccountID });
+		}
+
+		/// <summary>arg [AccountID]: accepts the rival's rematch: a new duel of the same decks, the asker first.</summary>
+		static JsonObject AckChallenge(Request r, Account a)
+		{
+			DuelRoom room;
+			if (!r.State.DuelRooms.TryGetValue(a.AccountID, out room) || room.Left || room.Challenger == null || room.Challenger == a) { return new JsonObject { ["e"] = ErrNoOpponent }; }
+			bool asker = room.Challenger == room.Account;
+			_ = r.Session.EmitAsync("ackchallenge", new JsonObject { ["e"] = 0 });
+			StartDuel(r, a, new DuelRoom { Account = room.Challenger, Deck = asker ? room.Deck : room.OtherDeck, Other = a, OtherDeck = asker ? room.OtherDeck : room.Deck });
 			return null;
 		}
 
@@ -192,6 +222,8 @@ namespace GameServer
 		static JsonObject LeavePvpRoom(Request r, Account a)
 		{
 			JsonObject o = ToRoom(r, a, "leavepvproom", new JsonObject { ["e"] = 0, ["AccountID"] = a.AccountID });
+			DuelRoom room;
+			if (r.State.DuelRooms.TryGetValue(a.AccountID, out room)) { room.Left = true; }
 			r.State.DuelRooms.Remove(a.AccountID);
 			return o;
 		}
@@ -284,13 +316,16 @@ namespace GameServer
 		public readonly Dictionary<int, DuelRoom> DuelRooms = new Dictionary<int, DuelRoom>();
 	}
 
-	/// <summary>A live duel: the account that waited (Account, Deck) and its rival; the end each side gets.</summary>
+	/// <summary>A live duel: the account that waited (Account, Deck) and its rival (Other, OtherDeck); the end each side gets.</summary>
 	public sealed class DuelRoom
 	{
 		public Account Account;
 		public int Deck;
 		public Account Other;
 		public int OtherDeck;
+		/// <summary>Who asked for a rematch (reqchallenge), and whether a side has left the room.</summary>
+		public Account Challenger;
+		public bool Left;
 		public readonly Dictionary<int, JsonObject> Ends = new Dictionary<int, JsonObject>();
 	}
 

@@ -234,4 +234,32 @@ public class PvpTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 	}
+
+	[Fact]
+	public void LiveDuelRivalIsChallengedToARematchThatItAccepts()
+	{
+		Account a = DuelistInHall("Again1");
+		using (OtherPlayer other = new OtherPlayer(f, "Again2"))
+		{
+			ThreeTeams(Account("Again2"));
+			other.Send("startpvpmatch", other.AccountID, 0);
+			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
+			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
+			other.Send("pvpgiveup", other.AccountID);
+			Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive()), "" + Engine.LastException);
+			Engine.Frame();
+			ServerFixture.Click("UI/UIChild/UIPvpResult/RevengeBtn");
+			Assert.True(SpinWait.SpinUntil(() => other.Last("reqchallenge") != null, 5000));
+			Assert.Equal(a.AccountID, (int)other.Last("reqchallenge")["AccountID"]);
+			other.Send("ackchallenge", other.AccountID);
+			// The rematch: the last duel's state cleared (startpvp), the rival's deck in again.
+			Assert.True(ServerFixture.Until(() => !Managers.I.Battle.EndPvp && Managers.I.UserInfo.OtherUserInfoData != null && UIPvpStart.GetActive()), "" + Engine.LastException);
+			Assert.Equal(new[] { 3, 3 }, new[] { a.DuelTickets, Account("Again2").DuelTickets });
+			other.Send("pvpgiveup", other.AccountID);
+			Assert.True(ServerFixture.Until(() => a.DuelWins == 2 && UIPvpResult.GetActive()), a.DuelWins + " " + Engine.LastException);
+			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		}
+	}
 }
