@@ -123,6 +123,17 @@ public static class PlayerStart
 		return null;
 	}
 
+	static GameObject s_selected;
+
+	// The input the player typed into stays selected (NGUI's OnSelect) until a click elsewhere.
+	static void Select(GameObject go)
+	{
+		if (s_selected == go) return;
+		UICamera.Notify(s_selected, "OnSelect", false);
+		s_selected = go;
+		UICamera.Notify(go, "OnSelect", true);
+	}
+
 	// Runs one command; false when the player should stop.
 	public static bool Execute(string line, TextWriter o)
 	{
@@ -135,6 +146,7 @@ public static class PlayerStart
 				if (go == null) { o.WriteLine("no object " + w[1]); break; }
 				// A click comes in a frame's update, after the frame has started what became active.
 				Engine.RunStarts();
+				Select(null);
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
@@ -145,11 +157,12 @@ public static class PlayerStart
 			case "type":
 				UIInput input = go == null ? null : go.GetComponent<UIInput>();
 				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
+				Select(go);
 				input.value = w.Length > 2 ? w[2] : string.Empty;
 				Engine.Frame();
 				break;
 			case "key":
-				// A key held down for one frame, e.g. "key Escape" (the back button).
+				// A key held down for one frame, e.g. "key Escape" (the back button), "key Return" (submits the input typed into).
 				Input.KeyDown = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
 				Engine.Frame();
 				Input.KeyDown = null;

@@ -14,7 +14,7 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	public enum KeyCode { Escape = 27 }
+	public enum KeyCode { Return = 13, Escape = 27 }
 
 	public static class Input
 	{

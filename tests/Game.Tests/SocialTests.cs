@@ -210,6 +210,11 @@ public class SocialTests : IClassFixture<ServerFixture>
 			mate.Emit("guildchatting", mate.AccountID, "Clan", "Mate", "Ready?");
 			Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIChatting/chatTextList/Label") == "Mate: Ready?"), "" + Engine.LastException);
 			Assert.Null(mate.Last("guildchatting"));
+			// Return in the selected input sends the typed line (NGUI's submit).
+			ServerFixture.Type("UI/UIChild/UIChatting/Input/Input", "Go!");
+			Assert.True(PlayerStart.Execute("key Return", Console.Out));
+			Assert.True(ServerFixture.Until(() => mate.Last("guildchatting") != null));
+			Assert.Equal("Chief: Go!", (string)mate.Last("guildchatting")["Msg"]);
 			Assert.Null(stranger.Last("guildchatting"));
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the NGUI plug-in: UIEventListener, UIToggle, UIInput, UIProgressBar (UISlider,
+// Stand-in for the NGUI plug-in: UIEventListener, UIToggle, UIInput (Return submits while selected), UIProgressBar (UISlider,
 // UIScrollBar), UITextList and UICamera (the delivery of the player's clicks as Unity messages).
 using System.Collections.Generic;
 using UnityEngine;
@@ -63,8 +63,22 @@ public class UIInput : MonoBehaviour
 
 	public string defaultText;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	string mValue = "";
+	bool mSelected;
+
+	// Selected by the touch that types into it; while selected, Return submits the text.
+	void OnSelect(bool isSelected) { mSelected = isSelected; }
+
+	void Update()
+	{
+		if (!mSelected || !Input.GetKeyDown(KeyCode.Return)) return;
+		UIInput prev = current;
+		current = this;
+		try { EventDelegate.Execute(onSubmit); }
+		finally { current = prev; }
+	}
 
 	public string value
 	{
