@@ -2,7 +2,8 @@
 // buyproduct_inapp, buyproduct_inappapple). Products and prices are the rows of data/Product_Data.xml and
 // data/Product_Price.xml (MarketType 1), the client's own tables. What a product gives follows its row:
 // ProductType 1001 gold, 1002 gems (Jalsanix), 1003 action points, each Quantity + BonusQuantity; a product of
-// the RandomBox tab (ShopCategory 3) gives Quantity heroes drawn from the rows of data/MobData.xml.
+// the RandomBox tab (ShopCategory 3) gives Quantity heroes drawn from the rows of data/MobData.xml; a product of the
+// sticker tab (ShopCategory 10) gives a sticker of kind RefIndex.
 // ConstraintType 1/2 (a gift) is free again FreePurchaseCycle hours after it was last taken.
 using System;
 using System.Collections.Generic;
@@ -115,6 +116,15 @@ namespace GameServer
 					});
 				}
 			}
+			else if ((int)p.Attribute("ShopCategory") == 10)
+			{
+				Sticker st = NewSticker(r, (int)p.Attribute("RefIndex"));
+				a.Stickers.Add(st);
+				rewards.Add(Reward(17, st.ItemIndex, 1));
+				JsonObject change = st.ToJson();
+				change["Type"] = 17;
+				changes.Add(change);
+			}
 			else
 			{
 				switch ((int)p.Attribute("ProductType"))
@@ -151,6 +161,19 @@ namespace GameServer
 			};
 		}
 
+		/// <summary>A sticker of kind itemIndex (its name Item_Name_itemIndex) with one unique (Rarity 1) and one normal
+		/// (Rarity 0) option drawn from data/Equipment_AbilitySet.xml.</summary>
+		static Sticker NewSticker(Request r, int itemIndex)
+		{
+			Sticker st = new Sticker { SerialNumber = r.State.NextStickerSerial++, ItemIndex = itemIndex, Name = "Item_Name_" + itemIndex };
+			for (int rarity = 1; rarity >= 0; rarity--)
+			{
+				List<XElement> kind = Rows(r, "Equipment_AbilitySet").Where(e => (int)e.Attribute("Rarity") == rarity).ToList();
+				if (kind.Count > 0) { st.Abilities[rarity == 1 ? 0 : 2] = (int)kind[Random.Shared.Next(kind.Count)].Attribute("Index"); }
+			}
+			return st;
+		}
+
 		static JsonObject Reward(int type, int subIndex, int value)
 		{
 			return new JsonObject { ["Type"] = type, ["SubIndex"] = subIndex, ["Value"] = value, ["ReceiveType"] = 0 };
@@ -184,6 +207,7 @@ namespace GameServer
 	{
 		/// <summary>Store order ids whose product was given.</summary>
 		public readonly HashSet<string> Orders = new HashSet<string>();
+		public int NextStickerSerial = 11501;
 	}
 
 	public sealed partial class Account

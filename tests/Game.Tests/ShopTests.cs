@@ -188,4 +188,26 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Coins + "6061/Right/BuyBtn");
 		Assert.True(PopupSays("Text_745"));
 	}
+	[Fact]
+	public void StickerTabSellsAStickerForGemsAndSaysWhenGemsAreShort()
+	{
+		const string Row1 = "UI/UIChild/UISpecialShop/tTop/ScrollView/Grid/11501/";
+		void OpenStickers(string nick, int gems)
+		{
+			f.NewPlayerInVillage(nick, 10, 0, gems);
+			ServerFixture.Click("UI/Village/btns/SpecialShopBtn");
+			ServerFixture.Click("UI/UIChild/UISpecialShop/Tab3");
+			Assert.True(ServerFixture.Until(() => Row("11501", "UI/UIChild/UISpecialShop/tTop/ScrollView/Grid/")));
+			ServerFixture.Click(Row1 + "Right/BuyBtn");
+		}
+		OpenStickers("Sticker1", 40);
+		Assert.Equal("Sticker Draw", Label(Row1 + "Right/Name"));
+		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
+		Assert.True(ServerFixture.Until(() => UIItemEffect.GetActive() && Label("UI/UIChild/UIItemEffect/info/Name") == "Flame Sticker"), "" + Engine.LastException);
+		Assert.Equal(10, Managers.I.UserInfo.Jalsanix);
+		Assert.Equal(2001, Acc("Sticker1").Stickers.Single().ItemIndex);
+
+		OpenStickers("Sticker2", 20);
+		Assert.True(PopupSays("Text_474"));
+	}
 }
