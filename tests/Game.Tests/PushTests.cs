@@ -52,4 +52,15 @@ public class PushTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIKickPopup.GetActive()));
 		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIKickPopup/Desc") == "You have been disconnected by the server."));
 	}
+	[Fact]
+	public void AchievementAndEventPushesShow()
+	{
+		f.NewPlayerInVillage("Achiever");
+		Push("push changeachievement Achiever {\"ChangeAchievement\":[{\"AchievementIndex\":1002,\"Count\":1,\"IsReward\":0}]}");
+		Assert.True(ServerFixture.Until(() => UIAssignmentPopup.GetActive() && Label("UI/UIChild/UIAssignmentPopup/main/Label1") == "Mission complete!"));
+		string day = System.DateTime.Today.AddDays(-1).ToString("yyyy-M-d"), end = System.DateTime.Today.AddDays(7).ToString("yyyy-M-d");
+		Push("push eventinfo Achiever {\"dateinfo\":[{\"Index\":1,\"EventType\":0,\"Weekly\":-1,\"StartDate\":\"" + day + "\",\"EndDate\":\"" + end
+			+ "\"}],\"timeinfo\":[{\"EventType\":0,\"Type\":3,\"StartTime\":\"0:0:0\",\"EndTime\":\"23:59:59\"}]}");
+		Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.RewardTime));
+	}
 }
