@@ -18,7 +18,7 @@ namespace GameServer
 		// to Table in its Add<Area>.
 		static Replies()
 		{
-			AddLogin(); AddVillage(); AddHeroes(); AddDecks(); AddDungeons(); AddQuests(); AddPvp(); AddGuilds(); AddRaid(); AddShop(); AddSocial(); AddPushes();
+			AddLogin(); AddVillage(); AddHeroes(); AddDecks(); AddDungeons(); AddQuests(); AddPvp(); AddGuilds(); AddRaid(); AddShop(); AddSocial(); AddPushes(); AddTournament();
 		}
 		static partial void AddLogin();
 		static partial void AddVillage();
@@ -32,6 +32,7 @@ namespace GameServer
 		static partial void AddShop();
 		static partial void AddSocial();
 		static partial void AddPushes();
+		static partial void AddTournament();
 
 		public static readonly Dictionary<string, Func<Request, Account, JsonObject>> Table = new Dictionary<string, Func<Request, Account, JsonObject>>
 		{
@@ -118,7 +119,7 @@ namespace GameServer
 				{
 					["UserID"] = a.UserID, ["NickName"] = a.NickName, ["FConnect"] = a.Created, ["LConnect"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"),
 					["UserLevel"] = a.UserLevel, ["Gold"] = a.Gold, ["Exp"] = a.Exp, ["Jalsanix"] = a.Jalsanix, ["LastField"] = string.Empty,
-					["AccountID"] = a.AccountID, ["QuestNum"] = a.QuestNum, ["Difficult"] = 0, ["LeagueIndex"] = 0, ["LeagueRank"] = 0,
+					["AccountID"] = a.AccountID, ["QuestNum"] = a.QuestNum, ["Difficult"] = 0, ["LeagueIndex"] = a.League, ["LeagueRank"] = LeaguePlace(r, a),
 					["Nation"] = a.Nation, ["IsGuild"] = a.GuildIndex < 0 ? 0 : 1, ["GuildIndex"] = a.GuildIndex, ["ManufactureStone"] = 0,
 					["AllDungeonClearCount"] = a.AllDungeonClearCount, ["IsAllDungeonClear"] = a.IsAllDungeonClear, ["Tier"] = 1, ["TeamCost"] = a.TeamCost,
 					["SelectMasterIndex"] = a.MasterIndex, ["ClearChapterIndex"] = a.ClearChapter, ["ClearDungeonIndex"] = a.ClearDungeon,
@@ -130,7 +131,7 @@ namespace GameServer
 				["PvPInfo"] = new JsonObject { ["Ranking"] = 0, ["IsPvPJoin"] = 0 },
 				["AchievementInfo"] = new JsonArray(),
 				["ChannelInfo"] = new JsonObject { ["Language"] = a.ChatLanguage = r.Int(2), ["ChannelNumber"] = a.ChatChannel },
-				["userleagueinfo"] = new JsonArray(),
+				["userleagueinfo"] = new JsonArray(new JsonObject { ["Difficult"] = 0, ["LeagueRank"] = LeaguePlace(r, a) }),
 				["dungeoninfo"] = DungeonInfo(r, a),
 				["masterinfo"] = new JsonArray(a.OwnedMasters().Select(m => (JsonNode)new JsonObject { ["MasterIndex"] = m }).ToArray()),
 				["HeroBook"] = new JsonArray(a.BookMobs().Select(m => (JsonNode)new JsonObject { ["MobIndex"] = m, ["IsReword"] = 0, ["Is20Lv"] = 0 }).ToArray()),
