@@ -1,7 +1,8 @@
 // Stand-in for the game's servers: the duels' answers (the duel hall, duels against another account's deck
-// played by the client, duel tickets), with the duel score, record and tickets each account keeps. Opponents
-// are the other accounts the GameServer holds. Rule numbers come from EtcData (WinDS_Normal, LoseDS_Normal,
-// WinDC_Normal, LoseDC_Normal, DuelBattleCountPrice, LimitBattleCountDuel).
+// played by the client, live duels between two connected accounts with their pairing, relayed turns, chat,
+// give-up, end and rematch, friendly duels, duel tickets, the ranking and record), with the duel score,
+// record and tickets each account keeps. Opponents are the other accounts the GameServer holds. Rule numbers
+// come from EtcData (WinDS_/LoseDS_/WinDC_/LoseDC_ Normal and RealTime, DuelBattleCountPrice, LimitBattleCountDuel).
 using System;
 using System.Collections.Generic;
 using System.Linq;
