@@ -30,6 +30,8 @@ namespace GameServer
 			Table["pvpaction"] = (r, a) => { ToOther(r, a, "pvpaction", new JsonObject { ["e"] = 0, ["actiondata"] = r.arg[0].DeepClone() }); return null; };
 			// The side whose rival let its turn run out: the rival is told (RecvPvpTurnWaitLose ends its duel).
 			Table["pvpturnsync"] = (r, a) => { ToOther(r, a, "pvpturnsync", new JsonObject { ["e"] = 0 }); return null; };
+			// arg [AccountID, NickName, msg]: the result screen's chat line, shown on the rival's (RecvPvpChatting reads Msg).
+			Table["pvpchatting"] = (r, a) => { ToOther(r, a, "pvpchatting", new JsonObject { ["e"] = 0, ["Msg"] = r.Str(2) }); return null; };
 			Table["pvpchatting_type"] = (r, a) => { ToOther(r, a, "pvpchatting_type", new JsonObject { ["e"] = 0, ["Type"] = r.Int(2) }); return null; };
 			Table["pvpgiveup"] = (r, a) => ToRoom(r, a, "pvpgiveup", new JsonObject { ["e"] = 0, ["AccountID"] = a.AccountID });
 			Table["leavepvproom"] = LeavePvpRoom;

@@ -177,6 +177,13 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.Equal(a.AccountID, (int)other.Last("endpvp")["EndInfo"]["WinAccountID"]);
 			Assert.NotNull(other.Last("pvpturnsync"));
 			Assert.Equal(new[] { 1, 30, 0 }, new[] { a.DuelWins, a.DuelScore, Account("Live2").DuelWins });
+			// The result screen's chat both ways.
+			ServerFixture.Type("UI/UIChild/UIPvpResult/Chat/ChatInput", "gg");
+			ServerFixture.Click("UI/UIChild/UIPvpResult/Chat/ChatBtn");
+			Assert.True(SpinWait.SpinUntil(() => other.Last("pvpchatting") != null, 5000));
+			Assert.Equal("gg", (string)other.Last("pvpchatting")["Msg"]);
+			other.Emit("pvpchatting", other.AccountID, "Live2", "again?");
+			Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIPvpResult/Chat/RightTalk/Label") == "again?"));
 			// Leaving the result: the other side is told (PV5).
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 			Assert.True(SpinWait.SpinUntil(() => other.Last("leavepvproom") != null, 5000));
