@@ -100,6 +100,15 @@ namespace UnityEngine
 		int m_playFrame = -1;
 
 		public AnimationClip clip { get; set; }
+		// The prefab's "Play Automatically": its clip plays each time the object becomes active (Engine.Sync).
+		public bool playAutomatically { get; set; }
+		bool m_active;
+		internal void SyncActive()
+		{
+			bool on = gameObject.activeInHierarchy;
+			if (on && !m_active && playAutomatically) Play();
+			m_active = on;
+		}
 		public AnimationState this[string name] { get { return State(name); } }
 		AnimationState State(string name)
 		{

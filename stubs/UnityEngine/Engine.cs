@@ -211,13 +211,18 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb) { s_behaviours.Add(mb); SyncComponent(mb); }
 			return c;
 		}
-		// Brings every behaviour under root in line with its object's activity: Awake, OnEnable, OnDisable.
+		// Brings every behaviour under root in line with its object's activity: Awake, OnEnable, OnDisable (and an
+		// Animation that plays automatically starts its clip).
 		internal static void Sync(GameObject root)
 		{
 			if (root == null || root.m_destroyed) return;
 			foreach (GameObject g in Subtree(root))
 				if (!g.m_destroyed)
-					foreach (Component c in g.m_comps.ToArray()) if (c is MonoBehaviour mb) SyncComponent(mb);
+					foreach (Component c in g.m_comps.ToArray())
+					{
+						if (c is MonoBehaviour mb) SyncComponent(mb);
+						else if (c is Animation an) an.SyncActive();
+					}
 		}
 		internal static void SyncComponent(MonoBehaviour b)
 		{

@@ -206,6 +206,10 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIItemEffect.GetActive() && Label("UI/UIChild/UIItemEffect/info/Name") == "Flame Sticker"), "" + Engine.LastException);
 		Assert.Equal(10, Managers.I.UserInfo.Jalsanix);
 		Assert.Equal(2001, Acc("Sticker1").Stickers.Single().ItemIndex);
+		// The reveal's end shows the confirm button, which goes back to the coin shop.
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIItemEffect/conformBtn").activeSelf));
+		ServerFixture.Click("UI/UIChild/UIItemEffect/conformBtn");
+		Assert.True(ServerFixture.Until(() => !UIItemEffect.GetActive() && UISpecialShop.GetActive()), "" + Engine.LastException);
 
 		OpenStickers("Sticker2", 20);
 		Assert.True(PopupSays("Text_474"));
