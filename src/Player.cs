@@ -97,21 +97,25 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// The rival's call (the event of its "Call" clip) in a duel or a guild battle: the rival's
-    /// team of this round (from OtherUserInfoData) appears, and the player's own team of the same
+    /// The rival's call (the event of its "Call" clip) in a duel, a guild battle or a tournament
+    /// match: the rival's team of this round (from OtherUserInfoData; a match's from its map's zone of
+    /// the round) appears, and the player's own team of the same
     /// number when it is not out yet; the battle begins once all the heroes have appeared.
     /// </summary>
     public void firecall()
     {
         EUtil.BattleType type = SingletonMono<Managers>.I.Battle.MainBattleType;
-        if (_playerType == EUtil.PlayerType.Rival && (type == EUtil.BattleType.Pvp || type == EUtil.BattleType.GuildBattle))
+        if (_playerType == EUtil.PlayerType.Rival && (type == EUtil.BattleType.Pvp || type == EUtil.BattleType.GuildBattle || type == EUtil.BattleType.Tournament))
             StartCoroutine(CallRound());
     }
 
     IEnumerator CallRound()
     {
         MobManager mob = SingletonMono<Managers>.I.Mob;
-        yield return StartCoroutine(SingletonMono<Managers>.I.Map.PvpEnemyMonsterSetting(SingletonMono<Managers>.I.Battle.CurrnetRound));
+        if (SingletonMono<Managers>.I.Battle.MainBattleType == EUtil.BattleType.Tournament)
+            yield return StartCoroutine(SingletonMono<Managers>.I.Map.EnemyEventMonsterSetting(SingletonMono<Managers>.I.Battle.CurrnetRound));
+        else
+            yield return StartCoroutine(SingletonMono<Managers>.I.Map.PvpEnemyMonsterSetting(SingletonMono<Managers>.I.Battle.CurrnetRound));
         if (mob.HeroList.Count == 0)
             mob.MyMonsterSetting(CFunc.GetOption().BattleDeck, SingletonMono<Managers>.I.Battle.CurrnetRound);
         mob.HeroVisible();

@@ -10,13 +10,21 @@ public class TournamentTests : IClassFixture<ServerFixture>
 	public TournamentTests(ServerFixture f) { this.f = f; }
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
+	Account Player(string nick) { foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; } return null; }
 	static string Sprite(string path) { return PlayerStart.Find(path).GetComponent<UISprite>().spriteName; }
 	const string Leagues = "UI/UIChild/UITournament/pPanel/";
 
-	// A new player of level 8 at the tournament's leagues: the hero book, a hero's "where to get", back.
+	// A new player of level 8, a hero of its first team moved into each other team (a match needs all three),
+	// at the tournament's leagues: the hero book, a hero's "where to get", back.
 	void ToLeagues(string nick)
 	{
 		f.NewPlayerInVillage(nick, 8);
+		Team[] deck = Player(nick).Decks[0];
+		for (int t = 1; t < 3; t++) { deck[t].Slots[0] = deck[t].Leader = deck[0].Slots[t]; deck[0].Slots[t] = -1; }
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
 		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
 		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIHeroBook/Dic/CardView/UIScrollView2ItemIndex:0/Slot0/101") != null), "" + Engine.LastException);
 		ServerFixture.Click("UI/UIChild/UIHeroBook/Dic/CardView/UIScrollView2ItemIndex:0/Slot0/101");
@@ -36,5 +44,35 @@ public class TournamentTests : IClassFixture<ServerFixture>
 		Assert.False(PlayerStart.Find(Leagues + "0/main/lock").activeSelf);
 		Assert.True(PlayerStart.Find(Leagues + "1/main/lock").activeSelf);
 		Assert.Equal("Win the Rookie League first.", Label(Leagues + "1/main/locklabel"));
+	}
+
+	const string Ranking = "UI/UIChild/UIRankingList/pPanel/";
+
+	[Fact]
+	public void LeagueOpponentAboveIsBeatenAndItsPlaceTaken()
+	{
+		ToLeagues("Climber");
+		ServerFixture.Click(Leagues + "0");
+		Assert.True(ServerFixture.Until(() => UIRankingList.GetActive() && PlayerStart.Find(Ranking + "3") != null), "" + Engine.LastException);
+		Assert.Equal(new[] { "Priest", "Mage", "Archer", "Climber" }, new[] { Label(Ranking + "0/name"), Label(Ranking + "1/name"), Label(Ranking + "2/name"), Label(Ranking + "3/name") });
+		Assert.True(PlayerStart.Find(Ranking + "2/startbtn").GetComponent<UIButton>().isEnabled);
+		Assert.False(PlayerStart.Find(Ranking + "1/startbtn").GetComponent<UIButton>().isEnabled);
+		ServerFixture.Click(Ranking + "2/startbtn");
+		Assert.True(ServerFixture.Until(() => UIBattleReady.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("Archer", Label("UI/UIChild/UIBattleReady/tMid/name2"));
+		ServerFixture.Click("UI/UIChild/UIBattleReady/tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "pvp_00" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), Application.loadedLevelName + CFunc.eGameMode + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Account a = Player("Climber");
+		Assert.True(ServerFixture.Until(() => a.LeagueRank == 2 && Managers.I.UserInfo.LeagueRanking == 2), "" + a.LeagueRank);
+		Assert.Equal("3", Sprite("UI/UIChild/UIResult/tRanking/1/num2"));
+
+		ServerFixture.Click("UI/UIChild/UIResult/Bottom/mainBtn");
+		Assert.True(ServerFixture.Until(() => !UIResult.GetActive() && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		Assert.Equal(1, Managers.I.Map.CurrentTourment.Value.Index);
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => a.LeagueRank == 1), "" + a.LeagueRank);
 	}
 }
