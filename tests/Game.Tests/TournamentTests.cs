@@ -16,11 +16,12 @@ public class TournamentTests : IClassFixture<ServerFixture>
 
 	// A new player of level 8, a hero of its first team moved into each other team (a match needs all three),
 	// at the tournament's leagues: the hero book, a hero's "where to get", back.
-	void ToLeagues(string nick)
+	void ToLeagues(string nick, bool teams = true, int rank = -1)
 	{
 		f.NewPlayerInVillage(nick, 8);
 		Team[] deck = Player(nick).Decks[0];
-		for (int t = 1; t < 3; t++) { deck[t].Slots[0] = deck[t].Leader = deck[0].Slots[t]; deck[0].Slots[t] = -1; }
+		for (int t = 1; t < 3 && teams; t++) { deck[t].Slots[0] = deck[t].Leader = deck[0].Slots[t]; deck[0].Slots[t] = -1; }
+		Player(nick).LeagueRank = rank;
 		f.Boot();
 		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
 		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
@@ -74,5 +75,34 @@ public class TournamentTests : IClassFixture<ServerFixture>
 		Assert.Equal(1, Managers.I.Map.CurrentTourment.Value.Index);
 		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
 		Assert.True(ServerFixture.Until(() => a.LeagueRank == 1), "" + a.LeagueRank);
+	}
+
+	[Fact]
+	public void FirstPlaceClearsTheLeagueAndOpensTheNext()
+	{
+		ToLeagues("Champ", true, 1);
+		ServerFixture.Click(Leagues + "0");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find(Ranking + "1/name") != null && Label(Ranking + "1/name") == "Champ"), "" + Engine.LastException);
+		ServerFixture.Click(Ranking + "0/startbtn");
+		Assert.True(ServerFixture.Until(() => UIBattleReady.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIBattleReady/tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Account a = Player("Champ");
+		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.LeagueNum == 1), a.League + " " + a.LeagueRank);
+		Assert.Equal(new[] { 1, 2, 2 }, new[] { a.League, a.LeagueRank, Managers.I.UserInfo.LeagueRanking });
+	}
+
+	[Fact]
+	public void MatchWithAnEmptyTeamAsksForTheDeck()
+	{
+		ToLeagues("Loner", false);
+		ServerFixture.Click(Leagues + "0");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find(Ranking + "2/startbtn") != null), "" + Engine.LastException);
+		ServerFixture.Click(Ranking + "2/startbtn");
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == "Every team needs a hero first. Set up the deck?"));
+		Assert.False(UIBattleReady.GetActive());
 	}
 }
