@@ -1,6 +1,6 @@
 // The start: does the Unity player's part and no more. It applies the settings, lets Managers.I create the
 // managers, loads the first scene, runs frames, and takes typed commands (one a line):
-//   click <path> | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
+//   click <path> (a touch on it when it is a 3D object with a collider) | type <path> <text> | key <KeyCode> | wait <seconds> | screen | quit
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ public static class PlayerStart
 		// MiniGame: the character tapped for coins while loading.
 		{ "LobbyLoading", new[] { "UITitleLoading", "MiniGame" } },
 		// Npcs: the quest givers of NpcImageData (named as its Name); the camera moves to them (CameraEventVillage).
-		{ "Village", new[] { "InfoValue", "3DUI", "Npcs/Npc_Name_1", "Main Camera+CameraEventVillage", "Main Camera+Animation" } },
+		{ "Village", new[] { "InfoValue", "3DUI", "Npcs/Npc_Name_1", "Npcs/Npc_Name_2", "Main Camera+CameraEventVillage", "Main Camera+Animation" } },
 		// A stage's battle field (DungeonData Mapimage "BattleZone"): the camera with its clips' events
 		// (CameraEvent); the field turns about the x axis (ZoneSetting) under the party (Road/PNode, at the
 		// origin), its battle triggers on a circle of radius 10, one every 20 degrees, so that the turning brings
@@ -35,7 +35,9 @@ public static class PlayerStart
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_01>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_02>ZoneSetting.HeroSp",
 			"ZoneSetting/BattleZone/BattleZone_00/BattleZone_00_data/SP_Dummy_00_01/spawn_03>ZoneSetting.HeroSp" } },
-		{ "LobbyGuildBattle", new[] { "HNode" } },
+		// The guild war lobby: the enemy members' figures stand on HNode's points (UIGuildBattle), a row along x
+		// ten units before the camera, which scrolls along it (GuildBattleCamera).
+		{ "LobbyGuildBattle", HNode() },
 		// The raid boss's field (BossRaidManager.StartBossRaid): the camera with its clips' events (CameraEvent),
 		// the heroes' points (MobManager).
 		{ "ground_boss", new[] { "Main Camera+CameraEvent", "ground_boss_Character_point" } },
@@ -57,6 +59,13 @@ public static class PlayerStart
 			e.Add(sp + "0" + (i + 4) + "@" + (i - 1.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",0,2");
 		}
 		e.AddRange(new[] { sp + "center@0,0,-2", sp + "09@0,0,3", sp + "10@0,0,4" });
+		return e.ToArray();
+	}
+
+	static string[] HNode()
+	{
+		List<string> e = new List<string> { "Main Camera+GuildBattleCamera", "HNode" };
+		for (int i = 0; i < 30; i++) e.Add("HNode/Point" + i + "@" + (2 * i) + ",0,10");
 		return e.ToArray();
 	}
 
@@ -127,6 +136,17 @@ public static class PlayerStart
 		return null;
 	}
 
+	static GameObject s_selected;
+
+	// The input the player typed into stays selected (NGUI's OnSelect) until a click elsewhere.
+	static void Select(GameObject go)
+	{
+		if (s_selected == go) return;
+		UICamera.Notify(s_selected, "OnSelect", false);
+		s_selected = go;
+		UICamera.Notify(go, "OnSelect", true);
+	}
+
 	// Runs one command; false when the player should stop.
 	public static bool Execute(string line, TextWriter o)
 	{
@@ -139,6 +159,19 @@ public static class PlayerStart
 				if (go == null) { o.WriteLine("no object " + w[1]); break; }
 				// A click comes in a frame's update, after the frame has started what became active.
 				Engine.RunStarts();
+				if (go.GetComponents<Collider>().Length > 0 && go.GetComponentInParent<UI>() == null)
+				{
+					// A 3D object (a collider outside the HUD): one finger put down on its point of the screen in one
+					// frame and lifted in the next, which the code reads from Input and casts a ray from.
+					Vector3 p = Camera.main.WorldToScreenPoint(go.transform.position);
+					Input.mousePosition = new Vector3(p.x, p.y, 0f);
+					Input.Finger = new Touch { position = new Vector2(p.x, p.y), phase = TouchPhase.Began };
+					Engine.Frame();
+					Input.Finger = new Touch { position = new Vector2(p.x, p.y), phase = TouchPhase.Ended };
+					Engine.Frame();
+					Input.Finger = null;
+					break;
+				}
 				UICamera.Notify(go, "OnPress", true);
 				UICamera.Notify(go, "OnPress", false);
 				UICamera.Notify(go, "OnClick", null);
@@ -149,11 +182,12 @@ public static class PlayerStart
 			case "type":
 				UIInput input = go == null ? null : go.GetComponent<UIInput>();
 				if (input == null) { o.WriteLine("no input " + (w.Length > 1 ? w[1] : "")); break; }
+				Select(go);
 				input.value = w.Length > 2 ? w[2] : string.Empty;
 				Engine.Frame();
 				break;
 			case "key":
-				// A key held down for one frame, e.g. "key Escape" (the back button).
+				// A key held down for one frame, e.g. "key Escape" (the back button), "key Return" (submits the input typed into).
 				Input.KeyDown = (KeyCode)Enum.Parse(typeof(KeyCode), w[1]);
 				Engine.Frame();
 				Input.KeyDown = null;

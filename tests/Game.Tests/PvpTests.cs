@@ -177,6 +177,13 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.Equal(a.AccountID, (int)other.Last("endpvp")["EndInfo"]["WinAccountID"]);
 			Assert.NotNull(other.Last("pvpturnsync"));
 			Assert.Equal(new[] { 1, 30, 0 }, new[] { a.DuelWins, a.DuelScore, Account("Live2").DuelWins });
+			// The result screen's chat both ways.
+			ServerFixture.Type("UI/UIChild/UIPvpResult/Chat/ChatInput", "gg");
+			ServerFixture.Click("UI/UIChild/UIPvpResult/Chat/ChatBtn");
+			Assert.True(SpinWait.SpinUntil(() => other.Last("pvpchatting") != null, 5000));
+			Assert.Equal("gg", (string)other.Last("pvpchatting")["Msg"]);
+			other.Emit("pvpchatting", other.AccountID, "Live2", "again?");
+			Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIPvpResult/Chat/RightTalk/Label") == "again?"));
 			// Leaving the result: the other side is told (PV5).
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 			Assert.True(SpinWait.SpinUntil(() => other.Last("leavepvproom") != null, 5000));
@@ -208,6 +215,56 @@ public class PvpTests : IClassFixture<ServerFixture>
 			other.Send("pvpgiveup", other.AccountID);
 			Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive()), "" + Engine.LastException);
 			Assert.Equal(new[] { 1, 1, 0 }, new[] { a.DuelWins, Account("Live4").DuelTotal, Account("Live4").DuelWins });
+			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		}
+	}
+
+	[Fact]
+	public void FriendlyDuelIsFoughtAgainstAFriendWithoutScore()
+	{
+		f.NewPlayerInVillage("Pal2", 12);
+		ThreeTeams(Account("Pal2"));
+		Account a = DuelistInHall("Pal1");
+		a.Friends.Add(Account("Pal2").AccountID);
+		ServerFixture.Click(Hall + "Top/Menu/NormalBattle");
+		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpFriendList.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		const string Row = "UI/UIChild/UIPvpFriendList/Top/ScrollView/Grid/0/";
+		Assert.Equal("Lv.12 Pal2", Label(Row + "Name"));
+		ServerFixture.Click(Row + "BattleBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_") && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
+		Assert.Equal(new[] { 0, 0 }, new[] { a.DuelTotal, a.DuelScore });
+		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
+		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+	}
+
+	[Fact]
+	public void LiveDuelRivalIsChallengedToARematchThatItAccepts()
+	{
+		Account a = DuelistInHall("Again1");
+		using (OtherPlayer other = new OtherPlayer(f, "Again2"))
+		{
+			ThreeTeams(Account("Again2"));
+			other.Send("startpvpmatch", other.AccountID, 0);
+			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
+			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+			Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
+			other.Send("pvpgiveup", other.AccountID);
+			Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive()), "" + Engine.LastException);
+			Engine.Frame();
+			ServerFixture.Click("UI/UIChild/UIPvpResult/RevengeBtn");
+			Assert.True(SpinWait.SpinUntil(() => other.Last("reqchallenge") != null, 5000));
+			Assert.Equal(a.AccountID, (int)other.Last("reqchallenge")["AccountID"]);
+			other.Send("ackchallenge", other.AccountID);
+			// The rematch: the last duel's state cleared (startpvp), the rival's deck in again.
+			Assert.True(ServerFixture.Until(() => !Managers.I.Battle.EndPvp && Managers.I.UserInfo.OtherUserInfoData != null && UIPvpStart.GetActive()), "" + Engine.LastException);
+			Assert.Equal(new[] { 3, 3 }, new[] { a.DuelTickets, Account("Again2").DuelTickets });
+			other.Send("pvpgiveup", other.AccountID);
+			Assert.True(ServerFixture.Until(() => a.DuelWins == 2 && UIPvpResult.GetActive()), a.DuelWins + " " + Engine.LastException);
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 		}
