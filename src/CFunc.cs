@@ -905,16 +905,16 @@ public static class CFunc
 
     #region battle
     /// <summary>
-    /// Hero button index to slot: button hero0 is slot THREE, hero1 ONE, hero2 TWO, hero3 FOUR
-    /// (the mapping UI uses).
+    /// Hero index (UI's nHeroIndex and SelectSlotNum: button hero0 is index 2, hero1 0, hero2 1,
+    /// hero3 3) to slot: index 0 is slot ONE to 3 FOUR, as UI's SelectSlotNum + 1 and SelectBtnEnable.
     /// </summary>
     public static EUtil.MobSlot GetHeroSlot(int index)
     {
         switch (index)
         {
-            case 0: return EUtil.MobSlot.THREE;
-            case 1: return EUtil.MobSlot.ONE;
-            case 2: return EUtil.MobSlot.TWO;
+            case 0: return EUtil.MobSlot.ONE;
+            case 1: return EUtil.MobSlot.TWO;
+            case 2: return EUtil.MobSlot.THREE;
             case 3: return EUtil.MobSlot.FOUR;
         }
         return EUtil.MobSlot.None;

@@ -119,7 +119,10 @@ public class Player : MonoBehaviour
         mob.HeroVisible();
         while (!mob.BattleReadyCheck())
             yield return null;
+        SingletonMono<Managers>.I.Battle.RestartPvpTimer();
         CFunc.eGameMode = EUtil.GameMode.Battle;
+        if (SingletonMono<Managers>.I.Battle.IsHeroTurnCheck)
+            mob.ReSettingHeroBattle(true);
     }
 
     public void SetAni(string szAni)

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using GameServer;
 using UnityEngine;
@@ -87,14 +88,14 @@ public class PvpTests : IClassFixture<ServerFixture>
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive(), 300f), "" + Engine.LastException);
 		Assert.Equal(1, a.DuelTotal);
-		// Lost two rounds of three: the loss's score and coins (EtcData LoseDS_Normal, LoseDC_Normal).
-		Assert.Equal(new[] { 0, 990, 3 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
+		// Won: the win's score and coins (EtcData WinDS_Normal, WinDC_Normal).
+		Assert.Equal(new[] { 1, 1020, 10 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
 		Engine.Frame();
-		Assert.Equal("3", Label("UI/UIChild/UIPvpResult/Info/DuelCoin"));
+		Assert.Equal("10", Label("UI/UIChild/UIPvpResult/Info/DuelCoin"));
 		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
-		Assert.Equal("0 wins 1 losses (0 in a row)", Label(Hall + "Top/MyInfo/Score"));
+		Assert.Equal("1 wins 0 losses (1 in a row)", Label(Hall + "Top/MyInfo/Score"));
 	}
 
 	[Fact]
@@ -260,6 +261,39 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => a.DuelWins == 2 && UIPvpResult.GetActive()), a.DuelWins + " " + Engine.LastException);
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
+		}
+	}
+
+	[Fact]
+	public void LiveDuelTurnsArePlayedOnTheHudAndReplayedFromTheRival()
+	{
+		DuelistInHall("Turn1");
+		using (OtherPlayer other = new OtherPlayer(f, "Turn2"))
+		{
+			ThreeTeams(Account("Turn2"));
+			other.Send("startpvpmatch", other.AccountID, 0);
+			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
+			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
+			Assert.True(ServerFixture.Until(() => Application.loadedLevelName.StartsWith("pvp_") && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+			// The rival (first to move): its slot TWO hits the player's slot ONE for 9, its slot ONE passes (SendPvpAction's fields).
+			Body mine = Managers.I.Mob.GetHero(EUtil.MobSlot.ONE);
+			JsonObject hit = new JsonObject { ["targetSlot"] = 1, ["Damage"] = new JsonArray(9), ["Cri"] = new JsonArray(false), ["Miss"] = new JsonArray(false) };
+			foreach (EUtil.PvpActionType t in new[] { EUtil.PvpActionType.Attack, EUtil.PvpActionType.NextTurn })
+			{
+				other.Emit("pvpaction", new JsonObject
+				{
+					["attackerSlot"] = (int)t, ["actionType"] = (int)t, ["targetEnemy"] = true, ["attackBuffApply"] = false, ["addBuffApply"] = false, ["addBuffTargetEnemy"] = false,
+					["syncHP"] = 100, ["syncMP"] = 0, ["targetSlotList"] = t == EUtil.PvpActionType.Attack ? new JsonArray(hit) : new JsonArray(), ["addBuffTargetSlotList"] = new JsonArray(),
+				});
+			}
+			Assert.True(ServerFixture.Until(() => mine.Stat.HP == mine.Stat.MaxHP - 9, 30f), mine.Stat.HP + " " + Engine.LastException);
+			// The player's turn: one hero of the team may act (MobManager.ReSettingHeroBattle); hero1btn is slot ONE, hero2btn TWO.
+			Assert.True(ServerFixture.Until(() => Managers.I.Battle.IsHeroTurnCheck, 30f), "" + Engine.LastException);
+			string hero = mine.MyOneOrder ? "hero2" : "hero1";
+			ServerFixture.Click("UI/HUD/Battle/HeroBtns/" + hero + "/rotate/" + hero + "btn");
+			ServerFixture.Click("UI/HUD/BattleSkill/skills/Attackbtn");
+			Assert.True(ServerFixture.Until(() => other.Last("pvpaction") != null && (int)other.Last("pvpaction")["actiondata"]["actionType"] == (int)EUtil.PvpActionType.Attack, 10f), "" + other.Last("pvpaction"));
+			Assert.Equal(hero == "hero1" ? 1 : 2, (int)other.Last("pvpaction")["actiondata"]["attackerSlot"]);
 		}
 	}
 }

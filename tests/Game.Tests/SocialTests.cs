@@ -284,7 +284,7 @@ sealed class OtherPlayer : IDisposable
 	// Sends a request (some get no reply).
 	public void Emit(string pN, params object[] arg)
 	{
-		JsonArray a = new JsonArray(arg.Select(x => JsonValue.Create(x)).ToArray<JsonNode>());
+		JsonArray a = new JsonArray(arg.Select(x => x as JsonNode ?? JsonValue.Create(x)).ToArray<JsonNode>());
 		string c = Convert.ToBase64String(Encoding.UTF8.GetBytes(new JsonObject { ["pN"] = pN, ["arg"] = a }.ToJsonString()));
 		io.EmitAsync("fromclient", new object[] { new Dictionary<string, string> { ["c"] = c } }).Wait();
 	}
