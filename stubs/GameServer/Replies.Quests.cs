@@ -208,12 +208,12 @@ namespace GameServer
 		}
 
 		/// <summary>arg [AccountID, QuestNum, master skill used]: turns in the current quest, its battle won
-		/// (quests of type Friend have none): pays its reward's gold and gems (QuestData RewardIndex of
+		/// (quests of type Friend have none; the client's boss-escape quests 52 and 55 end in UIQuestEvent without questclear): pays its reward's gold and gems (QuestData RewardIndex of
 		/// Reward_DataClient, RewardType Gold 1, Jalsanix 2) and moves QuestNum on (IsAllClear past the last).</summary>
 		static JsonObject EndQuest(Request r, Account a)
 		{
 			Dictionary<string, string> quest = RowMaps(r, "QuestData").Find(q => q["Index"] == a.QuestNum.ToString());
-			if (r.Int(1) != a.QuestNum || quest == null || (quest["Type"] != "Friend" && a.QuestWon != a.QuestNum)) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			if (r.Int(1) != a.QuestNum || quest == null || (quest["Type"] != "Friend" && a.QuestNum != 52 && a.QuestNum != 55 && a.QuestWon != a.QuestNum)) { return new JsonObject { ["e"] = ErrNotCleared }; }
 			JsonArray rewards = new JsonArray(), changes = new JsonArray();
 			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == quest["RewardIndex"]);
 			for (int i = 0; prize != null && i < 4; i++)

@@ -151,4 +151,31 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(a.Gold, Managers.I.UserInfo.Gold);
 		Assert.Equal(2, Managers.I.UserInfo.QuestNum);
 	}
+	// Quest 52 (the code's boss-escape quest; here the new account's QuestNum): the Valkyrie brought low flees
+	// (CameraEvent), UIQuestEvent's button goes back to the Village and the elder takes the quest in (endquest).
+	[Fact]
+	public void NpcQuestBossEscapesToTheQuestEvent()
+	{
+		f.Settings.StartLevel = 2;
+		f.ToProfileScreen();
+		Account a = null;
+		foreach (Account n in f.Host.State.Accounts.Values) { if (a == null || n.AccountID > a.AccountID) a = n; }
+		a.QuestNum = 52;
+		ServerFixture.Type(ServerFixture.Setting + "NickName/Input", "Chaser");
+		ServerFixture.Click(ServerFixture.Setting + "Bottom/NextBtn");
+		Assert.True(ServerFixture.Until(() => UINpcQuest.GetActive() && PlayerStart.Find("UI/Village/Quests/52") != null, 60f), "" + Engine.LastException);
+		ServerFixture.Click("UI/Village/Quests/52");
+		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click(Talk + "NextBtn");
+		ServerFixture.Click(Talk + "YesBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIQuestEvent.GetInst() != null, 240f), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Null(GameObject.Find("Valkyrie_4"));
+		Assert.Equal("The Valkyrie has fled. Report to the elder.", Label("UI/UIChild/UIQuestEvent/notice"));
+		ServerFixture.Click("UI/UIChild/UIQuestEvent/conformBtn");
+		Assert.True(ServerFixture.Until(() => a.QuestNum == 53 && UITalk.GetActive(), 60f), "" + Engine.LastException);
+	}
 }
