@@ -11,7 +11,6 @@ public class DecksTests : IClassFixture<ServerFixture>
 	public DecksTests(ServerFixture f) { this.f = f; f0 = f; }
 
 	static UIButton Button(string path) { return PlayerStart.Find(path).GetComponent<UIButton>(); }
-	static Account Account(string nick) { return f0.Host.State.Accounts.Values.First(a => a.NickName == nick); }
 	static ServerFixture f0;
 	// The hero's card in the card list (named after its MobAccountID), clicked as the player does.
 	static void ClickCard(int mobAccountID)
@@ -59,7 +58,7 @@ public class DecksTests : IClassFixture<ServerFixture>
 	public void HeroMovedToAnotherTeamStaysThereForTheNextStart()
 	{
 		ToDecks("Deck2");
-		int[] start = Account("Deck2").Decks[0][0].Slots.ToArray();
+		int[] start = f0.Account("Deck2").Decks[0][0].Slots.ToArray();
 		ServerFixture.Click(Deck + "Team2/Team2Btn");
 		Assert.True(ServerFixture.Until(() => UITeamSetting.GetActive() && UICardList.GetActive()), "" + Engine.LastException);
 		// Out of team 1 (the card's EquipBtn), then into slot 0 of team 2.
@@ -70,9 +69,9 @@ public class DecksTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UICardInfos/EquipBtn");
 		ServerFixture.Click("UI/UIChild/UITeamSetting/0");
 		Assert.Equal("1 / 10", PlayerStart.Find("UI/UIChild/UITeamSetting/Cost").GetComponent<UILabel>().text);
-		Assert.True(ServerFixture.Until(() => Account("Deck2").Decks[0][1].Slots[0] == start[1]));
-		Assert.Equal(new[] { start[0], -1, start[2], start[3] }, Account("Deck2").Decks[0][0].Slots);
-		Assert.Equal(start[1], Account("Deck2").Decks[0][1].Leader);
+		Assert.True(ServerFixture.Until(() => f0.Account("Deck2").Decks[0][1].Slots[0] == start[1]));
+		Assert.Equal(new[] { start[0], -1, start[2], start[3] }, f0.Account("Deck2").Decks[0][0].Slots);
+		Assert.Equal(start[1], f0.Account("Deck2").Decks[0][1].Leader);
 
 		Return();
 		UserManager.teamInfo team = Managers.I.UserInfo.GetTeamInfo(0, 1);
@@ -84,7 +83,7 @@ public class DecksTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UITeamSetting/LeaderBtn");
 		ServerFixture.Click("UI/UIChild/UITeamSetting/2");
 		Assert.True(PlayerStart.Find("UI/UIChild/UITeamSetting/2/3Slot/main/LeaderBg").activeSelf);
-		Assert.True(ServerFixture.Until(() => Account("Deck2").Decks[0][0].Leader == start[2]));
+		Assert.True(ServerFixture.Until(() => f0.Account("Deck2").Decks[0][0].Leader == start[2]));
 		Assert.True(Engine.ExceptionCount == 0, Engine.LastException + "");
 	}
 
@@ -92,27 +91,27 @@ public class DecksTests : IClassFixture<ServerFixture>
 	public void SwappedTeamsChangePlaces()
 	{
 		ToDecks("Deck4");
-		int[] start = Account("Deck4").Decks[0][0].Slots.ToArray();
+		int[] start = f0.Account("Deck4").Decks[0][0].Slots.ToArray();
 		ServerFixture.Click(Deck + "BottomButton/DeckChangeBtn");
 		ServerFixture.Click(Deck + "changeDeck/Change1TeamBtn");
 		Assert.True(PlayerStart.Find(Deck + "Team2/UICardItem0").activeSelf);
 		Assert.False(PlayerStart.Find(Deck + "Team1/UICardItem0").activeSelf);
-		Assert.True(ServerFixture.Until(() => Account("Deck4").Decks[0][1].Slots.SequenceEqual(start)));
-		Assert.True(Account("Deck4").Decks[0][0].IsEmpty());
+		Assert.True(ServerFixture.Until(() => f0.Account("Deck4").Decks[0][1].Slots.SequenceEqual(start)));
+		Assert.True(f0.Account("Deck4").Decks[0][0].IsEmpty());
 	}
 
 	[Fact]
 	public void AutoDeckFillsTheFirstTeamOfAnEmptyDeck()
 	{
 		ToDecks("Deck5");
-		int[] start = Account("Deck5").Decks[0][0].Slots.ToArray();
+		int[] start = f0.Account("Deck5").Decks[0][0].Slots.ToArray();
 		ServerFixture.Click(Deck + "Deck2Btn");
 		Assert.Equal("0 / 10", PlayerStart.Find(Deck + "Team1/Cost/Cost").GetComponent<UILabel>().text);
 		ServerFixture.Click(Deck + "BottomButton/DeckAutoBtn");
 		Assert.Equal("4 / 10", PlayerStart.Find(Deck + "Team1/Cost/Cost").GetComponent<UILabel>().text);
-		Assert.True(ServerFixture.Until(() => !Account("Deck5").Decks[1][0].IsEmpty()));
-		Assert.Equal(start.OrderBy(i => i), Account("Deck5").Decks[1][0].Slots.OrderBy(i => i));
-		Assert.Equal(Account("Deck5").Decks[1][0].Slots[0], Account("Deck5").Decks[1][0].Leader);
+		Assert.True(ServerFixture.Until(() => !f0.Account("Deck5").Decks[1][0].IsEmpty()));
+		Assert.Equal(start.OrderBy(i => i), f0.Account("Deck5").Decks[1][0].Slots.OrderBy(i => i));
+		Assert.Equal(f0.Account("Deck5").Decks[1][0].Slots[0], f0.Account("Deck5").Decks[1][0].Leader);
 	}
 
 	// The server refuses a team over the account's team cost, and taking out the last hero of a deck.
@@ -120,8 +119,8 @@ public class DecksTests : IClassFixture<ServerFixture>
 	public void RefusedTeamChangesShowTheirMessage()
 	{
 		ToDecks("Deck6");
-		int[] start = Account("Deck6").Decks[0][0].Slots.ToArray();
-		Account("Deck6").TeamCost = 1;
+		int[] start = f0.Account("Deck6").Decks[0][0].Slots.ToArray();
+		f0.Account("Deck6").TeamCost = 1;
 		Return();
 		ServerFixture.Click("UI/Village/btns/TraningBtn");
 		ServerFixture.Click(Deck + "Deck2Btn");
@@ -136,13 +135,13 @@ public class DecksTests : IClassFixture<ServerFixture>
 		Assert.Equal("The team's cost is over your team cost.", UIPopup.GetInst().transform.FindChild("Label2").GetComponent<UILabel>().text);
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
 		Assert.False(UIPopup.GetActive());
-		Assert.Equal(new[] { start[0], -1, -1, -1 }, Account("Deck6").Decks[1][0].Slots);
+		Assert.Equal(new[] { start[0], -1, -1, -1 }, f0.Account("Deck6").Decks[1][0].Slots);
 
 		ServerFixture.Click("UI/UIChild/UITeamSetting/0");
 		ServerFixture.Click("UI/UIChild/UICardInfos/EquipBtn");
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("A deck must keep at least one hero.", UIPopup.GetInst().transform.FindChild("Label2").GetComponent<UILabel>().text);
-		Assert.Equal(start[0], Account("Deck6").Decks[1][0].Slots[0]);
+		Assert.Equal(start[0], f0.Account("Deck6").Decks[1][0].Slots[0]);
 	}
 
 	// The duel hall's deck buttons pick the battle deck, as the deck screen's tabs do.

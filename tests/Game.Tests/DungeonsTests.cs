@@ -12,26 +12,11 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
 
-	// A new player of the level at the battle-ready screen of stage 1-0.
-	Account ToBattleReady(string nick, int level = 5, int gold = 0)
-	{
-		f.NewPlayerInVillage(nick, level, gold);
-		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
-		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0") != null));
-		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
-		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeonDetail/pPanel/0") != null));
-		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/0");
-		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
-		foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) { return a; } }
-		return null;
-	}
-
 	// The account's story progress set on the GameServer, seen by the client at its next login.
 	Account Progress(string nick, int clearDungeon, int jalsanix, int stars = 1, int rotations = 0, bool allCleared = false)
 	{
 		f.NewPlayerInVillage(nick, 5, 0, jalsanix);
-		Account a = null;
-		foreach (Account x in f.Host.State.Accounts.Values) { if (x.NickName == nick) { a = x; } }
+		Account a = f.Account(nick);
 		a.ClearDungeon = clearDungeon;
 		for (int i = 0; i < stars; i++) { a.ClearLevels["0-" + i] = 3; }
 		a.Rotations[0] = rotations;
@@ -142,7 +127,7 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void StageIsFoughtOnAutoToItsResultAndPaid()
 	{
-		Account a = ToBattleReady("Fighter");
+		Account a = f.ToBattleReady("Fighter");
 		Assert.Equal("Village Gate", Label(Ready + "tMid/mLabel0").Substring(4));
 		ServerFixture.Click(Ready + "tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
@@ -160,7 +145,7 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void HeroButtonsOrderTheirAttackAndFastSpeedsTheBattle()
 	{
-		ToBattleReady("Commander");
+		f.ToBattleReady("Commander");
 		ServerFixture.Click(Ready + "tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle && Managers.I.Battle.IsHeroTurnCheck, 60f), "" + Engine.LastException);
 		if (CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
@@ -176,7 +161,7 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void TooFewActionPointsKeepTheTeamAtTheReadyScreen()
 	{
-		Account a = ToBattleReady("Tired");
+		Account a = f.ToBattleReady("Tired");
 		a.ActionPoint = Managers.I.UserInfo.CurrentActionPoint = 4;
 		ServerFixture.Click(Ready + "tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using GameServer;
@@ -83,6 +84,20 @@ public sealed class ServerFixture : IAsyncLifetime
 		Type(Setting + "NickName/Input", nick);
 		Click(Setting + "Bottom/NextBtn");
 		Assert.True(Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null), "" + Engine.LastException);
+	}
+	// The GameServer's account of that nickname.
+	public Account Account(string nick) { lock (Host.State) { return Host.State.Accounts.Values.First(a => a.NickName == nick); } }
+	// A new player of the level at the battle-ready screen of stage 1-0.
+	public Account ToBattleReady(string nick, int level = 5, int gold = 0)
+	{
+		NewPlayerInVillage(nick, level, gold);
+		Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(Until(() => PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0") != null));
+		Click("UI/UIChild/UIDungeon/pPanel/0");
+		Assert.True(Until(() => PlayerStart.Find("UI/UIChild/UIDungeonDetail/pPanel/0") != null));
+		Click("UI/UIChild/UIDungeonDetail/pPanel/0");
+		Assert.True(Until(() => UIDungeonBattleReady.GetActive()));
+		return Account(nick);
 	}
 	public static bool Until(Func<bool> done, float maxSeconds = 30f) { return Engine.RunUntil(done, maxSeconds); }
 	public static void Click(string path) { Assert.True(PlayerStart.Execute("click " + path, Console.Out)); }

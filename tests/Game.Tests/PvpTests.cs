@@ -13,17 +13,16 @@ public class PvpTests : IClassFixture<ServerFixture>
 	public PvpTests(ServerFixture f) { this.f = f; }
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
-	Account Account(string nick) { return f.Host.State.Accounts.Values.First(a => a.NickName == nick); }
 
 	// A new player of level 12 in the duel hall, its account first given what setup sets.
 	Account ToHall(string nick, int jalsanix = 0, System.Action<Account> setup = null)
 	{
 		f.NewPlayerInVillage(nick, 12, 0, jalsanix);
-		if (setup != null) setup(Account(nick));
+		if (setup != null) setup(f.Account(nick));
 		ServerFixture.Click("UI/Village/btns/PvpBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
-		return Account(nick);
+		return f.Account(nick);
 	}
 
 	[Fact]
@@ -72,10 +71,10 @@ public class PvpTests : IClassFixture<ServerFixture>
 	public void DuelAgainstAnotherAccountsDeckIsFoughtAndScored()
 	{
 		f.NewPlayerInVillage("Rival2", 12);
-		ThreeTeams(Account("Rival2"));
+		ThreeTeams(f.Account("Rival2"));
 		Account a = DuelistInHall("Duel2");
 		// The nearest in duel score is offered first (other tests' duelists score less).
-		a.DuelScore = Account("Rival2").DuelScore = 1000;
+		a.DuelScore = f.Account("Rival2").DuelScore = 1000;
 		ServerFixture.Click(Hall + "Top/Menu/AIRanking");
 		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpAISelect.GetActive()), "" + Engine.LastException);
@@ -102,7 +101,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 	public void RankingListsTheDuelistsByScoreAndTheRecord()
 	{
 		f.NewPlayerInVillage("Rank2", 12);
-		Account other = Account("Rank2");
+		Account other = f.Account("Rank2");
 		Account a = ToHall("Rank1");
 		other.DuelScore = 500; other.DuelTotal = 1; other.Nation = 2;
 		a.DuelScore = 400; a.DuelTotal = 1;
@@ -136,7 +135,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		StartWithoutTickets("Ticket1", 30, 0);
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
 		Assert.True(ServerFixture.Until(() => Label(Hall + "BottomBtn/StartBtn/Label") == "Start (1 left)"), "" + Engine.LastException);
-		Assert.Equal(new[] { 10, 1, 1 }, new[] { Account("Ticket1").Jalsanix, Account("Ticket1").DuelTickets, Account("Ticket1").DuelTicketsBought });
+		Assert.Equal(new[] { 10, 1, 1 }, new[] { f.Account("Ticket1").Jalsanix, f.Account("Ticket1").DuelTickets, f.Account("Ticket1").DuelTicketsBought });
 		Assert.Equal(10, Managers.I.UserInfo.Jalsanix);
 	}
 
@@ -147,7 +146,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
 		// Short of gems the client asks nothing (it offers the gem shop instead).
 		Engine.Run(2f);
-		Assert.Equal(new[] { 10, 0 }, new[] { Account("Ticket2").Jalsanix, Account("Ticket2").DuelTicketsBought });
+		Assert.Equal(new[] { 10, 0 }, new[] { f.Account("Ticket2").Jalsanix, f.Account("Ticket2").DuelTicketsBought });
 		UIPopup p = StartWithoutTickets("Ticket3", 100, 5);
 		Assert.Equal("No more tickets can be bought today.", p.transform.FindChild("Label2").GetComponent<UILabel>().text);
 	}
@@ -158,7 +157,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Account a = DuelistInHall("Live1");
 		using (OtherPlayer other = new OtherPlayer(f, "Live2"))
 		{
-			ThreeTeams(Account("Live2"));
+			ThreeTeams(f.Account("Live2"));
 			other.Send("startpvpmatch", other.AccountID, 0);
 			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
 			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
@@ -177,7 +176,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.True(SpinWait.SpinUntil(() => other.Last("endpvp") != null, 5000));
 			Assert.Equal(a.AccountID, (int)other.Last("endpvp")["EndInfo"]["WinAccountID"]);
 			Assert.NotNull(other.Last("pvpturnsync"));
-			Assert.Equal(new[] { 1, 30, 0 }, new[] { a.DuelWins, a.DuelScore, Account("Live2").DuelWins });
+			Assert.Equal(new[] { 1, 30, 0 }, new[] { a.DuelWins, a.DuelScore, f.Account("Live2").DuelWins });
 			// The result screen's chat both ways.
 			ServerFixture.Type("UI/UIChild/UIPvpResult/Chat/ChatInput", "gg");
 			ServerFixture.Click("UI/UIChild/UIPvpResult/Chat/ChatBtn");
@@ -207,7 +206,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		// PV5: searching again, paired with a rival that gives up.
 		using (OtherPlayer other = new OtherPlayer(f, "Live4"))
 		{
-			ThreeTeams(Account("Live4"));
+			ThreeTeams(f.Account("Live4"));
 			Engine.Frame();
 			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
 			Assert.True(ServerFixture.Until(() => UIPvpWait.GetActive()), "" + Engine.LastException);
@@ -215,7 +214,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => UIPvpStart.GetActive()), "" + Engine.LastException);
 			other.Send("pvpgiveup", other.AccountID);
 			Assert.True(ServerFixture.Until(() => UIPvpResult.GetActive()), "" + Engine.LastException);
-			Assert.Equal(new[] { 1, 1, 0 }, new[] { a.DuelWins, Account("Live4").DuelTotal, Account("Live4").DuelWins });
+			Assert.Equal(new[] { 1, 1, 0 }, new[] { a.DuelWins, f.Account("Live4").DuelTotal, f.Account("Live4").DuelWins });
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 			Assert.True(ServerFixture.Until(() => UIPvpBattle.GetActive()), "" + Engine.LastException);
 		}
@@ -225,9 +224,9 @@ public class PvpTests : IClassFixture<ServerFixture>
 	public void FriendlyDuelIsFoughtAgainstAFriendWithoutScore()
 	{
 		f.NewPlayerInVillage("Pal2", 12);
-		ThreeTeams(Account("Pal2"));
+		ThreeTeams(f.Account("Pal2"));
 		Account a = DuelistInHall("Pal1");
-		a.Friends.Add(Account("Pal2").AccountID);
+		a.Friends.Add(f.Account("Pal2").AccountID);
 		ServerFixture.Click(Hall + "Top/Menu/NormalBattle");
 		ServerFixture.Click(Hall + "BottomBtn/StartBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpFriendList.GetActive()), "" + Engine.LastException);
@@ -249,7 +248,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Account a = DuelistInHall("Again1");
 		using (OtherPlayer other = new OtherPlayer(f, "Again2"))
 		{
-			ThreeTeams(Account("Again2"));
+			ThreeTeams(f.Account("Again2"));
 			other.Send("startpvpmatch", other.AccountID, 0);
 			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
 			ServerFixture.Click(Hall + "BottomBtn/StartBtn");
@@ -263,7 +262,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 			other.Send("ackchallenge", other.AccountID);
 			// The rematch: the last duel's state cleared (startpvp), the rival's deck in again.
 			Assert.True(ServerFixture.Until(() => !Managers.I.Battle.EndPvp && Managers.I.UserInfo.OtherUserInfoData != null && UIPvpStart.GetActive()), "" + Engine.LastException);
-			Assert.Equal(new[] { 3, 3 }, new[] { a.DuelTickets, Account("Again2").DuelTickets });
+			Assert.Equal(new[] { 3, 3 }, new[] { a.DuelTickets, f.Account("Again2").DuelTickets });
 			other.Send("pvpgiveup", other.AccountID);
 			Assert.True(ServerFixture.Until(() => a.DuelWins == 2 && UIPvpResult.GetActive()), a.DuelWins + " " + Engine.LastException);
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
@@ -277,7 +276,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		DuelistInHall("Turn1");
 		using (OtherPlayer other = new OtherPlayer(f, "Turn2"))
 		{
-			ThreeTeams(Account("Turn2"));
+			ThreeTeams(f.Account("Turn2"));
 			other.Send("startpvpmatch", other.AccountID, 0);
 			ServerFixture.Click(Hall + "Top/Menu/RealRanking");
 			ServerFixture.Click(Hall + "BottomBtn/StartBtn");

@@ -10,7 +10,6 @@ public class QuestsTests : IClassFixture<ServerFixture>
 	public QuestsTests(ServerFixture f) { this.f = f; }
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
-	Account Player(string nick) { foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; } return null; }
 
 	const string Daily = "UI/UIChild/UIDailyDungeonBattleReady/";
 	static bool PopupSays(string text) { return UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == text; }
@@ -22,7 +21,7 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/Village/btns/DayBtn");
 		Assert.True(ServerFixture.Until(() => UIDailyDungeonBattleReady.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
-		return Player(nick);
+		return f.Account(nick);
 	}
 
 	[Fact]
@@ -68,7 +67,7 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPieceDungeon/ScrollView/Grid/1/EnterBtn");
 		Assert.True(ServerFixture.Until(() => UIPieceDungeonBattleReady.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
-		return Player(nick);
+		return f.Account(nick);
 	}
 
 	[Fact]
@@ -121,7 +120,7 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal("500", Label(Talk + "gold/Result"));
 		ServerFixture.Click(Talk + "YesBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
-		return Player(nick);
+		return f.Account(nick);
 	}
 
 	[Fact]

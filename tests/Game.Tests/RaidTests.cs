@@ -13,13 +13,7 @@ public class RaidTests : IClassFixture<ServerFixture>
 	// A new player of level 10 who won stage 1-0 and is back in the Village: its boss has appeared.
 	Account WithBoss(string nick)
 	{
-		f.NewPlayerInVillage(nick, 10);
-		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
-		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0") != null));
-		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
-		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeonDetail/pPanel/0") != null));
-		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/0");
-		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		Account a = f.ToBattleReady(nick, 10);
 		ServerFixture.Click("UI/UIChild/UIDungeonBattleReady/tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
@@ -27,8 +21,7 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Engine.Frame();
 		ServerFixture.Click("UI/UIChild/UIResult/Bottom/villageBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/BossBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
-		foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; }
-		return null;
+		return a;
 	}
 
 	[Fact]

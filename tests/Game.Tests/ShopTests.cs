@@ -19,7 +19,6 @@ public class ShopTests : IClassFixture<ServerFixture>
 		return g != null && g.transform.Cast<Transform>().Any(c => c.name == index);
 	}
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
-	Account Acc(string nick) { lock (f.Host.State) { return f.Host.State.Accounts.Values.First(a => a.NickName == nick); } }
 
 	void OpenShop(string nick, int gold, int jalsanix)
 	{
@@ -73,7 +72,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Assert.Equal(6000, Managers.I.UserInfo.Gold);
 		Assert.Equal(50, Managers.I.UserInfo.Jalsanix);
 		Assert.Equal("50", Label("UI/TopInfos/JalsanixCount/Label"));
-		Assert.Equal(6000, Acc("Shopper2").Gold);
+		Assert.Equal(6000, f.Account("Shopper2").Gold);
 
 		// A random box: the heroes drawn from MobData join the account, and the cards are shown.
 		ServerFixture.Click(Shop + "Tab3");
@@ -81,7 +80,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Buy("6011");
 		Assert.True(ServerFixture.Until(() => UIItemEffect.GetActive()), "" + Engine.LastException);
 		Assert.Equal(9, Managers.I.UserInfo.Heros.Count);
-		Assert.Equal(9, Acc("Shopper2").Heroes.Count);
+		Assert.Equal(9, f.Account("Shopper2").Heroes.Count);
 		Assert.Equal(0, Managers.I.UserInfo.Jalsanix);
 	}
 
@@ -97,7 +96,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
 		Assert.True(ServerFixture.Until(() => Row("6031")));
 		Assert.False(UIShopSpecial.GetActive());
-		Assert.Equal(10, Acc("Shopper3").Jalsanix);
+		Assert.Equal(10, f.Account("Shopper3").Jalsanix);
 	}
 
 	[Fact]
@@ -117,14 +116,14 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Type(Nick + "Input", "TakenName");
 		ServerFixture.Click(Nick + "yes");
 		Assert.True(ServerFixture.Until(() => PopupSays("Text_1243")));
-		Assert.Equal(300, Acc("Shopper4").Jalsanix);
+		Assert.Equal(300, f.Account("Shopper4").Jalsanix);
 
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
 		ServerFixture.Type(Nick + "Input", "Renamed4");
 		ServerFixture.Click(Nick + "yes");
 		Assert.True(ServerFixture.Until(() => !UINickPopup.GetActive()));
 		Assert.Equal("Lv.4 Renamed4", Label("UI/TopInfos/Left/Profile/Name"));
-		Assert.Equal(200, Acc("Renamed4").Jalsanix);
+		Assert.Equal(200, f.Account("Renamed4").Jalsanix);
 	}
 
 	[Fact]
@@ -137,14 +136,14 @@ public class ShopTests : IClassFixture<ServerFixture>
 		Buy("6031");
 		Assert.True(ServerFixture.Until(() => !UILoading.GetActive()));
 		ServerFixture.Until(() => false, 1f);
-		Assert.Equal(0, Acc("Shopper5").Jalsanix);
+		Assert.Equal(0, f.Account("Shopper5").Jalsanix);
 		Assert.False(UIPopup.GetActive());
 
 		Soomla.Store.StoreStandIn.NextPurchaseSucceeds = true;
 		Buy("6031");
 		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
 		Assert.Equal(100, Managers.I.UserInfo.Jalsanix);
-		Assert.Equal(100, Acc("Shopper5").Jalsanix);
+		Assert.Equal(100, f.Account("Shopper5").Jalsanix);
 	}
 
 	[Fact]
@@ -158,7 +157,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Special + "buy_btn");
 		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
 		Assert.Equal(25000, Managers.I.UserInfo.Gold);
-		Assert.Equal(50, Acc("Shopper6").Jalsanix);
+		Assert.Equal(50, f.Account("Shopper6").Jalsanix);
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
 		ServerFixture.Click(Btn);
 		Assert.False(PlayerStart.Find(Special + "buy_btn").GetComponent<UIButton>().isEnabled);
@@ -168,7 +167,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 	public void CoinShopSellsForDuelCoinsAndSaysWhenRaidCoinsAreShort()
 	{
 		f.NewPlayerInVillage("Shopper7", 10, 0, 0);
-		lock (f.Host.State) { Acc("Shopper7").DuelCoin = 15; }
+		lock (f.Host.State) { f.Account("Shopper7").DuelCoin = 15; }
 		f.Boot();
 		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
 		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
@@ -180,7 +179,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
 		Assert.True(ServerFixture.Until(() => PopupSays("Text_744")));
 		Assert.Equal(5, Managers.I.UserInfo.DuelCoin);
-		Assert.Equal(2000, Acc("Shopper7").Gold);
+		Assert.Equal(2000, f.Account("Shopper7").Gold);
 
 		ServerFixture.Click("UI/UIChild/UIPopup/decide");
 		ServerFixture.Click("UI/UIChild/UISpecialShop/Tab2");
@@ -205,7 +204,7 @@ public class ShopTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
 		Assert.True(ServerFixture.Until(() => UIItemEffect.GetActive() && Label("UI/UIChild/UIItemEffect/info/Name") == "Flame Sticker"), "" + Engine.LastException);
 		Assert.Equal(10, Managers.I.UserInfo.Jalsanix);
-		Assert.Equal(2001, Acc("Sticker1").Stickers.Single().ItemIndex);
+		Assert.Equal(2001, f.Account("Sticker1").Stickers.Single().ItemIndex);
 		// The reveal's end shows the confirm button, which goes back to the coin shop.
 		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIItemEffect/conformBtn").activeSelf));
 		ServerFixture.Click("UI/UIChild/UIItemEffect/conformBtn");

@@ -10,7 +10,6 @@ public class TournamentTests : IClassFixture<ServerFixture>
 	public TournamentTests(ServerFixture f) { this.f = f; }
 
 	static string Label(string path) { return PlayerStart.Find(path).GetComponent<UILabel>().text; }
-	Account Player(string nick) { foreach (Account a in f.Host.State.Accounts.Values) { if (a.NickName == nick) return a; } return null; }
 	static string Sprite(string path) { return PlayerStart.Find(path).GetComponent<UISprite>().spriteName; }
 	const string Leagues = "UI/UIChild/UITournament/pPanel/";
 
@@ -19,9 +18,9 @@ public class TournamentTests : IClassFixture<ServerFixture>
 	void ToLeagues(string nick, bool teams = true, int rank = -1)
 	{
 		f.NewPlayerInVillage(nick, 8);
-		Team[] deck = Player(nick).Decks[0];
+		Team[] deck = f.Account(nick).Decks[0];
 		for (int t = 1; t < 3 && teams; t++) { deck[t].Slots[0] = deck[t].Leader = deck[0].Slots[t]; deck[0].Slots[t] = -1; }
-		Player(nick).LeagueRank = rank;
+		f.Account(nick).LeagueRank = rank;
 		f.Boot();
 		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
 		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
@@ -66,7 +65,7 @@ public class TournamentTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "pvp_00" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), Application.loadedLevelName + CFunc.eGameMode + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
-		Account a = Player("Climber");
+		Account a = f.Account("Climber");
 		Assert.True(ServerFixture.Until(() => a.LeagueRank == 2 && Managers.I.UserInfo.LeagueRanking == 2), "" + a.LeagueRank);
 		Assert.Equal("3", Sprite("UI/UIChild/UIResult/tRanking/1/num2"));
 
@@ -90,7 +89,7 @@ public class TournamentTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
-		Account a = Player("Champ");
+		Account a = f.Account("Champ");
 		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.LeagueNum == 1), a.League + " " + a.LeagueRank);
 		Assert.Equal(new[] { 1, 2, 2 }, new[] { a.League, a.LeagueRank, Managers.I.UserInfo.LeagueRanking });
 	}
