@@ -3,6 +3,7 @@
 // tables the client reads (EtcData, DailyDungeonData, PieceDungeonData, QuestData, Reward_DataClient).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -208,12 +209,14 @@ namespace GameServer
 		}
 
 		/// <summary>arg [AccountID, QuestNum, master skill used]: turns in the current quest, its battle won
-		/// (quests of type Friend have none; the client's boss-escape quests 52 and 55 end in UIQuestEvent without questclear): pays its reward's gold and gems (QuestData RewardIndex of
-		/// Reward_DataClient, RewardType Gold 1, Jalsanix 2) and moves QuestNum on (IsAllClear past the last).</summary>
+		/// (quests of type Friend have none; those of type Duel end in the tournament's result and the client's
+		/// boss-escape quests 52 and 55 in UIQuestEvent, all without questclear): pays its reward's gold and gems
+		/// (QuestData RewardIndex of Reward_DataClient, RewardType Gold 1, Jalsanix 2) and moves QuestNum on to
+		/// the next quest of QuestData (IsAllClear past the last).</summary>
 		static JsonObject EndQuest(Request r, Account a)
 		{
 			Dictionary<string, string> quest = RowMaps(r, "QuestData").Find(q => q["Index"] == a.QuestNum.ToString());
-			if (r.Int(1) != a.QuestNum || quest == null || (quest["Type"] != "Friend" && a.QuestNum != 52 && a.QuestNum != 55 && a.QuestWon != a.QuestNum)) { return new JsonObject { ["e"] = ErrNotCleared }; }
+			if (r.Int(1) != a.QuestNum || quest == null || (quest["Type"] != "Friend" && quest["Type"] != "Duel" && a.QuestNum != 52 && a.QuestNum != 55 && a.QuestWon != a.QuestNum)) { return new JsonObject { ["e"] = ErrNotCleared }; }
 			JsonArray rewards = new JsonArray(), changes = new JsonArray();
 			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == quest["RewardIndex"]);
 			for (int i = 0; prize != null && i < 4; i++)
@@ -224,8 +227,9 @@ namespace GameServer
 				else { continue; }
 				rewards.Add(new JsonObject { ["Type"] = type, ["SubIndex"] = int.Parse(prize["Prize" + i + "_SubIndex"]), ["Value"] = n, ["ReceiveType"] = 0 });
 			}
-			a.QuestNum++;
-			bool all = !RowMaps(r, "QuestData").Exists(q => q["Index"] == a.QuestNum.ToString());
+			List<Dictionary<string, string>> later = RowMaps(r, "QuestData").FindAll(q => int.Parse(q["Index"]) > a.QuestNum);
+			bool all = later.Count == 0;
+			a.QuestNum = all ? a.QuestNum + 1 : later.ConvertAll(q => int.Parse(q["Index"])).Min();
 			return new JsonObject
 			{
 				["e"] = 0, ["RewardList"] = rewards, ["ChangeList"] = changes,

@@ -150,24 +150,12 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(a.Gold, Managers.I.UserInfo.Gold);
 		Assert.Equal(2, Managers.I.UserInfo.QuestNum);
 	}
-	// Quest 52 (the code's boss-escape quest; here the new account's QuestNum): the Valkyrie brought low flees
-	// (CameraEvent), UIQuestEvent's button goes back to the Village and the elder takes the quest in (endquest).
+	// Quest 52 (the code's boss-escape quest): the Valkyrie brought low flees (CameraEvent), UIQuestEvent's
+	// button goes back to the Village and the elder takes the quest in (endquest).
 	[Fact]
 	public void NpcQuestBossEscapesToTheQuestEvent()
 	{
-		f.Settings.StartLevel = 2;
-		f.ToProfileScreen();
-		Account a = null;
-		foreach (Account n in f.Host.State.Accounts.Values) { if (a == null || n.AccountID > a.AccountID) a = n; }
-		a.QuestNum = 52;
-		ServerFixture.Type(ServerFixture.Setting + "NickName/Input", "Chaser");
-		ServerFixture.Click(ServerFixture.Setting + "Bottom/NextBtn");
-		Assert.True(ServerFixture.Until(() => UINpcQuest.GetActive() && PlayerStart.Find("UI/Village/Quests/52") != null, 60f), "" + Engine.LastException);
-		ServerFixture.Click("UI/Village/Quests/52");
-		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
-		Engine.Frame();
-		ServerFixture.Click(Talk + "NextBtn");
-		ServerFixture.Click(Talk + "YesBtn");
+		Account a = TakeQuestAt("Chaser", 52);
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIQuestEvent.GetInst() != null, 240f), "" + Engine.LastException);
@@ -176,5 +164,67 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal("The Valkyrie has fled. Report to the elder.", Label("UI/UIChild/UIQuestEvent/notice"));
 		ServerFixture.Click("UI/UIChild/UIQuestEvent/conformBtn");
 		Assert.True(ServerFixture.Until(() => a.QuestNum == 53 && UITalk.GetActive(), 60f), "" + Engine.LastException);
+	}
+
+	// A new player of level 4 whose account stands at the quest (the GameServer's QuestNum set, then logged in
+	// again; for a match, its first team's heroes spread over the three teams), who took that quest (its talk
+	// read to the Yes).
+	Account TakeQuestAt(string nick, int quest, bool teams = false)
+	{
+		f.NewPlayerInVillage(nick, 4);
+		Account a = f.Account(nick);
+		Team[] deck = a.Decks[0];
+		for (int t = 1; t < 3 && teams; t++) { deck[t].Slots[0] = deck[t].Leader = deck[0].Slots[t]; deck[0].Slots[t] = -1; }
+		a.QuestNum = quest;
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => UINpcQuest.GetActive() && PlayerStart.Find("UI/Village/Quests/" + quest) != null, 60f), "" + Engine.LastException);
+		ServerFixture.Click("UI/Village/Quests/" + quest);
+		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click(Talk + "NextBtn");
+		ServerFixture.Click(Talk + "YesBtn");
+		return a;
+	}
+
+	// Quest 53, the scout's duel (type Duel): fought on the tournament's field against the scout's heroes of its
+	// map, won and turned in with no questclear; past the last quest all are cleared.
+	[Fact]
+	public void NpcDuelQuestIsFoughtOnTheTournamentFieldAndTurnedIn()
+	{
+		Account a = TakeQuestAt("Duelist", 53, true);
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "pvp_00" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), Application.loadedLevelName + CFunc.eGameMode + Engine.LastException);
+		Assert.NotEmpty(Managers.I.Mob.NowBattleEnemyList);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIResult/Bottom/exitBtn");
+		Assert.True(ServerFixture.Until(() => a.QuestNum == 54 && UITalk.GetActive(), 60f), "" + Engine.LastException);
+		Assert.Equal(1, Managers.I.UserInfo.IsAllQuestClear);
+	}
+
+	// Quest 3, the scout's expedition: taken, the dungeons open; a dungeon's battle won is the quest's, and once
+	// it is turned in the next quest of QuestData (52) comes, past the indexes the table does not hold.
+	[Fact]
+	public void NpcExpeditionQuestIsWonInADungeonAndTheNextQuestInTheTableComes()
+	{
+		Account a = TakeQuestAt("Explorer", 3);
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive(), 60f), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");
+		Assert.True(ServerFixture.Until(() => UIDungeonDetail.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/0");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()), UIPopup.GetActive() + " " + UIDungeonDetail.GetActive() + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UIDungeonBattleReady/tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		Assert.True(Managers.I.Battle.IsQuest);
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		Assert.Equal(3, a.QuestWon);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIResult/Bottom/exitBtn");
+		Assert.True(ServerFixture.Until(() => a.QuestNum == 52 && UITalk.GetActive(), 60f), "" + Engine.LastException);
 	}
 }
