@@ -216,7 +216,7 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIDungeonDetail.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
 		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/0");
-		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()), UIPopup.GetActive() + " " + UIDungeonDetail.GetActive() + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()), "" + Engine.LastException);
 		ServerFixture.Click("UI/UIChild/UIDungeonBattleReady/tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		Assert.True(Managers.I.Battle.IsQuest);
