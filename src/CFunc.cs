@@ -336,7 +336,7 @@ public static class CFunc
     {
         foreach (char c in text)
         {
-            if (!char.IsLetterOrDigit(c))
+            if (!char.IsLetterOrDigit(c) && c != ' ')
                 return true;
         }
         return false;

@@ -100,11 +100,12 @@ public class UIPopup : MonoBehaviour {
     /// <summary>
     /// The result is chosen by the clicked button's GameObject name, so renaming "decide", "yes",
     /// "no" or "purchase" in the prefab silently stops that button from answering. The object is
-    /// destroyed before the callback, so the callback may open a new popup without finding this
-    /// one.
+    /// hidden (which clears s_inst) and destroyed before the callback, so the callback may open a
+    /// new popup without finding this one.
     /// </summary>
     public void OnBtnClick()
     {
+        gameObject.SetActive(false);
         if (UIButton.current.name.Equals("decide") == true)
         {
             Destroy(gameObject);

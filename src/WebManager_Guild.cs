@@ -588,7 +588,7 @@ public partial class WebManager : MonoBehaviour
             if (UIGuildBattle.GetActive())
                 UIGuildBattle.GetInst().StartGuildBattle();
         }
-        else if (type == EUtil.ReqUserInfoType.SearchUserInfo)
+        else if (type == EUtil.ReqUserInfoType.SearchUserInfo || type == EUtil.ReqUserInfoType.UserInfo)
         {
             Managers.I.UserInfo.OtherUserInfoData = otherUserInfo;
             CFunc.GetUICM().SetUICommand(UIManager.UICommand.UserInfo, EUtil.MainUIMode.TopMenu);

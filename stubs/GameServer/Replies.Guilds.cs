@@ -69,7 +69,8 @@ namespace GameServer
 		}
 
 		/// <summary>arg [AccountID, guildIndex, targetID, targetGuildIndex, result]: the attack ends (EUtil.BattleResult: 0 won,
-		/// 1 lost, 2 drawn): the wins go to the attacker or the defender and the war's events get the fight.</summary>
+		/// 1 lost, 2 drawn): the wins go to the attacker or the defender, the war's events get the fight and the attacker's
+		/// war slot its target and result.</summary>
 		static JsonObject EndWarAttack(Request r, Account a)
 		{
 			Guild g, e;
@@ -84,6 +85,8 @@ namespace GameServer
 				["StateIndex"] = r.State.War.States.Count + 1, ["AttackGuildIndex"] = g.Index, ["AttackNickName"] = a.NickName, ["DefenseGuildIndex"] = e.Index,
 				["DefenseNickName"] = r.State.Accounts[w.Target].NickName, ["WinGuildIndex"] = winner, ["EndTime"] = DateTime.Now.ToString("HH:mm:ss"),
 			});
+			int n = GuildWar.AttacksADay - w.Attacks - 1;
+			w.Targets[n] = w.Target; w.Results[n] = result == 0 ? 1 : 0;
 			w.Target = -1;
 			return GuildOk("result", new JsonObject { ["WinGuildIndex"] = winner, ["RewardType"] = 0 });
 		}
@@ -124,7 +127,7 @@ namespace GameServer
 					["AccountID"] = g.Members[i], ["IsJoinWar"] = 1, ["IsWarOfAttack"] = w.Target > 0 ? 1 : 0, ["IsWarOfDefense"] = 0, ["AttackCount"] = w.Attacks,
 					["WinOfAttack"] = w.WinAttack, ["LoseOfAttack"] = w.LoseAttack, ["WinOfDefense"] = w.WinDefense, ["LoseOfDefense"] = w.LoseDefense,
 					["BlindIndex"] = i, ["TargetAccountID"] = w.Target, ["SelectMasterIndex"] = s.Accounts[g.Members[i]].MasterIndex,
-					["AttackResultID1"] = -1, ["AttackResultID2"] = -1, ["Result1"] = 0, ["Result2"] = 0,
+					["AttackResultID1"] = w.Targets[0], ["AttackResultID2"] = w.Targets[1], ["Result1"] = w.Results[0], ["Result2"] = w.Results[1],
 				});
 			}
 			return rows;
@@ -432,11 +435,12 @@ namespace GameServer
 		public readonly HashSet<int> Settled = new HashSet<int>();
 		public readonly List<JsonObject> Records = new List<JsonObject>();
 
-		/// <summary>A member's war of the day: attacks left, fights won and lost, and the attack going on (its target,
-		/// rounds reported and start).</summary>
+		/// <summary>A member's war of the day: attacks left, fights won and lost, the attack going on (its target,
+		/// rounds reported and start), and each ended attack's target and result (1 won).</summary>
 		public sealed class Fighter
 		{
 			public int Attacks = AttacksADay, WinAttack, LoseAttack, WinDefense, LoseDefense, Target = -1, RoundWin, RoundLose;
+			public int[] Targets = { -1, -1 }, Results = new int[2];
 			public DateTime Started = DateTime.Now;
 		}
 

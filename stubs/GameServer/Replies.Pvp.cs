@@ -139,9 +139,16 @@ namespace GameServer
 			{
 				Account t;
 				if (!r.State.Accounts.TryGetValue(d.Target, out t)) { continue; }
-				list.Add(DuelistJson(r, t, new JsonObject { ["DuelType"] = d.Type, ["Result"] = d.Win ? 1 : 0, ["Createtime"] = d.Time, ["TargetAccountID"] = t.AccountID }));
+				list.Add(DuelistJson(r, t, new JsonObject { ["DuelType"] = d.Type, ["Result"] = d.Win ? 1 : 0, ["Createtime"] = DuelAge(d.Time), ["TargetAccountID"] = t.AccountID }));
 			}
 			return new JsonObject { ["e"] = 0, ["RecordList"] = list };
+		}
+
+		/// <summary>A duel's age as UIPvpRanking reads it: 1xxxx minutes (Text_224), 2xxxx hours (Text_225), 3xxxx days (Text_226).</summary>
+		static string DuelAge(DateTime time)
+		{
+			TimeSpan age = DateTime.Now - time;
+			return (age.TotalHours < 1 ? 10000 + age.Minutes : age.TotalDays < 1 ? 20000 + age.Hours : 30000 + Math.Min(9999, (int)age.TotalDays)).ToString();
 		}
 
 		/// <summary>A duelist's row of the ranking and record lists (with its guild's marks and league).</summary>
@@ -283,8 +290,7 @@ namespace GameServer
 			a.DuelCoin += coin;
 			a.DuelTotal++;
 			if (win) { a.DuelWins++; a.DuelStreak++; } else { a.DuelStreak = 0; }
-			string time = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
-			if (t != null) { a.DuelRecords.Insert(0, new DuelRecord { Target = t.AccountID, Win = win, Type = type, Time = time }); }
+			if (t != null) { a.DuelRecords.Insert(0, new DuelRecord { Target = t.AccountID, Win = win, Type = type, Time = DateTime.Now }); }
 			return new JsonObject
 			{
 				["e"] = 0,
@@ -292,7 +298,7 @@ namespace GameServer
 				{
 					["WinAccountID"] = win ? a.AccountID : (t == null ? 0 : t.AccountID), ["IsSeasonEnd"] = 0, ["DuelCoin"] = a.DuelCoin, ["WinningStreak"] = a.DuelStreak,
 					["DuelScore"] = a.DuelScore, ["Ranking"] = DuelRank(r, a), ["GetDuelScore"] = score, ["BonusDuelScore"] = 0, ["WinningStreakBonus"] = 0,
-					["GetDuelCoin"] = coin, ["IsDoubleGame"] = 0, ["MyPvPCount"] = a.DuelTickets, ["OtherPvPCount"] = t == null ? 0 : t.DuelTickets, ["CreateTime"] = time,
+					["GetDuelCoin"] = coin, ["IsDoubleGame"] = 0, ["MyPvPCount"] = a.DuelTickets, ["OtherPvPCount"] = t == null ? 0 : t.DuelTickets, ["CreateTime"] = DuelAge(DateTime.Now),
 				},
 			};
 		}
@@ -338,6 +344,6 @@ namespace GameServer
 		public bool Win;
 		/// <summary>1 a duel against an account's deck, 0 a live duel.</summary>
 		public int Type;
-		public string Time;
+		public DateTime Time;
 	}
 }

@@ -228,8 +228,9 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		Click(Data + "closeBtn");
 		Click(Mgr + "joinRightBtn");
 		Shows(Mgr + "JoinType", LangData.Get("Text_372"));
+		Type(Mgr + "Note", "Night hunters");
 		Click(Mgr + "SaveBtn");
-		Assert.True(ServerFixture.Until(() => g.JoinType == 1));
+		Assert.True(ServerFixture.Until(() => g.JoinType == 1 && g.Note == "Night hunters"), "" + Engine.LastException);
 	}
 
 	[Fact]
@@ -370,6 +371,31 @@ public class GuildsTests : IClassFixture<ServerFixture>
 			Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village"), "" + Engine.LastException);
 		}
 		finally { f.Settings.GuildWarState = -1; }
+	}
+
+	[Fact]
+	public void AnEnemysPanelShowsTheTargetAndResultOfItsEndedAttack()
+	{
+		Guild mine = Seed("Firs", 0, "Ann"), enemy = Seed("Yews", 0, "Cy");
+		using (OtherPlayer bo = new OtherPlayer(f, "Bo"))
+		{
+			lock (f.Host.State) { enemy.Add(f.Host.State.Accounts[bo.AccountID], 0); f.Host.State.Accounts[bo.AccountID].MasterIndex = 1; }
+			War(mine, enemy, 0);
+			try
+			{
+				// Bo attacks Ann and loses; he has been attacked once too (so he is no longer hidden).
+				bo.Send("startattackguild", bo.AccountID, enemy.Index, mine.Members[0], mine.Index);
+				bo.Send("endattackguild", bo.AccountID, enemy.Index, mine.Members[0], mine.Index, 1);
+				f.Host.State.War.Of(bo.AccountID).WinDefense = 1;
+				AtGuildHome("Spotter", 0, mine, 1);
+				Assert.True(ServerFixture.Until(() => Managers.I.TimeEvent.GetStateEvent(TimeEventManager.DailyEventCategory.GuildBattle) == TimeEventManager.DailyTimeStateType.PlayTime));
+				Click(Home + "Bottom/Btn");
+				Assert.True(ServerFixture.Until(() => UIGuildBattle.GetActive() && GameObject.Find("HNode/Point1").GetComponentsInChildren<Player>().Length > 0), "" + Engine.LastException);
+				ServerFixture.Click("HNode/Point1/master_1");
+				Shows("UI/UIChild/UIGuildBattle/playerInfo/AttackCount1", "Attack 1: Ann [FFFF00]Loss");
+			}
+			finally { f.Settings.GuildWarState = -1; }
+		}
 	}
 
 	[Fact]

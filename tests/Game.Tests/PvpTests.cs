@@ -91,6 +91,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { 1, 1020, 10 }, new[] { a.DuelWins, a.DuelScore, a.DuelCoin });
 		Engine.Frame();
 		Assert.Equal("10", Label("UI/UIChild/UIPvpResult/Info/DuelCoin"));
+		Assert.Equal("10000", Managers.I.UserInfo.PvpRecordInfos[0].Time);
 		ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
@@ -105,7 +106,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Account a = ToHall("Rank1");
 		other.DuelScore = 500; other.DuelTotal = 1; other.Nation = 2;
 		a.DuelScore = 400; a.DuelTotal = 1;
-		a.DuelRecords.Add(new DuelRecord { Target = other.AccountID, Win = false, Type = 1, Time = "2026-12-14T01:00:00" });
+		a.DuelRecords.Add(new DuelRecord { Target = other.AccountID, Win = false, Type = 1, Time = System.DateTime.Now.AddHours(-3) });
 		ServerFixture.Click(Hall + "Top/MyInfo/RankingInfoBtn");
 		Assert.True(ServerFixture.Until(() => UIPvpRanking.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
@@ -117,6 +118,8 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Assert.Equal("Lv.12 Rank2", Label(Row + "0/main/Name"));
 		Assert.Equal(1, Managers.I.UserInfo.PvpRecordInfos.Count);
 		Assert.False(Managers.I.UserInfo.PvpRecordInfos[0].IsWin);
+		// The record's age (RK1): 3 of the hours' unit.
+		Assert.StartsWith("[FF9600]Loss [B2B2B2](3", Label(Row + "0/main/Time"));
 	}
 
 	// No tickets left: the start button offers one for EtcData DuelBattleCountPrice gems.
@@ -144,8 +147,10 @@ public class PvpTests : IClassFixture<ServerFixture>
 	{
 		StartWithoutTickets("Ticket2", 10, 0);
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
-		// Short of gems the client asks nothing (it offers the gem shop instead).
+		// Short of gems the client asks nothing: it offers the gem shop instead, on a popup of its own (PV8).
+		Assert.True(ServerFixture.Until(() => UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == "You do not have enough Jalsanix. Go to the shop?"));
 		Engine.Run(2f);
+		Assert.True(UIPopup.GetActive());
 		Assert.Equal(new[] { 10, 0 }, new[] { f.Account("Ticket2").Jalsanix, f.Account("Ticket2").DuelTicketsBought });
 		UIPopup p = StartWithoutTickets("Ticket3", 100, 5);
 		Assert.Equal("No more tickets can be bought today.", p.transform.FindChild("Label2").GetComponent<UILabel>().text);

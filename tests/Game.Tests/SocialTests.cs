@@ -96,6 +96,20 @@ public class SocialTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void FriendsInfoButtonOpensTheirProfile()
+	{
+		using (OtherPlayer one = Two("Viewer", "Viewed"))
+		{
+			Befriend(one);
+			OpenFriends();
+			ServerFixture.Click(Friends + "GameTab");
+			ServerFixture.Click(Friends + "gameFriend/ScrollView/Grid/0/RequestBtns/InfoBtn");
+			Shown(UIUserInfo.GetActive);
+			Assert.Equal("Lv.4 Viewed", Label("UI/UIChild/UIUserInfo/Top/TopName/name"));
+		}
+	}
+
+	[Fact]
 	public void GiftGoesToTheFriendsMailboxOnceADay()
 	{
 		using (OtherPlayer one = Two("Giver", "One"))
