@@ -17,7 +17,8 @@ public static class PlayerStart
 	// The objects each scene holds that the code finds and does not make itself (the main camera comes with
 	// every scene): blank placeholders carrying the class of their name where there is one. A path places a
 	// child; "@x,y,z" is its local position, ":Tag" its tag, "+Class" gives it that component, ">Class.field"
-	// puts its transform in the first empty slot of that array field of the root's component.
+	// puts its transform in the first empty slot of that array field of the root's component. A root whose screen has a
+	// prefab file (UI/<name>.prefab, where its code also loads it from) is placed as a copy of that prefab.
 	static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
 		// MiniGame: the character tapped for coins while loading.
@@ -93,7 +94,7 @@ public static class PlayerStart
 			string[] t = w[0].Split(':');
 			string[] p = t[0].Split('@');
 			string[] path = p[0].Split(new char[] { '/' }, 2);
-			GameObject root = GameObject.Find(path[0]) ?? Engine.Placeholder(path[0]);
+			GameObject root = GameObject.Find(path[0]) ?? Place(path[0]);
 			GameObject go = path.Length > 1 ? root.transform.Find(path[1]).gameObject : root;
 			if (p.Length > 1)
 			{
@@ -110,6 +111,14 @@ public static class PlayerStart
 				slots.SetValue(go.transform, Array.IndexOf(slots, null));
 			}
 		}
+	}
+
+	static GameObject Place(string name)
+	{
+		if (!File.Exists(Path.Combine(Engine.ResourcesPath, "UI", name + ".prefab"))) return Engine.Placeholder(name);
+		GameObject go = (GameObject)GameObject.Instantiate(Resources.Load("UI/" + name, typeof(GameObject)));
+		go.name = name;
+		return go;
 	}
 
 	public static void Boot(GameSettings s)

@@ -50,8 +50,8 @@ namespace UnityEngine
 		// "<child path, or . for the root> <Component>.<list field> [<child path>:]<Component>.<method> [<child path>]":
 		// an event list entry, the method's component on the root (or on the child before ':'), the last word the
 		// object bound to the method's parameter of its type;
-		// "<child path> <Component on the child>.<field> <number, true/false or a clip's name>": the value a serialized
-		// field (or the enabled flag, an Animation's clip) holds;
+		// "<child path> <Component on the child>.<field> <number, true/false, a clip's name or "a text">": the value a
+		// serialized field (or the enabled flag, an Animation's clip, a label's text) holds;
 		// "<child path> <Component on the root>.<field>": the field holds that child, its Transform or its component
 		// of the field's type (an array or list field gets it appended);
 		// "<child path> <Component>": a component the prefab carries that nothing asks for by name (colliders);
@@ -61,19 +61,21 @@ namespace UnityEngine
 			foreach (string line in File.ReadAllLines(file))
 			{
 				string[] w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (w.Length == 0 || w.Length > 4 || w[0].StartsWith("#")) continue;
+				if (w.Length == 0 || w.Length > 4 && !w[2].StartsWith("\"") || w[0].StartsWith("#")) continue;
 				GameObject child = Child(g, w[0]);
 				if (w.Length == 1) continue;
 				if (w.Length == 2 && w[1].IndexOf('.') < 0) { child.AddComponent(Engine.FindBehaviourType(w[1]) ?? typeof(Resources).Assembly.GetType("UnityEngine." + w[1])); continue; }
 				string[] field = w[1].Split('.');
 				if (w.Length == 2) { SetField(g, child, field); continue; }
-				if (float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float number) || bool.TryParse(w[2], out bool flag) || w[2].IndexOf('.') < 0)
+				bool text = w[2].StartsWith("\"");
+				if (text || float.TryParse(w[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float number) || bool.TryParse(w[2], out bool flag) || w[2].IndexOf('.') < 0)
 				{
 					Component owner = child.GetComponent(Engine.FindBehaviourType(field[0]) ?? typeof(Resources).Assembly.GetType("UnityEngine." + field[0]));
 					FieldInfo nf = owner.GetType().GetField(field[1]);
 					PropertyInfo np = nf == null ? owner.GetType().GetProperty(field[1]) : null;
 					Type vt = nf != null ? nf.FieldType : np.PropertyType;
-					object value = vt == typeof(AnimationClip) ? new AnimationClip { name = w[2] } : Convert.ChangeType(w[2], vt, CultureInfo.InvariantCulture);
+					string v = text ? line.Substring(line.IndexOf('"')).Trim().Trim('"') : w[2];
+					object value = vt == typeof(AnimationClip) ? new AnimationClip { name = v } : Convert.ChangeType(v, vt, CultureInfo.InvariantCulture);
 					if (nf != null) nf.SetValue(owner, value); else np.SetValue(owner, value);
 					continue;
 				}

@@ -1,7 +1,8 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The ways in besides the guest (sign-in services, ID and password) and the forced update.
+// The ways in besides the guest (sign-in services, ID and password), the intro story and the forced update.
 public class LoginTests : IClassFixture<ServerFixture>
 {
 	const string Login = "UI/UIChild/UITitleLogin/";
@@ -52,16 +53,45 @@ public class LoginTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
-	public void AnOldBuildIsAskedToUpdate()
+	public void TheIntroWaitedThroughShowsItsFourLinesThenTheProfile()
+	{
+		f.Fresh();
+		f.BootToLogin();
+		Assert.True(ServerFixture.Until(() => UIAgree.GetActive()));
+		ServerFixture.Click("UI/UIChild/UIAgree/InfoAgree/CheckBoxInfo");
+		ServerFixture.Click("UI/UIChild/UIAgree/PersonAgree/CheckBoxPerson");
+		ServerFixture.Click("UI/UIChild/UIAgree/OkBtn");
+		ServerFixture.Click(Login + "GuestBtn");
+		List<string> shown = new List<string>();
+		Assert.True(ServerFixture.Until(() =>
+		{
+			string text = UIOpening.GetActive() ? Label("UI/UIChild/UIOpening/Text") : "";
+			if (text != "" && !shown.Contains(text)) shown.Add(text);
+			return UIStartSetting.GetActive();
+		}, 60f), "" + Engine.LastException);
+		Assert.Equal(new[] { LangData.Get("306"), LangData.Get("307"), LangData.Get("308"), LangData.Get("309") }, shown);
+		Assert.False(UIOpening.GetActive());
+	}
+
+	[Fact]
+	public void AnOldBuildIsAskedToUpdateAndItsButtonOpensTheStore()
 	{
 		f.Fresh();
 		f.Settings.MinVersion = int.Parse(NetUtil.buildVersionNum) + 1;
 		try
 		{
 			f.Boot();
+			List<string> log = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => log.Add(text);
 			Assert.True(ServerFixture.Until(() => UITitleLoading.GetInst() != null && UITitleLoading.GetInst().forceUpdateObj.activeSelf));
 			Assert.False(UITitleLoading.GetInst().miniGameObj.activeSelf);
 			Assert.False(ServerFixture.Until(() => UITitleLogin.GetActive(), 5f));
+			Assert.StartsWith("A new version", Label("UITitleLoading/forceUpdateObj/Label"));
+			// Managers.OnApplicationQuit would end the test's process (it kills its own).
+			Managers.I.enabled = false;
+			Assert.False(PlayerStart.Execute("click UITitleLoading/forceUpdateObj/UpdateBtn", System.Console.Out));
+			Assert.Contains(log, l => l.StartsWith("OpenURL: market://details?id="));
+			Assert.True(Engine.QuitRequested);
 		}
 		finally { f.Settings.MinVersion = 0; }
 	}
