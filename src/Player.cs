@@ -64,7 +64,8 @@ public class Player : MonoBehaviour
     /// <summary>
     /// The master leads a dungeon's zones: when the party has met a zone's enemies (BattleReady) it
     /// calls its heroes onto their spawn points, the battle begins (and the camera is released) once all
-    /// have appeared (the heroes' buttons open on the party's turn), and when
+    /// have appeared (the heroes' buttons and the master's skills open on the party's turn, as at each of its
+    /// turns), and when
     /// a zone that is not the last is cleared the heroes go back and the party runs on.
     /// </summary>
     void Update()
@@ -89,6 +90,7 @@ public class Player : MonoBehaviour
                 CFunc.eGameMode = EUtil.GameMode.Battle;
                 if (SingletonMono<Managers>.I.Battle.IsHeroTurnCheck)
                     mob.ReSettingHeroBattle(true);
+                CFunc.GetHUDC().SetSkillSlotEnable(SingletonMono<Managers>.I.Battle.IsHeroTurnCheck);
             }
         }
         else if (CFunc.eGameMode == EUtil.GameMode.Battle && mob.NowBattleEnemyList.Count == 0 && !CFunc.CheckZoneClear())

@@ -177,7 +177,7 @@ namespace GameServer
 		/// <summary>arg [AccountID, chapter, dungeon, turns, deaths, master skill used, drops x5, gold picked up]:
 		/// pays the stage's gold (DungeonData Gold, plus EtcData InstalmentGoldConstant a round) and the gold
 		/// picked up, the stage's exp (half its gold), marks the stage cleared (three stars, fewer when heroes
-		/// fell) and opens the next one.</summary>
+		/// fell) and opens the next one; the master skill's use spends its points before the stage adds its own.</summary>
 		static JsonObject DungeonClear(Request r, Account a)
 		{
 			int chapter = r.Int(1), dungeon = r.Int(2), deaths = r.Int(4);
@@ -204,6 +204,7 @@ namespace GameServer
 				}
 				else if (dungeon == stages - 1) { a.IsAllDungeonClear = 1; }
 			}
+			if (r.Int(5) == 1) { a.MasterSkillPoint = 0; }
 			a.MasterSkillPoint = Math.Min(a.MaxMasterSkillPoint, a.MasterSkillPoint + int.Parse(stage["MasterSkillPoint"]));
 			int rotations;
 			a.Rotations.TryGetValue(chapter, out rotations);

@@ -54,6 +54,7 @@ namespace GameServer
 			Dictionary<string, string> row = RowMaps(r, "DailyDungeonData").Find(d => d["Index"] == a.DailyIndex.ToString());
 			int clearGold = int.Parse(row[Diffs[a.DailyDiff] + "_ClearGold"]), mobGold = Math.Max(0, r.Int(2));
 			a.Gold += clearGold + mobGold;
+			if (r.Int(1) == 1) { a.MasterSkillPoint = 0; }
 			a.MasterSkillPoint = Math.Min(a.MaxMasterSkillPoint, a.MasterSkillPoint + int.Parse(row["MasterSkillPoint"]));
 			JsonArray rewards = new JsonArray();
 			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == row[Diffs[a.DailyDiff] + "_RewardIndex"]);
@@ -146,6 +147,7 @@ namespace GameServer
 			string diff = Diffs[p.Diff];
 			int clearGold = int.Parse(row[diff + "_ClearGold"]), mobGold = Math.Max(0, r.Int(3));
 			a.Gold += clearGold + mobGold;
+			if (r.Int(2) == 1) { a.MasterSkillPoint = 0; }
 			a.MasterSkillPoint = Math.Min(a.MaxMasterSkillPoint, a.MasterSkillPoint + int.Parse(row["MasterSkillPoint"]));
 			bool first = !p.Cleared[p.Diff];
 			p.Cleared[p.Diff] = true;

@@ -1,3 +1,4 @@
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -102,6 +103,10 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	public void TenClearsInAChapterBringItsMissionRewardAndCountAgain()
 	{
 		Account a = Progress("Rotator", 1, 0, 1, 10);
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/tTop/HelpBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeonRotateHelpPopup.GetActive()), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UIDungeonRotateHelpPopup/CloseBtn");
+		Assert.True(ServerFixture.Until(() => !UIDungeonRotateHelpPopup.GetActive()));
 		string btn = "UI/UIChild/UIDungeonDetail/tTop/Reward/RewardBtn";
 		Assert.True(PlayerStart.Find(btn).GetComponent<UIButton>().isEnabled);
 		ServerFixture.Click(btn);
@@ -156,6 +161,52 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		Assert.Equal(2f, Time.timeScale);
 		ServerFixture.Click("UI/HUD/BattleBottomHUD/fastbtn");
 		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// A stage begun with the master skill refill, its hero turn on hand orders.
+	Account ToHeroTurnWithMasterSkill(string nick)
+	{
+		Account a = f.ToBattleReady(nick, 5, 1000);
+		ServerFixture.Click(Ready + "tMid/item1");
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle && Managers.I.Battle.IsHeroTurnCheck, 60f), "" + Engine.LastException);
+		if (CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.Equal(800, a.Gold);
+		Assert.Equal(a.MaxMasterSkillPoint, Managers.I.UserInfo.CurrentMasterSkillPoint);
+		return a;
+	}
+
+	[Fact]
+	public void HeroAndMasterSkillsFireFromTheirButtons()
+	{
+		ToHeroTurnWithMasterSkill("Caster");
+		const string master = "UI/HUD/BattleBottomHUD/MasterSkills/skillbtn0";
+		System.Collections.Generic.List<Body> foes = Managers.I.Mob.NowBattleEnemyList.FindAll(b => b != null);
+		ServerFixture.Click(master);
+		Assert.Equal("0", Label(master + "/Cnt"));
+		Assert.True(ServerFixture.Until(() => foes.TrueForAll(b => b.Stat.HP <= b.Stat.MaxHP - 30), 10f), "" + Engine.LastException);
+		Assert.True(ServerFixture.Until(() => Managers.I.Battle.IsHeroTurnCheck && !Managers.I.Mob.MyPlayer.IsPlaySkill, 10f));
+		float hp = foes.Sum(b => b.Stat.HP);
+		ServerFixture.Click("UI/HUD/Battle/HeroBtns/hero0/rotate/hero0btn");
+		Body hero = Managers.I.Mob.GetHero(CFunc.GetHeroSlot(Managers.I.Mob.SelectSlotNum));
+		ServerFixture.Click("UI/HUD/BattleSkill/skills/skill0btn");
+		Assert.True(ServerFixture.Until(() => foes.Sum(b => b.Stat.HP) < hp, 10f), "" + Engine.LastException);
+		Assert.Equal(EUtil.SkillModeType.Skill00, hero.SkillMode);
+		Assert.True(hero.Stat.SkillPoint < hero.Stat.SkillData0.MPConsume);
+	}
+
+	[Fact]
+	public void BattleGivenUpAfterTheMasterSkillSpendsItsPoints()
+	{
+		Account a = ToHeroTurnWithMasterSkill("Quitter");
+		ServerFixture.Click("UI/HUD/BattleBottomHUD/MasterSkills/skillbtn0");
+		Assert.True(ServerFixture.Until(() => Managers.I.Battle.MasterSkillFire, 10f));
+		Assert.Equal(a.MaxMasterSkillPoint, a.MasterSkillPoint);
+		ServerFixture.Click("UI/HUD/TopRightHUD/menubtn");
+		ServerFixture.Click("UI/UIChild/UIPopup/yes");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village", 60f), "" + Engine.LastException);
+		Assert.Equal(0, a.MasterSkillPoint);
+		Assert.Equal(0, Managers.I.UserInfo.CurrentMasterSkillPoint);
 	}
 
 	[Fact]
