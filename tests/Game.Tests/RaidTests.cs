@@ -55,7 +55,7 @@ public class RaidTests : IClassFixture<ServerFixture>
 	}
 
 	// In its owner's time (the last RaidBossTimeStep2 seconds) the boss is fought on the raid field, the
-	// damage done taken off its hit points (hitbossraid).
+	// damage done taken off its hit points (hitbossraid), with no exception logged.
 	[Fact]
 	public void BossIsHitInItsOwnersTime()
 	{
@@ -69,6 +69,8 @@ public class RaidTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIBossRaidResult.GetActive(), 240f), "" + Engine.LastException);
 		Engine.Frame();
 		Assert.StartsWith("DAMAGE : " + damage + "(", Label("UI/UIChild/UIBossRaidResult/ResultMy/Damage/Text"));
+		// The fight's hit point bars (UIBossRaidInfo) log no exception.
+		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
 		ServerFixture.Click("UI/UIChild/UIBossRaidResult/Bottom/GoVillageBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/BossBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
 	}
