@@ -1010,7 +1010,7 @@ public class UICardList : MonoBehaviour {
 								int slotnum = -1;
 								int mobnum = -1;
 								SingletonMono<Managers>.I.UserInfo.CheckSlotExistMob(info.MobAccountID, out slotnum, out mobnum);
-								UIPopupInfo.SetActive(true, UIPopupInfo.InfoState.Material, SlotState.Transcendence, slotnum, mobnum, info);
+								UIPopupInfo.SetActive(true, UIPopupInfo.InfoState.Material, SlotState.Transcendence, CFunc.GetUICM().SelectDeck, mobnum, info);
 								return;
 							}
 						}

@@ -188,6 +188,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Popup + "purchase");
 		Assert.True(Until(() => Managers.I.UserInfo.GetHero(main).MaxLevel == 22), "" + Engine.LastException);
 		Assert.Equal(new[] { 100, 22, 4 }, new[] { Managers.I.UserInfo.Gold, Account().Hero(main).MaxLevel, Account().Heroes.Count });
+		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
 	}
 
 	// Team 1's first hero (made level 20 with the given MobIndex) on the enchant menu.
