@@ -115,7 +115,8 @@ namespace EUtil
 	public enum ItemAddType { Plus, PercentInc }
 	public enum ItemCategory { AttackRune }
 	public enum ItemRating { Normal, Legend }
-	public enum EvolutionColorType { Blue, Chromatic, orange, Green, Gray }
+	// The stones' item ids (UpgradeData.EUpgradeItem, StoneInfo.ID), as dailydungeonclear's EvolutionStoneType sends them.
+	public enum EvolutionColorType { Blue = 201, Chromatic, orange, Green, Gray }
 	// MoneyType 0 = Gold, 1 = Jalsanix (UIMasterSelect checks the balances by these numbers).
 	public enum MoneyType { Gold, Jalsanix, Cash, FriendShipPoint, DuelCoin, RaidCoin }
 	public enum MarketType { None, PlayStore }

@@ -59,7 +59,6 @@ public class ToolManager : MonoBehaviour
             // 아이템 번호
             int eItemindex = int.Parse(e.data.GetField("a").ToString());
 
-            CFunc.GetHUDC().TopInfos.SetValueUpdate();
             var rewardLists = new List<UserManager.RewardItem>();
             var reward = new UserManager.RewardItem();
             // Field "a" selects the item: 0 is gold, 1 is Jalsanix, 2 is action points. Field "b" is
@@ -99,6 +98,7 @@ public class ToolManager : MonoBehaviour
                     }
                     break;
             }
+            CFunc.GetHUDC().TopInfos.SetValueUpdate();
 
             //리워드 팝업창 띄우기.
             UIRewardPopup.SetActive(true, UIRewardPopup.RewardRecvType.TimeBonus, -1, rewardLists);

@@ -57,14 +57,14 @@ namespace GameServer
 			a.MasterSkillPoint = Math.Min(a.MaxMasterSkillPoint, a.MasterSkillPoint + int.Parse(row["MasterSkillPoint"]));
 			JsonArray rewards = new JsonArray();
 			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == row[Diffs[a.DailyDiff] + "_RewardIndex"]);
-			// RewardType 18..22 (Blue, Gray, Green, Orange, Red): the account's stone and EvolutionColorType.
-			int[] stone = { 201, 205, 204, 203, 202 }, color = { 0, 4, 3, 2, 1 };
+			// RewardType 18..22 (Blue, Gray, Green, Orange, Red): the stone's item id (EvolutionColorType, StoneInfo.ID).
+			int[] stone = { 201, 205, 204, 203, 202 };
 			int type = prize == null ? 0 : int.Parse(prize["Prize0_Type"]) - 18;
 			if (type >= 0 && type < 5)
 			{
 				int n = int.Parse(prize["Prize0_Values"]);
 				a.Stones[stone[type]] = a.Stone(stone[type]) + n;
-				rewards.Add(new JsonObject { ["EvolutionStoneType"] = color[type], ["Count"] = n });
+				rewards.Add(new JsonObject { ["EvolutionStoneType"] = stone[type], ["Count"] = n });
 			}
 			JsonObject reply = new JsonObject
 			{
@@ -212,7 +212,8 @@ namespace GameServer
 		/// (quests of type Friend have none; those of type Duel end in the tournament's result and the client's
 		/// boss-escape quests 52 and 55 in UIQuestEvent, all without questclear): pays its reward's gold and gems
 		/// (QuestData RewardIndex of Reward_DataClient, RewardType Gold 1, Jalsanix 2) and moves QuestNum on to
-		/// the next quest of QuestData (IsAllClear past the last).</summary>
+		/// the next quest of QuestData (IsAllClear past the last, whose reply keeps the quest turned in: the client
+		/// reads its row for the result and the Village, and the login's QuestNum past the table shows no quest).</summary>
 		static JsonObject EndQuest(Request r, Account a)
 		{
 			Dictionary<string, string> quest = RowMaps(r, "QuestData").Find(q => q["Index"] == a.QuestNum.ToString());
@@ -233,7 +234,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["e"] = 0, ["RewardList"] = rewards, ["ChangeList"] = changes,
-				["Info"] = new JsonArray(new JsonObject { ["QuestNum"] = a.QuestNum, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["IsAllClear"] = all ? 1 : 0 }),
+				["Info"] = new JsonArray(new JsonObject { ["QuestNum"] = all ? r.Int(1) : a.QuestNum, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["IsAllClear"] = all ? 1 : 0 }),
 			};
 		}
 	}

@@ -103,8 +103,8 @@ namespace GameServer
 			else
 			{
 				int count = Etc(r, "FreeBonus4thPieceAmount");
-				a.HeroPieces.TryGetValue(a.TimeBonusMob, out int had);
-				a.HeroPieces[a.TimeBonusMob] = had + count;
+				a.Pieces.TryGetValue(a.TimeBonusMob, out int had);
+				a.Pieces[a.TimeBonusMob] = had + count;
 				reward = new JsonObject { ["State"] = bonus, ["Type"] = RewardCardPiece, ["SubIndex"] = 1000 + a.TimeBonusMob, ["Value"] = count, ["ReceiveType"] = 0 };
 				change = new JsonObject { ["Type"] = RewardCardPiece, ["MobIndex"] = a.TimeBonusMob, ["Count"] = had + count };
 			}
@@ -249,7 +249,5 @@ namespace GameServer
 			if (!Missions.TryGetValue(index, out MissionState m)) { Missions[index] = m = new MissionState(); }
 			return m;
 		}
-		/// <summary>Hero pieces by MobIndex.</summary>
-		public Dictionary<int, int> HeroPieces = new Dictionary<int, int>();
 	}
 }

@@ -36,6 +36,7 @@ public class PushTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIRewardPopup.GetActive()));
 		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIRewardPopup/Grid/Reward0/Result") == "Gold x 500"));
 		Assert.Equal(600, Managers.I.UserInfo.Gold);
+		Assert.Equal("600", Label("UI/TopInfos/GoldCount/Label"));
 		Assert.Equal(600, f.Host.State.Accounts[Managers.I.UserInfo.AccountID].Gold);
 		ServerFixture.Click("UI/UIChild/UIRewardPopup/OkBtn");
 		Assert.False(UIRewardPopup.GetActive());

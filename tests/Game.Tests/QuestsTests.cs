@@ -39,6 +39,8 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(2, Managers.I.UserInfo.EvolutionStoneBlue);
 		Assert.True(a.Gold >= 400);
 		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIResultDaily/Detail/exp") == "200"));
+		Assert.Equal("Dark Stone", Label("UI/UIChild/UIResultDaily/Ani/Label"));
+		Assert.Equal("Up_stone", PlayerStart.Find("UI/UIChild/UIResultDaily/Ani/piece").GetComponent<UISprite>().spriteName);
 		ServerFixture.Click("UI/UIChild/UIResultDaily/Bottom/exitBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/DayBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
 	}
@@ -202,6 +204,13 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIResult/Bottom/exitBtn");
 		Assert.True(ServerFixture.Until(() => a.QuestNum == 54 && UITalk.GetActive(), 60f), "" + Engine.LastException);
 		Assert.Equal(1, Managers.I.UserInfo.IsAllQuestClear);
+		int errors = Engine.ExceptionCount;
+		ServerFixture.Click(Talk + "ConfirmBtn");
+		Assert.True(ServerFixture.Until(() => UIQuestResult.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIQuestResult/btn");
+		Engine.Run(3f);
+		Assert.True(errors == Engine.ExceptionCount, "" + Engine.LastException);
 	}
 
 	// Quest 3, the scout's expedition: taken, the dungeons open; a dungeon's battle won is the quest's, and once

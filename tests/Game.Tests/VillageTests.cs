@@ -69,6 +69,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
 		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.Jalsanix == 10));
 		Assert.Equal(20, Managers.I.UserInfo.GetBookHeroPiece(101).Count);
+		Assert.Equal(20, Account.Pieces[101]);
 		Assert.False(Shown(Bonus + "ImmediatelyBuyBtn"));
 	}
 
@@ -86,7 +87,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
 		Assert.Equal("Not enough gems.", Label("UI/UIChild/UIPopup/Label2"));
 		Assert.Equal(50, Account.Jalsanix);
-		Assert.Empty(Account.HeroPieces);
+		Assert.Empty(Account.Pieces);
 	}
 
 	[Fact]
