@@ -77,17 +77,23 @@ public class QuestsTests : IClassFixture<ServerFixture>
 	{
 		Account a = ToPieceDungeon("PieceFighter");
 		Assert.Equal("0/10", Label(PieceReady + "tTop/cnt"));
+		a.Pieces[2001] = 4;
 		ServerFixture.Click(PieceReady + "tMid/Hard");
 		ServerFixture.Click(PieceReady + "tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIResultPiece.GetActive(), 240f), "" + Engine.LastException);
-		// Hard pays 3 pieces, and its first clear 3 more.
-		Assert.Equal(6, a.Pieces[2001]);
-		Assert.Equal(6, Managers.I.UserInfo.GetBookHeroPiece(2001).Count);
+		// Hard pays 3 pieces, and its first clear 3 more: the 10 that make the hero.
+		Assert.Equal(10, a.Pieces[2001]);
+		Assert.Equal(10, Managers.I.UserInfo.GetBookHeroPiece(2001).Count);
 		Assert.True(UIPopupPiece.GetActive());
 		Assert.Equal(1, Managers.I.UserInfo.GetPieceDungeon(1).IsHardClear);
 		Assert.True(a.Gold >= 400);
+		// The popup closed, the piece slot's tween ends in the buttons and the card to make.
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIPopupPiece/decide");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIResultPiece/info/Bottom").activeSelf), "" + Engine.LastException);
+		Assert.Equal("Craftable", Label("UI/UIChild/UIResultPieceCardEffect/MakeBtn/Label"));
 	}
 
 	// With no joins left, the start offers more for gems; bought, the dungeon has three more.

@@ -31,6 +31,10 @@ public class TournamentTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIHeroBookInfo.GetActive()));
 		ServerFixture.Click("UI/UIChild/UIHeroBookInfo/BottomBtn/GetBtn");
 		Assert.True(ServerFixture.Until(() => UIHeroBookDungeon.GetActive()), "" + Engine.LastException);
+		// Stage 2-0 spawns the hero in its first zone (its row is named chapter/stage).
+		Engine.Frame();
+		Transform row = System.Linq.Enumerable.Single(System.Linq.Enumerable.Cast<Transform>(PlayerStart.Find("UI/UIChild/UIHeroBookDungeon/pPanel").GetComponentInChildren<UIGrid>().transform));
+		Assert.Equal("2-0", row.Find("open/notice").GetComponent<UILabel>().text);
 		ServerFixture.Click("UI/UIChild/UIHeroBookDungeon/BackBtn");
 		Assert.True(ServerFixture.Until(() => UITournament.GetActive() && PlayerStart.Find(Leagues + "1") != null), "" + Engine.LastException);
 	}
