@@ -197,7 +197,8 @@ public class QuestsTests : IClassFixture<ServerFixture>
 	}
 
 	// Quest 53, the scout's duel (type Duel): fought on the tournament's field against the scout's heroes of its
-	// map, won and turned in with no questclear; past the last quest all are cleared.
+	// map, won and turned in with no questclear; past the last quest all are cleared, and the reward's window shows
+	// and closes without an exception.
 	[Fact]
 	public void NpcDuelQuestIsFoughtOnTheTournamentFieldAndTurnedIn()
 	{
@@ -214,6 +215,7 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Talk + "ConfirmBtn");
 		Assert.True(ServerFixture.Until(() => UIQuestResult.GetActive()), "" + Engine.LastException);
 		Engine.Frame();
+		Assert.Equal("500", Label("UI/UIChild/UIQuestResult/gold/Result"));
 		ServerFixture.Click("UI/UIChild/UIQuestResult/btn");
 		Engine.Run(3f);
 		Assert.True(errors == Engine.ExceptionCount, "" + Engine.LastException);
