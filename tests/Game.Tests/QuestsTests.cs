@@ -39,6 +39,8 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		Assert.Equal(2, Managers.I.UserInfo.EvolutionStoneBlue);
 		Assert.True(a.Gold >= 400);
 		Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIResultDaily/Detail/exp") == "200"));
+		Assert.Equal("Dark Stone", Label("UI/UIChild/UIResultDaily/Ani/Label"));
+		Assert.Equal("Up_stone", PlayerStart.Find("UI/UIChild/UIResultDaily/Ani/piece").GetComponent<UISprite>().spriteName);
 		ServerFixture.Click("UI/UIChild/UIResultDaily/Bottom/exitBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/btns/DayBtn") != null, 60f), Application.loadedLevelName + Engine.LastException);
 	}
@@ -75,17 +77,23 @@ public class QuestsTests : IClassFixture<ServerFixture>
 	{
 		Account a = ToPieceDungeon("PieceFighter");
 		Assert.Equal("0/10", Label(PieceReady + "tTop/cnt"));
+		a.Pieces[2001] = 4;
 		ServerFixture.Click(PieceReady + "tMid/Hard");
 		ServerFixture.Click(PieceReady + "tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
 		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
 		Assert.True(ServerFixture.Until(() => UIResultPiece.GetActive(), 240f), "" + Engine.LastException);
-		// Hard pays 3 pieces, and its first clear 3 more.
-		Assert.Equal(6, a.Pieces[2001]);
-		Assert.Equal(6, Managers.I.UserInfo.GetBookHeroPiece(2001).Count);
+		// Hard pays 3 pieces, and its first clear 3 more: the 10 that make the hero.
+		Assert.Equal(10, a.Pieces[2001]);
+		Assert.Equal(10, Managers.I.UserInfo.GetBookHeroPiece(2001).Count);
 		Assert.True(UIPopupPiece.GetActive());
 		Assert.Equal(1, Managers.I.UserInfo.GetPieceDungeon(1).IsHardClear);
 		Assert.True(a.Gold >= 400);
+		// The popup closed, the piece slot's tween ends in the buttons and the card to make.
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UIPopupPiece/decide");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIResultPiece/info/Bottom").activeSelf), "" + Engine.LastException);
+		Assert.Equal("Craftable", Label("UI/UIChild/UIResultPieceCardEffect/MakeBtn/Label"));
 	}
 
 	// With no joins left, the start offers more for gems; bought, the dungeon has three more.
@@ -189,7 +197,8 @@ public class QuestsTests : IClassFixture<ServerFixture>
 	}
 
 	// Quest 53, the scout's duel (type Duel): fought on the tournament's field against the scout's heroes of its
-	// map, won and turned in with no questclear; past the last quest all are cleared.
+	// map, won and turned in with no questclear; past the last quest all are cleared, and the reward's window shows
+	// and closes without an exception.
 	[Fact]
 	public void NpcDuelQuestIsFoughtOnTheTournamentFieldAndTurnedIn()
 	{
@@ -202,6 +211,14 @@ public class QuestsTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIResult/Bottom/exitBtn");
 		Assert.True(ServerFixture.Until(() => a.QuestNum == 54 && UITalk.GetActive(), 60f), "" + Engine.LastException);
 		Assert.Equal(1, Managers.I.UserInfo.IsAllQuestClear);
+		int errors = Engine.ExceptionCount;
+		ServerFixture.Click(Talk + "ConfirmBtn");
+		Assert.True(ServerFixture.Until(() => UIQuestResult.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		Assert.Equal("500", Label("UI/UIChild/UIQuestResult/gold/Result"));
+		ServerFixture.Click("UI/UIChild/UIQuestResult/btn");
+		Engine.Run(3f);
+		Assert.True(errors == Engine.ExceptionCount, "" + Engine.LastException);
 	}
 
 	// Quest 3, the scout's expedition: taken, the dungeons open; a dungeon's battle won is the quest's, and once
