@@ -89,6 +89,9 @@ public class Player : MonoBehaviour
                 CFunc.eGameMode = EUtil.GameMode.Battle;
                 if (SingletonMono<Managers>.I.Battle.IsHeroTurnCheck)
                     mob.ReSettingHeroBattle(true);
+                // Tutorial 1 not cleared: this is the battle tutorial (MyTutorialMonsterSetting's party).
+                if (!SingletonMono<Managers>.I.Tutorial.GetTutorialClear(1))
+                    SingletonMono<Managers>.I.Tutorial.StartTutorial(EUtil.TutorialIndex.Battle, true);
             }
         }
         else if (CFunc.eGameMode == EUtil.GameMode.Battle && mob.NowBattleEnemyList.Count == 0 && !CFunc.CheckZoneClear())

@@ -210,31 +210,35 @@ namespace GameServer
 
 		/// <summary>arg [AccountID, QuestNum, master skill used]: turns in the current quest, its battle won
 		/// (quests of type Friend have none; those of type Duel end in the tournament's result and the client's
-		/// boss-escape quests 52 and 55 in UIQuestEvent, all without questclear): pays its reward's gold and gems
-		/// (QuestData RewardIndex of Reward_DataClient, RewardType Gold 1, Jalsanix 2) and moves QuestNum on to
+		/// boss-escape quests 52 and 55 in UIQuestEvent, all without questclear): pays its reward's gold, gems and exp
+		/// (QuestData RewardIndex of Reward_DataClient, RewardType Gold 1, Jalsanix 2, Exp 3) and moves QuestNum on to
 		/// the next quest of QuestData (IsAllClear past the last).</summary>
 		static JsonObject EndQuest(Request r, Account a)
 		{
 			Dictionary<string, string> quest = RowMaps(r, "QuestData").Find(q => q["Index"] == a.QuestNum.ToString());
 			if (r.Int(1) != a.QuestNum || quest == null || (quest["Type"] != "Friend" && quest["Type"] != "Duel" && a.QuestNum != 52 && a.QuestNum != 55 && a.QuestWon != a.QuestNum)) { return new JsonObject { ["e"] = ErrNotCleared }; }
 			JsonArray rewards = new JsonArray(), changes = new JsonArray();
+			int exp = 0;
 			Dictionary<string, string> prize = RowMaps(r, "Reward_DataClient").Find(p => p["Index"] == quest["RewardIndex"]);
 			for (int i = 0; prize != null && i < 4; i++)
 			{
 				int type = int.Parse(prize["Prize" + i + "_Type"]), n = int.Parse(prize["Prize" + i + "_Values"]);
 				if (type == 1) { a.Gold += n; changes.Add(new JsonObject { ["Type"] = 1, ["Gold"] = a.Gold }); }
 				else if (type == 2) { a.Jalsanix += n; changes.Add(new JsonObject { ["Type"] = 2, ["Jalsanix"] = a.Jalsanix }); }
+				else if (type == 3) { exp += n; }
 				else { continue; }
 				rewards.Add(new JsonObject { ["Type"] = type, ["SubIndex"] = int.Parse(prize["Prize" + i + "_SubIndex"]), ["Value"] = n, ["ReceiveType"] = 0 });
 			}
 			List<Dictionary<string, string>> later = RowMaps(r, "QuestData").FindAll(q => int.Parse(q["Index"]) > a.QuestNum);
 			bool all = later.Count == 0;
 			a.QuestNum = all ? a.QuestNum + 1 : later.ConvertAll(q => int.Parse(q["Index"])).Min();
-			return new JsonObject
+			JsonObject o = new JsonObject
 			{
 				["e"] = 0, ["RewardList"] = rewards, ["ChangeList"] = changes,
 				["Info"] = new JsonArray(new JsonObject { ["QuestNum"] = a.QuestNum, ["CurrentMasterSkillPoint"] = a.MasterSkillPoint, ["IsAllClear"] = all ? 1 : 0 }),
 			};
+			AddExp(r, a, o, exp);
+			return o;
 		}
 	}
 

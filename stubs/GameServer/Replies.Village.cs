@@ -39,7 +39,14 @@ namespace GameServer
 				return o;
 			};
 			// TutorialManager.EndTutorial: arg [AccountID, tutorial 1-13]; userinfo's Tutorial shows it cleared from then on.
-			Table["cleartutorial"] = (r, a) => { if (!a.Tutorials.Contains(r.Int(1))) { a.Tutorials.Add(r.Int(1)); } return new JsonObject { ["e"] = 0 }; };
+			// The battle tutorial (1) is fought as the current quest's battle: its end, played or skipped (UI.SkipTutorial
+			// counts a victory), wins that battle for endquest.
+			Table["cleartutorial"] = (r, a) =>
+			{
+				if (!a.Tutorials.Contains(r.Int(1))) { a.Tutorials.Add(r.Int(1)); }
+				if (r.Int(1) == 1) { a.QuestWon = a.QuestNum; }
+				return new JsonObject { ["e"] = 0 };
+			};
 		}
 
 		/// <summary>Seconds each of the four time bonuses waits after the one before (UITimeBonus.WaitTime).</summary>
