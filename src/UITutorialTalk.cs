@@ -97,6 +97,8 @@ public class UITutorialTalk : MonoBehaviour
             UITutorialTarget.SetNotVisible();
             CFunc.GetHUDC().SetBlackBg(false);
             CFunc.GetHUDC().SetSkipTutorialBtn(false);
+            // The deck and training tutorials' card list (TutorialManager steps 27 and 37) is the player's own again.
+            CFunc.GetUICM().IsCardListTutorial = false;
             tutorial.EndTutorial((int)tutorial.tIndex);
             return;
         }
