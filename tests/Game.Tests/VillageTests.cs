@@ -126,46 +126,91 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
 	}
 
-	// A level-2 player whose tutorials the GameServer has not recorded, back in the Village, at the adventure screen.
-	void ToUnclearedExploration(string nick)
+	const string Talk = "UI/UIChild/UITutorialTalk/", Popup = "UI/UIChild/UITutorialPopup/";
+	// A new player (level 1) in the battle of the elder's first quest: the battle tutorial.
+	void ToBattleTutorial(string nick)
 	{
-		f.NewPlayerInVillage(nick, 2);
-		lock (f.Host.State) { Account.Tutorials.Clear(); }
-		ReturnAndOpenAdventure();
+		f.NewPlayerInVillage(nick);
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		ServerFixture.Click(Talk + "NextBtn");
+		ServerFixture.Click("UI/Village/Quests/1");
+		Assert.True(ServerFixture.Until(() => UITalk.GetActive()), "" + Engine.LastException);
+		Engine.Frame();
+		ServerFixture.Click("UI/UIChild/UITalk/NextBtn");
+		ServerFixture.Click("UI/UIChild/UITalk/YesBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "BattleZone" && UITutorialTalk.GetActive(), 60f), "" + Engine.LastException);
+		Assert.Equal("This is your first battle. Your heroes act on your orders.", Label(Talk + "TopTalk/Label"));
+		Assert.True(Shown("UI/Skip/skiptutbtn"));
 	}
-	void ReturnAndOpenAdventure()
+	// The talks read and the marked buttons pressed until the step (or the tutorial's end).
+	static void TutorialSteps(System.Func<bool> done)
+	{
+		while (true)
+		{
+			Assert.True(ServerFixture.Until(() => done() || UITutorialTalk.GetActive() || UITutorialTarget.GetActive()), "" + Engine.LastException);
+			if (done()) return;
+			ServerFixture.Click(UITutorialTalk.GetActive() ? Talk + "NextBtn" : "UI/UIChild/UITutorialTarget/TargetBtn");
+		}
+	}
+	// Back in the Village the elder takes the quest in; its exp brings level 2.
+	void TurnInFirstQuest()
+	{
+		Assert.True(ServerFixture.Until(() => UITalk.GetActive() && Label("UI/UIChild/UITalk/Subject") == "The road is free again. Take this for your trouble.", 60f), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UITalk/ConfirmBtn");
+		Assert.True(ServerFixture.Until(() => UIQuestResult.GetActive()));
+		Assert.Equal(2, Managers.I.UserInfo.UserLevel);
+		Assert.Equal(2, Account.UserLevel);
+		ServerFixture.Click("UI/UIChild/UIQuestResult/btn");
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		ServerFixture.Click(Talk + "NextBtn");
+		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
+		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && UITutorialPopup.GetActive()), "" + Engine.LastException);
+		Assert.Equal("Shall we learn how to go on an adventure?", Label(Popup + "Label2"));
+	}
+	void Return()
 	{
 		f.Boot();
 		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
 		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+	}
+
+	// TU1: the battle tutorial's steps played, the fight won and the quest turned in; the adventure screen then
+	// offers the exploration tutorial, whose steps point the way.
+	[Fact]
+	public void NewPlayerPlaysTheBattleTutorialAndIsOfferedTheNextOne()
+	{
+		ToBattleTutorial("Tut1");
+		TutorialSteps(() => Managers.I.Tutorial.GetTutorialClear(1));
+		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(1)));
+		ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => UIResult.GetActive(), 240f), "" + Engine.LastException);
+		ServerFixture.Click("UI/UIChild/UIResult/Bottom/exitBtn");
+		TurnInFirstQuest();
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		Assert.Equal("Let us go on an adventure! Pick the first chapter.", Label(Talk + "BottomTalk/Label"));
+		ServerFixture.Click(Talk + "NextBtn");
+		Assert.True(ServerFixture.Until(() => UITutorialTarget.GetActive()));
+		Assert.Equal(21, Managers.I.Tutorial.CurrentTIndex);
+		Assert.True(Engine.ExceptionCount == 0, "" + Engine.LastException);
+	}
+
+	[Fact]
+	public void SkippedTutorialsAreRecordedAndNotShownAgain()
+	{
+		ToBattleTutorial("Tut2");
+		ServerFixture.Click("UI/Skip/skiptutbtn");
+		TurnInFirstQuest();
+		Assert.Contains(1, Account.Tutorials);
+		ServerFixture.Click(Popup + "no");
+		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(2)));
+
+		Return();
 		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
 		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive()));
 		Engine.Frame();
-	}
-
-	[Fact]
-	public void SkippedTutorialIsRecordedAndNotShownAgain()
-	{
-		ToUnclearedExploration("Tut1");
-		Assert.True(UITutorialPopup.GetActive());
-		ServerFixture.Click("UI/UIChild/UITutorialPopup/no");
-		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(2)));
-
-		ReturnAndOpenAdventure();
 		Assert.False(UITutorialPopup.GetActive());
-	}
-
-	[Fact]
-	public void AcceptedTutorialTalksAndPointsItsSteps()
-	{
-		ToUnclearedExploration("Tut2");
-		ServerFixture.Click("UI/UIChild/UITutorialPopup/yes");
-		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
-		Assert.Equal("Let us go on an adventure! Pick the first chapter.", Label("UI/UIChild/UITutorialTalk/BottomTalk/Label"));
-		ServerFixture.Click("UI/UIChild/UITutorialTalk/NextBtn");
-		Assert.True(ServerFixture.Until(() => UITutorialTarget.GetActive()));
-		Assert.Equal(21, Managers.I.Tutorial.CurrentTIndex);
 	}
 
 	const string Missions = "UI/UIChild/UIAssignment/Top/";
@@ -282,18 +327,33 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal("No such player.", Label("UI/UIChild/UIPopup/Label2"));
 	}
 
+	// TU2: a level-3 player who has not had the training tutorial (its record taken off the account) opens a card's
+	// enhancement; the tutorial's marked buttons level the card up for free.
 	[Fact]
 	public void TrainingTutorialLevelsTheHeroUpForFree()
 	{
 		f.NewPlayerInVillage("Tut3", 3);
-		int hero = Managers.I.UserInfo.Heros[0].MobAccountID;
-		Managers.I.Tutorial.tIndex = EUtil.TutorialIndex.Traning;
-		Managers.I.Tutorial.CurrentTIndex = 40;
-		Managers.I.Web.Sendtutorial_herolevelup(hero);
-		Assert.True(ServerFixture.Until(() => Managers.I.UserInfo.GetHero(hero).MobLevel == 2 && UITutorialTalk.GetActive()));
-		Assert.Equal("Your hero reached a new level!", Label("UI/UIChild/UITutorialTalk/TopTalk/Label"));
-		Assert.Equal(2, Account.Heroes.Find(h => h.MobAccountID == hero).MobLevel);
+		lock (f.Host.State) { Account.Tutorials.Remove(4); }
+		Return();
+		ServerFixture.Click(Btns + "TraningBtn");
+		ServerFixture.Click("UI/UIChild/UIDeckSetting/Team1/Team1Btn");
+		Transform panel = null;
+		Assert.True(ServerFixture.Until(() => UICardList.GetActive() && (panel = PlayerStart.Find("UI/UIChild/UICardList/CardPanel").transform).childCount > 0 && panel.GetChild(0).Find("Slot0").childCount > 0));
+		string hero = panel.GetChild(0).Find("Slot0").GetChild(0).name;
+		ServerFixture.Click("UI/UIChild/UICardList/CardPanel/UIScrollView2ItemIndex:0/Slot0/" + hero);
+		ServerFixture.Click("UI/UIChild/UICardInfos/EnchantBtn");
+		Assert.True(ServerFixture.Until(() => UITutorialPopup.GetActive()));
+		Assert.Equal("Shall we learn how to train your heroes?", Label(Popup + "Label2"));
+		ServerFixture.Click(Popup + "yes");
+		TutorialSteps(() => Managers.I.Tutorial.CurrentTIndex == 41);
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		Assert.Equal("Your hero reached a new level!", Label(Talk + "TopTalk/Label"));
+		Assert.Equal(2, Managers.I.UserInfo.GetHero(int.Parse(hero)).MobLevel);
+		Assert.Equal(2, Account.Heroes.Find(h => h.MobAccountID == int.Parse(hero)).MobLevel);
 		Assert.Equal(0, Account.Gold);
+		ServerFixture.Click(Talk + "NextBtn");
+		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(4)));
+		Assert.False(CFunc.GetUICM().IsCardListTutorial);
 
 		Managers.I.Web.Sendtutorial_herolevelup(99999);
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
