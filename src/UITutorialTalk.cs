@@ -4,7 +4,8 @@ using UnityEngine;
 /// Tutorial speech box. For a tutorial step it shows that step's Dialog text (TutorialData) and a
 /// tap on NextBtn moves the tutorial one step on: a Dialog step shows its talk, a Function step
 /// runs TutorialManager.DetailTutorial, and past the tutorial's last step the tutorial ends. The
-/// string form shows a one-off notice (level unlocks, welcome) that a tap only closes.
+/// string form shows a one-off notice (level unlocks, welcome) that a tap closes; closing a level's
+/// notice puts the effect on the buttons it opened (TutorialManager.SetVillageStarterEffect).
 /// isTop puts the box at the top ("TopTalk") or the bottom ("BottomTalk") of the screen.
 /// </summary>
 public class UITutorialTalk : MonoBehaviour
@@ -81,6 +82,9 @@ public class UITutorialTalk : MonoBehaviour
 
         if (stepIndex != -1)
             NextStep(tIndex);
+        else if (tIndex == EUtil.TutorialIndex.Starter)
+            // A level's "feature opened" notice: the opened buttons get their effect and lose their locks.
+            Managers.I.Tutorial.SetVillageStarterEffect();
     }
 
     /// <summary>

@@ -161,8 +161,9 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal(2, Managers.I.UserInfo.UserLevel);
 		Assert.Equal(2, Account.UserLevel);
 		ServerFixture.Click("UI/UIChild/UIQuestResult/btn");
-		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive()));
+		Assert.True(ServerFixture.Until(() => UITutorialTalk.GetActive() && Shown("UI/Village/Bottom/Right/DungeonBtn/lock")));
 		ServerFixture.Click(Talk + "NextBtn");
+		Assert.True(ServerFixture.Until(() => !Shown("UI/Village/Bottom/Right/DungeonBtn/lock")));
 		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
 		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && UITutorialPopup.GetActive()), "" + Engine.LastException);
 		Assert.Equal("Shall we learn how to go on an adventure?", Label(Popup + "Label2"));
