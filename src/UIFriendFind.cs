@@ -66,7 +66,7 @@ public class UIFriendFind : MonoBehaviour {
     void Start() {
         SingletonMono<Managers>.I.Sound.EffectSoundPlay(CM_SOUND.SFX_Popup);
         transform.FindChild("InfoBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_318");
-        transform.FindChild("RequestBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_247");
+        transform.FindChild("RequestBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_FriendRequest");
         transform.FindChild("BattleBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_1093");
     }
 

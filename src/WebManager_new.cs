@@ -293,7 +293,7 @@ public partial class WebManager : MonoBehaviour
             if (UIGuildInfo.GetActive()) UIGuildInfo.GetInst().ResetInitData(EUtil.GetGuildType.My);
         }
 
-        PopupManager.P.ShowPopup(EUtil.PopType.Decide, EUtil.PopupID.GuildJoin, LangData.Get("Text_1341"), LangData.Get("Text_461"), (result) => {; }, string.Empty, string.Empty, string.Empty);
+        PopupManager.P.ShowPopup(EUtil.PopType.Decide, EUtil.PopupID.GuildJoin, LangData.Get("Text_1341"), LangData.Get("Text_JoinAnswered"), (result) => {; }, string.Empty, string.Empty, string.Empty);
 
         CFunc.Loading(false);
     }
