@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -101,6 +102,13 @@ namespace GameServer
 			bool table;
 			string file = MapPath(path, out table);
 			string full = file == null ? null : Path.Combine(Settings.DataFolder, file);
+			// Only the English texts ship: a text file of another language (LangData.Init's Text_UI_KR.csv)
+			// is answered with the English one.
+			if (table && full != null && !File.Exists(full) && Regex.IsMatch(file, @"^Text_\w+_[A-Z]{2}\.csv$"))
+			{
+				file = file.Substring(0, file.Length - 6) + "EN.csv";
+				full = Path.Combine(Settings.DataFolder, file);
+			}
 			if (full == null || !File.Exists(full))
 			{
 				Write("GET " + path + " -> 404");
