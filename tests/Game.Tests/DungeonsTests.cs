@@ -1,3 +1,4 @@
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -56,6 +57,24 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIGiveupPopup/GoVillageBtn");
 		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null, 60f), "" + Engine.LastException);
 		Assert.False(a.ClearLevels.ContainsKey("0-3"));
+	}
+
+	[Fact]
+	public void GiveUpPopupOfAFallenPartyShowsItsTexts()
+	{
+		Progress("Quitter", 2, 0);
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/3");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f));
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/HUD/BattleReset").activeSelf, 240f), "" + Engine.LastException);
+		ServerFixture.Click("UI/HUD/BattleReset/Bottom/Giveup");
+		Assert.True(ServerFixture.Until(() => UIGiveupPopup.GetActive()));
+		// Every label shown, the popup's and the battle HUD's under it, reads a text of data/Text_*_EN.csv.
+		UILabel[] shown = PlayerStart.Find("UI").GetComponentsInChildren<UILabel>();
+		Assert.Equal("Defeat", Label("UI/UIChild/UIGiveupPopup/Title"));
+		Assert.Equal("", string.Join(" ", shown.Where(l => l.text == "empty").Select(l => l.transform.parent.name + "/" + l.name)));
 	}
 
 	[Fact]

@@ -114,6 +114,24 @@ public class VillageTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void ChosenLanguageStillShowsTextsOnTheNextStart()
+	{
+		const string Opt = "UI/UIChild/UIOption/";
+		f.NewPlayerInVillage("Linguist", 2);
+		ServerFixture.Click("UI/TopInfos/Option");
+		Assert.True(ServerFixture.Until(() => UIOption.GetActive()));
+		ServerFixture.Click(Opt + "LanguageBtn");
+		ServerFixture.Click(Opt + "CloseBtn");
+
+		f.Boot();
+		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
+		Assert.Equal(EUtil.Language.Japanese, LangData.lType);
+		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		Assert.True(ServerFixture.Until(() => Label("UI/Village/Bottom/Right/DungeonBtn/Label") == "Adventure"), Label("UI/Village/Bottom/Right/DungeonBtn/Label"));
+	}
+
+	[Fact]
 	public void MyProfileShowsTheAccountsLikesAndTeam()
 	{
 		const string Info = "UI/UIChild/UIUserInfo/";
