@@ -222,7 +222,7 @@ public class GuildsTests : IClassFixture<ServerFixture>
 		Click(Data + "pPanel/" + dan.AccountID);
 		Click(Data + "yes");
 		Click(Popup + "decide");
-		Shows(Popup + "Label2", LangData.Get("Text_461"));
+		Shows(Popup + "Label2", LangData.Get("Text_JoinAnswered"));
 		Assert.Equal(g.Index, dan.GuildIndex);
 		Click(Popup + "decide");
 		Click(Data + "closeBtn");
