@@ -75,6 +75,8 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		UILabel[] shown = PlayerStart.Find("UI").GetComponentsInChildren<UILabel>();
 		Assert.Equal("Defeat", Label("UI/UIChild/UIGiveupPopup/Title"));
 		Assert.Equal("", string.Join(" ", shown.Where(l => l.text == "empty").Select(l => l.transform.parent.name + "/" + l.name)));
+		ServerFixture.Click("UI/UIChild/UIGiveupPopup/GoVillageBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village", 60f), "" + Engine.LastException);
 	}
 
 	[Fact]
