@@ -60,6 +60,26 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void GiveUpPopupOfAFallenPartyShowsItsTexts()
+	{
+		Progress("Quitter", 2, 0);
+		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/3");
+		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f));
+		if (!CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/HUD/BattleReset").activeSelf, 240f), "" + Engine.LastException);
+		ServerFixture.Click("UI/HUD/BattleReset/Bottom/Giveup");
+		Assert.True(ServerFixture.Until(() => UIGiveupPopup.GetActive()));
+		// Every label shown, the popup's and the battle HUD's under it, reads a text of data/Text_*_EN.csv.
+		UILabel[] shown = PlayerStart.Find("UI").GetComponentsInChildren<UILabel>();
+		Assert.Equal("Defeat", Label("UI/UIChild/UIGiveupPopup/Title"));
+		Assert.Equal("", string.Join(" ", shown.Where(l => l.text == "empty").Select(l => l.transform.parent.name + "/" + l.name)));
+		ServerFixture.Click("UI/UIChild/UIGiveupPopup/GoVillageBtn");
+		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village", 60f), "" + Engine.LastException);
+	}
+
+	[Fact]
 	public void ClearedStageIsSweptWithATicketAndUnclearedOneIsNot()
 	{
 		Account a = Progress("Sweeper", 1, 0);
