@@ -62,7 +62,7 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void GiveUpPopupOfAFallenPartyShowsItsTexts()
 	{
-		Progress("Quitter", 2, 0);
+		Progress("Fallen", 2, 0);
 		ServerFixture.Click("UI/UIChild/UIDungeonDetail/pPanel/3");
 		Assert.True(ServerFixture.Until(() => UIDungeonBattleReady.GetActive()));
 		ServerFixture.Click(Ready + "tBottom/StartBtn");
