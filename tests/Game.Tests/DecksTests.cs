@@ -29,15 +29,6 @@ public class DecksTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIDeckSetting.GetActive()), "" + Engine.LastException);
 	}
 
-	// The same player starting the game again, back in the Village.
-	void Return()
-	{
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
-	}
-
 	[Fact]
 	public void PickedBattleDeckIsKeptForTheNextStart()
 	{
@@ -46,7 +37,7 @@ public class DecksTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Deck + "Deck2Btn");
 		Assert.Equal(new[] { false, true }, new[] { Button(Deck + "Deck2Btn").isEnabled, Button(Deck + "Deck1Btn").isEnabled });
 
-		Return();
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/btns/TraningBtn");
 		Assert.True(ServerFixture.Until(() => UIDeckSetting.GetActive()));
 		Assert.Equal(1, CFunc.GetOption().BattleDeck);
@@ -73,7 +64,7 @@ public class DecksTests : IClassFixture<ServerFixture>
 		Assert.Equal(new[] { start[0], -1, start[2], start[3] }, f0.Account("Deck2").Decks[0][0].Slots);
 		Assert.Equal(start[1], f0.Account("Deck2").Decks[0][1].Leader);
 
-		Return();
+		f.ReturnToVillage();
 		UserManager.teamInfo team = Managers.I.UserInfo.GetTeamInfo(0, 1);
 		Assert.Equal(new[] { start[1], start[1] }, new[] { team.mobAccountIndex0, team.leaderIndex });
 		Assert.Equal(-1, Managers.I.UserInfo.GetTeamInfo(0, 0).mobAccountIndex1);
@@ -121,7 +112,7 @@ public class DecksTests : IClassFixture<ServerFixture>
 		ToDecks("Deck6");
 		int[] start = f0.Account("Deck6").Decks[0][0].Slots.ToArray();
 		f0.Account("Deck6").TeamCost = 1;
-		Return();
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/btns/TraningBtn");
 		ServerFixture.Click(Deck + "Deck2Btn");
 		ServerFixture.Click(Deck + "Team1/Team1Btn");

@@ -22,10 +22,7 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		for (int i = 0; i < stars; i++) { a.ClearLevels["0-" + i] = 3; }
 		a.Rotations[0] = rotations;
 		a.IsAllDungeonClear = allCleared ? 1 : 0;
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
 		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIDungeon/pPanel/0") != null));
 		ServerFixture.Click("UI/UIChild/UIDungeon/pPanel/0");

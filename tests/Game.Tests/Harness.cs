@@ -56,6 +56,13 @@ public sealed class ServerFixture : IAsyncLifetime
 		Boot();
 		Assert.True(Until(() => UITitleLogin.GetActive()), "" + Engine.LastException);
 	}
+	// The same player starting the game again (the device's PlayerPrefs kept), back in the Village.
+	public void ReturnToVillage()
+	{
+		BootToLogin();
+		Click("UI/UIChild/UITitleLogin/touch");
+		Assert.True(Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null), "" + Engine.LastException);
+	}
 	public const string Setting = "UI/UIChild/UIStartSetting/";
 	// A new player (a device that never ran the game) at the profile screen, its nation and master chosen.
 	public void ToProfileScreen()

@@ -85,14 +85,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	void GainHeroes(int level, params int[] mobs)
 	{
 		foreach (int mob in mobs) { Account().AddHero(f.Host.State, mob).MobLevel = level; }
-		LogInAgain();
-	}
-	void LogInAgain()
-	{
-		f.Boot();
-		Assert.True(Until(() => UITitleLogin.GetActive()));
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		f.ReturnToVillage();
 	}
 
 	[Fact]
@@ -245,7 +238,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		f.NewPlayerInVillage("Stickers", 4, 0, 100);
 		Account().Heroes[0].MobIndex = 2001;
 		for (int i = 1; i <= 2; i++) { Account().Stickers.Add(new Sticker { SerialNumber = 2000 + i, ItemIndex = 2001, Name = "Item_Name_2001" }); }
-		LogInAgain();
+		f.ReturnToVillage();
 		ToCardList();
 		ServerFixture.Click(CardPath(Account().Heroes[0].MobAccountID));
 		ServerFixture.Click(Card + "Top/Skills/skill0");
@@ -274,7 +267,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	{
 		f.NewPlayerInVillage("Options", 4, 400, 150);
 		Account().Stickers.Add(new Sticker { SerialNumber = 2005, ItemIndex = 2001, Name = "Item_Name_2001", Abilities = new[] { 2001, -1, 2003, -1, -1 } });
-		LogInAgain();
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/StickerBtn");
 		Assert.True(Until(() => UIStickerList.GetActive()), "" + Engine.LastException);
 		ServerFixture.Click("UI/UIChild/UIStickerList/Grid/2005/OptionBtn");
@@ -306,7 +299,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	{
 		f.NewPlayerInVillage("Reader", 8, 0);
 		Account().Pieces[2001] = 10;
-		LogInAgain();
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
 		Assert.True(Until(() => UIHeroBook.GetActive() && BookCards().Length == 7), "" + Engine.LastException);
 		Assert.Equal(new[] { false, true }, new[] { PlayerStart.Find(BookCard(0, 101) + "/main/blind").activeSelf, PlayerStart.Find(BookCard(4, 2001) + "/main/blind").activeSelf });
@@ -358,7 +351,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	{
 		f.NewPlayerInVillage("Crafter", 8, 1500);
 		Account().Pieces[2001] = 12;
-		LogInAgain();
+		f.ReturnToVillage();
 		ToCraftable();
 		Assert.Equal("12/10", Label(Craft + "CardPanel/UIScrollView2ItemIndex:0/Slot0/0/main/Info1/Label"));
 		ServerFixture.Click(Craft + "tBottom/StartBtn");
@@ -375,7 +368,7 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	{
 		f.NewPlayerInVillage("Crafter2", 8, 500);
 		Account().Pieces[2001] = 10;
-		LogInAgain();
+		f.ReturnToVillage();
 		ToCraftable();
 		ServerFixture.Click(Craft + "tBottom/StartBtn");
 		ServerFixture.Click("UI/UIChild/UIManufacture/popup/yes");

@@ -21,10 +21,7 @@ public class TournamentTests : IClassFixture<ServerFixture>
 		Team[] deck = f.Account(nick).Decks[0];
 		for (int t = 1; t < 3 && teams; t++) { deck[t].Slots[0] = deck[t].Leader = deck[0].Slots[t]; deck[0].Slots[t] = -1; }
 		f.Account(nick).LeagueRank = rank;
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/Bottom/Left/HideMenu/Menu/Myherobtn");
 		Assert.True(ServerFixture.Until(() => PlayerStart.Find("UI/UIChild/UIHeroBook/Dic/CardView/UIScrollView2ItemIndex:0/Slot0/101") != null), "" + Engine.LastException);
 		ServerFixture.Click("UI/UIChild/UIHeroBook/Dic/CardView/UIScrollView2ItemIndex:0/Slot0/101");

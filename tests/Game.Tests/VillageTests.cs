@@ -187,13 +187,6 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive() && UITutorialPopup.GetActive()), "" + Engine.LastException);
 		Assert.Equal("Shall we learn how to go on an adventure?", Label(Popup + "Label2"));
 	}
-	void Return()
-	{
-		f.Boot();
-		Assert.True(ServerFixture.Until(() => UITitleLogin.GetActive()));
-		ServerFixture.Click("UI/UIChild/UITitleLogin/touch");
-		Assert.True(ServerFixture.Until(() => Application.loadedLevelName == "Village" && PlayerStart.Find("UI/Village/Bottom/Right/DungeonBtn") != null));
-	}
 
 	// TU1: the battle tutorial's steps played, the fight won and the quest turned in; the adventure screen then
 	// offers the exploration tutorial, whose steps point the way.
@@ -226,7 +219,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Popup + "no");
 		Assert.True(ServerFixture.Until(() => Account.Tutorials.Contains(2)));
 
-		Return();
+		f.ReturnToVillage();
 		ServerFixture.Click("UI/Village/Bottom/Right/DungeonBtn");
 		Assert.True(ServerFixture.Until(() => UIDungeon.GetActive()));
 		Engine.Frame();
@@ -354,7 +347,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 	{
 		f.NewPlayerInVillage("Tut3", 3);
 		lock (f.Host.State) { Account.Tutorials.Remove(4); }
-		Return();
+		f.ReturnToVillage();
 		ServerFixture.Click(Btns + "TraningBtn");
 		ServerFixture.Click("UI/UIChild/UIDeckSetting/Team1/Team1Btn");
 		Transform panel = null;
