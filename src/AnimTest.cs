@@ -388,11 +388,11 @@ public class AnimTest : MonoBehaviour {
         Effect.transform.localPosition  = Vector3.zero;
         Effect.transform.localScale     = Vector3.one;
         Projectile proj = Effect.GetComponent<Projectile>();
-        if ( proj )
+        if ( proj && Mob )
             proj.ToolInit( Mob.GetComponent<Body>(), _target.GetComponent<Body>(), DummeyCheck() );
 
         LineEffect line = Effect.GetComponentInChildren<LineEffect>();
-        if ( line )
+        if ( line && Mob )
             line.Init( Mob.GetComponent<Body>(), _target.GetComponent<Body>(), DummeyCheck() );
 
         // Effects without their own DeleteTime get one with a 2 second life. An existing
