@@ -1539,7 +1539,7 @@ public class BattleManager : UnityEngine.MonoBehaviour
 							{
 								if (buffInfo.Value.BuffEffect == EUtil.BuffEffect.Heal)
 								{
-									findList.Sort((Body b1, Body b2) => (b1.Stat.NowHpPercent >= b2.Stat.NowHpPercent) ? 0 : -1);
+									findList.Sort((Body b1, Body b2) => b1.Stat.NowHpPercent.CompareTo(b2.Stat.NowHpPercent));
 									for (int num9 = 0; num9 < findList.Count; num9++)
 									{
 										if (!findList[num9].Stat.IsFullHp())
