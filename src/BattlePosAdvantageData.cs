@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class BattlePosAdvantageData
 {
@@ -77,15 +78,15 @@ public class BattlePosAdvantageData
 			info.ProbabilityBeAttacted	= int.Parse(szBuffer);
 
 			szBuffer			= _Hash["DamageBonus"].ToString();
-			// float.Parse uses the current culture, so a device using a comma decimal separator
-			// reads "1.5" differently.
-			info.DamageBonus	= float.Parse(szBuffer);
+			// float.Parse uses the invariant culture, so a device using a comma decimal separator
+			// reads "1.5" the same way.
+			info.DamageBonus	= float.Parse(szBuffer, CultureInfo.InvariantCulture);
 			
 			szBuffer			= _Hash["DefenceBonus"].ToString();
-			info.DefenceBonus	= float.Parse(szBuffer);
+			info.DefenceBonus	= float.Parse(szBuffer, CultureInfo.InvariantCulture);
 			
 			szBuffer			= _Hash["StaminaBonus"].ToString();
-			info.StaminaBonus	= float.Parse(szBuffer);
+			info.StaminaBonus	= float.Parse(szBuffer, CultureInfo.InvariantCulture);
 
 			// A duplicate PositionIndex throws and leaves the table half loaded and not marked as
 			// loaded.
