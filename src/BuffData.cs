@@ -162,8 +162,8 @@ public class BuffData
 			info.BuffAttType[0].AttrType 	= (EUtil.AttributeType)int.Parse(szBuffer);
 			
 			szBuffer 		= _Hash["AddValue1"].ToString();
-			// Parsed with the current culture, like every float in these tables.
-			info.BuffAttType[0].AddValue 	= float.Parse(szBuffer);
+			// Parsed with the invariant culture.
+			info.BuffAttType[0].AddValue 	= float.Parse(szBuffer, System.Globalization.CultureInfo.InvariantCulture);
 
 			//two			
 			szBuffer 		= _Hash["AddType2"].ToString();
@@ -173,7 +173,7 @@ public class BuffData
 			info.BuffAttType[1].AttrType 	= (EUtil.AttributeType)int.Parse(szBuffer);
 			
 			szBuffer 		= _Hash["AddValue2"].ToString();
-			info.BuffAttType[1].AddValue 	= float.Parse(szBuffer);
+			info.BuffAttType[1].AddValue 	= float.Parse(szBuffer, System.Globalization.CultureInfo.InvariantCulture);
 			
 			szBuffer       		= _Hash["TurnCheckType"].ToString();
 			info.TurnCheck      = (EUtil.BuffTurnCheckType)int.Parse(szBuffer);
