@@ -22,10 +22,16 @@ public static class CSVParser {
             else
             {
                 // 이전에 읽은 Text.file 마지막 줄에 데이터가 없을 경우
-                if (curLineArray.Length < 2 && CFunc.isWebLog)
+                if (curLineArray.Length < 2)
                 {
-                    UnityEngine.Debug.Log("LoadFile : " + cType.ToString());
-                    UnityEngine.Debug.Log("line : " + line + " inputData : " + text);
+                    if (CFunc.isWebLog)
+                    {
+                        UnityEngine.Debug.Log("LoadFile : " + cType.ToString());
+                        UnityEngine.Debug.Log("line : " + line + " inputData : " + text);
+                    }
+                    text = sr.ReadLine();
+                    line++;
+                    continue;
                 }
             }
             string key = curLineArray[0];
