@@ -617,18 +617,18 @@ public class Calculator : MonoBehaviour
             }
 			SetMinusHP(attacker, damage, isCri, isMiss);
 			
-			// Both passives react only to a miss queued against this defender.
+			// Soul Eagle reacts only to a miss queued against this defender; Reflection only to a landed hit.
 			if(isMiss && SingletonMono<Managers>.I.Mob.IsHaveBuff(_owner, EUtil.BuffEffect.Passive_SoulEagle))
 			{
 				_owner.IsAversion = true;
 			}
 
-			if(isMiss && SingletonMono<Managers>.I.Mob.IsHaveBuff(_owner, EUtil.BuffEffect.Reflection))
+			if(!isMiss && SingletonMono<Managers>.I.Mob.IsHaveBuff(_owner, EUtil.BuffEffect.Reflection))
 			{
 				float addValue = SingletonMono<Managers>.I.Mob.GetAddValueBuff(_owner, EUtil.BuffEffect.Reflection, 0);
 				addValue = Mathf.Abs(addValue);
-				// Reflected damage is a percent of the queued damage. A miss queues 0, so the
-				// floor of 1 sets the amount reflected.
+				// Reflected damage is a percent of the queued damage. Anything below 1 is
+				// raised to 1.
 				float ReFlectionDamage = damage * addValue / 100f; //받는 데미지의 x%를 리플렉션 한다.
 				if (ReFlectionDamage < 1f)
 				{
@@ -802,7 +802,7 @@ public class Calculator : MonoBehaviour
 		float CriticalPercent = attacker.Stat.MyData.CriticalPercent
 					  + SingletonMono<Managers>.I.Mob.GetCriticalPercentBuffApply(attacker);
 		float CriticalResist = _owner.Stat.MyData.CriticalResist
-					 + SingletonMono<Managers>.I.Mob.GetCriticalResistBuffApply(attacker);
+					 + SingletonMono<Managers>.I.Mob.GetCriticalResistBuffApply(_owner);
 
 		// Resistance is subtracted directly in percent points. Zero or less means no critical is
 		// rolled at all.
@@ -850,8 +850,8 @@ public class Calculator : MonoBehaviour
 		}
 		
 		float Avoid = _owner.Stat.MyData.Avoid + SingletonMono<Managers>.I.Mob.GetAvoidBuffApply(_owner);
-		float Accuracy = _owner.Stat.MyData.Accuracy
-					   + SingletonMono<Managers>.I.Mob.GetAccuracyBuffApply(_owner);
+		float Accuracy = attacker.Stat.MyData.Accuracy
+					   + SingletonMono<Managers>.I.Mob.GetAccuracyBuffApply(attacker);
 		float ff = Avoid - Accuracy;
 
 		float AttackerLevel = GetLevel(attacker);
