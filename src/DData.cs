@@ -11,7 +11,7 @@ public class DData
 	public static void Delete()
 	{
 		Words.Clear();
-		Words = null;
+		Words = new Hashtable ();
 	}
 
 	public static void Set(string key, string value)
