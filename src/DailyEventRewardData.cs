@@ -16,7 +16,7 @@ public class DailyEventRewardData
             {
                 i = new DailyEventRewardData();
                 // szData must already hold the decrypted table text before the first access; later
-                // loads of szData are ignored because the instance is kept.
+                // loads of szData are ignored while the instance is kept.
                 var tData = XMLMiniParser.ParseString(szData, EUtil.DataType.DailyEventRewardData);
                 i.DailyEventRewardDataTable(tData);
                 szData = string.Empty;
@@ -66,6 +66,10 @@ public class DailyEventRewardData
     {
         DailyEventRewardInfos.Clear();
         DailyEventRewardInfos = null;
+        if (i == this)
+        {
+            i = null;
+        }
 
         GC.Collect();
     }
