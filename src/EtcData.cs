@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Holds the shared tunable settings as static fields. Fields with initializers keep those defaults
@@ -270,18 +271,18 @@ public class EtcData
                         case 1: AttackSkillPointMax = int.Parse(Value); break;
                         case 2: SkillSkillPointMin = int.Parse(Value); break;
                         case 3: SkillSkillPointMax = int.Parse(Value); break;
-                        // float.Parse follows the current culture, so "0.3" may not parse as
-                        // intended under a locale that uses a comma for the decimal mark.
-                        case 4: DefenceInc = float.Parse(Value); break;
-                        case 5: AttackDefenceActiveInc = float.Parse(Value); break;
-                        case 6: SkillDefenceActiveInc = float.Parse(Value); break;
+                        // float.Parse uses the invariant culture, so "0.3" parses the same
+                        // under every device locale.
+                        case 4: DefenceInc = float.Parse(Value, CultureInfo.InvariantCulture); break;
+                        case 5: AttackDefenceActiveInc = float.Parse(Value, CultureInfo.InvariantCulture); break;
+                        case 6: SkillDefenceActiveInc = float.Parse(Value, CultureInfo.InvariantCulture); break;
                         case 7: CriPercentProperty = int.Parse(Value); break;
                         case 8: CriPercentNoneProperty = int.Parse(Value); break;
-                        case 9: CriPercentDamage = float.Parse(Value); break;
+                        case 9: CriPercentDamage = float.Parse(Value, CultureInfo.InvariantCulture); break;
                         case 10: RatingInc = int.Parse(Value); break;
-                        case 11: TurnDelayTime = float.Parse(Value); break;
-                        case 12: HpPercentBossMinHpTarget = float.Parse(Value); break;
-                        case 13: HpPercentNoBossMinHpTarget = float.Parse(Value); break;
+                        case 11: TurnDelayTime = float.Parse(Value, CultureInfo.InvariantCulture); break;
+                        case 12: HpPercentBossMinHpTarget = float.Parse(Value, CultureInfo.InvariantCulture); break;
+                        case 13: HpPercentNoBossMinHpTarget = float.Parse(Value, CultureInfo.InvariantCulture); break;
                         case 14: AttackHpPointMin = int.Parse(Value); break;
                         case 15: AttackHpPointMax = int.Parse(Value); break;
                         case 16: TranscendenceMAXLevel = int.Parse(Value); break;
@@ -341,7 +342,7 @@ public class EtcData
                         case 70: MAXMasterRefUserLevel = int.Parse(Value); break;
                         case 71: UseClearTicketCount = int.Parse(Value); break;
                         case 72: LimitBattleCountDuel = int.Parse(Value); break;
-                        case 73: GameSpeed = float.Parse(Value); break;
+                        case 73: GameSpeed = float.Parse(Value, CultureInfo.InvariantCulture); break;
                         case 74: MAXCaptureCountPerBattle = int.Parse(Value); break;
                         case 75: RefillCaptureCountPrice = int.Parse(Value); break;
                         case 76: RefillMasterSkillPrice = int.Parse(Value); break;
