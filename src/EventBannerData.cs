@@ -12,12 +12,12 @@ public class EventBannerData
     public static List<BannerInfo> BannerInfos = new List<BannerInfo>();
 
     /// <summary>
-    /// Nulls the list, so a later load adding banners would throw.
+    /// Empties the list, so a later load starts from no banners.
     /// </summary>
     public static void Delete()
     {
         BannerInfos.Clear();
-        BannerInfos = null;
+        BannerInfos = new List<BannerInfo>();
         System.GC.Collect();
     }
 
