@@ -36,14 +36,12 @@ public class MagneticEffect : MonoBehaviour
 		Body src = victim;
 		Addpoint = point;
 		eType = t;
-		// Returns only when both are missing or inactive. Start and Update destroy the orb when
+		// Returns when either is missing or inactive. Start and Update destroy the orb when
 		// the target is unusable.
-		if ( target == null || target.gameObject.activeSelf == false )
+		if ( target == null || target.gameObject.activeSelf == false
+			|| victim == null || victim.gameObject.activeSelf == false )
 		{
-			if ( victim == null || victim.gameObject.activeSelf == false )
-			{
-				return;
-			}
+			return;
 		}
 
 		if ( eType == EUtil.MagneticEffectType.SkillPoint )
