@@ -620,7 +620,10 @@ public class Managers : SingletonMono<Managers>
         if(btn != null) {
             btn.enabled = false;
         }
-        yield return new WaitForSeconds(1.0f);
+        float openTime = Time.realtimeSinceStartup + 1.0f;
+        while (Time.realtimeSinceStartup < openTime) {
+            yield return null;
+        }
         if(btn != null)  {
             btn.enabled = true;
         }
