@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class MapData
@@ -185,11 +186,11 @@ public class MapData
             Get                         = data["PlusHP_SpawnBoss"].ToString();
             zoneMobInfo.Boss.PlusHP_Spawn = int.Parse(Get);
             Get                         = data["PlusAttack_SpawnBoss"].ToString();
-            zoneMobInfo.Boss.PlusAttack_Spawn = int.Parse(Get);
+            zoneMobInfo.Boss.PlusAttack_Spawn = float.Parse(Get, CultureInfo.InvariantCulture);
             Get                         = data["PlusDefence_SpawnBoss"].ToString();
-            zoneMobInfo.Boss.PlusDefence_Spawn = int.Parse(Get);
+            zoneMobInfo.Boss.PlusDefence_Spawn = float.Parse(Get, CultureInfo.InvariantCulture);
             string GetBossCritical      = data["PlusCriticalResist_SpawnBoss"].ToString();
-            zoneMobInfo.Boss.PlusCriticalResist_Spawn = int.Parse(GetBossCritical);
+            zoneMobInfo.Boss.PlusCriticalResist_Spawn = float.Parse(GetBossCritical, CultureInfo.InvariantCulture);
             Get                         = data["Spawn_BossMonsterLv"].ToString();
             zoneMobInfo.Boss.Spawn_MonsterLv = int.Parse(Get);
             zoneMobInfo.Monster         = new List<MonsterSpawnInfo>();
@@ -208,13 +209,13 @@ public class MapData
                 string Get3 = data[CFunc.SetString(new string[] { "PlusDefence_Spawn_", j.ToString() })].ToString();
                 string Get4 = data[CFunc.SetString(new string[] { "PlusCriticalResist_", j.ToString() })].ToString();
                 string Get5 = data[CFunc.SetString(new string[] { "Spawn_MonsterLv_", j.ToString() })].ToString();
-                zoneMobInfo.Boss.PlusCriticalResist_Spawn = int.Parse(GetBossCritical);
+                zoneMobInfo.Boss.PlusCriticalResist_Spawn = float.Parse(GetBossCritical, CultureInfo.InvariantCulture);
                 spawnInfo.Spawn_Index = j;
                 spawnInfo.Spawn_MonsterIndex = int.Parse(Get);
                 spawnInfo.PlusHP_Spawn = int.Parse(Get1);
-                spawnInfo.PlusAttack_Spawn = float.Parse(Get2);
-                spawnInfo.PlusDefence_Spawn = float.Parse(Get3);
-                spawnInfo.PlusCriticalResist_Spawn = float.Parse(Get4);
+                spawnInfo.PlusAttack_Spawn = float.Parse(Get2, CultureInfo.InvariantCulture);
+                spawnInfo.PlusDefence_Spawn = float.Parse(Get3, CultureInfo.InvariantCulture);
+                spawnInfo.PlusCriticalResist_Spawn = float.Parse(Get4, CultureInfo.InvariantCulture);
                 spawnInfo.Spawn_MonsterLv = int.Parse(Get5);
 
                 // A slot whose monster index equals the boss index takes the boss level and
