@@ -236,7 +236,7 @@ public class MapManager : MonoBehaviour
                 Transform tParent = spParent.FindChild(CFunc.SetString(spParentName,(i + StartSpawnMonster).ToString()));
                 int spawnIndex = i + StartSpawnMonster;
 
-                GameObject newChar = SingletonMono<Managers>.I.Mob.CreatePvpHero(BattleCount, i, destHero, (EUtil.MobSlot)(i + 1), tParent, spawnIndex,  nFightSettingString, leaderHero.LeaderSkillIndex, teamEffect);
+                GameObject newChar = SingletonMono<Managers>.I.Mob.CreatePvpHero(BattleCount, i, destHero, (EUtil.MobSlot)(i + 1), tParent, spawnIndex,  nFightSettingString, leaderHero != null ? leaderHero.LeaderSkillIndex : -1, teamEffect);
 
                 // Rating 3 or lower gets the "scap" effect, and anything higher gets "scap_s".
                 if(newChar.GetComponent<Body>().Stat.MyData.Rating <= 3)
