@@ -23,13 +23,13 @@ public class MasterSkillDamage : MonoBehaviour
     }
 
     /// <summary>
-    /// Sends callBackFuncName ten times, delayTime apart, with hit index 1 to 10. A null receiver
+    /// Sends callBackFuncName count times, delayTime apart, with hit index 1 to count. A null receiver
     /// skips the send but keeps the timing.
     /// </summary>
     IEnumerator CallBack()
     {
         yield return new WaitForSeconds(startDelayTime);
-		for (int i = 1; i <= 10; i++)
+		for (int i = 1; i <= count; i++)
         {
             yield return new WaitForSeconds(delayTime);
             if (callBackReceiver != null)
