@@ -1567,7 +1567,7 @@ public class MobManager : MonoBehaviour
 			Body _temp = _NowBattleEnemyList[i];
 			if(_temp)
 			{
-				if(_temp.AnimCtrl.eMobState != EUtil.EMobState.Action || (_temp.AnimCtrl.eMobState != EUtil.EMobState.Skill && _temp.AnimCtrl.eMobState != EUtil.EMobState.Attack))
+				if(_temp.AnimCtrl.eMobState != EUtil.EMobState.Action && (_temp.AnimCtrl.eMobState != EUtil.EMobState.Skill && _temp.AnimCtrl.eMobState != EUtil.EMobState.Attack))
 				{
 					Cnt++;
 				}
@@ -1818,7 +1818,7 @@ public class MobManager : MonoBehaviour
 	{
 		// Calls the single delete once for each entry, so every enemy matching the trigger goes
 		// even as the list shrinks.
-		for(int i = 0 ; i < _allEnemyList.Count ; i++)
+		for(int i = _allEnemyList.Count - 1 ; i >= 0 ; i--)
 		{
 			OneDeleteEnemy(nTriggerName);
 		}
@@ -2873,7 +2873,7 @@ public class MobManager : MonoBehaviour
 					}
 					else if( _state.buffData.BuffEffect == EUtil.BuffEffect.Earth_ReduceDmg )
 					{
-						check = mobProperty == EUtil.MobProperty.Water;
+						check = mobProperty == EUtil.MobProperty.Earth;
 					}
 					else if( _state.buffData.BuffEffect == EUtil.BuffEffect.Water_ReduceDmg )
 					{
