@@ -356,7 +356,8 @@ public class Option : MonoBehaviour
 
     void OnDestroy()
     {
-        s_inst = null;
+        if (s_inst == this)
+            s_inst = null;
     }
 
 }
