@@ -245,9 +245,9 @@ public class ProductData
             string szMoneyType = hTable["MoneyType"].ToString();
             productData.MoneyType = (EUtil.MoneyType)int.Parse(szMoneyType);
             string szPrice = hTable["SellPrice"].ToString();
-            // float.Parse uses the current culture, so a decimal separator that differs from the
-            // device locale can throw or misread the price.
-            productData.SellPrice = float.Parse(szPrice);
+            // float.Parse uses the invariant culture, so the table's period decimal separator
+            // reads the same whatever the device locale.
+            productData.SellPrice = float.Parse(szPrice, System.Globalization.CultureInfo.InvariantCulture);
 
             // Same keying as the product table: row i goes to key i - 1 and an existing key keeps
             // its old row.
