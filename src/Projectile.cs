@@ -104,6 +104,7 @@ public class Projectile : MonoBehaviour
 			}
 
 			// Destroy is deferred to end of frame, so the buff calls below still run.
+			enabled = false;
 			Destroy( this.gameObject );
 
 			_owner.SetAttackBuffHit( isHit );
