@@ -68,8 +68,8 @@ public class QualavioManager : MonoBehaviour
 				
 				WWW checkIp = new WWW ( ipList[ counter ] );
 				yield return checkIp;				
-				// A probe that errors still counts as done, so its time can win.
-				if ( checkIp.isDone )
+				// Only a probe that finishes without an error can win.
+				if ( checkIp.isDone && checkIp.error == null )
 				{
 					float lapTime = Time.realtimeSinceStartup - startTime;
 					if ( lapTime < fastestTimer )
