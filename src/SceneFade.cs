@@ -163,12 +163,12 @@ public class SceneFade : MonoBehaviour
 				GUI.Label(new Rect(360, 30, 100, 100),_innerText1);
 				
 				GUI.contentColor 				= Color.yellow;	
-				GUI.Label(new Rect(0, Screen.height / 2 - 140, Screen.width, 100), _innerText2);
+				GUI.Label(new Rect(0, 800 / 2 - 140, 480, 100), _innerText2);
 				
 				GUI.skin.label.fontStyle 		= FontStyle.Bold;	
 				GUI.skin.label.fontSize 		= fontSizeText;
 				GUI.contentColor 				= Color.white;
-				GUI.Label(new Rect(0, Screen.height / 2 - 100, Screen.width, 100), LangData.Get(szRandomID));
+				GUI.Label(new Rect(0, 800 / 2 - 100, 480, 100), LangData.Get(szRandomID));
 			}
 		}
 	}	
