@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class SkillData
 {
@@ -246,16 +247,16 @@ public class SkillData
             skillData.Speed = int.Parse(szSpeed);
 
             string szMagnificationValue = hTable["MagnificationValue"].ToString();
-            skillData.MagnificationValue = float.Parse(szMagnificationValue);
+            skillData.MagnificationValue = float.Parse(szMagnificationValue, CultureInfo.InvariantCulture);
 
             string szMagnificationIncrease = hTable["MagnificationIncrease"].ToString();
-            skillData.MagnificationIncrease = float.Parse(szMagnificationIncrease);
+            skillData.MagnificationIncrease = float.Parse(szMagnificationIncrease, CultureInfo.InvariantCulture);
 
             string szConstantValue = hTable["ConstantValue"].ToString();
-            skillData.ConstantValue = float.Parse(szConstantValue);
+            skillData.ConstantValue = float.Parse(szConstantValue, CultureInfo.InvariantCulture);
 
             string szConstantIncrease = hTable["ConstantIncrease"].ToString();
-            skillData.ConstantIncrease = float.Parse(szConstantIncrease);
+            skillData.ConstantIncrease = float.Parse(szConstantIncrease, CultureInfo.InvariantCulture);
 
             string szMPConsume = hTable["MPConsume"].ToString();
             skillData.MPConsume = int.Parse(szMPConsume);
@@ -281,14 +282,14 @@ public class SkillData
             skillData.ImageName = int.Parse(szEffectImage);
 
             string sEffectImageSize = hTable["EffectImageSize"].ToString();
-            skillData.EffectImageSize = float.Parse(sEffectImageSize);
+            skillData.EffectImageSize = float.Parse(sEffectImageSize, CultureInfo.InvariantCulture);
 
             // The HitEffectImage column fills HitEffectImage1.
             skillData.HitEffectImage1 = hTable["HitEffectImage"].ToString();
             skillData.HitEffectImage2 = hTable["HitEffectImage2"].ToString();
 
             string szPlusEffectSize = hTable["PlusEffectSize"].ToString();
-            skillData.PlusEffectSize = float.Parse(szPlusEffectSize);
+            skillData.PlusEffectSize = float.Parse(szPlusEffectSize, CultureInfo.InvariantCulture);
 
             string szPlusStartEffectImage = hTable["PlusStartEffectImage"].ToString();
             skillData.PlusStartEffectImage = int.Parse(szPlusStartEffectImage);
