@@ -28,6 +28,7 @@ public class StageManager : MonoBehaviour
 
     private LightmapData[] lightMapArray;
     private LightmapData mapData;
+    private GameObject skyObject;
 
     #region BgTexture
     /// <summary>
@@ -225,7 +226,7 @@ public class StageManager : MonoBehaviour
                 CFunc.hasRecvMobDiff = true;
             }
 
-            while (!CFunc.hasRecvMobHP && !CFunc.hasRecvMobDiff)
+            while (!CFunc.hasRecvMobHP || !CFunc.hasRecvMobDiff)
             {
                 yield return null;
             }
@@ -757,7 +758,7 @@ public class StageManager : MonoBehaviour
         {
             LightmapData[] newDatas = new LightmapData[1];
             newDatas[0] = new LightmapData();
-            newDatas[0].lightmapDir = Resources.Load("Lightmap/LightmapFar-0", typeof(Texture2D)) as Texture2D;
+            newDatas[0].lightmapColor = Resources.Load("Lightmap/LightmapFar-0", typeof(Texture2D)) as Texture2D;
             LightmapSettings.lightmaps = newDatas;
 
             if (RenderSettings.skybox != null)
@@ -833,14 +834,17 @@ public class StageManager : MonoBehaviour
             {
                 CFunc.GetVillageNightLight().gameObject.SetActive(false);
                 RenderSettings.fog = true;
-                GameObject.Find("Sky000").SetActive(true);
+                GameObject sky = GameObject.Find("Sky000");
+                if (sky == null)
+                    sky = skyObject;
+                sky.SetActive(true);
             }
         }
         else
         {
             LightmapData[] newDatas = new LightmapData[1];
             newDatas[0] = new LightmapData();
-            newDatas[0].lightmapDir = Resources.Load("Lightmap/LightmapFar-0_night", typeof(Texture2D)) as Texture2D;
+            newDatas[0].lightmapColor = Resources.Load("Lightmap/LightmapFar-0_night", typeof(Texture2D)) as Texture2D;
             LightmapSettings.lightmaps = newDatas;
 
             if (RenderSettings.skybox != null)
@@ -899,7 +903,8 @@ public class StageManager : MonoBehaviour
             if (CFunc.GetVillageNightLight() != null && CFunc.GetVillageNightLight().activeSelf == false)
             {
                 CFunc.GetVillageNightLight().SetActive(true);
-                GameObject.Find("Sky000").SetActive(false);
+                skyObject = GameObject.Find("Sky000");
+                skyObject.SetActive(false);
                 RenderSettings.fog = false;
             }
         }

@@ -322,6 +322,8 @@ public partial class WebManager : MonoBehaviour
         CFunc.MOB_HP_MULT = int.Parse( e.data.GetField( "a" ).ToString() );
 
         UnityEngine.Debug.Log("MOB HP MULT :" + CFunc.MOB_HP_MULT);
+
+        CFunc.hasRecvMobHP = true;
     }
 
     public void SendCheckMobDifficulty() {

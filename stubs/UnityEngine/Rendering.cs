@@ -179,7 +179,7 @@ namespace UnityEngine
 
 	public sealed class LightmapData
 	{
-		public Texture2D lightmapDir { get; set; }
+		public Texture2D lightmapColor { get; set; }
 	}
 	public static class LightmapSettings
 	{
