@@ -241,6 +241,8 @@ public class GuildManager : MonoBehaviour
 	{
 		EnemyGuild = null;
 		BattleState.Clear();
+		if (MyGuild == null)
+			return;
 
 		MyGuild.BattleScore = 0;
 		MyGuild.BattleRewardGold = 0;

@@ -794,6 +794,8 @@ public class TimeEventManager : MonoBehaviour
 
     public void OnEvent(DailyEventCategory category, DailyTimeStateType ts, bool isStart)
     {
+        EventTypePop(category, ts, isStart);
+
         if (handlers.ContainsKey(category))
         {
             var actions = handlers[category];
