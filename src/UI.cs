@@ -158,7 +158,8 @@ public class UI : MonoBehaviour
     void OnDestroy()
     {
         // This clears the static slot so that a later instance can register in Awake.
-        s_inst = null;
+        if (s_inst == this)
+            s_inst = null;
     }
 
     public Transform Battleinfobtn { get { return battleinfobtn; } }
