@@ -88,7 +88,13 @@ public class UIAssignmentPopup : MonoBehaviour
         
 
         Transform item = main.FindChild("UIAssignmentItem");
-        data = AchievementData.I.GetAchievementInfo(assignmentIndex).Value;
+        var info = AchievementData.I.GetAchievementInfo(assignmentIndex);
+        if (info == null)
+        {
+            UIAssignmentPopup.SetActive(false);
+            return;
+        }
+        data = info.Value;
         RewardData.RewardInfo reward = (RewardData.RewardInfo)RewardData.I.GetRewardInfo(data.RewardIndex);
         string type = string.Empty;
         switch (data.Category)
