@@ -260,6 +260,11 @@ public class UIBanner : MonoBehaviour
     public void SetData()
     {
         CFunc.Loading(false);
+        if (curIndex >= maxIndex)
+        {
+            SetActive(false);
+            return;
+        }
         SetBanner(curIndex);        
     }
 
@@ -374,8 +379,8 @@ public class UIBanner : MonoBehaviour
 
         curIndex++;
 
-        // Equality works because curIndex rises by one per close; with no banners, maxIndex is 0
-        // and an index 0 banner is still read first.
+        // Equality works because curIndex rises by one per close; with no banners, SetData closes
+        // the popup before any banner is read.
         if (curIndex == maxIndex)
         {
             SetActive(false);
