@@ -338,7 +338,21 @@ public class UIBattleInfo : MonoBehaviour
             }
             else
             {
-                enemy.FindChild(j.ToString()).gameObject.SetActive(false);
+                // In Pvp and GuildBattle the empty battle index is mapped to its child with the
+                // same table OnInfoClick reverses.
+                int nHide = j;
+                if(SingletonMono<Managers>.I.Battle.MainBattleType == EUtil.BattleType.Pvp
+                   || SingletonMono<Managers>.I.Battle.MainBattleType == EUtil.BattleType.GuildBattle)
+                {
+                    if(j == 4){
+                        nHide = 6;
+                    }else if(j == 6){
+                        nHide = 7;
+                    }else if(j == 7){
+                        nHide = 4;
+                    }
+                }
+                enemy.FindChild(nHide.ToString()).gameObject.SetActive(false);
             }
 
         }
