@@ -115,8 +115,8 @@ public class UIBossRaid : MonoBehaviour
         // not once on each Reset.
         firstCheck = false;
 
-        Texture texBackground = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.effectimage, "laid_lines");
-        Texture texBackground2 = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.effectimage, "laid_lines2");
+        tex0 = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.effectimage, "laid_lines");
+        tex1 = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.effectimage, "laid_lines2");
 
         InitString();
         InitData();
