@@ -85,7 +85,7 @@ public class UICard : MonoBehaviour {
 			cPos.x = Mathf.Lerp(startPos.x, hPos.x, htimer);
 			cPos.y = Mathf.Lerp(startPos.y, hPos.y, htimer);
 			cPos.z = (startPos.z);
-			transform.position = cPos;
+			transform.localPosition = cPos;
 			// Unscaled time keeps the flight moving even when the game time scale is paused or
 			// slowed.
 			htimer += Time.unscaledDeltaTime * Mode0Speed;
