@@ -633,7 +633,7 @@ public class UICardLevelup : MonoBehaviour
 
     /// <summary>
     /// Failure path. The slot cards are removed without deleting the heroes. The firing flags are
-    /// left set here.
+    /// cleared here so another enchant can begin.
     /// </summary>
     public void LevelupFail()
     {
@@ -652,6 +652,9 @@ public class UICardLevelup : MonoBehaviour
             CardlevelupBtns[i].transform.localPosition = CardlevelupBtns[i].GetComponent<TweenPosition>().from;
             CardlevelupBtns[i].GetComponent<TweenPosition>().enabled = false;
         }
+
+        firstBtnClick = false;
+        firstEnchantBtnClick = false;
     }
     /// <summary>
     /// Server success path. Sacrificed cards are deleted from the user data and their slot objects
