@@ -479,9 +479,9 @@ public class UICardMoreInfoPopup : MonoBehaviour {
 		attackSelect.gameObject.SetActive (index == 0);
 		active.FindChild ("Attack").GetComponent<UIButton> ().isEnabled = index == 0 ? false : true;
 		skill0Select.gameObject.SetActive (index == 1);
-		active.FindChild ("Skill0").GetComponent<UIButton> ().isEnabled = index == 1 ? false : true;
+		active.FindChild ("Skill0").GetComponent<UIButton> ().isEnabled = index != 1 && mobInfo.Value.SkillIndex0 > -1 && mobInfo.Value.SkillIcon1 > -1;
 		skill1Select.gameObject.SetActive (index == 2);
-		active.FindChild ("Skill1").GetComponent<UIButton> ().isEnabled = index == 2 ? false : true;
+		active.FindChild ("Skill1").GetComponent<UIButton> ().isEnabled = index != 2 && mobInfo.Value.SkillIndex1 > -1 && mobInfo.Value.SkillIcon2 > -1;
 
 		switch (index) {
 		case 0:
