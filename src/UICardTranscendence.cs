@@ -257,6 +257,9 @@ public class UICardTranscendence : MonoBehaviour
         if (firstBtnClick)
             return;
 
+        if (hCurrentInfo != null && hCurrentInfo.MaxLevel >= EtcData.TranscendenceMAXLevel)
+            return;
+
         int id                          = -1;
         Transform compose_child         = null;
 
