@@ -399,8 +399,8 @@ public class UIDailyDungeonBattleReady : MonoBehaviour
 			currentBtn = UIButton.current;
 			
 			// The start button stays disabled until a popup callback re-enables it, so a repeated
-			// tap cannot send a second start request. On the path that sends the request, and when
-			// energy is short and the user level is below 4, nothing here re-enables it.
+			// tap cannot send a second start request. On the path that sends the request, nothing
+			// here re-enables it.
 			currentBtn.enabled = false;
 			
 			// The selected slot packs deck and team as deck * 3 + team, so slot 7 is deck 2, team
@@ -442,7 +442,7 @@ public class UIDailyDungeonBattleReady : MonoBehaviour
 				if (SingletonMono<Managers>.I.UserInfo.CurrentActionPoint < apCost) 
 				{
 					// Players below level 4 who lack energy get no popup at all, and the button
-					// stays disabled.
+					// is enabled again at once.
 					if (SingletonMono<Managers>.I.UserInfo.UserLevel >= 4) 
 					{
 						PopupManager.P.ShowPopup (EUtil.PopType.YesNo, EUtil.PopupID.DungeonIn, LangData.Get ("Text_48"), LangData.Get ("Text_467"), (bool result) => {
@@ -455,6 +455,10 @@ public class UIDailyDungeonBattleReady : MonoBehaviour
 							}
 							
 						}, string.Empty, string.Empty, string.Empty );
+					}
+					else
+					{
+						currentBtn.enabled = true;
 					}
 				} 
 				else if (SingletonMono<Managers>.I.UserInfo.Heros.Count > SingletonMono<Managers>.I.UserInfo.CurrentHeroInvenCount) 
