@@ -82,6 +82,7 @@ public class UIDescPopup : MonoBehaviour {
             }
         }
 
+        trans.gameObject.SetActive(true);
         UILabel     lbSkillDesc = trans.FindChild("Desc").GetComponent<UILabel>();
         trans.FindChild("Title").GetComponent<UILabel>().text   = szSkillName;
         trans.FindChild("Mp").GetComponent<UILabel>().text      = szSkillMp;
@@ -135,11 +136,12 @@ public class UIDescPopup : MonoBehaviour {
 
     /// <summary>
     /// The data and direction are copied onto the instance right after creation; Setting reads them
-    /// in Start.
+    /// in Start, or at once if the popup is already open.
     /// </summary>
     public static void SetActive(bool bActive, GameObject target = null, string szSkillName = "", string szSkillDesc = "", string szSkillMp = "", PosDir posDir = PosDir.Right) {
         UIDescPopup inst        = null;
         if (bActive) {
+            bool bOpened        = s_inst != null;
             inst                = Inst;
             inst.gameObject.SetActive(true);
 
@@ -148,6 +150,9 @@ public class UIDescPopup : MonoBehaviour {
             inst.szSkillDesc    = szSkillDesc;
             inst.szSkillMp      = szSkillMp;
             inst.posDir         = posDir;
+            if (bOpened) {
+                inst.Setting();
+            }
 
         } else {
             inst                = s_inst;
