@@ -499,6 +499,7 @@ public class UIDungeonBattleReady : MonoBehaviour
 			else
 			{
 				BuffItems[0].FindChild("check").gameObject.SetActive(false);
+				SingletonMono<Managers>.I.UserInfo.HuntCount = 0;
 				iGold -= EtcData.RefillCaptureCountPrice;
 			}
 			tMid.FindChild("gold").GetComponent<UILabel>().text = CFunc.T(iGold);
