@@ -264,10 +264,10 @@ public class UIFriendList : MonoBehaviour {
 		countBar.FindChild("Count").GetComponent<UILabel>().text = string.Format(LangData.Get("Text_1244"), SingletonMono<Managers>.I.UserInfo.GameFriends.Count, MaxFriendCount);
 		
 		if(isLastSort) {
-			SingletonMono<Managers>.I.UserInfo.GameFriends.Sort(delegate(UserManager.FriendInfo f1, UserManager.FriendInfo f2) {return f1.LastAcessTime <= f2.LastAcessTime ? 0 : -1;});
+			SingletonMono<Managers>.I.UserInfo.GameFriends.Sort(delegate(UserManager.FriendInfo f1, UserManager.FriendInfo f2) {return f1.LastAcessTime > f2.LastAcessTime ? -1 : (f1.LastAcessTime < f2.LastAcessTime ? 1 : 0);});
 		}
 		else {
-			SingletonMono<Managers>.I.UserInfo.GameFriends.Sort(delegate(UserManager.FriendInfo f1, UserManager.FriendInfo f2) {return f1.LastAcessTime >= f2.LastAcessTime ? 0 : -1;});
+			SingletonMono<Managers>.I.UserInfo.GameFriends.Sort(delegate(UserManager.FriendInfo f1, UserManager.FriendInfo f2) {return f1.LastAcessTime < f2.LastAcessTime ? -1 : (f1.LastAcessTime > f2.LastAcessTime ? 1 : 0);});
 		}
 		
 		// Grid에 itemdata를 바탕으로 상자생성
@@ -572,6 +572,7 @@ public class UIFriendList : MonoBehaviour {
 			
 			yield return new WaitForEndOfFrame();
 			
+			UILoading.SetActive(false, 0);
 			SingletonMono<Managers>.I.Web.SendFriendListFacebook();
 
 			if(_listGrid) {
