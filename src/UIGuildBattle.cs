@@ -1135,7 +1135,7 @@ public class UIGuildBattle :MonoBehaviour
 				myDefenseWinCnt += gui.BattleInfo.WinOfDefenseCount;
 				myDefenseLoseCnt += gui.BattleInfo.LoseOfDefenseCount;
 
-				if(gui.BattleInfo.IsBlind())
+				if(!gui.BattleInfo.IsBlind())
 				{
 					myDefenseNotBlindCnt += 1;
 				}
