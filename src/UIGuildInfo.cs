@@ -115,6 +115,10 @@ public class UIGuildInfo : MonoBehaviour {
 		else if(gType == EUtil.GetGuildType.My)
 		{
 			gInfo = SingletonMono<Managers>.I.Guild.MyGuild;
+			if(gInfo == null)
+			{
+				return;
+			}
 			// The management button appears for the account whose ID matches MasterAccountID, or
 			// when CheckGuildMaster says this user is master.
 			if(SingletonMono<Managers>.I.UserInfo.AccountID == gInfo.MasterAccountID || SingletonMono<Managers>.I.Guild.CheckGuildMaster() == true)
