@@ -629,6 +629,10 @@ public class UIGuildlist : MonoBehaviour
 
     public void OnCreateInputChange()
     {
+        if (_strCreateGuildName != UIInput.current.value)
+        {
+            _GuildDuplicateCheck = false;
+        }
         _strCreateGuildName = UIInput.current.value;
     }
 
