@@ -822,6 +822,7 @@ public class UIHeroBook : MonoBehaviour
                     int MobIndex = info.partyMember[i];
                     if (MobIndex != -1)
                     {
+                        Icon.gameObject.SetActive(true);
                         Icon.spriteName = CFunc.GetTeamEffectIconName(info.type, MobIndex);
                         Icon.MakePixelPerfect();
                     }
