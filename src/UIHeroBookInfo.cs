@@ -449,15 +449,15 @@ public class UIHeroBookInfo : MonoBehaviour
 			SkinnedMeshRenderer[] MeshArr = pHero.GetComponent<Body>().resourceBody.GetComponentsInChildren<SkinnedMeshRenderer>();
 			foreach(var Value in MeshArr)
 			{
-				// Setting sharedMaterial changes the material asset itself, so every renderer
-				// using it gets this tint, not just this model.
-				Value.sharedMaterial.color = OriginColor;
+				// Setting material gives each renderer its own copy, so the tint applies to
+				// this model only.
+				Value.material.color = OriginColor;
 			}
 			
 			MeshRenderer[] StatMeshArr = pHero.GetComponent<Body>().resourceBody.GetComponentsInChildren<MeshRenderer>();
 			foreach(var Value in StatMeshArr)
 			{
-				Value.sharedMaterial.color = OriginColor;
+				Value.material.color = OriginColor;
 			}
 		}
 		else 
@@ -465,13 +465,13 @@ public class UIHeroBookInfo : MonoBehaviour
 			SkinnedMeshRenderer[] MeshArr = pHero.GetComponent<Body>().resourceBody.GetComponentsInChildren<SkinnedMeshRenderer>();
 			foreach(var Value in MeshArr)
 			{
-				Value.sharedMaterial.color = BlackColor;
+				Value.material.color = BlackColor;
 			}
 			
 			MeshRenderer[] StatMeshArr = pHero.GetComponent<Body>().resourceBody.GetComponentsInChildren<MeshRenderer>();
 			foreach(var Value in StatMeshArr)
 			{
-				Value.sharedMaterial.color = BlackColor;
+				Value.material.color = BlackColor;
 			}
 		}
 		
@@ -584,9 +584,12 @@ public class UIHeroBookInfo : MonoBehaviour
 			else 
 			{
 				System.Nullable<TrainingProductionData.TrainingProductionInfo> pTraining = TrainingProductionData.I.GetTrainingProductionInfo(pMobInfo.Index);
+				if(pTraining.HasValue == false)
+				{
+					return;
+				}
 				
-				// This cast assumes a production entry exists for every rating 5 hero reaching
-				// this branch.
+				// The cast runs only once a production entry is known to exist for this hero.
 				TrainingProductionData.TrainingProductionInfo tpi = (TrainingProductionData.TrainingProductionInfo)pTraining;
 				// The checks run in order, so the special index case wins over the piece dungeon,
 				// which wins over the shop piece check, and the last popup is the fallback.

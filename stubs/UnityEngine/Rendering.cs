@@ -70,7 +70,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isVisible { get { return enabled && m_go != null && m_go.activeInHierarchy; } }
 		public int lightmapIndex { get; set; } = -1;
-		public Material sharedMaterial { get { return m_material; } set { m_material = value; } }
 		public Material material
 		{
 			get { return m_material ?? (m_material = new Material { name = name }); }
