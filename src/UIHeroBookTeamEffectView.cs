@@ -225,13 +225,14 @@ public class UIHeroBookTeamEffectView : MonoBehaviour
                     int mobIndex = info.partyMember[i];
                     if (mobIndex != -1)
                     {
+                        bg.gameObject.SetActive(true);
                         bg.spriteName = CFunc.GetTeamEffectIconName(info.type, mobIndex);
                         bg.MakePixelPerfect();
                     }
                     else
                     {
-                        // Icons hidden for an empty slot are never reactivated in this branch. A
-                        // reused row may therefore keep them hidden.
+                        // Icons for an empty slot are hidden here and shown again when a reused
+                        // row fills that slot.
                         bg.gameObject.SetActive(false);
                     }
                 }
