@@ -818,6 +818,14 @@ public class UIManager : MonoBehaviour
                 case UIManager.UIMenu.MailBox:
                     ChangeUI(UIManager.UIMenu.MailBox, true);
                     break;
+                case UIManager.UIMenu.Shop:
+                case UIManager.UIMenu.UserInfo:
+                case UIManager.UIMenu.GuildMgr:
+                case UIManager.UIMenu.MasterSelect:
+                case UIManager.UIMenu.EvolutionInfo:
+                case UIManager.UIMenu.TeamInfo:
+                    ChangeUI(eMenu, true);
+                    break;
                 default:
                     // Any menu added to UIMenu without a case here is logged, and nothing is shown
                     // for it.
