@@ -158,9 +158,9 @@ public class UIMasterSelect : MonoBehaviour
 				transform.FindChild ("Active").FindChild ("SkillName1").GetComponent<UILabel> ().text = LangData.Get (skillInfo1.Value.SkillName);
 				transform.FindChild ("Active").FindChild ("SkillText1").GetComponent<UILabel> ().text = LangData.Get (skillInfo1.Value.SkillContent);
 			}
-			// If GetSkill returns null, .Value throws here. The name check above only guards the
-			// labels.
-			if (skillInfo1.Value.attackType == EUtil.AttackType.BuffAttack || skillInfo1.Value.attackType == EUtil.AttackType.DeBuffAttack) {
+			// If GetSkill returns null, the level label is left empty. The name check above only
+			// guards the labels.
+			if (skillInfo1 == null || skillInfo1.Value.attackType == EUtil.AttackType.BuffAttack || skillInfo1.Value.attackType == EUtil.AttackType.DeBuffAttack) {
 				transform.FindChild ("Active").FindChild ("SkillBox1").FindChild ("Label").GetComponent<UILabel> ().text = string.Empty;
 			} else {
 				// The level shown is the user's level capped at EtcData.MAXMasterRefUserLevel. For
@@ -190,7 +190,7 @@ public class UIMasterSelect : MonoBehaviour
 				transform.FindChild ("Active").FindChild ("SkillText2").GetComponent<UILabel> ().text = LangData.Get (skillInfo2.Value.SkillContent);
 			}
 
-			if (skillInfo2.Value.attackType == EUtil.AttackType.BuffAttack || skillInfo2.Value.attackType == EUtil.AttackType.DeBuffAttack) {
+			if (skillInfo2 == null || skillInfo2.Value.attackType == EUtil.AttackType.BuffAttack || skillInfo2.Value.attackType == EUtil.AttackType.DeBuffAttack) {
 				transform.FindChild ("Active").FindChild ("SkillBox2").FindChild ("Label").GetComponent<UILabel> ().text = string.Empty;
 			} else {
 				transform.FindChild ("Active").FindChild ("SkillBox2").FindChild ("Label").GetComponent<UILabel> ().text = string.Format ("Lv.{0}", Mathf.Min (EtcData.MAXMasterRefUserLevel, Managers.I.UserInfo.UserLevel));
