@@ -39,13 +39,15 @@ public class UIMoney : MonoBehaviour
 		Vector3 vThePos = vTarget;
 		if( -1 != targetLayer ) {
 			worldCamera = NGUITools.FindCameraForLayer(targetLayer);
+		} else if( worldCamera == null ) {
+			worldCamera = Camera.main;
 		}
 		guiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
 		
 		vThePos.y = vTarget.y + (vPos.y * fScale);
 
-        // worldCamera is set only when nLayer is not -1; with -1 and no earlier Setup this line
-        // throws.
+        // worldCamera comes from nLayer when it is not -1; with -1 it keeps an earlier camera or
+        // uses the main camera.
         Vector3 v3Pos = worldCamera.WorldToViewportPoint(vThePos);
         v3Pos = guiCamera.ViewportToWorldPoint(v3Pos);
         v3Pos.z = 0f;
@@ -91,9 +93,9 @@ public class UIMoney : MonoBehaviour
 			v3Pos.y = Mathf.Lerp(startPos.y, hPos.y, htimer);
 			v3Pos.z = startPos.z;
 			
-			// The lift is worked out from localPosition but written to world position, so both
-			// spaces must match for a smooth rise.
-			transform.position = v3Pos;
+			// The lift is worked out from localPosition and written back to localPosition, so
+			// both use the same space for a smooth rise.
+			transform.localPosition = v3Pos;
 			htimer += Time.unscaledDeltaTime * Mode0Speed;
 			
 			if( htimer > htime ) { iMode = 1; }
