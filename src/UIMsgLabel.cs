@@ -40,7 +40,7 @@ public class UIMsgLabel : MonoBehaviour {
     {
         pLabel = transform.FindChild("Label").GetComponent<UILabel>();
         // sz is set by SetActive before Start, so the label shows the message given on creation.
-        // Later calls only change sz and do not update the label.
+        // Later calls also update the label once it has been found here.
         pLabel.text = sz;
     }
 
@@ -55,6 +55,8 @@ public class UIMsgLabel : MonoBehaviour {
         {
             pInst = Inst;
             pInst.sz = sz;
+            if (pInst.pLabel != null)
+                pInst.pLabel.text = sz;
         }
         else
         {
