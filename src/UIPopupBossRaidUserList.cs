@@ -104,7 +104,6 @@ public class UIPopupBossRaidUserList : MonoBehaviour
         // TempBossHp is the HP remaining before the current row's hits. Example: total 1000 with
         // hits of 300 then 200 gives bosshp bars of 1.0 then 0.7.
         float TempBossHp = MobTotalHP;
-        float beforePercent = 0.0f;
         if (Managers.I.UserInfo.BossRaidUserInfos.Count > 10)
         {
             for (int i = 0; i < Managers.I.UserInfo.BossRaidUserInfos.Count; ++i)
@@ -130,10 +129,9 @@ public class UIPopupBossRaidUserList : MonoBehaviour
                 item.transform.FindChild("photo").GetComponent<UITexture>().mainTexture = tex;
 
                 item.transform.FindChild("bosshp").GetComponent<UIProgressBar>().value = TempBossHp / (float)MobTotalHP;
-                // hithp is 1 minus (this hit's share of the remaining HP plus the sum of earlier
-                // such shares); this is not the same as the share of total HP shown in the label.
-                item.transform.FindChild("hithp").GetComponent<UIProgressBar>().value = 1.0f - ((float)data.TotalHit /TempBossHp+beforePercent);
-                beforePercent += (float)data.TotalHit / (float)TempBossHp;
+                // hithp is the HP remaining after this row's hit as a share of total HP, matching
+                // the bosshp bar of the next row.
+                item.transform.FindChild("hithp").GetComponent<UIProgressBar>().value = (TempBossHp - (float)data.TotalHit) / (float)MobTotalHP;
                 // If the hits add up past MobTotalHP, TempBossHp reaches zero or below and later
                 // bar values become infinite or negative.
                 TempBossHp -= (float)data.TotalHit;
@@ -166,8 +164,7 @@ public class UIPopupBossRaidUserList : MonoBehaviour
                     item.transform.FindChild("photo").GetComponent<UITexture>().mainTexture = tex;
 
                     item.transform.FindChild("bosshp").GetComponent<UIProgressBar>().value = TempBossHp / (float)MobTotalHP;
-                    item.transform.FindChild("hithp").GetComponent<UIProgressBar>().value = 1.0f - ((float)data.TotalHit / TempBossHp + beforePercent);
-                    beforePercent += (float)data.TotalHit / (float)TempBossHp;
+                    item.transform.FindChild("hithp").GetComponent<UIProgressBar>().value = (TempBossHp - (float)data.TotalHit) / (float)MobTotalHP;
                     TempBossHp -= (float)data.TotalHit;
                 }
                 else
