@@ -246,9 +246,9 @@ public class UIPvpBattle : MonoBehaviour
 		Transform MyInfo = top.FindChild("MyInfo");
 		Transform EndSeason = top.FindChild("EndSeason");
 
-		// This is an exact equality test, while Start tests <= 0. A negative DuelTime leaves the
-		// tab set to friendly in Start but takes the active-season branch here.
-		if(SingletonMono<Managers>.I.UserInfo.DuelTime == 0)
+		// This uses the same <= 0 test as Start, so a negative DuelTime also takes the
+		// end-of-season branch here.
+		if(SingletonMono<Managers>.I.UserInfo.DuelTime <= 0)
 		{
 			MyInfo.gameObject.SetActive(false);
 			EndSeason.gameObject.SetActive(true);
