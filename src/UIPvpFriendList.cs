@@ -208,8 +208,8 @@ public class UIPvpFriendList : MonoBehaviour
             Transform markTr = item.transform.FindChild("Mark");
             
             if(info.IsGuild){
-                // Both mark layers are keyed by MarkB, with only the prefix differing.
-                t = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.guildimage, "MarkA" + info.MarkB);
+                // Each mark layer is keyed by its own mark index.
+                t = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.guildimage, "MarkA" + info.MarkA);
                 if(t){
                     markTr.FindChild("g1").GetComponent<UITexture>().mainTexture = t;
                 }
