@@ -100,7 +100,7 @@ public class UIPvpRanking : MonoBehaviour
         // number works as a rank.
         SingletonMono<Managers>.I.UserInfo.GameFriends.Sort((f1, f2) =>
         {
-            return f1.DuelScore > f2.DuelScore ? -1 : 0;
+            return f1.DuelScore > f2.DuelScore ? -1 : (f1.DuelScore < f2.DuelScore ? 1 : 0);
         });
         InitString();
         // Opens on the last tab stored in the UI manager, so reopening the screen returns to the
@@ -268,12 +268,13 @@ public class UIPvpRanking : MonoBehaviour
             tMaster.FindChild("Nation").GetComponent<UISprite>().spriteName = string.Format("select_Country_icon0{0}", info.Nation);
             Transform markInfo = tMaster.FindChild("Mark");
 
-            // Rows without a guild hide the emblem. Nothing here turns it back on, so a reused row
-            // keeps whatever active state it already had.
+            // Rows without a guild hide the emblem and guild rows show it, so a reused row does not
+            // keep the active state it had before.
             if (!info.IsGuild)
                 markInfo.gameObject.SetActive(false);
             else
             {
+                markInfo.gameObject.SetActive(true);
                 masterTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.guildimage, "MarkA" + info.MarkA);
                 if(masterTexture)
                     markInfo.FindChild("g1").GetComponent<UITexture>().mainTexture = masterTexture;
@@ -377,6 +378,7 @@ public class UIPvpRanking : MonoBehaviour
                 markInfo.gameObject.SetActive(false);
             else
             {
+                markInfo.gameObject.SetActive(true);
                 masterTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.guildimage, "MarkA" + info.MarkA);
                 if (masterTexture)
                     markInfo.FindChild("g1").GetComponent<UITexture>().mainTexture = masterTexture;
