@@ -607,7 +607,7 @@ public class UIResult : MonoBehaviour
 
 			// Drops that are new in the book, or whose index already got the effect on this
 			// screen, only wait 0.4 s. Every other drop is recorded and gets the full 3 s effect.
-			if (SingletonMono<Managers>.I.UserInfo.IsNewBookHero(SingletonMono<Managers>.I.Mob.NowBattleDropHero[i].Stat.MyData.Index) || CheckGetMobIndex(SingletonMono<Managers>.I.Mob.NowBattleDropHero[i].Stat.MyData.Index))
+			if (!_mob.HasValue || SingletonMono<Managers>.I.UserInfo.IsNewBookHero(SingletonMono<Managers>.I.Mob.NowBattleDropHero[i].Stat.MyData.Index) || CheckGetMobIndex(SingletonMono<Managers>.I.Mob.NowBattleDropHero[i].Stat.MyData.Index))
 				yield return new WaitForSeconds(0.4f);
 			else
 			{
