@@ -106,6 +106,8 @@ public class UISkillGauge : MonoBehaviour {
         if (fCurrentValue == value)
             return;
 
+        StopAllCoroutines();
+
         if (nHavekillCount == 2)
         {
             // Example: with maxes 100 and 250 and a value of 175, bar one is full (1.75 is taken
@@ -201,6 +203,8 @@ public class UISkillGauge : MonoBehaviour {
     /// </summary>
     public void Dead()
     {
+        StopAllCoroutines();
+
         if (skillGauge1 != null)
             skillGauge1.fillAmount = 0;
         if (skillGauge2 != null)
@@ -256,6 +260,7 @@ public class UISkillGauge : MonoBehaviour {
             float tempValue = Value - nSkill1Max;
             float tempMaxValue = nSkill2Max - nSkill1Max;
             fValue = tempValue / tempMaxValue;
+            if (fValue >= 1f) fValue = 1f;
             while (skillGauge2.fillAmount < fValue)
             {
                 skillGauge2.fillAmount += 0.02f;
@@ -265,6 +270,7 @@ public class UISkillGauge : MonoBehaviour {
         else if (nHavekillCount == 1) // 한개 게이지 
         {
             float fValue = Value / nSkill1Max;
+            if (fValue >= 1f) fValue = 1f;
             while (skillGauge1.fillAmount < fValue)
             {
                 skillGauge1.fillAmount += 0.02f;
