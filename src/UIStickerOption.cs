@@ -13,7 +13,7 @@ public class UIStickerOption : MonoBehaviour
 	/// enabled in the scene.
 	/// </summary>
 	private static UIStickerOption s_inst;
-	private int curSelectIndex = 0;
+	private int curSelectIndex = -1;
 	private Item pItem;
 	
 	// 찰나에 쓰고 사라지는 UI이니까 딕트 사용안함.
@@ -191,8 +191,8 @@ public class UIStickerOption : MonoBehaviour
 	void SelectButton(int index)
 	{
 		Transform optionSetTr = null; 
-		// curSelectIndex starts at 0, so the first call re-enables Option0 even if Start disabled
-		// it because the item has no first unique ability.
+		// curSelectIndex starts at -1, so the first call re-enables nothing and a slot that Start
+		// disabled because the item has no ability there stays disabled.
 		if (curSelectIndex < 2)
 		{
 			optionSetTr = base.transform.FindChild("Top").FindChild("UniqueOption");	
@@ -203,7 +203,8 @@ public class UIStickerOption : MonoBehaviour
 		}
 		
 		string preOption = string.Format("Option{0}", curSelectIndex);
-		optionSetTr.FindChild(preOption).GetComponent<UIButton>().isEnabled = true;
+		if (curSelectIndex >= 0)
+			optionSetTr.FindChild(preOption).GetComponent<UIButton>().isEnabled = true;
 		curSelectIndex = index;
 		if (curSelectIndex < 2)
 		{
