@@ -33,8 +33,13 @@ public class UITarget : MonoBehaviour {
 	}
 
 	void OnDisable(){
-		s_inst = null;
 		Resources.UnloadUnusedAssets();
+	}
+
+	void OnDestroy(){
+		if (s_inst == this) {
+			s_inst = null;
+		}
 	}
 
 	/// <summary>
@@ -99,7 +104,7 @@ public class UITarget : MonoBehaviour {
 			if (target != null) {
 				// モンスターのHPが0以下になったら削除
 
-				if (tartgetBody.Stat.HP <= 0) {
+				if (tartgetBody && tartgetBody.Stat.HP <= 0) {
 					Destroy (gameObject);	//削除
 				}
 			} else {
