@@ -82,7 +82,7 @@ public class UserLevelupData
             info.UserLevel = Int32.Parse(UserLevel);
 
             string RequireEXP = data["RequireEXP"].ToString();
-            info.RequireEXP = float.Parse(RequireEXP);
+            info.RequireEXP = float.Parse(RequireEXP, System.Globalization.CultureInfo.InvariantCulture);
 
             string TotalActionPoint = data["TotalActionPoint"].ToString();
             info.TotalActionPoint = Int32.Parse(TotalActionPoint);
