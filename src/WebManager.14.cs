@@ -139,13 +139,14 @@ public partial class WebManager : MonoBehaviour
                     heroinfo.EquipItem2 = -1;
                     heroinfo.IsNew = true;
 
-                    // The table lookup uses the index from the server. A miss is logged, but the
-                    // following .Value access on a null entry will still throw.
+                    // The table lookup uses the index from the server. A miss is logged and this
+                    // entry is skipped, so the remaining change entries are still applied.
                     MobData.MobInfo? heroTable = MobData.I.GetMobInfo(heroinfo.MobIndex);
 
                     if (heroTable == null)
                     {
                         Debug.LogError(heroinfo.MobIndex);
+                        break;
                     }
 
                     heroinfo.LeaderSkillIndex = heroTable.Value.LeaderSkillIndex;
