@@ -223,7 +223,7 @@ public partial class WebManager : MonoBehaviour
         {
             // Only the first reward decides the path: a sticker reward plays the box-opening
             // effect, and any other reward shows the mail popup.
-            if (rewItems[0].rType == EUtil.RewardType.Sticker)
+            if (rewItems.Count > 0 && rewItems[0].rType == EUtil.RewardType.Sticker)
             {
                 // Sticker mail is deleted before the mailbox is refreshed and closed, so the
                 // effect opens over a mailbox that no longer lists this post.
