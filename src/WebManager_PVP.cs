@@ -1,5 +1,6 @@
 using UnityEngine;
 using SocketIO;
+using System.Globalization;
 
 public partial class WebManager : MonoBehaviour
 {
@@ -157,8 +158,8 @@ public partial class WebManager : MonoBehaviour
         actionCmd.attackBuffApply       = bool.Parse(actiondata.GetField("attackBuffApply").ToString());
         actionCmd.addBuffApply          = bool.Parse(actiondata.GetField("addBuffApply").ToString());
         actionCmd.addBuffTargetEnemy    = bool.Parse(actiondata.GetField("addBuffTargetEnemy").ToString());
-        actionCmd.syncHP                = float.Parse(actiondata.GetField("syncHP").ToString());
-        actionCmd.syncMP                = float.Parse(actiondata.GetField("syncMP").ToString());
+        actionCmd.syncHP                = float.Parse(actiondata.GetField("syncHP").ToString(), CultureInfo.InvariantCulture);
+        actionCmd.syncMP                = float.Parse(actiondata.GetField("syncMP").ToString(), CultureInfo.InvariantCulture);
 
         SocketJSONObject targetSlotList = actiondata.GetField("targetSlotList");
         for( int i = 0; i < targetSlotList.Count; i++)
