@@ -46,9 +46,9 @@ public static class XMLMiniParser
             int tAttributeStringStartPosition = (tElementStartPosition + 2) + aElementName.Length;
             int tAttributeStringLength = tElementEndPosition - tAttributeStringStartPosition;
 
-            // Drops the character just before '>'. With '>' at 12, length 12-6-1 = 5 gives a="1".
-            string tAttributeString = aXMLString.Substring(tAttributeStringStartPosition, (tAttributeStringLength - 1));
-            tAttributeString = tAttributeString.Trim();
+            // Takes everything up to '>' and drops a trailing '/' if present. With '>' at 12, length 12-6 = 6 gives a="1"/, then a="1".
+            string tAttributeString = aXMLString.Substring(tAttributeStringStartPosition, tAttributeStringLength);
+            tAttributeString = tAttributeString.Trim().TrimEnd('/').Trim();
 
             // Attributes are split on single spaces, so a value cannot contain a space.
             string[] tAttributeTokenArray = tAttributeString.Split(new char[] { ' ' });
