@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 public class CaptureData
@@ -75,10 +76,10 @@ public class CaptureData
 			info.Index			= int.Parse(szBuffer);
 			
 			szBuffer			= _Hash["Base"].ToString();
-			info.Base			= float.Parse(szBuffer);
+			info.Base			= float.Parse(szBuffer, CultureInfo.InvariantCulture);
 			
 			szBuffer			= _Hash["Coefficient"].ToString();
-			info.Coefficient	= float.Parse(szBuffer);
+			info.Coefficient	= float.Parse(szBuffer, CultureInfo.InvariantCulture);
 			
 			szBuffer			= _Hash["Max"].ToString();
 			info.Max			= int.Parse(szBuffer);

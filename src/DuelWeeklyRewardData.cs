@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Holds the weekly duel reward grades, split into rank-based and percent-based lists.
@@ -71,8 +72,8 @@ public class DuelWeeklyRewardData
             Hashtable pHash = (Hashtable)pData[n];
 
             tRewardInfo.Grade = int.Parse(pHash["ResultGrade"].ToString());
-            tRewardInfo.Range1 = float.Parse(pHash["ConditionValue1"].ToString());
-            tRewardInfo.Range2 = float.Parse(pHash["ConditionValue2"].ToString());
+            tRewardInfo.Range1 = float.Parse(pHash["ConditionValue1"].ToString(), CultureInfo.InvariantCulture);
+            tRewardInfo.Range2 = float.Parse(pHash["ConditionValue2"].ToString(), CultureInfo.InvariantCulture);
             tRewardInfo.RewardIndex = int.Parse(pHash["RewardIndex"].ToString());
             // Grades below 13 are rank rows and grades 13 and up are percent rows, e.g. grade 12
             // goes to rankData and 13 to percentRankData.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Holds battle help items keyed by row number, not by their Index column.
@@ -73,7 +74,7 @@ public class DungeonHelpItemData
             sz = pHash["AttributeType"].ToString();
             tDungeonMapInfo.aType = (EUtil.AttributeType)(int.Parse(sz));
             sz = pHash["Values"].ToString();
-            tDungeonMapInfo.Value = float.Parse(sz);
+            tDungeonMapInfo.Value = float.Parse(sz, CultureInfo.InvariantCulture);
             sz = pHash["Price"].ToString();
             tDungeonMapInfo.Price = int.Parse(sz);
             sz = pHash["BattleHelpName"].ToString();

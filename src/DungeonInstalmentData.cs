@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class DungeonInstalmentData
 {
@@ -74,7 +75,7 @@ public class DungeonInstalmentData
             stData.RevisionHP = int.Parse(sHashTable["RevisionHP"].ToString());
             stData.RevisionAtk = int.Parse(sHashTable["RevisionAtk"].ToString());
             stData.RevisionDef = int.Parse(sHashTable["RevisionDef"].ToString());
-            stData.RevisionCritDmg = float.Parse(sHashTable["RevisionCritDmg"].ToString());
+            stData.RevisionCritDmg = float.Parse(sHashTable["RevisionCritDmg"].ToString(), CultureInfo.InvariantCulture);
 
             DungeonInstalmentInfos.Add(i, stData);
         }

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 public class ItemAbilityData
 {
@@ -89,7 +90,7 @@ public class ItemAbilityData
             Get = data["StatCategory"].ToString();
             abilityInfo.StatCategory = (EUtil.ItemAbility)int.Parse(Get);
             Get = data["AddValue"].ToString();
-            abilityInfo.AddValue = float.Parse(Get);
+            abilityInfo.AddValue = float.Parse(Get, CultureInfo.InvariantCulture);
             Get = data["AddType"].ToString();
             abilityInfo.AddType = (EUtil.ItemAddType)int.Parse(Get);
             this.AbilityInfos.Add(i, abilityInfo);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Static data tables for monsters and element matchups. The instance is built lazily from the
@@ -261,13 +262,13 @@ public class MobData
             mob.imageName = htMData["Image"].ToString();
             mob.Icon = htMData["Icon"].ToString();
             string szSize = htMData["Size"].ToString();
-            mob.Size = float.Parse(szSize);
+            mob.Size = float.Parse(szSize, CultureInfo.InvariantCulture);
             string szHeight = htMData["Height"].ToString();
-            mob.Height = float.Parse(szHeight);
+            mob.Height = float.Parse(szHeight, CultureInfo.InvariantCulture);
             string UIHeight = htMData["UIHeight"].ToString();
-            mob.UIHeight = float.Parse(UIHeight);
+            mob.UIHeight = float.Parse(UIHeight, CultureInfo.InvariantCulture);
             string near = htMData["Near"].ToString();
-            mob.Near = float.Parse(near);
+            mob.Near = float.Parse(near, CultureInfo.InvariantCulture);
 
             string szProperty = htMData["Property"].ToString();
             mob.eProperty = (EUtil.MobProperty)int.Parse(szProperty);
@@ -335,7 +336,7 @@ public class MobData
             mob.InvokeCondition = int.Parse(szInvokeCondition);
 
             string szPlusSkillInvokePercent = htMData["PlusSkillInvokePercent"].ToString();
-            mob.PlusSkillPercent = float.Parse(szPlusSkillInvokePercent);
+            mob.PlusSkillPercent = float.Parse(szPlusSkillInvokePercent, CultureInfo.InvariantCulture);
             string szPlusAttackCnt = htMData["PlusAttackCnt"].ToString();
             mob.PlusAttackCnt = int.Parse(szPlusAttackCnt);
             string szPlusSkillCnt = htMData["PlusSkillCnt"].ToString();
@@ -365,54 +366,54 @@ public class MobData
             string szHitPoint = htMData["HitPoint"].ToString();
             mob.Hp = int.Parse(szHitPoint);
             string szHPIncreaseStep1 = htMData["HPIncreaseStep1"].ToString();
-            mob.HPIncreaseStep1 = float.Parse(szHPIncreaseStep1);
+            mob.HPIncreaseStep1 = float.Parse(szHPIncreaseStep1, CultureInfo.InvariantCulture);
             string szHPIncreaseStep2 = htMData["HPIncreaseStep2"].ToString();
-            mob.HPIncreaseStep2 = float.Parse(szHPIncreaseStep2);
+            mob.HPIncreaseStep2 = float.Parse(szHPIncreaseStep2, CultureInfo.InvariantCulture);
             string szAttack = htMData["Attack"].ToString();
             mob.Attack = int.Parse(szAttack);
             string szAttackStep1 = htMData["AttIncreaseStep1"].ToString();
-            mob.AttIncreaseStep1 = float.Parse(szAttackStep1);
+            mob.AttIncreaseStep1 = float.Parse(szAttackStep1, CultureInfo.InvariantCulture);
             string szAttackStep2 = htMData["AttIncreaseStep2"].ToString();
-            mob.AttIncreaseStep2 = float.Parse(szAttackStep2);
+            mob.AttIncreaseStep2 = float.Parse(szAttackStep2, CultureInfo.InvariantCulture);
             string szDefence = htMData["Defence"].ToString();
             mob.Defense = int.Parse(szDefence);
             string szDefenceStep1 = htMData["DefIncreaseStep1"].ToString();
-            mob.DefIncreaseStep1 = float.Parse(szDefenceStep1);
+            mob.DefIncreaseStep1 = float.Parse(szDefenceStep1, CultureInfo.InvariantCulture);
             string szDefenceStep2 = htMData["DefIncreaseStep2"].ToString();
-            mob.DefIncreaseStep2 = float.Parse(szDefenceStep2);
+            mob.DefIncreaseStep2 = float.Parse(szDefenceStep2, CultureInfo.InvariantCulture);
             string szCriticalChance = htMData["CriticalChance"].ToString();
-            mob.CriticalPercent = float.Parse(szCriticalChance);
+            mob.CriticalPercent = float.Parse(szCriticalChance, CultureInfo.InvariantCulture);
             string szCCIncreaseStep1 = htMData["CCIncreaseStep1"].ToString();
-            mob.CCIncreaseStep1 = float.Parse(szCCIncreaseStep1);
+            mob.CCIncreaseStep1 = float.Parse(szCCIncreaseStep1, CultureInfo.InvariantCulture);
             string szCCIncreaseStep2 = htMData["CCIncreaseStep2"].ToString();
-            mob.CCIncreaseStep2 = float.Parse(szCCIncreaseStep2);
+            mob.CCIncreaseStep2 = float.Parse(szCCIncreaseStep2, CultureInfo.InvariantCulture);
 
             string szCriticalDamageRate = htMData["CriticalDamageRate"].ToString();
-            mob.CriticalDamage = float.Parse(szCriticalDamageRate);
+            mob.CriticalDamage = float.Parse(szCriticalDamageRate, CultureInfo.InvariantCulture);
             string szCDRIncreaseStep1 = htMData["CDRIncreaseStep1"].ToString();
-            mob.CDRIncreaseStep1 = float.Parse(szCDRIncreaseStep1);
+            mob.CDRIncreaseStep1 = float.Parse(szCDRIncreaseStep1, CultureInfo.InvariantCulture);
             string szCDRIncreaseStep2 = htMData["CDRIncreaseStep2"].ToString();
-            mob.CDRIncreaseStep2 = float.Parse(szCDRIncreaseStep2);
+            mob.CDRIncreaseStep2 = float.Parse(szCDRIncreaseStep2, CultureInfo.InvariantCulture);
 
             string szCriticalResist = htMData["CriticalResist"].ToString();
-            mob.CriticalResist = float.Parse(szCriticalResist);
+            mob.CriticalResist = float.Parse(szCriticalResist, CultureInfo.InvariantCulture);
             string CRIncreaseStep1 = htMData["CRIncreaseStep1"].ToString();
-            mob.CRIncreaseStep1 = float.Parse(CRIncreaseStep1);
+            mob.CRIncreaseStep1 = float.Parse(CRIncreaseStep1, CultureInfo.InvariantCulture);
             string CRIncreaseStep2 = htMData["CRIncreaseStep2"].ToString();
-            mob.CRIncreaseStep2 = float.Parse(CRIncreaseStep2);
+            mob.CRIncreaseStep2 = float.Parse(CRIncreaseStep2, CultureInfo.InvariantCulture);
 
             string szAvoid = htMData["DodgeChance"].ToString();
-            mob.Avoid = float.Parse(szAvoid);
+            mob.Avoid = float.Parse(szAvoid, CultureInfo.InvariantCulture);
             string szAccuracy = htMData["HitChance"].ToString();
-            mob.Accuracy = float.Parse(szAccuracy);
+            mob.Accuracy = float.Parse(szAccuracy, CultureInfo.InvariantCulture);
 
             string szDefenceDivisor = htMData["DefenceDivisor"].ToString();
             string szGetMagicPointOnAttack = htMData["GetMagicPointOnAttack"].ToString();
             string szGetMagicPointOnDefence = htMData["GetMagicPointOnDefence"].ToString();
 
-            mob.DefenceDivisor = float.Parse(szDefenceDivisor);
-            mob.GetMagicPointOnAttack = float.Parse(szGetMagicPointOnAttack);
-            mob.GetMagicPointOnDefence = float.Parse(szGetMagicPointOnDefence);
+            mob.DefenceDivisor = float.Parse(szDefenceDivisor, CultureInfo.InvariantCulture);
+            mob.GetMagicPointOnAttack = float.Parse(szGetMagicPointOnAttack, CultureInfo.InvariantCulture);
+            mob.GetMagicPointOnDefence = float.Parse(szGetMagicPointOnDefence, CultureInfo.InvariantCulture);
 
             mob.Desc = htMData["Desc"].ToString();	
             string szLeaderSkillIndex = htMData["LeaderSkillIndex"].ToString();
@@ -497,17 +498,17 @@ public class MobData
 
             string s = string.Empty;
             s = htMData["water"].ToString();
-            mob.water = float.Parse(s);
+            mob.water = float.Parse(s, CultureInfo.InvariantCulture);
 
             s = htMData["fire"].ToString();
-            mob.fire = float.Parse(s);
+            mob.fire = float.Parse(s, CultureInfo.InvariantCulture);
 
             s = htMData["wind"].ToString();
-            mob.wind = float.Parse(s);
+            mob.wind = float.Parse(s, CultureInfo.InvariantCulture);
 
 
             s = htMData["earth"].ToString();
-            mob.earth = float.Parse(s);
+            mob.earth = float.Parse(s, CultureInfo.InvariantCulture);
 
 
             // Key is the row position, so two rows with the same Property are both kept and

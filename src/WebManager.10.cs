@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using System.Globalization;
 
 public partial class WebManager : MonoBehaviour
 {
@@ -485,7 +486,7 @@ public void RecvTownstate(SocketIO.SocketIOEvent e)
                 {
                     TimeEventManager.TimeEventType tType = (TimeEventManager.TimeEventType)int.Parse(EventInfo[i].GetField("EventType").ToString());
                     TimeEventManager.TimeEventContents cType = (TimeEventManager.TimeEventContents)int.Parse(EventInfo[i].GetField("ContentsIndex").ToString());
-                    float value = float.Parse(EventInfo[i].GetField("Values").ToString());
+                    float value = float.Parse(EventInfo[i].GetField("Values").ToString(), CultureInfo.InvariantCulture);
                     TimeEventManager.TimeEventData.ContentsValue cValue = default(TimeEventManager.TimeEventData.ContentsValue);
                     cValue.contents = cType;
                     cValue.value = value;

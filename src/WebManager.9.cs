@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 using SocketIO;
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 public partial class WebManager : MonoBehaviour
 {
@@ -549,7 +550,7 @@ public partial class WebManager : MonoBehaviour
             SingletonMono<Managers>.I.UserInfo.BeforeDuelRanking = int.Parse(beforePvp.GetField("Rank").ToString());
             SingletonMono<Managers>.I.UserInfo.BeforeDuelScore = int.Parse(beforePvp.GetField("DuelScore").ToString());
             SingletonMono<Managers>.I.UserInfo.BeforeDuelGrade = int.Parse(beforePvp.GetField("RewardType").ToString());
-            SingletonMono<Managers>.I.UserInfo.BeforeDuelPercent = float.Parse(beforePvp.GetField("Percent").ToString());
+            SingletonMono<Managers>.I.UserInfo.BeforeDuelPercent = float.Parse(beforePvp.GetField("Percent").ToString(), CultureInfo.InvariantCulture);
 
             if (SingletonMono<Managers>.I.UserInfo.IsBeforeRewardShow)
             {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public partial class WebManager : MonoBehaviour
 {
@@ -376,7 +377,7 @@ public partial class WebManager : MonoBehaviour
         {
             otherUserInfo.IsBoforeDuelJoin = int.Parse(guidlInfo[0].GetField("IsJoin").ToString()) == 1 ? true : false;
             otherUserInfo.DuelRank = int.Parse(guidlInfo[0].GetField("Rank").ToString());
-            otherUserInfo.DuelPercent = float.Parse(guidlInfo[0].GetField("Percent").ToString());
+            otherUserInfo.DuelPercent = float.Parse(guidlInfo[0].GetField("Percent").ToString(), CultureInfo.InvariantCulture);
         }
 
         // Heroes are collected first so that deck slots, which hold MobAccountIDs, can be resolved

@@ -170,7 +170,7 @@ public partial class WebManager : MonoBehaviour
             SocketJSONObject Damage     = targetSlotList[i].GetField("Damage"); // 받은 데미지 
             for( int j = 0; j < Damage.Count; j++)
             {
-                actionTarget.Damage.Add(float.Parse(Damage[j].ToString()));
+                actionTarget.Damage.Add(float.Parse(Damage[j].ToString(), CultureInfo.InvariantCulture));
             }            
             SocketJSONObject Cri        = targetSlotList[i].GetField("Cri"); // 크리 여부
             for( int j = 0; j < Cri.Count; j++)
