@@ -44,19 +44,18 @@ public static class LangData
     }
 
     /// <summary>
-    /// After Delete the three tables are null, so Reset, Set and Get will throw until the tables
-    /// are assigned again.
+    /// After Delete the three tables are empty, so texts loaded again start from no entries.
     /// </summary>
     public static void Delete()
     {
         Langs.Clear();
-        Langs = null;
+        Langs = new Hashtable();
 
         LangsBuff.Clear();
-        LangsBuff = null;
+        LangsBuff = new Hashtable();
 
         LangsError.Clear();
-        LangsError = null;
+        LangsError = new Hashtable();
     }
 
     public static void Reset()
