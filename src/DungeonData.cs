@@ -95,6 +95,7 @@ public class DungeonData
     {
         ChapterInfos.Clear();
         ChapterInfos = null;
+        i = null;
 
         GC.Collect();
     }

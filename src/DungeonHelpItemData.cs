@@ -41,6 +41,7 @@ public class DungeonHelpItemData
     {
         DungeonHelpItemInfos.Clear();
         DungeonHelpItemInfos = null;
+        i = null;
 
         GC.Collect();
     }

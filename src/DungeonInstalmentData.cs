@@ -31,6 +31,7 @@ public class DungeonInstalmentData
     {
         DungeonInstalmentInfos.Clear();
         DungeonInstalmentInfos = null;
+        i = null;
 
         System.GC.Collect();
     }
