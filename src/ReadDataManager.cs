@@ -296,15 +296,21 @@ public class ReadDataManager : MonoBehaviour
 			if ( arrData.Length == 0 )
 				continue;
 
-			if ( arrData.Length < 2 && CFunc.isWebLog ) 
+			if ( arrData.Length < 2 ) 
 			{	// 로그 출력
-				Debug.Log( "LoadFile : " + cType.ToString() );
-				Debug.Log( "line : " + lineCount.ToString() + " inputData : " + inputData );
+				if ( CFunc.isWebLog )
+				{
+					Debug.Log( "LoadFile : " + cType.ToString() );
+					Debug.Log( "line : " + lineCount.ToString() + " inputData : " + inputData );
+				}
+				inputData = sr.ReadLine();
+				lineCount++;
+				continue;
 			}
 
 			string szkey = arrData[0];
-			// Rows need at least two fields even after the log, since arrData[1] is read; @@ in
-			// the text stands for a comma.
+			// A row without a comma is skipped above, since arrData[1] is read; @@ in the text
+			// stands for a comma.
 			arrData[1] = arrData[1].Replace("@@", ",");
 
 			switch ( cType )
