@@ -227,6 +227,18 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void CaptureBoostTakenBackGivesTheBattleNoCaptures()
+	{
+		Account a = f.ToBattleReady("Unhunter", 5, 1000);
+		ServerFixture.Click(Ready + "tMid/item0");
+		ServerFixture.Click(Ready + "tMid/item0");
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle, 60f), "" + Engine.LastException);
+		Assert.Equal(1000, a.Gold);
+		Assert.Equal(0, Managers.I.UserInfo.HuntCount);
+	}
+
+	[Fact]
 	public void TooFewActionPointsKeepTheTeamAtTheReadyScreen()
 	{
 		Account a = f.ToBattleReady("Tired");

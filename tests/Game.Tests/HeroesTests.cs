@@ -145,6 +145,28 @@ public class HeroesTests : IClassFixture<ServerFixture>
 	}
 
 	[Fact]
+	public void LevelupRefusedByTheServerIsTriedAgain()
+	{
+		f.NewPlayerInVillage("Trainer4", 4, 100);
+		GainHeroes(1, 102);
+		int main = Account().Heroes[0].MobAccountID, m1 = Account().Heroes[4].MobAccountID;
+		ToLevelup(main, 1);
+		ServerFixture.Click(CardPath(m1));
+		Account().Gold = 0;
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => UIPopup.GetActive() && Label(Popup + "Label2") == LangData.GetError("2001")), "" + Engine.LastException);
+		ServerFixture.Click(Popup + "decide");
+		Account().Gold = 100;
+		ServerFixture.Click(CardPath(m1));
+		ServerFixture.Click(CardPath(m1));
+		ServerFixture.Click("UI/UIChild/UICardLevelup/EnChantBtn");
+		ServerFixture.Click(Popup + "purchase");
+		Assert.True(Until(() => Account().Gold == 0), "" + Engine.LastException);
+		Assert.Equal(4, Account().Heroes.Count);
+	}
+
+	[Fact]
 	public void LevellingUpStopsAtTheCap()
 	{
 		f.NewPlayerInVillage("Trainer2", 3, 100);
@@ -415,5 +437,9 @@ public class HeroesTests : IClassFixture<ServerFixture>
 		ServerFixture.Click(Select + "BuyBtn");
 		Assert.Equal(LangData.Get("Text_474"), Label(Popup + "Label2"));
 		Assert.Equal(new[] { 1 }, Account().OwnedMasters());
+		ServerFixture.Click(Popup + "yes");
+		Assert.True(Until(() => UIShop.GetActive()));
+		ServerFixture.Click("UI/UManager/Panel/BackBtn");
+		Assert.True(Until(() => UIMasterSelect.GetActive() && !UIShop.GetActive()));
 	}
 }

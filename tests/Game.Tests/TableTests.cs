@@ -18,6 +18,7 @@ public class TableTests : IClassFixture<ServerFixture>
 		Assert.Equal("2", ((Hashtable)t[2])["Index"]);
 		Assert.Equal("b", ((Hashtable)t[2])["Name"]);
 		Assert.Single(XMLMiniParser.ParseString("<system ver=\"1\" ></system>", EUtil.DataType.MasterData));
+		Assert.Equal("4", ((Hashtable)XMLMiniParser.ParseString("<system ver=\"4\"></system>", EUtil.DataType.MasterData)[0])["ver"]);
 	}
 
 	[Fact]
@@ -29,6 +30,8 @@ public class TableTests : IClassFixture<ServerFixture>
 		Assert.Equal("Hello, world", LangData.Get("Text_9001"));
 		Assert.Equal("Bye", LangData.Get("Text_9002"));
 		Assert.Equal("Bad thing", LangData.GetError("9003"));
+		Assert.True(CSVParser.LoadFile(EUtil.CSVType.Text_UI, Encoding.UTF8.GetBytes("\nText_9004,After a blank line\n")));
+		Assert.Equal("After a blank line", LangData.Get("Text_9004"));
 	}
 
 	[Fact]
