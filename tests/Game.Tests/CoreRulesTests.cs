@@ -5,7 +5,7 @@ using SocketIO;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the rules of CFunc as the screens and reply handlers use them.
+// The rules of CFunc as the screens and reply handlers use them.
 public class CoreRulesTests : IClassFixture<ServerFixture>
 {
 	public CoreRulesTests(ServerFixture f) { f.BootToLogin(); }

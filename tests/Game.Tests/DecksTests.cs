@@ -3,7 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: decks and teams (DK1-DK5), driven from the Village's training button.
+// Decks and teams, driven from the Village's training button.
 public class DecksTests : IClassFixture<ServerFixture>
 {
 	const string Deck = "UI/UIChild/UIDeckSetting/";

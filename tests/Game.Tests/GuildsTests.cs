@@ -3,7 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Guilds (GD1-GD11, RK2) and the guild war's lobby, record and reward, driven through the Village's guild button.
+// Guilds and the guild war's lobby, record and reward, driven through the Village's guild button.
 public class GuildsTests : IClassFixture<ServerFixture>
 {
 	const string Home = "UI/UIChild/UIGuild/", List = "UI/UIChild/UIGuildlist/", Info = "UI/UIChild/UIGuildInfo/", Popup = "UI/UIChild/UIPopup/",

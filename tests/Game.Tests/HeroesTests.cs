@@ -3,7 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: heroes, stickers, masters and manufacture, driven from the Village's menu.
+// Heroes, stickers, masters and manufacture, driven from the Village's menu.
 public class HeroesTests : IClassFixture<ServerFixture>
 {
 	const string Info = "UI/UIChild/UIMasterInfo/Middle/", Select = "UI/UIChild/UIMasterSelect/", Popup = "UI/UIChild/UIPopup/";

@@ -5,7 +5,7 @@ using Soomla.Store;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the shop, mail and guild managers as their screens and reply handlers use them.
+// The shop, mail and guild managers as their screens and reply handlers use them.
 public class ManagerRulesTests : IClassFixture<ServerFixture>
 {
 	public ManagerRulesTests(ServerFixture f) { f.BootToLogin(); }

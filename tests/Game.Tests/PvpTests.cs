@@ -5,7 +5,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-// Issue 18: duels (PV1-PV9) and the duel ranking (RK1), from the Village's duel button (level 12).
+// Duels and the duel ranking, from the Village's duel button (level 12).
 public class PvpTests : IClassFixture<ServerFixture>
 {
 	const string Hall = "UI/UIChild/UIPvpBattle/";
@@ -118,7 +118,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		Assert.Equal("Lv.12 Rank2", Label(Row + "0/main/Name"));
 		Assert.Equal(1, Managers.I.UserInfo.PvpRecordInfos.Count);
 		Assert.False(Managers.I.UserInfo.PvpRecordInfos[0].IsWin);
-		// The record's age (RK1): 3 of the hours' unit.
+		// The record's age: 3 of the hours' unit.
 		Assert.StartsWith("[FF9600]Loss [B2B2B2](3", Label(Row + "0/main/Time"));
 	}
 
@@ -147,7 +147,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 	{
 		StartWithoutTickets("Ticket2", 10, 0);
 		ServerFixture.Click("UI/UIChild/UIPopup/purchase");
-		// Short of gems the client asks nothing: it offers the gem shop instead, on a popup of its own (PV8).
+		// Short of gems the client asks nothing: it offers the gem shop instead, on a popup of its own.
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive() && Label("UI/UIChild/UIPopup/Label2") == "You do not have enough Jalsanix. Go to the shop?"));
 		Engine.Run(2f);
 		Assert.True(UIPopup.GetActive());
@@ -170,7 +170,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.NotNull(other.Last("startpvp"));
 			Engine.Frame();
 			Assert.Equal("Lv.12 Live2", Label("UI/UIChild/UIPvpStart/Ani/EnemyInfo/Level"));
-			// Quick chat both ways (PV6).
+			// Quick chat both ways.
 			ServerFixture.Click("UI/UIChild/UIPvpStart/BottomBtn/Quick1Btn");
 			Assert.True(SpinWait.SpinUntil(() => other.Last("pvpchatting_type") != null, 5000));
 			Assert.Equal(0, (int)other.Last("pvpchatting_type")["Type"]);
@@ -189,7 +189,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 			Assert.Equal("gg", (string)other.Last("pvpchatting")["Msg"]);
 			other.Emit("pvpchatting", other.AccountID, "Live2", "again?");
 			Assert.True(ServerFixture.Until(() => Label("UI/UIChild/UIPvpResult/Chat/RightTalk/Label") == "again?"));
-			// Leaving the result: the other side is told (PV5).
+			// Leaving the result: the other side is told.
 			ServerFixture.Click("UI/UIChild/UIPvpResult/ExitBtn");
 			Assert.True(SpinWait.SpinUntil(() => other.Last("leavepvproom") != null, 5000));
 			Assert.Equal(a.AccountID, (int)other.Last("leavepvproom")["AccountID"]);
@@ -208,7 +208,7 @@ public class PvpTests : IClassFixture<ServerFixture>
 		ServerFixture.Click("UI/UIChild/UIPvpReady/CancelWaitBtn");
 		Assert.True(ServerFixture.Until(() => !UIPvpWait.GetActive() && UIPvpBattle.GetActive()), "" + Engine.LastException);
 		Assert.Empty(f.Host.State.DuelQueue);
-		// PV5: searching again, paired with a rival that gives up.
+		// Searching again, paired with a rival that gives up.
 		using (OtherPlayer other = new OtherPlayer(f, "Live4"))
 		{
 			ThreeTeams(f.Account("Live4"));

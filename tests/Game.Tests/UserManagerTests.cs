@@ -5,7 +5,7 @@ using SocketIO;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: UserManager's team, deck and daily rules, filled by WebManager's reply handlers.
+// UserManager's team, deck and daily rules, filled by WebManager's reply handlers.
 public class UserManagerTests : IClassFixture<ServerFixture>
 {
 	public UserManagerTests(ServerFixture f) { f.BootToLogin(); }

@@ -188,7 +188,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal("Shall we learn how to go on an adventure?", Label(Popup + "Label2"));
 	}
 
-	// TU1: the battle tutorial's steps played, the fight won and the quest turned in; the adventure screen then
+	// The battle tutorial's steps played, the fight won and the quest turned in; the adventure screen then
 	// offers the exploration tutorial, whose steps point the way.
 	[Fact]
 	public void NewPlayerPlaysTheBattleTutorialAndIsOfferedTheNextOne()
@@ -340,7 +340,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal("No such player.", Label("UI/UIChild/UIPopup/Label2"));
 	}
 
-	// TU2: a level-3 player who has not had the training tutorial (its record taken off the account) opens a card's
+	// A level-3 player who has not had the training tutorial (its record taken off the account) opens a card's
 	// enhancement; the tutorial's marked buttons level the card up for free.
 	[Fact]
 	public void TrainingTutorialLevelsTheHeroUpForFree()
@@ -407,7 +407,7 @@ public class VillageTests : IClassFixture<ServerFixture>
 		Assert.Equal(EUtil.ShopTab.Function, CFunc.GetUICM().SelectShopTab);
 	}
 
-	// VL2: a content NPC's quest (QuestData Type Expedition, the scout's) taken on its talk opens the dungeons.
+	// A content NPC's quest (QuestData Type Expedition, the scout's) taken on its talk opens the dungeons.
 	[Fact]
 	public void ContentNpcsQuestTakenOpensItsScreen()
 	{
