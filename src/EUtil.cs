@@ -135,7 +135,7 @@ namespace EUtil
 		ReputationPoint, ClearTicket, Card, CardPiece, CardPackageItem1_3, CardPackageItem2_4, Master, Sticker,
 		EvolutionStoneBlue, EvolutionStoneGray, EvolutionStoneGreen, EvolutionStoneOrange, EvolutionStoneRed
 	}
-	// 0 = received directly (WebManager.14).
+	// 0 = received directly (WebManager.HeroesAndTimeBonus).
 	public enum RewardReceiveType { Mail = 1 }
 	public enum RewardUsedPlace { }
 	// = UserInfo.timeBonus.targetIndex once all four bonuses are taken.

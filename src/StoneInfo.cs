@@ -1,6 +1,6 @@
 /// <summary>
 /// Stones won in the daily dungeon. Each ID is the stone's item id from the server
-/// (201 blue, 202 red, 203 orange, 204 green, 205 gray: WebManager.6), paired with the element
+/// (201 blue, 202 red, 203 orange, 204 green, 205 gray: WebManager.EnchantAndGuildList), paired with the element
 /// whose sprite UIResultDaily shows for it.
 /// </summary>
 public class StoneInfo

@@ -1,6 +1,6 @@
 /// <summary>
 /// Evolution materials (Material1_Type of the evolution table): the stone item ids from the
-/// server, 201 blue, 202 red, 203 orange, 204 green, 205 gray (WebManager.6).
+/// server, 201 blue, 202 red, 203 orange, 204 green, 205 gray (WebManager.EnchantAndGuildList).
 /// </summary>
 public class UpgradeData
 {

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the game server's answers. One table maps each request name (pN) to a
 // builder that makes the reply from the request's arg and the account's in-memory state; the reply goes out
-// on the event of the same name (the name the client registers in WebManager.2.cs) with "e" = 0 (a bare
+// on the event of the same name (the name the client registers in WebManager.Connection.cs) with "e" = 0 (a bare
 // number: the client compares e.data["e"].ToString() with "0") and every field the client's handler reads.
 // A builder returning null sends nothing. It does not rebuild the game's rules.
 using System;
