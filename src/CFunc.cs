@@ -12,7 +12,7 @@ using System.Text;
 public static class CFunc
 {
     /// <summary>
-    /// Info kind of a getguildinfo request; the reply handler branches on it (WebManager_new). The
+    /// Info kind of a getguildinfo request; the reply handler branches on it (WebManager.GuildMembership). The
     /// callers' numbers fix the order: 0 at login (Guildmain), 2 another guild of the ranking list
     /// (Other), 3 the own guild from it (Apply), 4 the guild home after guildstate (Leaguerank),
     /// 5 a guild of the war record (SearchOther).
