@@ -93,22 +93,22 @@ public class UICardTranscendence : MonoBehaviour
         if (pMobInfo == null) { return; }
 
         DetailTop       = transform.FindChild("DetailTop");
-        ((UILabel)DetailTop.FindChild("topname").GetComponent<UILabel>()).text = LangData.Get("Text_90");
+        DetailTop.FindChild("topname").GetComponent<UILabel>().text = LangData.Get("Text_90");
 
         info = DetailTop.FindChild("info");
 
-        ((UILabel)info.FindChild("Label0").GetComponent<UILabel>()).text = LangData.Get("Text_173");
-        ((UILabel)info.FindChild("Label1").GetComponent<UILabel>()).text = LangData.Get("Text_Level") + " " + hCurrentInfo.MobLevel;
-        ((UILabel)info.FindChild("Label2").GetComponent<UILabel>()).text = " / " + hCurrentInfo.MaxLevel;
-        ((UILabel)info.FindChild("Label3").GetComponent<UILabel>()).text = LangData.Get("Text_Level") + " " + hCurrentInfo.MobLevel;
+        info.FindChild("Label0").GetComponent<UILabel>().text = LangData.Get("Text_173");
+        info.FindChild("Label1").GetComponent<UILabel>().text = LangData.Get("Text_Level") + " " + hCurrentInfo.MobLevel;
+        info.FindChild("Label2").GetComponent<UILabel>().text = " / " + hCurrentInfo.MaxLevel;
+        info.FindChild("Label3").GetComponent<UILabel>().text = LangData.Get("Text_Level") + " " + hCurrentInfo.MobLevel;
         // The preview cap is the current cap plus 2, clamped at 30. For example, 20 shows 22 and
         // 29 shows 30.
         int nAfter = Mathf.Min(hCurrentInfo.MaxLevel + 2, 30);
-        ((UILabel)info.FindChild("Label4").GetComponent<UILabel>()).text = " / " + nAfter;
+        info.FindChild("Label4").GetComponent<UILabel>().text = " / " + nAfter;
 
         Transform TipBg = DetailTop.FindChild("TipBg");
-        ((UILabel)TipBg.FindChild("Label").GetComponent<UILabel>()).text = LangData.Get("Text_Tip");
-        ((UILabel)TipBg.FindChild("Label1").GetComponent<UILabel>()).text = LangData.Get("Text_174");
+        TipBg.FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_Tip");
+        TipBg.FindChild("Label1").GetComponent<UILabel>().text = LangData.Get("Text_174");
 
         // The cost comes from the rating of the card selected in the UI manager, not from
         // hCurrentInfo.
@@ -119,27 +119,27 @@ public class UICardTranscendence : MonoBehaviour
         // is still decided by the slot check below.
         if (heroInfo.MaxLevel >= EtcData.TranscendenceMAXLevel)
         {
-            ((UILabel)transform.FindChild("TranscendenceBtn").FindChild("Label").GetComponent<UILabel>()).text = LangData.Get("Text_733");
+            transform.FindChild("TranscendenceBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_733");
         }
         else
         {
-            ((UILabel)transform.FindChild("TranscendenceBtn").FindChild("Label").GetComponent<UILabel>()).text = LangData.Get("Text_175");
+            transform.FindChild("TranscendenceBtn").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_175");
         }
         
-        ((UILabel)DetailTop.FindChild("Label2").GetComponent<UILabel>()).text = nCost.ToString();
-        ((UILabel)DetailTop.FindChild("point").FindChild("Label").GetComponent<UILabel>()).text = LangData.Get("Text_81");
-        ((UILabel)DetailTop.FindChild("notice").GetComponent<UILabel>()).text = LangData.Get("Text_835");
+        DetailTop.FindChild("Label2").GetComponent<UILabel>().text = nCost.ToString();
+        DetailTop.FindChild("point").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_81");
+        DetailTop.FindChild("notice").GetComponent<UILabel>().text = LangData.Get("Text_835");
         
         Transform main = DetailTop.FindChild("UICardItem").FindChild("main");
-        ((UITexture)main.FindChild("Image").GetComponent<UITexture>()).mainTexture = (Texture)Managers.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.Card, "Mon" + pMobInfo.Value.Icon);
-        ((UISprite)main.FindChild("Property").GetComponent<UISprite>()).spriteName = CFunc.GetUIMobPropertyTexture(hCurrentInfo.eProperty);
-        ((UILabel)main.FindChild("Level").FindChild("Label").GetComponent<UILabel>()).text = LangData.Get("Text_Level") + hCurrentInfo.MobLevel.ToString();
+        main.FindChild("Image").GetComponent<UITexture>().mainTexture = Managers.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.Card, "Mon" + pMobInfo.Value.Icon);
+        main.FindChild("Property").GetComponent<UISprite>().spriteName = CFunc.GetUIMobPropertyTexture(hCurrentInfo.eProperty);
+        main.FindChild("Level").FindChild("Label").GetComponent<UILabel>().text = LangData.Get("Text_Level") + hCurrentInfo.MobLevel.ToString();
         // Above the basic max level, the Max badge is shown and the level label is painted red.
         main.FindChild("Max").gameObject.SetActive((hCurrentInfo.MobLevel >= EtcData.MonsterBasicMAXLevel));
 
         if (hCurrentInfo.MobLevel >= EtcData.MonsterBasicMAXLevel)
         {
-            ((UILabel)main.FindChild("Level").FindChild("Label").GetComponent<UILabel>()).color = Color.red;
+            main.FindChild("Level").FindChild("Label").GetComponent<UILabel>().color = Color.red;
         }
 
         Transform stars = main.FindChild("Stars");

@@ -343,12 +343,12 @@ public class UIGuildBattle :MonoBehaviour
 
 		// Emblem layers are loaded from the bundle by name. If a texture does not load, the
 		// prefab's default image stays in place.
-		_tex = (Texture)SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkA" + SingletonMono<Managers>.I.Guild.MyGuild.MarkA ); 
+		_tex = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkA" + SingletonMono<Managers>.I.Guild.MyGuild.MarkA ); 
 
 		if( _tex )
 			_guildMark.FindChild("g1").GetComponent<UITexture>().mainTexture = _tex;
 
-		_tex = (Texture)SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkB"+ SingletonMono<Managers>.I.Guild.MyGuild.MarkB );
+		_tex = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkB"+ SingletonMono<Managers>.I.Guild.MyGuild.MarkB );
 		if( _tex )
 			_guildMark.FindChild("g2").GetComponent<UITexture>().mainTexture = _tex;
 
@@ -359,11 +359,11 @@ public class UIGuildBattle :MonoBehaviour
 		// 길드 마크
 		_guildMark = EnemyGuildScore.FindChild("Mark");
 
-		_tex = (Texture)SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkA" + SingletonMono<Managers>.I.Guild.EnemyGuild.MarkA );
+		_tex = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkA" + SingletonMono<Managers>.I.Guild.EnemyGuild.MarkA );
 		if( _tex )
 			_guildMark.FindChild("g1").GetComponent<UITexture>().mainTexture = _tex;
 
-		_tex = (Texture)SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkB" + SingletonMono<Managers>.I.Guild.EnemyGuild.MarkB );
+		_tex = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.guildimage, "MarkB" + SingletonMono<Managers>.I.Guild.EnemyGuild.MarkB );
 		if( _tex )
 			_guildMark.FindChild("g2").GetComponent<UITexture>().mainTexture = _tex;
 
@@ -373,7 +373,7 @@ public class UIGuildBattle :MonoBehaviour
 
     	MasterData.MasterInfo m;
     	m = MasterData.I.GetMasterInfo(SingletonMono<Managers>.I.UserInfo.SelectMasterIndex).Value;
-      	_tex = (Texture)SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.playerimage, m.Texture );    
+      	_tex = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.playerimage, m.Texture );    
 		
 		if(_tex)
 			myInfoBoard.transform.FindChild("Texture").GetComponent<UITexture>().mainTexture = _tex;
@@ -1261,7 +1261,7 @@ public class UIGuildBattle :MonoBehaviour
 
 		master = (MasterData.MasterInfo)MasterData.I.GetMasterInfo(selectedGuildUser.BattleInfo.MasterIndex);
 
-	    Texture _tex = (Texture)SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.playerimage, master.Texture );    
+	    Texture _tex = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture( EUtil.AssetBundleData.playerimage, master.Texture );    
 		if(_tex)
 			playerInfo.transform.FindChild("Texture").GetComponent<UITexture>().mainTexture = _tex;
 

@@ -60,7 +60,7 @@ public class UIMaxLevelPopup : MonoBehaviour
 
         Transform card = this.transform.FindChild("UICardItem").FindChild("main");
 
-        ((UITexture)card.FindChild("Image").GetComponent<UITexture>()).mainTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.monimage, "Mon" + mobInfo.Value.Icon);
+        card.FindChild("Image").GetComponent<UITexture>().mainTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.monimage, "Mon" + mobInfo.Value.Icon);
         card.FindChild("Property").GetComponent<UISprite>().spriteName = CFunc.GetUIMobPropertyTexture(mobInfo.Value.eProperty);
         card.FindChild("Level").FindChild("Label").GetComponent<UILabel>().text = "LV." + hCurrentInfo.MobLevel;
 

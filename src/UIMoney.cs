@@ -123,7 +123,7 @@ public class UIMoney : MonoBehaviour
 				
 				CFunc.GetHUDC().GoldEffectStart();
 
-                ((UILabel)CFunc.GetHUDC().GetTopHUD("goldbtn").transform.FindChild("Label").GetComponent<UILabel>()).text = CFunc.T(SingletonMono<Managers>.I.Battle.PlayGold);
+                CFunc.GetHUDC().GetTopHUD("goldbtn").transform.FindChild("Label").GetComponent<UILabel>().text = CFunc.T(SingletonMono<Managers>.I.Battle.PlayGold);
 
                 // The HUD's reference is cleared before DestroyImmediate so it does not point at a
                 // destroyed coin.
