@@ -106,7 +106,7 @@ public class UIMailNoticePopup : MonoBehaviour {
 						System.Nullable<MobData.MobInfo> mobInfo = MobData.I.GetMobInfo(gift.RewardSubIndex);
 
 						Transform tMain = card.FindChild("main");
-						((GameObject)card.transform.FindChild("main/Image").gameObject).GetComponent<UITexture>().mainTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.illustimage, "Mon" + mobInfo.Value.Icon);
+						card.transform.FindChild("main/Image").GetComponent<UITexture>().mainTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.illustimage, "Mon" + mobInfo.Value.Icon);
 						tMain.transform.FindChild("Property").GetComponent<UISprite>().spriteName = CFunc.GetUIMobPropertyTexture(mobInfo.Value.eProperty);
 						Transform tStars = tMain.FindChild("Stars");
 						// Seven star objects named "0" to "6"; the first Rating of them are shown,

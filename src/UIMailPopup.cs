@@ -135,7 +135,7 @@ public class UIMailPopup : MonoBehaviour {
 				// Value is read without a check, so a sub index with no mob entry throws here.
 				System.Nullable<MobData.MobInfo> mobInfo = MobData.I.GetMobInfo(gift.RewardSubIndex);
 				Transform tMain2 = card.FindChild("main");
-				((GameObject)card.transform.FindChild("main/Image").gameObject).GetComponent<UITexture>().mainTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.illustimage, "Mon" + mobInfo.Value.Icon);
+				card.transform.FindChild("main/Image").GetComponent<UITexture>().mainTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.illustimage, "Mon" + mobInfo.Value.Icon);
 				tMain2.transform.FindChild("Property").GetComponent<UISprite>().spriteName = CFunc.GetUIMobPropertyTexture(mobInfo.Value.eProperty);
 				Transform tStars = tMain2.FindChild("Stars");
 				// Stars "0" to "6" are toggled so the first Rating are visible.
