@@ -300,21 +300,21 @@ public class UICardLevelup : MonoBehaviour
             }
         }
 
-        UserManager.HeroInfo info2 = SingletonMono<Managers>.I.UserInfo.GetHero(nSelectCardIndex);
+        UserManager.HeroInfo selectedHero = SingletonMono<Managers>.I.UserInfo.GetHero(nSelectCardIndex);
 
-        // info2 is read here before the null check below, so that check cannot guard these lines.
-        int exLevel = info2.MobLevel;
+        // selectedHero is read here before the null check below, so that check cannot guard these lines.
+        int exLevel = selectedHero.MobLevel;
         AddExp = exExp;
         // AddExp keeps only the sacrificed cards' exp; the card's own MobExp is added after it is
         // stored so AddExp excludes it.
-        exExp += (float)info2.MobExp;
+        exExp += (float)selectedHero.MobExp;
 
-        if (info2 != null)
+        if (selectedHero != null)
         {
             // Level is recomputed from current exp plus the exp every sacrificed card would give,
             // so the preview shows where the card would land after the enchant. The cast truncates
             // any fractional exp before the lookup.
-            exLevel = TrainingLevelupData.I.GetExpLevel(info2.Rating, (int)exExp);//디비에 저장되있는값 및 게임내에 표시하고있는 카드레벨
+            exLevel = TrainingLevelupData.I.GetExpLevel(selectedHero.Rating, (int)exExp);//디비에 저장되있는값 및 게임내에 표시하고있는 카드레벨
         }
 
         float maxLevelExpNeed = 0;
@@ -322,17 +322,17 @@ public class UICardLevelup : MonoBehaviour
         float addUpPercent;
         // MaxLevelCheck is raised when the sacrificed cards would push the card to its cap;
         // isMaxLevel exposes this to other screens. It is cleared again once a result arrives.
-        if (exLevel >= info2.MaxLevel)
+        if (exLevel >= selectedHero.MaxLevel)
         {
             MaxLevelCheck = true;
-            exLevel = info2.MaxLevel;
+            exLevel = selectedHero.MaxLevel;
             nextPercent = 0;
         }
         else
         {
             MaxLevelCheck = false;
-            maxLevelExpNeed = TrainingLevelupData.I.GetLevelupRatingRequireExpInfo(info2.Rating, exLevel + 1);
-            currentLevelExpNeed = TrainingLevelupData.I.GetLevelupRatingRequireExpInfo(info2.Rating, exLevel);
+            maxLevelExpNeed = TrainingLevelupData.I.GetLevelupRatingRequireExpInfo(selectedHero.Rating, exLevel + 1);
+            currentLevelExpNeed = TrainingLevelupData.I.GetLevelupRatingRequireExpInfo(selectedHero.Rating, exLevel);
             // Same fraction as in SettCardLevelupInfo but based on the combined exp. Example:
             // thresholds 300 and 500 with 450 total exp give 0.75, so nextPercent becomes 75.
             addUpPercent = (exExp - currentLevelExpNeed) / (maxLevelExpNeed - currentLevelExpNeed);

@@ -265,8 +265,8 @@ public class UIDungeonBattleReady : MonoBehaviour
 	private void ChangeTeamSelect(int SelectPage)
 	{
 		// For example, slot 7 splits into deck 2 and team 1, which is shown as "Deck 3 Team 2".
-		int page1 = SelectPage / 3;
-		int page2 = SelectPage % 3;
+		int deckIndex = SelectPage / 3;
+		int teamIndex = SelectPage % 3;
 
 		for(int i = 0; i < 9; i++)
 		{
@@ -289,10 +289,10 @@ public class UIDungeonBattleReady : MonoBehaviour
 		}
 
 		SelectTeam.FindChild("TeamDeck").GetComponent<UILabel>().text = string.Format("{0} {1} {2} {3}", 
-		                                                                              LangData.Get("Text_Deck"), page1 + 1, 
-		                                                                              LangData.Get("Text_Team"), page2 + 1);
+		                                                                              LangData.Get("Text_Deck"), deckIndex + 1, 
+		                                                                              LangData.Get("Text_Team"), teamIndex + 1);
 
-		UserManager.teamInfo teamInfo = SingletonMono<Managers>.I.UserInfo.GetTeamInfo(page1, page2);
+		UserManager.teamInfo teamInfo = SingletonMono<Managers>.I.UserInfo.GetTeamInfo(deckIndex, teamIndex);
 		Transform Class = TeamBtn.transform.FindChild("Class");
 		if (teamInfo.IsAllEmpty())
 		{
@@ -307,7 +307,7 @@ public class UIDungeonBattleReady : MonoBehaviour
 			float Speed = 0.0f;
 			float Force = 0.0f;
 			float Sum = 0.0f;
-			SingletonMono<Managers>.I.UserInfo.GetAttributeTeamValue(page1, page2, out Strong, out Smart, out Speed, out Force, out Sum);
+			SingletonMono<Managers>.I.UserInfo.GetAttributeTeamValue(deckIndex, teamIndex, out Strong, out Smart, out Speed, out Force, out Sum);
 
 			string sRankTexture = CFunc.GetRank(Strong, Smart, Speed, Force, Sum);
 			Class.FindChild("Class").GetComponent<UISprite>().spriteName = sRankTexture;
@@ -458,8 +458,8 @@ public class UIDungeonBattleReady : MonoBehaviour
 
 			int cap = 0;
 			if (SingletonMono<Managers>.I.UserInfo.isCapture) cap = 1;
-			int item2 = 0;
-			if (isMasterSkill) item2 = 1;
+			int masterSkill = 0;
+			if (isMasterSkill) masterSkill = 1;
 
 			AnalyticsManager.AM_MapVisited(EUtil.MapAnalyticsVisit.Exploration);
 
@@ -467,7 +467,7 @@ public class UIDungeonBattleReady : MonoBehaviour
 				// again only by AllDelete.
 				if (!bOneClick) {
 					bOneClick = true;
-					SingletonMono<Managers>.I.Web.SendStartcontent (0, EUtil.DungeonType.Common, 0, 0, 0, cap, item2);
+					SingletonMono<Managers>.I.Web.SendStartcontent (0, EUtil.DungeonType.Common, 0, 0, 0, cap, masterSkill);
 				}
 		}
 		else if (UIButton.current.name.Equals("item0"))

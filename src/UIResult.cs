@@ -289,11 +289,11 @@ public class UIResult : MonoBehaviour
 					RewardItem.FindChild("Open").gameObject.SetActive(true);
 					RewardItem.FindChild("Close").gameObject.SetActive(false);
 
-					UILabel name1;
+					UILabel nameLabel;
 					UITexture texture;
 					Transform card;
 
-					name1 = RewardItem.FindChild("Open").FindChild("Label").GetComponent<UILabel>();
+					nameLabel = RewardItem.FindChild("Open").FindChild("Label").GetComponent<UILabel>();
 					texture = RewardItem.FindChild("Open").FindChild("Texture").GetComponent<UITexture>();
 					card = RewardItem.FindChild("Open").FindChild("Card");
 
@@ -334,7 +334,7 @@ public class UIResult : MonoBehaviour
 								string k = string.Format("Image/RewardIcon/{0}", (int)rewardItem[i].rType);
 								Texture t = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.rewardiconimage, ((int)rewardItem[i].rType).ToString());
 								texture.mainTexture = t;
-								name1.text = string.Format("+{0}", rewardItem[i].Value);
+								nameLabel.text = string.Format("+{0}", rewardItem[i].Value);
 							}
 							break;
 						case EUtil.RewardType.Card:
@@ -364,7 +364,7 @@ public class UIResult : MonoBehaviour
 										star.FindChild(j.ToString()).gameObject.SetActive(false);
 								}
 
-								name1.text = LangData.Get(tMobInfo.Value.Name);
+								nameLabel.text = LangData.Get(tMobInfo.Value.Name);
 							}
 							break;
 						case EUtil.RewardType.CardPiece:
@@ -377,7 +377,7 @@ public class UIResult : MonoBehaviour
 								Texture t = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.pieceimage, "Piece_" + Index);
 								texture.mainTexture = t;
 								TrainingProductionData.TrainingProductionInfo tI = TrainingProductionData.I.GetTrainingProductionInfo(Index).Value;
-								name1.text = LangData.Get(tI.szPieceName);
+								nameLabel.text = LangData.Get(tI.szPieceName);
 							}
 							break;
 						default:
@@ -614,8 +614,8 @@ public class UIResult : MonoBehaviour
 				_NowGetHero.Add(SingletonMono<Managers>.I.Mob.NowBattleDropHero[i]);
 				GameObject _itemInfo = Instantiate(Resources.Load("UI/UIResultCardEffect")) as GameObject;
 				_itemInfo.transform.localPosition = new Vector3(0, 0, -2);
-				Texture t0 = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.monimage, "Mon" + _mob.Value.Icon);
-				_itemInfo.transform.FindChild("info").FindChild("img").GetComponent<UITexture>().mainTexture = t0;
+				Texture effectTexture = SingletonMono<Managers>.I.ResLoad.ResourceLoadAssetBundleTexture(EUtil.AssetBundleData.monimage, "Mon" + _mob.Value.Icon);
+				_itemInfo.transform.FindChild("info").FindChild("img").GetComponent<UITexture>().mainTexture = effectTexture;
 				_itemInfo.transform.FindChild("info").FindChild("img").gameObject.name = _mob.Value.Index.ToString();
 				_itemInfo.transform.FindChild("info").FindChild("p").GetComponent<UISprite>().spriteName = CFunc.GetUIMobPropertyTexture(_mob.Value.eProperty);
 				_itemInfo.transform.FindChild("info").FindChild("name").GetComponent<UILabel>().text = LangData.Get("Text_Level") + "1 " + LangData.Get(_mob.Value.Name);

@@ -821,12 +821,12 @@ public partial class WebManager : MonoBehaviour
                 }
                 break;
             case AdsManager.AdsZoneType.DailyDungeon:
-                SocketJSONObject info2 = e.data.GetField("Info");
-                if (info2 != null)
+                SocketJSONObject dailyInfo = e.data.GetField("Info");
+                if (dailyInfo != null)
                 {
-                    Managers.I.UserInfo.DailyMaxJoinCount = int.Parse(info2.GetField("DailyDungeonMaxJoinCount").ToString());
-                    Managers.I.UserInfo.DailyJoinCount = int.Parse(info2.GetField("DailyDungeonJoinCount").ToString());
-                    Managers.I.UserInfo.DailyDungeonVideoCount = int.Parse(info2.GetField("VideoCount").ToString());
+                    Managers.I.UserInfo.DailyMaxJoinCount = int.Parse(dailyInfo.GetField("DailyDungeonMaxJoinCount").ToString());
+                    Managers.I.UserInfo.DailyJoinCount = int.Parse(dailyInfo.GetField("DailyDungeonJoinCount").ToString());
+                    Managers.I.UserInfo.DailyDungeonVideoCount = int.Parse(dailyInfo.GetField("VideoCount").ToString());
                 }
                 if (UIDailyDungeonBattleReady.GetActive())
                 {
