@@ -518,8 +518,8 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				}
 				else
 				{
-					EUtil.Offense off2 = EUtil.Offense.None;
-					SingletonMono<Managers>.I.Order.AddOrder(this.orderAttacker, eMobState, off2, 0.0f);
+					EUtil.Offense noOffense = EUtil.Offense.None;
+					SingletonMono<Managers>.I.Order.AddOrder(this.orderAttacker, eMobState, noOffense, 0.0f);
 				}
 				if (this.MainBattleType == EUtil.BattleType.Pvp && !isHero)
 				{
@@ -617,63 +617,63 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				{
 					isEnemy = cmd.addBuffTargetEnemy;
 				}
-				Body slotBody = SingletonMono<Managers>.I.Mob.GetSlotBody(cmd.addBuffTargetSlotList[i], isEnemy);
-				b.AddBuffTargetList.Add(slotBody);
+				Body addBuffTargetBody = SingletonMono<Managers>.I.Mob.GetSlotBody(cmd.addBuffTargetSlotList[i], isEnemy);
+				b.AddBuffTargetList.Add(addBuffTargetBody);
 			}
 			for (int j = 0; j < cmd.targetSlotList.Count; j++)
 			{
 				ActionTarget actionTarget = cmd.targetSlotList[j];
-				bool isEnemy2 = false;
+				bool isTargetHeroSide = false;
 				if (b.Hero)
 				{
-					isEnemy2 = !cmd.targetEnemy;
+					isTargetHeroSide = !cmd.targetEnemy;
 				}
 				else
 				{
-					isEnemy2 = cmd.targetEnemy;
+					isTargetHeroSide = cmd.targetEnemy;
 				}
-				Body slotBody2 = SingletonMono<Managers>.I.Mob.GetSlotBody(actionTarget.targetSlot, isEnemy2);
-				b.TargetList.Add(slotBody2);
-				if (slotBody2 != null && !slotBody2.IsDie)
+				Body targetBody = SingletonMono<Managers>.I.Mob.GetSlotBody(actionTarget.targetSlot, isTargetHeroSide);
+				b.TargetList.Add(targetBody);
+				if (targetBody != null && !targetBody.IsDie)
 				{
-					slotBody2.Cal.SetActionCommandDamage(b, actionTarget.Damage, actionTarget.Cri, actionTarget.Miss);
+					targetBody.Cal.SetActionCommandDamage(b, actionTarget.Damage, actionTarget.Cri, actionTarget.Miss);
 				}
 			}
-			EUtil.Offense off2 = CFunc.GetOffenseType(attackType, state);
-			SingletonMono<Managers>.I.Order.AddOrder(b, state, off2, 0.0f);
+			EUtil.Offense attackOffense = CFunc.GetOffenseType(attackType, state);
+			SingletonMono<Managers>.I.Order.AddOrder(b, state, attackOffense, 0.0f);
 		}
 		else
 		{
-			EUtil.Offense off3 = EUtil.Offense.None;
-			SingletonMono<Managers>.I.Order.AddOrder(b, state, off3, 0.0f);
+			EUtil.Offense noOffense = EUtil.Offense.None;
+			SingletonMono<Managers>.I.Order.AddOrder(b, state, noOffense, 0.0f);
 		}
 	}
 	public void EnemyPvpAITurnProcess()
 	{
-		int num = this._CountEnemyTurn + this._CountMyTurn + 1;
-		if (num > 4)
+		int turnNumber = this._CountEnemyTurn + this._CountMyTurn + 1;
+		if (turnNumber > 4)
 		{
 			return;
 		}
 		System.Collections.Generic.List<Body> nowBattleEnemyList = SingletonMono<Managers>.I.Mob.NowBattleEnemyList;
-		int num2 = 0;
+		int orderedEnemyCount = 0;
 		for (int i = 0; i < nowBattleEnemyList.Count; i++)
 		{
-			Body body = nowBattleEnemyList[i];
-			if (body && this.IsNoDie(body) && body.MyOneOrder)
+			Body enemy = nowBattleEnemyList[i];
+			if (enemy && this.IsNoDie(enemy) && enemy.MyOneOrder)
 			{
-				num2++;
+				orderedEnemyCount++;
 			}
 		}
-		if (num2 >= num)
+		if (orderedEnemyCount >= turnNumber)
 		{
 			for (int j = 0; j < nowBattleEnemyList.Count; j++)
 			{
-				Body body2 = nowBattleEnemyList[j];
-				if (body2 && this.IsNoDie(body2) && !body2.MyOneOrder)
+				Body enemy = nowBattleEnemyList[j];
+				if (enemy && this.IsNoDie(enemy) && !enemy.MyOneOrder)
 				{
-					body2.MyOneOrder = true;
-					body2.MyTurn = true;
+					enemy.MyOneOrder = true;
+					enemy.MyTurn = true;
 				}
 			}
 		}
@@ -825,52 +825,52 @@ public class BattleManager : UnityEngine.MonoBehaviour
 	private Body MaxHpTargetIndex(Body attacker, System.Collections.Generic.List<Body> LtargetList)
 	{
 		Body result = null;
-		float num = -10000f;
+		float maxHp = -10000f;
 		for (int i = 0; i < LtargetList.Count; i++)
 		{
-			Body body = LtargetList[i];
-			if (body && !body.IsDie && !body.IsBeforeDie && SingletonMono<Managers>.I.Mob.IsNoBeTargetList(attacker.TargetList, body) && body.Stat.BeforeHP > num)
+			Body target = LtargetList[i];
+			if (target && !target.IsDie && !target.IsBeforeDie && SingletonMono<Managers>.I.Mob.IsNoBeTargetList(attacker.TargetList, target) && target.Stat.BeforeHP > maxHp)
 			{
-				num = body.Stat.BeforeHP;
-				result = body;
+				maxHp = target.Stat.BeforeHP;
+				result = target;
 			}
 		}
 		return result;
 	}
 	public Body MinHpTargetBody(Body attacker, System.Collections.Generic.List<Body> LtargetList, bool isFindAddBuffTarget)
 	{
-		int num = 0;
+		int validTargetCount = 0;
 		Body result = null;
-		float num2 = 0f;
-		System.Collections.Generic.List<Body> list;
+		float minHpRatio = 0f;
+		System.Collections.Generic.List<Body> currentTargetList;
 		if (isFindAddBuffTarget)
 		{
-			list = attacker.AddBuffTargetList;
+			currentTargetList = attacker.AddBuffTargetList;
 		}
 		else
 		{
-			list = attacker.TargetList;
+			currentTargetList = attacker.TargetList;
 		}
 		for (int i = 0; i < LtargetList.Count; i++)
 		{
-			Body body = LtargetList[i];
-			if (body && !body.IsDie && !body.IsBeforeDie && SingletonMono<Managers>.I.Mob.IsNoBeTargetList(list, body))
+			Body target = LtargetList[i];
+			if (target && !target.IsDie && !target.IsBeforeDie && SingletonMono<Managers>.I.Mob.IsNoBeTargetList(currentTargetList, target))
 			{
-				if (num == 0)
+				if (validTargetCount == 0)
 				{
-					num2 = body.Stat.HP / body.Stat.MaxHP;
-					result = body;
+					minHpRatio = target.Stat.HP / target.Stat.MaxHP;
+					result = target;
 				}
 				else
 				{
-					float num3 = body.Stat.HP / body.Stat.MaxHP;
-					if (num3 < num2)
+					float hpRatio = target.Stat.HP / target.Stat.MaxHP;
+					if (hpRatio < minHpRatio)
 					{
-						num2 = num3;
-						result = body;
+						minHpRatio = hpRatio;
+						result = target;
 					}
 				}
-				num++;
+				validTargetCount++;
 			}
 		}
 		return result;
@@ -905,23 +905,23 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			CFunc.GetHUDC().BattleUIVisible(false);
 			SingletonMono<Managers>.I.Sound.BgmSoundPlay(CM_SOUND.BGM_WIN);
 			CFunc.isCameraAni = true;
-			UnityEngine.GameObject gameObject = UnityEngine.Camera.main.gameObject;
-			string text = "ani_camera_end_point";
-			foreach (UnityEngine.AnimationState animationState in gameObject.GetComponent<UnityEngine.Animation>())
+			UnityEngine.GameObject cameraObject = UnityEngine.Camera.main.gameObject;
+			string endClipName = "ani_camera_end_point";
+			foreach (UnityEngine.AnimationState animationState in cameraObject.GetComponent<UnityEngine.Animation>())
 			{
-				if (text.Equals(animationState.clip.name))
+				if (endClipName.Equals(animationState.clip.name))
 				{
-					gameObject.GetComponent<UnityEngine.Animation>().clip = animationState.clip;
+					cameraObject.GetComponent<UnityEngine.Animation>().clip = animationState.clip;
 					break;
 				}
 			}
-			gameObject.GetComponent<UnityEngine.Animation>().Play();
+			cameraObject.GetComponent<UnityEngine.Animation>().Play();
 			for (int i = 0; i < SingletonMono<Managers>.I.Mob.HeroList.Count; i++)
 			{
-				Body body = SingletonMono<Managers>.I.Mob.HeroList[i];
-				if (body)
+				Body hero = SingletonMono<Managers>.I.Mob.HeroList[i];
+				if (hero)
 				{
-					body.AnimCtrl.PlayOrder(EUtil.EOrderType.Win);
+					hero.AnimCtrl.PlayOrder(EUtil.EOrderType.Win);
 				}
 			}
 			SingletonMono<Managers>.I.Mob.MyPlayer.SetAni("Win");
@@ -949,15 +949,15 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				SingletonMono<Managers>.I.Battle.CurrnetRound++;
 				for (int j = 0; j < SingletonMono<Managers>.I.Mob.HeroList.Count; j++)
 				{
-					Body body2 = SingletonMono<Managers>.I.Mob.HeroList[j];
-					if (body2)
+					Body hero = SingletonMono<Managers>.I.Mob.HeroList[j];
+					if (hero)
 					{
-						UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effect/return2")) as UnityEngine.GameObject;
-						gameObject2.name = "return2";
-						gameObject2.transform.position = CFunc.GetBodyDummy(body2.GetComponent<Body>(), 0).position;
-						UnityEngine.Transform transform = CFunc.GetPNode().FindChild(body2.gameObject.name);
-						transform.GetComponent<Body>().Delete();
-						UnityEngine.Object.DestroyImmediate(transform.gameObject);
+						UnityEngine.GameObject returnEffect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Effect/return2")) as UnityEngine.GameObject;
+						returnEffect.name = "return2";
+						returnEffect.transform.position = CFunc.GetBodyDummy(hero.GetComponent<Body>(), 0).position;
+						UnityEngine.Transform heroNode = CFunc.GetPNode().FindChild(hero.gameObject.name);
+						heroNode.GetComponent<Body>().Delete();
+						UnityEngine.Object.DestroyImmediate(heroNode.gameObject);
 					}
 				}
 				this._TournamentWinHero++;
@@ -982,10 +982,10 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				SingletonMono<Managers>.I.Mob.ReSettingHeroBattle(false);
 				for (int k = 0; k < SingletonMono<Managers>.I.Mob.HeroList.Count; k++)
 				{
-					Body body3 = SingletonMono<Managers>.I.Mob.HeroList[k];
-					if (body3)
+					Body hero = SingletonMono<Managers>.I.Mob.HeroList[k];
+					if (hero)
 					{
-						body3.MySpTrigger = null;
+						hero.MySpTrigger = null;
 					}
 				}
 				SingletonMono<Managers>.I.Stage.ZoneClearSetting();
@@ -1002,14 +1002,14 @@ public class BattleManager : UnityEngine.MonoBehaviour
 		}
 		if (nAttacker.SkillMode == EUtil.SkillModeType.None)
 		{
-			int num = nAttacker.AnimCtrl.AttackEventCnt * nAttacker.Stat.MyData.AttackCnt;
+			int attackHitCount = nAttacker.AnimCtrl.AttackEventCnt * nAttacker.Stat.MyData.AttackCnt;
 			SkillData.SkillInfo attackData = nAttacker.Stat.AttackData;
 			if (attackData.attackType != EUtil.AttackType.BuffAttack)
 			{
 				SkillData.SkillInfo attackData2 = nAttacker.Stat.AttackData;
 				if (attackData2.attackType != EUtil.AttackType.DeBuffAttack)
 				{
-					for (int i = 0; i < num; i++)
+					for (int i = 0; i < attackHitCount; i++)
 					{
 						nBEnemy.Cal.SetDamage(nAttacker, nAttacker.SkillMode, true);
 					}
@@ -1018,18 +1018,18 @@ public class BattleManager : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			int num2 = 0;
+			int skillHitCount = 0;
 			EUtil.SkillModeType playSkillAniType = CFunc.GetPlaySkillAniType(nAttacker);
 			if (playSkillAniType != EUtil.SkillModeType.Skill00)
 			{
 				if (playSkillAniType == EUtil.SkillModeType.Skill01)
 				{
-					num2 = nAttacker.AnimCtrl.Skill1EventCnt * nAttacker.Stat.MyData.Skill1Cnt;
+					skillHitCount = nAttacker.AnimCtrl.Skill1EventCnt * nAttacker.Stat.MyData.Skill1Cnt;
 				}
 			}
 			else
 			{
-				num2 = nAttacker.AnimCtrl.Skill0EventCnt * nAttacker.Stat.MyData.Skill0Cnt;
+				skillHitCount = nAttacker.AnimCtrl.Skill0EventCnt * nAttacker.Stat.MyData.Skill0Cnt;
 			}
 			if (nAttacker.SkillMode == EUtil.SkillModeType.Skill00)
 			{
@@ -1039,7 +1039,7 @@ public class BattleManager : UnityEngine.MonoBehaviour
 					SkillData.SkillInfo skillData2 = nAttacker.Stat.SkillData0;
 					if (skillData2.attackType != EUtil.AttackType.DeBuffAttack)
 					{
-						for (int j = 0; j < num2; j++)
+						for (int j = 0; j < skillHitCount; j++)
 						{
 							nBEnemy.Cal.SetDamage(nAttacker, nAttacker.SkillMode, true);
 						}
@@ -1053,7 +1053,7 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				{
 					if (nAttacker.Stat.SkillData1.attackType != EUtil.AttackType.DeBuffAttack)
 					{
-						for (int k = 0; k < num2; k++)
+						for (int k = 0; k < skillHitCount; k++)
 						{
 							nBEnemy.Cal.SetDamage(nAttacker, nAttacker.SkillMode, true);
 						}
@@ -1064,8 +1064,8 @@ public class BattleManager : UnityEngine.MonoBehaviour
 	}
 	public void AddButtonOrderHero(int nIndex, EUtil.SkillModeType nSkillMode, EUtil.EMobState state)
 	{
-		ButtonOrderHero item = new ButtonOrderHero(nIndex, nSkillMode, state);
-		this.ButtonOrderHeroIndex.Add(item);
+		ButtonOrderHero buttonOrderHero = new ButtonOrderHero(nIndex, nSkillMode, state);
+		this.ButtonOrderHeroIndex.Add(buttonOrderHero);
 	}
 	private bool IsAttackerOneOrderTurn(Body Attacker)
 	{
@@ -1224,33 +1224,33 @@ public class BattleManager : UnityEngine.MonoBehaviour
 	private bool SetTargetList(Body attacker, EUtil.SkillModeType eSkillModeType, bool isFindAddBuffTarget = false)
 	{
 		bool result = false;
-		int num = 0;
+		int targetCount = 0;
 		if (isFindAddBuffTarget)
 		{
-			num = this.GetAddBuffTargetCnt(attacker, eSkillModeType);
+			targetCount = this.GetAddBuffTargetCnt(attacker, eSkillModeType);
 		}
 		else
 		{
-			num = this.GetTargetCnt(attacker, eSkillModeType);
+			targetCount = this.GetTargetCnt(attacker, eSkillModeType);
 		}
-		System.Collections.Generic.List<Body> list = new System.Collections.Generic.List<Body>();
-		System.Collections.Generic.List<Body> list2 = new System.Collections.Generic.List<Body>();
+		System.Collections.Generic.List<Body> opponentList = new System.Collections.Generic.List<Body>();
+		System.Collections.Generic.List<Body> allyList = new System.Collections.Generic.List<Body>();
 		if (attacker.Hero)
 		{
 			for (int i = 0; i < SingletonMono<Managers>.I.Mob.HeroList.Count; i++)
 			{
-				Body body = SingletonMono<Managers>.I.Mob.HeroList[i];
-				if (body != null && !body.IsDie && !body.IsBeforeDie)
+				Body ally = SingletonMono<Managers>.I.Mob.HeroList[i];
+				if (ally != null && !ally.IsDie && !ally.IsBeforeDie)
 				{
-					list2.Add(body);
+					allyList.Add(ally);
 				}
 			}
 			for (int j = 0; j < SingletonMono<Managers>.I.Mob.NowBattleEnemyList.Count; j++)
 			{
-				Body body2 = SingletonMono<Managers>.I.Mob.NowBattleEnemyList[j];
-				if (body2 != null && !body2.IsDie && !body2.IsBeforeDie)
+				Body opponent = SingletonMono<Managers>.I.Mob.NowBattleEnemyList[j];
+				if (opponent != null && !opponent.IsDie && !opponent.IsBeforeDie)
 				{
-					list.Add(body2);
+					opponentList.Add(opponent);
 				}
 			}
 		}
@@ -1258,18 +1258,18 @@ public class BattleManager : UnityEngine.MonoBehaviour
 		{
 			for (int k = 0; k < SingletonMono<Managers>.I.Mob.NowBattleEnemyList.Count; k++)
 			{
-				Body body3 = SingletonMono<Managers>.I.Mob.NowBattleEnemyList[k];
-				if (body3 != null && !body3.IsDie && !body3.IsBeforeDie)
+				Body ally = SingletonMono<Managers>.I.Mob.NowBattleEnemyList[k];
+				if (ally != null && !ally.IsDie && !ally.IsBeforeDie)
 				{
-					list2.Add(body3);
+					allyList.Add(ally);
 				}
 			}
 			for (int l = 0; l < SingletonMono<Managers>.I.Mob.HeroList.Count; l++)
 			{
-				Body body4 = SingletonMono<Managers>.I.Mob.HeroList[l];
-				if (body4 != null && !body4.IsDie && !body4.IsBeforeDie)
+				Body opponent = SingletonMono<Managers>.I.Mob.HeroList[l];
+				if (opponent != null && !opponent.IsDie && !opponent.IsBeforeDie)
 				{
-					list.Add(body4);
+					opponentList.Add(opponent);
 				}
 			}
 		}
@@ -1297,36 +1297,36 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			break;
 		case EUtil.TargetType.FriendRandom:
 			result = false;
-			this.SetTargetFindRandom(attacker, list2, num, false, eSkillModeType, isFindAddBuffTarget, false);
+			this.SetTargetFindRandom(attacker, allyList, targetCount, false, eSkillModeType, isFindAddBuffTarget, false);
 			break;
 		case EUtil.TargetType.EnemyTarget:
 			result = true;
-			this.SetTargetFindRandom(attacker, list, num, true, eSkillModeType, isFindAddBuffTarget, false);
+			this.SetTargetFindRandom(attacker, opponentList, targetCount, true, eSkillModeType, isFindAddBuffTarget, false);
 			break;
 		case EUtil.TargetType.EnemyRandom:
 			result = true;
-			this.SetTargetFindRandom(attacker, list, num, true, eSkillModeType, isFindAddBuffTarget, false);
+			this.SetTargetFindRandom(attacker, opponentList, targetCount, true, eSkillModeType, isFindAddBuffTarget, false);
 			break;
 		case EUtil.TargetType.MinHpInFriend:
 		{
 			result = false;
-			Body body5 = this.MinHpTargetBody(attacker, list2, isFindAddBuffTarget);
-			if (body5)
+			Body minHpAlly = this.MinHpTargetBody(attacker, allyList, isFindAddBuffTarget);
+			if (minHpAlly)
 			{
 				if (isFindAddBuffTarget)
 				{
-					attacker.AddBuffTargetList.Add(body5);
+					attacker.AddBuffTargetList.Add(minHpAlly);
 				}
 				else
 				{
-					attacker.TargetList.Add(body5);
+					attacker.TargetList.Add(minHpAlly);
 				}
 			}
 			break;
 		}
 		case EUtil.TargetType.NotIncludeMeInFriend:
 			result = false;
-			if (list2.Count == 1)
+			if (allyList.Count == 1)
 			{
 				if (isFindAddBuffTarget)
 				{
@@ -1339,42 +1339,42 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				list2.Remove(attacker);
-				this.SetTargetFindRandom(attacker, list2, num, false, eSkillModeType, isFindAddBuffTarget, false);
+				allyList.Remove(attacker);
+				this.SetTargetFindRandom(attacker, allyList, targetCount, false, eSkillModeType, isFindAddBuffTarget, false);
 			}
 			break;
 		case EUtil.TargetType.TargetNearEnemy:
 			result = true;
-			if (num > 1)
+			if (targetCount > 1)
 			{
 				UnityEngine.Debug.Log("TargetNearEnemy TargetCnt > 1!!");
 			}
-			this.SetTargetFindRandom(attacker, list, num, true, eSkillModeType, isFindAddBuffTarget, false);
-			this.SetTargetFindNear(attacker, list, isFindAddBuffTarget);
+			this.SetTargetFindRandom(attacker, opponentList, targetCount, true, eSkillModeType, isFindAddBuffTarget, false);
+			this.SetTargetFindNear(attacker, opponentList, isFindAddBuffTarget);
 			break;
 		}
-		list.Clear();
-		list = null;
-		list2.Clear();
-		list2 = null;
+		opponentList.Clear();
+		opponentList = null;
+		allyList.Clear();
+		allyList = null;
 		return result;
 	}
 	public void SetTargetFindRandom(Body attacker, System.Collections.Generic.List<Body> findList, int nFindCount, bool isFindEnemy, EUtil.SkillModeType eSkillModeType, bool isFindBuffTarget = false, bool isDummyTest = false)
 	{
-		System.Collections.Generic.List<Body> list;
+		System.Collections.Generic.List<Body> targetList;
 		if (isFindBuffTarget)
 		{
-			list = attacker.AddBuffTargetList;
+			targetList = attacker.AddBuffTargetList;
 		}
 		else
 		{
-			list = attacker.TargetList;
+			targetList = attacker.TargetList;
 		}
 		if (nFindCount >= findList.Count)
 		{
 			for (int i = 0; i < findList.Count; i++)
 			{
-				list.Add(findList[i]);
+				targetList.Add(findList[i]);
 			}
 		}
 		else if (isFindEnemy)
@@ -1383,13 +1383,13 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			{
 				for (int j = 0; j < findList.Count; j++)
 				{
-					if (SingletonMono<Managers>.I.Mob.IsNoBeTargetList(list, findList[j]))
+					if (SingletonMono<Managers>.I.Mob.IsNoBeTargetList(targetList, findList[j]))
 					{
 						float addValueBuff = SingletonMono<Managers>.I.Mob.GetAddValueBuff(findList[j], EUtil.BuffEffect.Aggro, 0);
-						int num = UnityEngine.Random.Range(0, 100);
-						if ((float)num < addValueBuff)
+						int aggroRoll = UnityEngine.Random.Range(0, 100);
+						if ((float)aggroRoll < addValueBuff)
 						{
-							list.Add(findList[j]);
+							targetList.Add(findList[j]);
 							nFindCount--;
 							if (nFindCount == 0)
 							{
@@ -1412,7 +1412,7 @@ public class BattleManager : UnityEngine.MonoBehaviour
 							{
 								if (findList[k].eSlotNum == SingletonMono<Managers>.I.Mob.SelectEnemyMob)
 								{
-									list.Add(findList[k]);
+									targetList.Add(findList[k]);
 									nFindCount--;
 									break;
 								}
@@ -1424,27 +1424,27 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				{
 					return;
 				}
-				System.Collections.Generic.List<Body> list2 = new System.Collections.Generic.List<Body>();
-				System.Collections.Generic.List<Body> list3 = new System.Collections.Generic.List<Body>();
+				System.Collections.Generic.List<Body> candidateList = new System.Collections.Generic.List<Body>();
+				System.Collections.Generic.List<Body> damageImmuneList = new System.Collections.Generic.List<Body>();
 				for (int l = 0; l < findList.Count; l++)
 				{
-					if (SingletonMono<Managers>.I.Mob.IsNoBeTargetList(list, findList[l]))
+					if (SingletonMono<Managers>.I.Mob.IsNoBeTargetList(targetList, findList[l]))
 					{
 						if (SingletonMono<Managers>.I.Mob.BuffDisableDamage(findList[l], attacker, eSkillModeType))
 						{
-							list3.Add(findList[l]);
+							damageImmuneList.Add(findList[l]);
 						}
 						else
 						{
-							list2.Add(findList[l]);
+							candidateList.Add(findList[l]);
 						}
 					}
 				}
-				if (list2.Count <= nFindCount)
+				if (candidateList.Count <= nFindCount)
 				{
-					for (int m = 0; m < list2.Count; m++)
+					for (int m = 0; m < candidateList.Count; m++)
 					{
-						list.Add(list2[m]);
+						targetList.Add(candidateList[m]);
 						nFindCount--;
 						if (nFindCount == 0)
 						{
@@ -1456,44 +1456,44 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				{
 					for (; nFindCount > 0; nFindCount--)
 					{
-						int index = list2.Count;
-						int index2 = UnityEngine.Random.Range(0, index);
-						list.Add(list2[index2]);
-						list2.Remove(list2[index2]);
+						int candidateCount = candidateList.Count;
+						int pickIndex = UnityEngine.Random.Range(0, candidateCount);
+						targetList.Add(candidateList[pickIndex]);
+						candidateList.Remove(candidateList[pickIndex]);
 					}
 				}
 				else if (isDummyTest)
 				{
 					for (; nFindCount > 0; nFindCount--)
 					{
-						int index3 = list2.Count;
-						int index4 = UnityEngine.Random.Range(0, index3);
-						list.Add(list2[index4]);
-						list2.Remove(list2[index4]);
+						int candidateCount = candidateList.Count;
+						int pickIndex = UnityEngine.Random.Range(0, candidateCount);
+						targetList.Add(candidateList[pickIndex]);
+						candidateList.Remove(candidateList[pickIndex]);
 					}
 				}
 				else
 				{
 					while (nFindCount > 0)
 					{
-						int num2 = 0;
-						for (int n = 0; n < list2.Count; n++)
+						int weightTotal = 0;
+						for (int n = 0; n < candidateList.Count; n++)
 						{
-							int eSlotNum = (int)list2[n].eSlotNum;
+							int eSlotNum = (int)candidateList[n].eSlotNum;
 							int positionAdvantage = BattlePosAdvantageData.I.GetPosAdvantageBeAttacted(eSlotNum - 1);
-							num2 += positionAdvantage;
+							weightTotal += positionAdvantage;
 						}
-						int num3 = UnityEngine.Random.Range(0, num2);
-						int num4 = 0;
-						for (int num5 = list2.Count - 1; num5 >= 0; num5--)
+						int weightRoll = UnityEngine.Random.Range(0, weightTotal);
+						int accumulatedWeight = 0;
+						for (int candidateIndex = candidateList.Count - 1; candidateIndex >= 0; candidateIndex--)
 						{
-							int eSlotNum2 = (int)list2[num5].eSlotNum;
-							int positionAdvantage2 = BattlePosAdvantageData.I.GetPosAdvantageBeAttacted(eSlotNum2 - 1);
-							num4 += positionAdvantage2;
-							if (num3 < num4)
+							int candidateSlotNum = (int)candidateList[candidateIndex].eSlotNum;
+							int candidateWeight = BattlePosAdvantageData.I.GetPosAdvantageBeAttacted(candidateSlotNum - 1);
+							accumulatedWeight += candidateWeight;
+							if (weightRoll < accumulatedWeight)
 							{
-								list.Add(list2[num5]);
-								list2.Remove(list2[num5]);
+								targetList.Add(candidateList[candidateIndex]);
+								candidateList.Remove(candidateList[candidateIndex]);
 								nFindCount--;
 								break;
 							}
@@ -1502,12 +1502,12 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				}
 				if (nFindCount > 0)
 				{
-					for (int num6 = 0; num6 < list3.Count; num6++)
+					for (int immuneIndex = 0; immuneIndex < damageImmuneList.Count; immuneIndex++)
 					{
-						if (list3[num6] != null && !list3[num6].IsBeforeDie)
+						if (damageImmuneList[immuneIndex] != null && !damageImmuneList[immuneIndex].IsBeforeDie)
 						{
-							UnityEngine.Debug.Log(list3[num6].eSlotNum.ToString());
-							list.Add(list3[num6]);
+							UnityEngine.Debug.Log(damageImmuneList[immuneIndex].eSlotNum.ToString());
+							targetList.Add(damageImmuneList[immuneIndex]);
 							nFindCount--;
 							if (nFindCount == 0)
 							{
@@ -1516,10 +1516,10 @@ public class BattleManager : UnityEngine.MonoBehaviour
 						}
 					}
 				}
-				list2.Clear();
-				list2 = null;
-				list3.Clear();
-				list3 = null;
+				candidateList.Clear();
+				candidateList = null;
+				damageImmuneList.Clear();
+				damageImmuneList = null;
 			}
 		}
 		else
@@ -1529,22 +1529,22 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				SkillData.SkillInfo skillInfo = (eSkillModeType != EUtil.SkillModeType.Skill00) ? attacker.Stat.SkillData1 : attacker.Stat.SkillData0;
 				if (skillInfo.attackType == EUtil.AttackType.BuffAttack)
 				{
-					for (int num7 = 0; num7 < 2; num7++)
+					for (int buffSlot = 0; buffSlot < 2; buffSlot++)
 					{
-						int num8 = (num7 == 0) ? skillInfo.AttackBuffIndex1 : skillInfo.AttackBuffIndex2;
-						if (num8 != -1)
+						int attackBuffIndex = (buffSlot == 0) ? skillInfo.AttackBuffIndex1 : skillInfo.AttackBuffIndex2;
+						if (attackBuffIndex != -1)
 						{
-							BuffData.BuffInfo? buffInfo = BuffData.I.GetBuffInfo(num8);
+							BuffData.BuffInfo? buffInfo = BuffData.I.GetBuffInfo(attackBuffIndex);
 							if (buffInfo != null)
 							{
 								if (buffInfo.Value.BuffEffect == EUtil.BuffEffect.Heal)
 								{
 									findList.Sort((Body b1, Body b2) => b1.Stat.NowHpPercent.CompareTo(b2.Stat.NowHpPercent));
-									for (int num9 = 0; num9 < findList.Count; num9++)
+									for (int hpOrderIndex = 0; hpOrderIndex < findList.Count; hpOrderIndex++)
 									{
-										if (!findList[num9].Stat.IsFullHp())
+										if (!findList[hpOrderIndex].Stat.IsFullHp())
 										{
-											list.Add(findList[num9]);
+											targetList.Add(findList[hpOrderIndex]);
 											nFindCount--;
 											if (nFindCount == 0)
 											{
@@ -1560,10 +1560,10 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			}
 			while (nFindCount > 0)
 			{
-				int index5 = UnityEngine.Random.Range(0, findList.Count);
-				if (SingletonMono<Managers>.I.Mob.IsNoBeTargetList(list, findList[index5]))
+				int randomIndex = UnityEngine.Random.Range(0, findList.Count);
+				if (SingletonMono<Managers>.I.Mob.IsNoBeTargetList(targetList, findList[randomIndex]))
 				{
-					list.Add(findList[index5]);
+					targetList.Add(findList[randomIndex]);
 					nFindCount--;
 				}
 			}
@@ -1575,118 +1575,118 @@ public class BattleManager : UnityEngine.MonoBehaviour
 		{
 			return;
 		}
-		System.Collections.Generic.List<Body> list;
+		System.Collections.Generic.List<Body> targetList;
 		if (isFindBuffTarget)
 		{
-			list = attacker.AddBuffTargetList;
+			targetList = attacker.AddBuffTargetList;
 		}
 		else
 		{
-			list = attacker.TargetList;
+			targetList = attacker.TargetList;
 		}
-		Body body = list[0];
-		EUtil.MobSlot mobSlot = EUtil.MobSlot.None;
-		EUtil.MobSlot mobSlot2 = EUtil.MobSlot.None;
+		Body mainTarget = targetList[0];
+		EUtil.MobSlot firstNearSlot = EUtil.MobSlot.None;
+		EUtil.MobSlot secondNearSlot = EUtil.MobSlot.None;
 		if (this.MainBattleType == EUtil.BattleType.Dungeon)
 		{
-			if (!body.Hero)
+			if (!mainTarget.Hero)
 			{
-				if (body.eSlotNum == EUtil.MobSlot.FIVE || body.eSlotNum == EUtil.MobSlot.ONE)
+				if (mainTarget.eSlotNum == EUtil.MobSlot.FIVE || mainTarget.eSlotNum == EUtil.MobSlot.ONE)
 				{
-					mobSlot2 = (body.eSlotNum + 1);
+					secondNearSlot = (mainTarget.eSlotNum + 1);
 				}
-				else if (body.eSlotNum == EUtil.MobSlot.FOUR || body.eSlotNum == EUtil.MobSlot.SEVEN)
+				else if (mainTarget.eSlotNum == EUtil.MobSlot.FOUR || mainTarget.eSlotNum == EUtil.MobSlot.SEVEN)
 				{
-					mobSlot = (body.eSlotNum - 1);
+					firstNearSlot = (mainTarget.eSlotNum - 1);
 				}
-				else if (body.eSlotNum != EUtil.MobSlot.EIGHT)
+				else if (mainTarget.eSlotNum != EUtil.MobSlot.EIGHT)
 				{
-					mobSlot = (body.eSlotNum - 1);
-					mobSlot2 = (body.eSlotNum + 1);
+					firstNearSlot = (mainTarget.eSlotNum - 1);
+					secondNearSlot = (mainTarget.eSlotNum + 1);
 				}
 			}
 			else
 			{
-				switch (body.eSlotNum)
+				switch (mainTarget.eSlotNum)
 				{
 				case EUtil.MobSlot.ONE:
-					mobSlot = EUtil.MobSlot.THREE;
-					mobSlot2 = EUtil.MobSlot.TWO;
+					firstNearSlot = EUtil.MobSlot.THREE;
+					secondNearSlot = EUtil.MobSlot.TWO;
 					break;
 				case EUtil.MobSlot.TWO:
-					mobSlot = EUtil.MobSlot.ONE;
-					mobSlot2 = EUtil.MobSlot.FOUR;
+					firstNearSlot = EUtil.MobSlot.ONE;
+					secondNearSlot = EUtil.MobSlot.FOUR;
 					break;
 				case EUtil.MobSlot.THREE:
-					mobSlot2 = EUtil.MobSlot.ONE;
+					secondNearSlot = EUtil.MobSlot.ONE;
 					break;
 				case EUtil.MobSlot.FOUR:
-					mobSlot = EUtil.MobSlot.TWO;
+					firstNearSlot = EUtil.MobSlot.TWO;
 					break;
 				}
 			}
 		}
-		else if (body.eSlotNum == EUtil.MobSlot.FIVE || body.eSlotNum == EUtil.MobSlot.ONE)
+		else if (mainTarget.eSlotNum == EUtil.MobSlot.FIVE || mainTarget.eSlotNum == EUtil.MobSlot.ONE)
 		{
-			mobSlot2 = (body.eSlotNum + 1);
+			secondNearSlot = (mainTarget.eSlotNum + 1);
 		}
-		else if (body.eSlotNum == EUtil.MobSlot.FOUR || body.eSlotNum == EUtil.MobSlot.SEVEN)
+		else if (mainTarget.eSlotNum == EUtil.MobSlot.FOUR || mainTarget.eSlotNum == EUtil.MobSlot.SEVEN)
 		{
-			mobSlot = (body.eSlotNum - 1);
+			firstNearSlot = (mainTarget.eSlotNum - 1);
 		}
-		else if (body.eSlotNum != EUtil.MobSlot.EIGHT)
+		else if (mainTarget.eSlotNum != EUtil.MobSlot.EIGHT)
 		{
-			mobSlot = (body.eSlotNum - 1);
-			mobSlot2 = (body.eSlotNum + 1);
+			firstNearSlot = (mainTarget.eSlotNum - 1);
+			secondNearSlot = (mainTarget.eSlotNum + 1);
 		}
 		for (int i = 0; i < findList.Count; i++)
 		{
-			Body body2 = findList[i];
-			if (body2.eSlotNum == mobSlot || body2.eSlotNum == mobSlot2)
+			Body candidate = findList[i];
+			if (candidate.eSlotNum == firstNearSlot || candidate.eSlotNum == secondNearSlot)
 			{
-				list.Add(body2);
+				targetList.Add(candidate);
 			}
 		}
 	}
 	private Body GetRandomOrderWaitBody(bool isHero)
 	{
-		Body body = null;
-		System.Collections.Generic.List<Body> list;
+		Body pickedBody = null;
+		System.Collections.Generic.List<Body> sideList;
 		if (isHero)
 		{
-			list = SingletonMono<Managers>.I.Mob.HeroList;
+			sideList = SingletonMono<Managers>.I.Mob.HeroList;
 		}
 		else
 		{
-			list = SingletonMono<Managers>.I.Mob.NowBattleEnemyList;
+			sideList = SingletonMono<Managers>.I.Mob.NowBattleEnemyList;
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < sideList.Count; i++)
 		{
-			Body body2 = list[i];
-			if (body2)
+			Body candidate = sideList[i];
+			if (candidate)
 			{
-				if (this.IsAttackerOrdering(body2))
+				if (this.IsAttackerOrdering(candidate))
 				{
 					return null;
 				}
-				if (this.IsAttackerOneOrderTurn(body2) && this.IsNoDie(body2))
+				if (this.IsAttackerOneOrderTurn(candidate) && this.IsNoDie(candidate))
 				{
-					MobData.MobInfo myData = body2.Stat.MyData;
-					if (body != null && myData.eMainType <= body.Stat.MyData.eMainType)
+					MobData.MobInfo myData = candidate.Stat.MyData;
+					if (pickedBody != null && myData.eMainType <= pickedBody.Stat.MyData.eMainType)
 					{
-						if (myData.eMainType == body.Stat.MyData.eMainType && UnityEngine.Random.Range(0, 100) >= 50)
+						if (myData.eMainType == pickedBody.Stat.MyData.eMainType && UnityEngine.Random.Range(0, 100) >= 50)
 						{
-							body = body2;
+							pickedBody = candidate;
 						}
 					}
 					else
 					{
-						body = body2;
+						pickedBody = candidate;
 					}
 				}
 			}
 		}
-		return body;
+		return pickedBody;
 	}
 	public EUtil.EMobState GetAttackTypeEMobState(Body attacker, bool isDummyTest = false)
 	{
@@ -1703,24 +1703,24 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				return EUtil.EMobState.Defense;
 			}
 		}
-		float num = 0f;
+		float attackChance = 0f;
 		MobData.MobInfo myData = attacker.Stat.MyData;
 		switch (myData.eMainType)
 		{
 		case EUtil.MobMainType.Attack:
-			num = 95f;
+			attackChance = 95f;
 			break;
 		case EUtil.MobMainType.Defense:
-			num = 90f;
+			attackChance = 90f;
 			break;
 		case EUtil.MobMainType.Support:
-			num = 95f;
+			attackChance = 95f;
 			break;
 		case EUtil.MobMainType.Multiple:
-			num = 90f;
+			attackChance = 90f;
 			break;
 		}
-		if ((float)UnityEngine.Random.Range(0, 100) <= num)
+		if ((float)UnityEngine.Random.Range(0, 100) <= attackChance)
 		{
 			if (this.isCanFindTarget(attacker, EUtil.SkillModeType.None) || isDummyTest)
 			{
@@ -1745,22 +1745,22 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			if (attacker.Stat.SkillPoint >= attacker.Stat.SkillData0.MPConsume)
 			{
 				EUtil.AttackType attackType = this.GetAttackType(EUtil.SkillModeType.Skill00, attacker);
-				float num = SingletonMono<Managers>.I.Mob.CurrentMobTotalHp(attacker.Hero) / SingletonMono<Managers>.I.Mob.CurrentMobTotalMaxHp(attacker.Hero) * 100f;
-				float num2 = 0f;
+				float teamHpPercent = SingletonMono<Managers>.I.Mob.CurrentMobTotalHp(attacker.Hero) / SingletonMono<Managers>.I.Mob.CurrentMobTotalMaxHp(attacker.Hero) * 100f;
+				float skill0UseChance = 0f;
 				if (attackType != EUtil.AttackType.Attack && attackType != EUtil.AttackType.DashAttack && attackType != EUtil.AttackType.RangeAttack)
 				{
-					num2 = 40f;
+					skill0UseChance = 40f;
 					SkillData.SkillInfo skillInfo = attacker.Stat.SkillData0;
 					if (skillInfo.attackSubType1 == EUtil.AttackSubType.Heal || attacker.Stat.SkillData0.attackSubType2 == EUtil.AttackSubType.Heal)
 					{
-						num2 += 30f - num / 4f;
+						skill0UseChance += 30f - teamHpPercent / 4f;
 					}
 				}
 				else
 				{
-					num2 = 100f;
+					skill0UseChance = 100f;
 				}
-				if ((float)UnityEngine.Random.Range(0, 100) < num2)
+				if ((float)UnityEngine.Random.Range(0, 100) < skill0UseChance)
 				{
 					if (this.isCanFindTarget(attacker, EUtil.SkillModeType.Skill00) || isDummyTest)
 					{
@@ -1774,26 +1774,26 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			if (attacker.Stat.SkillData1.MPConsume <= attacker.Stat.SkillData0.MPConsume)
 			{
 				string format = "Error Attacker : {0}, skill0 Mp : index {1} count {2}, skill1 Mp : index {3} count {4}";
-				object[] array = new object[5];
-				int num3 = 0;
+				object[] formatArgs = new object[5];
+				int mobIndexPos = 0;
 				MobData.MobInfo myData2 = attacker.Stat.MyData;
-				array[num3] = myData2.Index;
-				int num4 = 1;
+				formatArgs[mobIndexPos] = myData2.Index;
+				int skill0IndexPos = 1;
 				SkillData.SkillInfo skillData = attacker.Stat.SkillData0;
-				array[num4] = skillData.Index;
-				int num5 = 2;
+				formatArgs[skill0IndexPos] = skillData.Index;
+				int skill0MpPos = 2;
 				SkillData.SkillInfo skillData2 = attacker.Stat.SkillData0;
-				array[num5] = skillData2.MPConsume;
-				int num6 = 3;
+				formatArgs[skill0MpPos] = skillData2.MPConsume;
+				int skill1IndexPos = 3;
 				SkillData.SkillInfo skillData3 = attacker.Stat.SkillData1;
-				array[num6] = skillData3.Index;
-				int num7 = 4;
+				formatArgs[skill1IndexPos] = skillData3.Index;
+				int skill1MpPos = 4;
 				SkillData.SkillInfo skillData4 = attacker.Stat.SkillData1;
-				array[num7] = skillData4.MPConsume;
-				string text = string.Format(format, array);
-				UnityEngine.Debug.LogError(text);
+				formatArgs[skill1MpPos] = skillData4.MPConsume;
+				string errorMessage = string.Format(format, formatArgs);
+				UnityEngine.Debug.LogError(errorMessage);
 			}
-			bool flag = false;
+			bool skill1Skipped = false;
 			if (attacker.Stat.SkillPoint >= attacker.Stat.SkillData1.MPConsume)
 			{
 				if (UnityEngine.Random.Range(0, 100) < 95)
@@ -1805,28 +1805,28 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				}
 				else
 				{
-					flag = true;
+					skill1Skipped = true;
 				}
 			}
 			if (attacker.Stat.SkillPoint >= attacker.Stat.SkillData0.MPConsume)
 			{
-				EUtil.AttackType attackType2 = this.GetAttackType(EUtil.SkillModeType.Skill00, attacker);
-				float num8 = SingletonMono<Managers>.I.Mob.CurrentMobTotalHp(attacker.Hero) / SingletonMono<Managers>.I.Mob.CurrentMobTotalMaxHp(attacker.Hero) * 100f;
-				float num9 = 0f;
-				if (attackType2 != EUtil.AttackType.Attack && attackType2 != EUtil.AttackType.DashAttack && attackType2 != EUtil.AttackType.RangeAttack)
+				EUtil.AttackType attackType = this.GetAttackType(EUtil.SkillModeType.Skill00, attacker);
+				float teamHpPercent = SingletonMono<Managers>.I.Mob.CurrentMobTotalHp(attacker.Hero) / SingletonMono<Managers>.I.Mob.CurrentMobTotalMaxHp(attacker.Hero) * 100f;
+				float skill0UseChance = 0f;
+				if (attackType != EUtil.AttackType.Attack && attackType != EUtil.AttackType.DashAttack && attackType != EUtil.AttackType.RangeAttack)
 				{
-					num9 = 33f + (attacker.Stat.SkillData1.MPConsume - attacker.Stat.SkillData0.MPConsume) * 3;
-					SkillData.SkillInfo skillInfo2 = attacker.Stat.SkillData0;
-					if (skillInfo2.attackSubType1 == EUtil.AttackSubType.Heal || attacker.Stat.SkillData0.attackSubType2 == EUtil.AttackSubType.Heal)
+					skill0UseChance = 33f + (attacker.Stat.SkillData1.MPConsume - attacker.Stat.SkillData0.MPConsume) * 3;
+					SkillData.SkillInfo skillInfo = attacker.Stat.SkillData0;
+					if (skillInfo.attackSubType1 == EUtil.AttackSubType.Heal || attacker.Stat.SkillData0.attackSubType2 == EUtil.AttackSubType.Heal)
 					{
-						num9 += 30f - num8 / 4f;
+						skill0UseChance += 30f - teamHpPercent / 4f;
 					}
 				}
 				else
 				{
-					num9 = 60f - num8 / 6f + (attacker.Stat.SkillData1.MPConsume - attacker.Stat.SkillData0.MPConsume) * 4;
+					skill0UseChance = 60f - teamHpPercent / 6f + (attacker.Stat.SkillData1.MPConsume - attacker.Stat.SkillData0.MPConsume) * 4;
 				}
-				if (flag || (float)UnityEngine.Random.Range(0, 100) < num9)
+				if (skill1Skipped || (float)UnityEngine.Random.Range(0, 100) < skill0UseChance)
 				{
 					if (this.isCanFindTarget(attacker, EUtil.SkillModeType.Skill00) || isDummyTest)
 					{
@@ -1872,10 +1872,10 @@ public class BattleManager : UnityEngine.MonoBehaviour
 			{
 				for (int i = 0; i < 2; i++)
 				{
-					int num = (i == 0) ? skillInfo.AttackBuffIndex1 : skillInfo.AttackBuffIndex2;
-					if (num != -1)
+					int attackBuffIndex = (i == 0) ? skillInfo.AttackBuffIndex1 : skillInfo.AttackBuffIndex2;
+					if (attackBuffIndex != -1)
 					{
-						BuffData.BuffInfo? buffInfo = BuffData.I.GetBuffInfo(num);
+						BuffData.BuffInfo? buffInfo = BuffData.I.GetBuffInfo(attackBuffIndex);
 						if (buffInfo != null)
 						{
 							switch (buffInfo.Value.BuffEffect)
@@ -1970,13 +1970,13 @@ public class BattleManager : UnityEngine.MonoBehaviour
 				System.Collections.Generic.List<Body> heroList = SingletonMono<Managers>.I.Mob.HeroList;
 				for (int i = 0; i < heroList.Count; i++)
 				{
-					Body body = heroList[i];
-					if (body && this.IsNoDie(body) && !body.MyOneOrder)
+					Body hero = heroList[i];
+					if (hero && this.IsNoDie(hero) && !hero.MyOneOrder)
 					{
-						body.MyOneOrder = true;
-						body.MyTurn = true;
-						body.FireNextTurnActionCommand();
-						CFunc.GetHUDC().SelectBtnEnable(body.eSlotNum, false);
+						hero.MyOneOrder = true;
+						hero.MyTurn = true;
+						hero.FireNextTurnActionCommand();
+						CFunc.GetHUDC().SelectBtnEnable(hero.eSlotNum, false);
 						CFunc.GetHUDC().ActiveFalse(CFunc.GetHUDC().BattleSkill.gameObject);
 					}
 				}
@@ -1999,8 +1999,8 @@ public class BattleManager : UnityEngine.MonoBehaviour
 	}
 	public void FinishPvp()
 	{
-		UnityEngine.GameObject gameObject = UnityEngine.Camera.main.gameObject;
-		gameObject.GetComponent<UnityEngine.Animation>().Stop();
+		UnityEngine.GameObject cameraObject = UnityEngine.Camera.main.gameObject;
+		cameraObject.GetComponent<UnityEngine.Animation>().Stop();
 		CFunc.GetHUDC().BattleUIVisible(false);
 		SingletonMono<Managers>.I.Sound.BgmSoundPlay(CM_SOUND.BGM_WIN);
 		CFunc.isCameraAni = true;
