@@ -23,59 +23,59 @@ public class CameraEvent : MonoBehaviour
 			SingletonMono<Managers>.I.Mob.DeleteHpMark(SingletonMono<Managers>.I.Mob.CheckClickMob.name);
 			// Random.Range with int bounds excludes the max, so the roll is 0..99 and a chance of
 			// 100 always succeeds.
-			int num = Random.Range(0, 100);
-			float num2 = 0f;
+			int captureRoll = Random.Range(0, 100);
+			float captureChance = 0f;
 			MobData.MobInfo myData = SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.MyData;
 			// Mobs rated 5 or higher keep a chance of 0, so they succeed only on a roll of 0.
 			if (myData.Rating < 5)
 			{
 				CaptureData.CaptureInfo? rating = CaptureData.I.GetRating(SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.MyData.Rating);
-				float num3 = rating.Value.Base;
+				float baseChance = rating.Value.Base;
 				// Chance rises with the cube of missing HP. Example: Base 10, Coefficient 60, HP
 				// 25 of 100 gives 10 + 0.75^3*60, about 35.3, and then per-rating Max caps it.
-				num2 = num3 + Mathf.Pow(1f - SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.HP / SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.MaxHP, 3f) * rating.Value.Coefficient;
-				if (num2 > rating.Value.Max)
+				captureChance = baseChance + Mathf.Pow(1f - SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.HP / SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.MaxHP, 3f) * rating.Value.Coefficient;
+				if (captureChance > rating.Value.Max)
 				{
-					num2 = rating.Value.Max;
+					captureChance = rating.Value.Max;
 				}
 			}
 			// Clamp to 0..100 after the rating cap, since Base or Coefficient can push the value
 			// outside a percentage.
-			if (num2 > 100f)
+			if (captureChance > 100f)
 			{
-				num2 = 100f;
+				captureChance = 100f;
 			}
-			else if (num2 < 0f)
+			else if (captureChance < 0f)
 			{
-				num2 = 0f;
+				captureChance = 0f;
 			}
 			// Bosses get -1 after clamping, so the roll 0..99 never passes and bosses can never be
 			// captured.
 			if (SingletonMono<Managers>.I.Mob.CheckClickMob.IsBoss)
 			{
-				num2 = -1f;
+				captureChance = -1f;
 			}
 			// Truncation, so 35.9 becomes 35.
-			int num5 = (int)num2;
-			GameObject gameObject = (GameObject)Object.Instantiate(Resources.Load("Effect/hunt"));
-			gameObject.name = "hunt";
+			int capturePercent = (int)captureChance;
+			GameObject huntEffect = (GameObject)Object.Instantiate(Resources.Load("Effect/hunt"));
+			huntEffect.name = "hunt";
 			Debug.Log("Capture HP => " + SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.HP + "@@@" + SingletonMono<Managers>.I.Mob.CheckClickMob.Stat.MaxHP);
-			Debug.Log("Capture Percent => " + num5 + "% //" + num);
+			Debug.Log("Capture Percent => " + capturePercent + "% //" + captureRoll);
 			// The success roll is inclusive: a roll equal to the chance still captures.
-			if (num <= num5)
+			if (captureRoll <= capturePercent)
 			{
-				gameObject.GetComponent<CaptureTime>().Init(SingletonMono<Managers>.I.Mob.CheckClickMob.transform.parent.position, true);
+				huntEffect.GetComponent<CaptureTime>().Init(SingletonMono<Managers>.I.Mob.CheckClickMob.transform.parent.position, true);
 				// The fail streak resets only on success and grows on every failure.
 				SingletonMono<Managers>.I.UserInfo.HuntFailCount = 0;
 			}
 			else
 			{
-				gameObject.GetComponent<CaptureTime>().Init(SingletonMono<Managers>.I.Mob.CheckClickMob.transform.parent.position, false);
+				huntEffect.GetComponent<CaptureTime>().Init(SingletonMono<Managers>.I.Mob.CheckClickMob.transform.parent.position, false);
 				SingletonMono<Managers>.I.UserInfo.HuntFailCount++;
 			}
 			// The effect is turned 180 degrees on Y; CaptureQuestEventAfter sets the same rotation
 			// on its own capture effect.
-			gameObject.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+			huntEffect.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		}
 	}
 
@@ -103,17 +103,17 @@ public class CameraEvent : MonoBehaviour
 	{
 		CFunc.isAuto = false;
 		CFunc.isCameraAni = true;
-		GameObject gameObject = Camera.main.gameObject;
-		string[] array = new string[1] { "quest_boss_escape_11" };
-		foreach (AnimationState item in gameObject.GetComponent<Animation>())
+		GameObject cameraObject = Camera.main.gameObject;
+		string[] clipNames = new string[1] { "quest_boss_escape_11" };
+		foreach (AnimationState state in cameraObject.GetComponent<Animation>())
 		{
-			if (array[0].Equals(item.clip.name))
+			if (clipNames[0].Equals(state.clip.name))
 			{
-				gameObject.GetComponent<Animation>().clip = item.clip;
+				cameraObject.GetComponent<Animation>().clip = state.clip;
 				break;
 			}
 		}
-		gameObject.GetComponent<Animation>().Play();
+		cameraObject.GetComponent<Animation>().Play();
 	}
 
 	/// <summary>
@@ -131,19 +131,19 @@ public class CameraEvent : MonoBehaviour
 			CFunc.GetHUDC().BattleUIVisible(false);
 			// GameObject.Find returns null when the object is absent, and reading .transform on it
 			// throws before the null check is reached.
-			Transform transform = GameObject.Find("Valkyrie_4").transform;
-			if (transform != null)
+			Transform valkyrie = GameObject.Find("Valkyrie_4").transform;
+			if (valkyrie != null)
 			{
-				StartCoroutine(EscapeQuestEventAfter(transform));
+				StartCoroutine(EscapeQuestEventAfter(valkyrie));
 			}
 		}
 		else if (SingletonMono<Managers>.I.QuestMgr.CurrentQuestIndex == 55)
 		{
 			CFunc.GetHUDC().BattleUIVisible(false);
-			Transform transform2 = GameObject.Find("Valkyrie_4").transform;
-			if (transform2 != null)
+			Transform valkyrie = GameObject.Find("Valkyrie_4").transform;
+			if (valkyrie != null)
 			{
-				StartCoroutine(CaptureQuestEventAfter(transform2));
+				StartCoroutine(CaptureQuestEventAfter(valkyrie));
 			}
 		}
 	}
@@ -289,8 +289,8 @@ public class CameraEvent : MonoBehaviour
 		CFunc.eTalkTarget = EUtil.BattleTalkTarget.Rival;
 		Transform battleTalk = CFunc.GetHUDC().GetBattleTalk();
 		battleTalk.gameObject.SetActive(true);
-		MasterData.MasterInfo value = MasterData.I.GetMasterInfo(SingletonMono<Managers>.I.Map.CurrentMapNPC).Value;
-		battleTalk.FindChild("Label").GetComponent<UILabel>().text = LangData.Get(value.Dialogue_1);
+		MasterData.MasterInfo masterInfo = MasterData.I.GetMasterInfo(SingletonMono<Managers>.I.Map.CurrentMapNPC).Value;
+		battleTalk.FindChild("Label").GetComponent<UILabel>().text = LangData.Get(masterInfo.Dialogue_1);
 		StartCoroutine(AfterNext());
 	}
 
@@ -308,8 +308,8 @@ public class CameraEvent : MonoBehaviour
 		CFunc.eTalkTarget = EUtil.BattleTalkTarget.RivalTwo;
 		Transform battleTalk = CFunc.GetHUDC().GetBattleTalk();
 		battleTalk.gameObject.SetActive(true);
-		MasterData.MasterInfo value = MasterData.I.GetMasterInfo(SingletonMono<Managers>.I.Map.CurrentMapNPC).Value;
-		battleTalk.FindChild("Label").GetComponent<UILabel>().text = LangData.Get(value.Dialogue_2);
+		MasterData.MasterInfo masterInfo = MasterData.I.GetMasterInfo(SingletonMono<Managers>.I.Map.CurrentMapNPC).Value;
+		battleTalk.FindChild("Label").GetComponent<UILabel>().text = LangData.Get(masterInfo.Dialogue_2);
 		StartCoroutine(AfterNext());
 	}
 
@@ -358,45 +358,45 @@ public class CameraEvent : MonoBehaviour
 			return;
 		}
 		CFunc.GetHUDC().GetBattleTalk().gameObject.SetActive(false);
-		GameObject gameObject = Camera.main.gameObject;
+		GameObject cameraObject = Camera.main.gameObject;
 		if (CFunc.eTalkTarget == EUtil.BattleTalkTarget.Rival)
 		{
-			string[] array = new string[1] { "daesa_camera_enemy_player" };
-			foreach (AnimationState item in gameObject.GetComponent<Animation>())
+			string[] clipNames = new string[1] { "daesa_camera_enemy_player" };
+			foreach (AnimationState state in cameraObject.GetComponent<Animation>())
 			{
-				if (array[0].Equals(item.clip.name))
+				if (clipNames[0].Equals(state.clip.name))
 				{
-					gameObject.GetComponent<Animation>().clip = item.clip;
+					cameraObject.GetComponent<Animation>().clip = state.clip;
 					break;
 				}
 			}
-			gameObject.GetComponent<Animation>().Play();
+			cameraObject.GetComponent<Animation>().Play();
 		}
 		else if (CFunc.eTalkTarget == EUtil.BattleTalkTarget.My)
 		{
-			string[] array2 = new string[1] { "daesa_camera_player_enemy" };
-			foreach (AnimationState item2 in gameObject.GetComponent<Animation>())
+			string[] clipNames = new string[1] { "daesa_camera_player_enemy" };
+			foreach (AnimationState state in cameraObject.GetComponent<Animation>())
 			{
-				if (array2[0].Equals(item2.clip.name))
+				if (clipNames[0].Equals(state.clip.name))
 				{
-					gameObject.GetComponent<Animation>().clip = item2.clip;
+					cameraObject.GetComponent<Animation>().clip = state.clip;
 					break;
 				}
 			}
-			gameObject.GetComponent<Animation>().Play();
+			cameraObject.GetComponent<Animation>().Play();
 		}
 		else if (CFunc.eTalkTarget == EUtil.BattleTalkTarget.RivalTwo)
 		{
-			string[] array3 = new string[1] { "daesa_camera_enemy_start" };
-			foreach (AnimationState item3 in gameObject.GetComponent<Animation>())
+			string[] clipNames = new string[1] { "daesa_camera_enemy_start" };
+			foreach (AnimationState state in cameraObject.GetComponent<Animation>())
 			{
-				if (array3[0].Equals(item3.clip.name))
+				if (clipNames[0].Equals(state.clip.name))
 				{
-					gameObject.GetComponent<Animation>().clip = item3.clip;
+					cameraObject.GetComponent<Animation>().clip = state.clip;
 					break;
 				}
 			}
-			gameObject.GetComponent<Animation>().Play();
+			cameraObject.GetComponent<Animation>().Play();
 		}
 	}
 

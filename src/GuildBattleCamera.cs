@@ -57,9 +57,9 @@ public class GuildBattleCamera : MonoBehaviour
 			{
 			case GuildBattleCamera.CameraType.BattleUI:
 			{
-				Vector3 position2 = base.transform.position;
-				position2.x = fMinX;
-				base.transform.position = position2;
+				Vector3 position = base.transform.position;
+				position.x = fMinX;
+				base.transform.position = position;
 				break;
 			}
 			case GuildBattleCamera.CameraType.BattleInfoUI:
@@ -110,14 +110,14 @@ public class GuildBattleCamera : MonoBehaviour
 			}
 			else if (Input.GetTouch(0).phase == TouchPhase.Moved)
 			{
-				Touch touch2 = Input.GetTouch(0);
-				vPickPos.Set(touch2.position.x, touch2.position.y, 0f);
+				Touch touch = Input.GetTouch(0);
+				vPickPos.Set(touch.position.x, touch.position.y, 0f);
 				// The delta is taken in world space against last frame's point, and the camera
 				// moves the opposite way so the scene follows the finger.
-				Vector3 vector = Camera.main.ScreenToWorldPoint(vPickPos);
-				Vector3 vector2 = Camera.main.ScreenToWorldPoint(dragOrigin);
-				Vector3 vector3 = vector - vector2;
-				lastMoveX = 0f - vector3.x;
+				Vector3 touchWorldPos = Camera.main.ScreenToWorldPoint(vPickPos);
+				Vector3 originWorldPos = Camera.main.ScreenToWorldPoint(dragOrigin);
+				Vector3 dragDelta = touchWorldPos - originWorldPos;
+				lastMoveX = 0f - dragDelta.x;
 				if (lastMoveX != 0f)
 				{
 					Vector3 translation = new Vector3(lastMoveX, 0f, 0f);
@@ -135,24 +135,24 @@ public class GuildBattleCamera : MonoBehaviour
 			else if (Input.GetTouch(0).phase == TouchPhase.Ended)
 			{
 				totalMoveX = 0f;
-				Touch touch3 = Input.GetTouch(0);
-				vPickPos.Set(touch3.position.x, touch3.position.y, 0f);
+				Touch touch = Input.GetTouch(0);
+				vPickPos.Set(touch.position.x, touch.position.y, 0f);
 				if (!CFunc.IsUITouch(vPickPos))
 				{
-					RaycastHit hitInfo2;
+					RaycastHit releaseHit;
 					// A tap counts only if release hits the same player as the press.
-					if (szMyHouseClick != string.Empty && CFunc.IsGuildBattlePlayerTouch(Input.mousePosition, out hitInfo2))
+					if (szMyHouseClick != string.Empty && CFunc.IsGuildBattlePlayerTouch(Input.mousePosition, out releaseHit))
 					{
-						if (hitInfo2.transform.parent.name.Equals(szMyHouseClick))
+						if (releaseHit.transform.parent.name.Equals(szMyHouseClick))
 						{
-							string name = hitInfo2.transform.parent.name;
+							string playerName = releaseHit.transform.parent.name;
 							// The player number is parsed from the name after its 5-character
 							// prefix. Names that are shorter or not numeric there throw.
-							int num = int.Parse(name.Substring(5));
-							MoveTargetCharacter(hitInfo2.transform.parent);
+							int playerNumber = int.Parse(playerName.Substring(5));
+							MoveTargetCharacter(releaseHit.transform.parent);
 							if (UIGuildBattle.GetActive())
 							{
-								UIGuildBattle.GetInst().TouchPlayer(num);
+								UIGuildBattle.GetInst().TouchPlayer(playerNumber);
 							}
 						}
 					}
@@ -173,11 +173,11 @@ public class GuildBattleCamera : MonoBehaviour
 		// change sign. Example: from 0.05, the steps are 0.05, 0.04, 0.02, then stop.
 		if (isScroll)
 		{
-			float num2 = lastMoveX;
-			if (num2 < 0f)
+			float inertiaMoveX = lastMoveX;
+			if (inertiaMoveX < 0f)
 			{
-				num2 += scrollMoveX;
-				if (num2 > 0f)
+				inertiaMoveX += scrollMoveX;
+				if (inertiaMoveX > 0f)
 				{
 					isScroll = false;
 					return;
@@ -185,17 +185,17 @@ public class GuildBattleCamera : MonoBehaviour
 			}
 			else
 			{
-				num2 -= scrollMoveX;
-				if (num2 < 0f)
+				inertiaMoveX -= scrollMoveX;
+				if (inertiaMoveX < 0f)
 				{
 					isScroll = false;
 					return;
 				}
 			}
 			scrollMoveX += 0.01f;
-			Vector3 translation2 = new Vector3(num2, 0f, 0f);
-			lastMoveX = num2;
-			base.transform.Translate(translation2, Space.World);
+			Vector3 inertiaTranslation = new Vector3(inertiaMoveX, 0f, 0f);
+			lastMoveX = inertiaMoveX;
+			base.transform.Translate(inertiaTranslation, Space.World);
 			base.transform.position = MovePosMinMax(base.transform.position);
 		}
 		_cameraString = "camera Pos =>" + Camera.main.transform.position;
@@ -227,10 +227,10 @@ public class GuildBattleCamera : MonoBehaviour
 	/// </summary>
 	public void MoveTargetCharacter(Transform characterPos)
 	{
-		float val = Mathf.Max(characterPos.position.x, fMinX);
-		val = Mathf.Min(val, fMaxX);
+		float targetX = Mathf.Max(characterPos.position.x, fMinX);
+		targetX = Mathf.Min(targetX, fMaxX);
 		Vector3 position = base.gameObject.transform.position;
-		position.x = val;
+		position.x = targetX;
 		iTween.MoveTo(base.gameObject, iTween.Hash("position", position, "time", 1.5f));
 	}
 }

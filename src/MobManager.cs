@@ -496,14 +496,14 @@ public class MobManager : MonoBehaviour
 		_enemy.transform.localPosition = Vector3.zero;
 		_enemy.transform.localRotation = Quaternion.identity;
 		CFunc.SetChildLayer(_enemy, LayerMask.NameToLayer("EnemyMob"));
-		Body body2 = _enemy.GetComponent<Body> ();
-		body2.Setup(-1, -1, EUtil.MobSlot.THIRTEEN, _temp2, bossRaidInfo.Level, -1, false, null);
+		Body bossBody = _enemy.GetComponent<Body> ();
+		bossBody.Setup(-1, -1, EUtil.MobSlot.THIRTEEN, _temp2, bossRaidInfo.Level, -1, false, null);
 		// Boss HP comes from the raid info, so damage from earlier raids carries over.
-		body2.Stat.SetDefaultHp(bossRaidInfo.BossTotalHP);
-		body2.Stat.SetCurrentHp(bossRaidInfo.BossRemainHP);
-		body2.IsBoss = true;
-		body2.AnimCtrl.PlayOrder(EUtil.EOrderType.Move);
-		_NowBattleEnemyList.Add(body2);
+		bossBody.Stat.SetDefaultHp(bossRaidInfo.BossTotalHP);
+		bossBody.Stat.SetCurrentHp(bossRaidInfo.BossRemainHP);
+		bossBody.IsBoss = true;
+		bossBody.AnimCtrl.PlayOrder(EUtil.EOrderType.Move);
+		_NowBattleEnemyList.Add(bossBody);
 	
 		// Auto Move	
 		string nAniName = "point_12_ani";

@@ -35,28 +35,28 @@ public class PNode : MonoBehaviour
 			CFunc.eGameMode = EUtil.GameMode.BattleReady;
 			// A non-null result routes through the boss camera sequence; otherwise battle setup
 			// happens immediately on this frame.
-			GameObject gameObject = Managers.I.Mob.CheckBoss(obj.name);
-			if (gameObject != null)
+			GameObject boss = Managers.I.Mob.CheckBoss(obj.name);
+			if (boss != null)
 			{
 				CFunc.GetHUDC().BattleUIVisible(false);
 				CFunc.isCameraAni = true;
-				GameObject gameObject2 = Camera.main.gameObject;
+				GameObject cam = Camera.main.gameObject;
 				string szCompare = "boss_emergence_start";
 				float le = 0f;
-				foreach (AnimationState item in gameObject2.GetComponent<Animation>())
+				foreach (AnimationState state in cam.GetComponent<Animation>())
 				{
-					if (szCompare.Equals(item.clip.name))
+					if (szCompare.Equals(state.clip.name))
 					{
-						gameObject2.GetComponent<Animation>().clip = item.clip;
-						le = gameObject2.GetComponent<Animation>().clip.length;
+						cam.GetComponent<Animation>().clip = state.clip;
+						le = cam.GetComponent<Animation>().clip.length;
 						// SetBoss is started only if the camera has a "boss_emergence_start" clip;
 						// without it the boss flow never reaches SetBattleReady, and Play runs
 						// whatever clip was last assigned.
-						StartCoroutine(SetBoss(le, obj, gameObject));
+						StartCoroutine(SetBoss(le, obj, boss));
 						break;
 					}
 				}
-				gameObject2.GetComponent<Animation>().Play();
+				cam.GetComponent<Animation>().Play();
 			}
 			else
 			{
@@ -131,17 +131,17 @@ public class PNode : MonoBehaviour
 		{
 			CFunc.isCameraAni = true;
 			CFunc.GetHUDC().BattleUIVisible(false);
-			GameObject gameObject = Camera.main.gameObject;
+			GameObject cam = Camera.main.gameObject;
 			string szCompare = "daesa_camera_start_enemy";
-			foreach (AnimationState item in gameObject.GetComponent<Animation>())
+			foreach (AnimationState state in cam.GetComponent<Animation>())
 			{
-				if (szCompare.Equals(item.clip.name))
+				if (szCompare.Equals(state.clip.name))
 				{
-					gameObject.GetComponent<Animation>().clip = item.clip;
+					cam.GetComponent<Animation>().clip = state.clip;
 					break;
 				}
 			}
-			gameObject.GetComponent<Animation>().Play();
+			cam.GetComponent<Animation>().Play();
 			Managers.I.Map.SettingBattleTrigger(obj.gameObject);
 			// The ground name comes from the trigger's grandparent, so every battle trigger must
 			// sit two levels below a named ground object.
@@ -151,17 +151,17 @@ public class PNode : MonoBehaviour
 		{
 			CFunc.isCameraAni = true;
 			CFunc.GetHUDC().BattleUIVisible(false);
-			GameObject gameObject2 = Camera.main.gameObject;
+			GameObject cam = Camera.main.gameObject;
 			string szCompare2 = "daesa_camera_start_enemy";
-			foreach (AnimationState item2 in gameObject2.GetComponent<Animation>())
+			foreach (AnimationState state in cam.GetComponent<Animation>())
 			{
-				if (szCompare2.Equals(item2.clip.name))
+				if (szCompare2.Equals(state.clip.name))
 				{
-					gameObject2.GetComponent<Animation>().clip = item2.clip;
+					cam.GetComponent<Animation>().clip = state.clip;
 					break;
 				}
 			}
-			gameObject2.GetComponent<Animation>().Play();
+			cam.GetComponent<Animation>().Play();
 			Managers.I.Map.SettingBattleTrigger(obj.gameObject);
 			Managers.I.Map.strNowground = obj.transform.parent.parent.name;
 		}
