@@ -22,21 +22,21 @@ public class CameraEventVillage : MonoBehaviour
 		CFunc.GetHUDC().SetActiveNpcQuest(false);
 		CFunc.GetHUDC().SetVillageVisible(false);
 		szNpcName = npc.name;
-		GameObject gameObject = Camera.main.gameObject;
-		string[] array = new string[1] { "Camera_" + npc.name + "_in" };
+		GameObject cameraObject = Camera.main.gameObject;
+		string[] clipNames = new string[1] { "Camera_" + npc.name + "_in" };
 		// Stays 0 when no clip matches, so the quest opens after only 0.1s.
-		float num = 0f;
-		foreach (AnimationState item in gameObject.GetComponent<Animation>())
+		float clipLength = 0f;
+		foreach (AnimationState state in cameraObject.GetComponent<Animation>())
 		{
-			if (item.clip.name.Equals(array[0]))
+			if (state.clip.name.Equals(clipNames[0]))
 			{
-				gameObject.GetComponent<Animation>().clip = item.clip;
-				num = gameObject.GetComponent<Animation>().clip.length;
+				cameraObject.GetComponent<Animation>().clip = state.clip;
+				clipLength = cameraObject.GetComponent<Animation>().clip.length;
 				break;
 			}
 		}
-		gameObject.GetComponent<Animation>().Play();
-		StartCoroutine(NpcCameraEnd(num, iIndex, isReturn));
+		cameraObject.GetComponent<Animation>().Play();
+		StartCoroutine(NpcCameraEnd(clipLength, iIndex, isReturn));
 	}
 
 	private IEnumerator NpcCameraEnd(float fLength, int index, bool isReturn)
@@ -51,20 +51,20 @@ public class CameraEventVillage : MonoBehaviour
 	public void NpcCameraTalkReverse()
 	{
 		CFunc.GetHUDC().SetVillageVisible(false);
-		GameObject gameObject = Camera.main.gameObject;
-		float num = 0f;
-		string[] array = new string[1] { "Camera_" + szNpcName + "_out" };
-		foreach (AnimationState item in gameObject.GetComponent<Animation>())
+		GameObject cameraObject = Camera.main.gameObject;
+		float clipLength = 0f;
+		string[] clipNames = new string[1] { "Camera_" + szNpcName + "_out" };
+		foreach (AnimationState state in cameraObject.GetComponent<Animation>())
 		{
-			if (item.clip.name.Equals(array[0]))
+			if (state.clip.name.Equals(clipNames[0]))
 			{
-				gameObject.GetComponent<Animation>().clip = item.clip;
-				num = gameObject.GetComponent<Animation>().clip.length;
+				cameraObject.GetComponent<Animation>().clip = state.clip;
+				clipLength = cameraObject.GetComponent<Animation>().clip.length;
 				break;
 			}
 		}
-		gameObject.GetComponent<Animation>().Play(array[0]);
-		StartCoroutine(NpcCameraReverseEnd(num));
+		cameraObject.GetComponent<Animation>().Play(clipNames[0]);
+		StartCoroutine(NpcCameraReverseEnd(clipLength));
 	}
 
 	private IEnumerator NpcCameraReverseEnd(float fLength)
@@ -83,34 +83,34 @@ public class CameraEventVillage : MonoBehaviour
 			{
 				if (ev.type.Equals("Daily"))
 				{
-					int num = 0;
+					int selectedDungeon = 0;
 					// Maps today's weekday to 1..7, with Monday as 1, for daily dungeon selection;
 					// this uses local device date.
 					switch (System.DateTime.Today.DayOfWeek.ToString())
 					{
 					case "Monday":
-						num = 1;
+						selectedDungeon = 1;
 						break;
 					case "Tuesday":
-						num = 2;
+						selectedDungeon = 2;
 						break;
 					case "Wednesday":
-						num = 3;
+						selectedDungeon = 3;
 						break;
 					case "Thursday":
-						num = 4;
+						selectedDungeon = 4;
 						break;
 					case "Friday":
-						num = 5;
+						selectedDungeon = 5;
 						break;
 					case "Saturday":
-						num = 6;
+						selectedDungeon = 6;
 						break;
 					case "Sunday":
-						num = 7;
+						selectedDungeon = 7;
 						break;
 					}
-					CFunc.GetUICM().SelectDungeon = num;
+					CFunc.GetUICM().SelectDungeon = selectedDungeon;
 					CFunc.GetUICM().SetUICommand(UIManager.UICommand.DailyDungeonBattleReady, EUtil.MainUIMode.TopMenu);
 				}
 				else if (ev.type.Equals("Expedition"))

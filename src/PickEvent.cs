@@ -162,8 +162,8 @@ public class PickEvent : MonoBehaviour
                 }
             }
             // PlusNum gives each flipped card a distinct name.
-            int num = UIItemEffect.GetInst().PlusNum(1);
-            pc.name = "scap_op" + num;
+            int flippedCount = UIItemEffect.GetInst().PlusNum(1);
+            pc.name = "scap_op" + flippedCount;
         }
         Destroy(gameObject);
     }

@@ -1532,7 +1532,7 @@ public class UI : MonoBehaviour
             {
 
                 bool have = SingletonMono<Managers>.I.ShopMgr.isShopItem(iTemp.ProductIndex);
-                ShopManager.ShopItem item = SingletonMono<Managers>.I.ShopMgr.GetShopItem(iTemp.ProductIndex);
+                ShopManager.ShopItem shopItem = SingletonMono<Managers>.I.ShopMgr.GetShopItem(iTemp.ProductIndex);
                 if (iTemp.ConstraintType == (int)EUtil.ShopConstraintType.DayOnlyone)
                 {
                     if (!have)
@@ -1541,7 +1541,7 @@ public class UI : MonoBehaviour
                     {
                         // GetShopItem is assumed non-null whenever isShopItem reports the item as
                         // present.
-                        if (item.ResetRemainTime < 0)
+                        if (shopItem.ResetRemainTime < 0)
                             isEnable = false;
                         else
                             isEnable = true;

@@ -600,9 +600,9 @@ public class UIGuildlist : MonoBehaviour
     /// </summary>
     public void OnGuildBtnClick()
     {
-        int num = int.Parse(UIButton.current.gameObject.name);
+        int guildIndex = int.Parse(UIButton.current.gameObject.name);
 
-        CFunc.GetUICM().SelectGuild = num;
+        CFunc.GetUICM().SelectGuild = guildIndex;
 
 		// Opens the detail view as "My" only when the player is in a guild and that guild is the
 		// clicked one.

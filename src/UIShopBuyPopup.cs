@@ -91,9 +91,9 @@ public class UIShopBuyPopup : MonoBehaviour {
 
 		// A negative index gives a negative remainder here, which matches no case, so the icon
 		// stays at the default.
-		int num = itemIndex%3;  
+		int iconVariant = itemIndex%3;  
 
-		switch (num)
+		switch (iconVariant)
 		{
 		case 0:
 			{

@@ -187,7 +187,7 @@ public class UITeamInfo : MonoBehaviour {
 		}
 
 		// All stats start at zero, so the labels read 0 and the polygon collapses to the origin.
-		int num = 0;
+		int windingOrder = 0;
 		float attack = 0;
 		float defence = 0;
 		float hp = 0;
@@ -209,7 +209,7 @@ public class UITeamInfo : MonoBehaviour {
 		// total is computed but not used afterwards.
 		float total = (attack / 180) + (defence / (28)) + (hp / (800 * 0.8f)) + (hpre / 6) + (skillre / 6);
 
-		mesh = CreateMesh (num, hp, attack, defence, hpre, skillre);
+		mesh = CreateMesh (windingOrder, hp, attack, defence, hpre, skillre);
 
 		Material mat = Resources.Load (CFunc.SetString("Material/uivalue")) as Material;
 		meshRenderer.material = mat;

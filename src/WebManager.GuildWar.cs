@@ -91,13 +91,13 @@ public partial class WebManager : MonoBehaviour
         json = new SocketJSONObject(SocketJSONObject.Type.OBJECT);
 
         json.AddField("pN", "guildwarinfo");
-        SocketJSONObject array = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
+        SocketJSONObject arg = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
 
-        json.AddField("arg", array);
+        json.AddField("arg", arg);
         // The order of this array is part of the protocol with the server. Adding or reordering
         // arguments changes their meaning on the server side.
-        array.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
-        array.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
+        arg.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
+        arg.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
 
         if (CFunc.isWebLog)
         {
@@ -230,11 +230,11 @@ public partial class WebManager : MonoBehaviour
         json = new SocketJSONObject(SocketJSONObject.Type.OBJECT);
 
         json.AddField("pN", "guildwaruserinfo");
-        SocketJSONObject array = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
+        SocketJSONObject arg = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
 
-        json.AddField("arg", array);
-        array.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
-        array.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
+        json.AddField("arg", arg);
+        arg.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
+        arg.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
 
         if (CFunc.isWebLog)
         {
@@ -408,16 +408,16 @@ public partial class WebManager : MonoBehaviour
         json = new SocketJSONObject(SocketJSONObject.Type.OBJECT);
 
         json.AddField("pN", "changeguildinfo");
-        SocketJSONObject array = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
+        SocketJSONObject arg = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
 
-        json.AddField("arg", array);
-        array.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
-        array.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
-        array.Add(MarkA);
-        array.Add(MarkB);
-        array.Add((int)jType);
-        array.Add(JoinPoint);
-        array.Add(note);
+        json.AddField("arg", arg);
+        arg.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
+        arg.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
+        arg.Add(MarkA);
+        arg.Add(MarkB);
+        arg.Add((int)jType);
+        arg.Add(JoinPoint);
+        arg.Add(note);
         if (CFunc.isWebLog)
         {
             Debug.Log("SendChangeguildinfo !!!!");
@@ -463,13 +463,13 @@ public partial class WebManager : MonoBehaviour
         json = new SocketJSONObject(SocketJSONObject.Type.OBJECT);
 
         json.AddField("pN", "startattackguild");
-        SocketJSONObject array = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
+        SocketJSONObject arg = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
 
-        json.AddField("arg", array);
-        array.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
-        array.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
-        array.Add(TargetAccountID);
-        array.Add(TargetGuildIndex);
+        json.AddField("arg", arg);
+        arg.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
+        arg.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
+        arg.Add(TargetAccountID);
+        arg.Add(TargetGuildIndex);
         if (CFunc.isWebLog)
         {
             Debug.Log("SendStartAttackGuild !!!!");
@@ -509,16 +509,16 @@ public partial class WebManager : MonoBehaviour
         json = new SocketJSONObject(SocketJSONObject.Type.OBJECT);
 
         json.AddField("pN", "endattackguild");
-        SocketJSONObject array = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
+        SocketJSONObject arg = new SocketJSONObject(SocketJSONObject.Type.ARRAY);//arg
 
-        json.AddField("arg", array);
-        array.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
-        array.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
-        array.Add(TargetAccountId);
-        array.Add(TargetGuildIndex);
+        json.AddField("arg", arg);
+        arg.Add(SingletonMono<Managers>.I.UserInfo.AccountID);
+        arg.Add(SingletonMono<Managers>.I.Guild.MyGuild.Index);
+        arg.Add(TargetAccountId);
+        arg.Add(TargetGuildIndex);
         // The battle result is sent as the enum's integer value, so renumbering EUtil.BattleResult
         // changes what the server receives.
-        array.Add((int)result);
+        arg.Add((int)result);
 
         if (CFunc.isWebLog)
         {
