@@ -11,7 +11,6 @@ public class DData
 	public static void Delete()
 	{
 		Words.Clear();
-		Words = new Hashtable ();
 	}
 
 	public static void Set(string key, string value)

@@ -17,7 +17,6 @@ public class EventBannerData
     public static void Delete()
     {
         BannerInfos.Clear();
-        BannerInfos = new List<BannerInfo>();
         System.GC.Collect();
     }
 

@@ -49,13 +49,8 @@ public static class LangData
     public static void Delete()
     {
         Langs.Clear();
-        Langs = new Hashtable();
-
         LangsBuff.Clear();
-        LangsBuff = new Hashtable();
-
         LangsError.Clear();
-        LangsError = new Hashtable();
     }
 
     public static void Reset()
