@@ -702,9 +702,9 @@ public class Calculator : MonoBehaviour
 		//크리 데미지 적용.
 		if (CriCheck(attacker))
 		{
-			// The multiplier is a percentage read from the defender's data. For example, 150 turns
+			// The multiplier is a percentage read from the attacker's data. For example, 150 turns
 			// 200 damage into 300.
-			float CriticalDamage = _owner.Stat.MyData.CriticalDamage
+			float CriticalDamage = attacker.Stat.MyData.CriticalDamage
 				+ SingletonMono<Managers>.I.Mob.GetCriticalDamageBuffApply(attacker);
 
 			attackPower = attackPower * CriticalDamage / 100;
