@@ -4321,7 +4321,7 @@ public class MobManager : MonoBehaviour
 	public bool IsCanAttackMob(Body attacker, EUtil.TargetType targetType, EUtil.SkillModeType eSKillModeType)
 	{
 		// The attacker's opponents: heroes for an enemy and enemies for a hero.
-		// NotIncludeMeInFriend scans this same list.
+		// NotIncludeMeInFriend scans the attacker's own side instead.
 		List<Body> _temp = !attacker.Hero ? _heroList : _NowBattleEnemyList;
 		bool bCanAttack = false;
 		
@@ -4369,6 +4369,7 @@ public class MobManager : MonoBehaviour
 		}
 		else if(targetType == EUtil.TargetType.NotIncludeMeInFriend)
 		{
+			_temp = attacker.Hero ? _heroList : _NowBattleEnemyList;
 			for(int i=0; i < _temp.Count; i++)
 			{	
 				if(_temp[i] == attacker)
