@@ -154,7 +154,7 @@ public class Option : MonoBehaviour
     public void SaveEtc()
     {
         PlayerPrefs.SetString("ID", etcData.LocalID);
-        PlayerPrefs.SetString("PW", etcData.LocalPW);
+        PlayerPrefs.DeleteKey("PW");
         PlayerPrefs.SetInt("LT", (int)etcData.LoginType);
         PlayerPrefs.SetInt("REVIEW", etcData.DontOpenReview);
         PlayerPrefs.SetInt("AGREE", etcData.ConfirmAgreeVersion);
