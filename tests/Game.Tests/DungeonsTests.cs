@@ -180,6 +180,34 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		Assert.Equal(1f, Time.timeScale);
 	}
 
+	[Fact]
+	public void CriticalHitTakesTheAttackersRateAndAnAllySkillNeedsAnotherLiveAlly()
+	{
+		f.ToBattleReady("Critic");
+		ServerFixture.Click(Ready + "tBottom/StartBtn");
+		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle && Managers.I.Battle.IsHeroTurnCheck, 60f), "" + Engine.LastException);
+		if (CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		Body hero = Managers.I.Mob.HeroList[0];
+		Body foe = Managers.I.Mob.NowBattleEnemyList.Find(b => b != null);
+		System.Reflection.FieldInfo data = typeof(State).GetField("_myData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		System.Reflection.MethodInfo calcAttack = typeof(Calculator).GetMethod("CalcAttack", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		MobData.MobInfo heroData = hero.Stat.MyData;
+		heroData.CriticalPercent = 0f;
+		data.SetValue(hero.Stat, heroData);
+		float plain = (float)calcAttack.Invoke(foe.Cal, new object[] { hero, EUtil.SkillModeType.Attack, false });
+		heroData.CriticalPercent = 1000f;
+		heroData.CriticalDamage = 300f;
+		data.SetValue(hero.Stat, heroData);
+		object[] args = { hero, EUtil.SkillModeType.Attack, false };
+		float critical = (float)calcAttack.Invoke(foe.Cal, args);
+		Assert.True((bool)args[2]);
+		Assert.Equal(plain * 3f, critical, 3);
+
+		Assert.True(Managers.I.Mob.IsCanAttackMob(hero, EUtil.TargetType.NotIncludeMeInFriend, EUtil.SkillModeType.Skill00));
+		Managers.I.Mob.HeroList.FindAll(b => b != hero).ForEach(b => b.IsDie = true);
+		Assert.False(Managers.I.Mob.IsCanAttackMob(hero, EUtil.TargetType.NotIncludeMeInFriend, EUtil.SkillModeType.Skill00));
+	}
+
 	// A stage begun with the master skill refill, its hero turn on hand orders.
 	Account ToHeroTurnWithMasterSkill(string nick)
 	{

@@ -44,6 +44,8 @@ public class LoginTests : IClassFixture<ServerFixture>
 		LogInWith("tester", "secret");
 		Assert.True(ServerFixture.Until(() => UIOpening.GetActive()));
 		Assert.Equal("secret", f.Host.State.Accounts[Managers.I.UserInfo.AccountID].Password);
+		Assert.Equal("tester", PlayerPrefs.GetString("ID", string.Empty));
+		Assert.Equal(string.Empty, PlayerPrefs.GetString("PW", string.Empty));
 
 		LogInWith("tester", "guess");
 		Assert.True(ServerFixture.Until(() => UIPopup.GetActive()));
