@@ -164,13 +164,19 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 		Assert.Equal(50, a.Exp);
 	}
 
-	[Fact]
-	public void HeroButtonsOrderTheirAttackAndFastSpeedsTheBattle()
+	// A stage begun, its hero turn on hand orders.
+	void ToHeroTurn(string nick)
 	{
-		f.ToBattleReady("Commander");
+		f.ToBattleReady(nick);
 		ServerFixture.Click(Ready + "tBottom/StartBtn");
 		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle && Managers.I.Battle.IsHeroTurnCheck, 60f), "" + Engine.LastException);
 		if (CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+	}
+
+	[Fact]
+	public void HeroButtonsOrderTheirAttackAndFastSpeedsTheBattle()
+	{
+		ToHeroTurn("Commander");
 		ServerFixture.Click("UI/HUD/Battle/HeroBtns/hero0/rotate/hero0btn");
 		ServerFixture.Click("UI/HUD/BattleSkill/skills/Attackbtn");
 		Assert.True(ServerFixture.Until(() => Managers.I.Mob.NowBattleEnemyList.Exists(b => b.Stat.HP < b.Stat.MaxHP), 10f), "" + Engine.LastException);
@@ -183,10 +189,7 @@ public class DungeonsTests : IClassFixture<ServerFixture>
 	[Fact]
 	public void CriticalHitTakesTheAttackersRateAndAnAllySkillNeedsAnotherLiveAlly()
 	{
-		f.ToBattleReady("Critic");
-		ServerFixture.Click(Ready + "tBottom/StartBtn");
-		Assert.True(ServerFixture.Until(() => CFunc.eGameMode == EUtil.GameMode.Battle && Managers.I.Battle.IsHeroTurnCheck, 60f), "" + Engine.LastException);
-		if (CFunc.isAuto) ServerFixture.Click("UI/HUD/BattleBottomHUD/autobtn");
+		ToHeroTurn("Critic");
 		Body hero = Managers.I.Mob.HeroList[0];
 		Body foe = Managers.I.Mob.NowBattleEnemyList.Find(b => b != null);
 		System.Reflection.FieldInfo data = typeof(State).GetField("_myData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
